@@ -1,0 +1,12 @@
+using DalroNia.Common;
+
+namespace DalroNia.Application
+{
+    public enum ApplicationTagsSortBy
+    {
+        LastModified,
+        ItemCount
+    }
+
+    
+}

@@ -1,0 +1,11 @@
+namespace DalroNia.Gallery {
+	using DalroNia.Common;
+	using DalroNia.Configuration;
+	using DalroNia.Caching;
+	
+	public enum GalleryCommentsSortBy
+	{
+		PostDate = 1,
+	}
+
+}

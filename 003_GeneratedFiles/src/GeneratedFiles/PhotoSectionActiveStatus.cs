@@ -1,0 +1,12 @@
+namespace DalroNia.Gallery {
+	using DalroNia.Common;
+	using DalroNia.Configuration;
+	using DalroNia.Caching;
+	
+	public enum PhotoSectionActiveStatus
+	{
+		NotActive = 0,
+		IsActive = 1,
+	}
+
+}

@@ -1,0 +1,15 @@
+namespace DalroNia.Gallery {
+	using DalroNia.Common;
+	using DalroNia.Configuration;
+	using DalroNia.Caching;
+	
+	public enum PhotoSortBy
+	{
+		StickyAndMostRecent = 0,
+		MostRecent = 1,
+		TotalReplies = 2,
+		TotalViews = 3,
+		RatingSum = 4,
+	}
+
+}

@@ -1,0 +1,23 @@
+using System;
+using DalroNia.Caches;
+using DalroNia.Club;
+using DalroNia.Configuration;
+using DalroNia.Relations;
+
+namespace DalroNia.File
+{
+    /// <summary>
+    /// CacheManagerExtensions
+    /// </summary>
+    public static class CacheManagerNamesExtensions
+    {
+        /// <summary>
+        /// Gets file gallery cache manager name
+        /// </summary>
+        /// <returns></returns>
+        public static String FileGallery(this CacheManagerNames cacheManagerNames)
+        {
+            return "FileGallery";
+        }
+    }
+}

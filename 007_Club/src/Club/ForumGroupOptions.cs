@@ -1,0 +1,8 @@
+namespace DalroNia.Club
+{
+    public enum ForumGroupOptions
+    {
+        Club = 0,
+        ForumGroup = 2
+    }
+}

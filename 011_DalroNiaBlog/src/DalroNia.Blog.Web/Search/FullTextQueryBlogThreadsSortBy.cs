@@ -1,0 +1,10 @@
+using System.Web;
+
+namespace DalroNia.Blog
+{
+    public enum FullTextQueryBlogThreadsSortBy
+    {
+        Relevance,
+        DateCreated
+    }
+}

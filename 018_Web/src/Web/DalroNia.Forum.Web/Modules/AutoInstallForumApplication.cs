@@ -1,0 +1,25 @@
+using System.Web;
+using DalroNia.Common;
+using System.Xml.Linq;
+
+namespace DalroNia.Forum.Modules
+{
+    public class AutoInstallForumApplication : IGlobalModule
+    {
+        public void Init(GlobalEventManager pa, XElement node)
+        {
+            pa.AfterUserChange += new UserEventHandler(pa_PostUserUpdate);
+        }
+
+        void pa_PostUserUpdate(User user, GlobalEventArgs e)
+        {
+            if (user != null && e.State == ObjectState.New)
+            {
+                if (ForumConfiguration.Instance().EnableAutoCreate)
+                {
+                    Applications.InstallApplication(user.UserType == UserTypes.General ? PresentAreaIDs.Instance().UserDomain() : PresentAreaIDs.Instance().CompanyUserDomain(), user.UserID, ApplicationIDs.Instance().Forum());
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using DalroNia.Common;
+
+namespace DalroNia.MicroBlog
+{
+    public static class UserTagItemKeysExtensions
+    {
+        public static string MicroBlogThread(this UserTagItemKeys userTagItemKeys)
+        {
+            return "MicroBlogThread";
+        }
+    }
+}

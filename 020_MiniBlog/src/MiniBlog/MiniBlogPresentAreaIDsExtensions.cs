@@ -1,0 +1,12 @@
+using DalroNia.Common;
+
+namespace DalroNia.MiniBlog
+{
+    public static class PresentAreaIDsExtensions
+    {
+        public static int MiniBlogDomain(this PresentAreaIDs presentAreaIDs)
+        {
+            return 14;
+        }
+    }
+}

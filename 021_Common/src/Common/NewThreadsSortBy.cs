@@ -1,0 +1,14 @@
+namespace DalroNia.News
+{
+    public enum NewThreadsSortBy
+    {
+        StickyAndPostDate = 1,
+        PostDate,
+        StickyAndLastRepliedDate,
+        LastRepliedDate,
+        HitTimes,
+        CommentCount,
+        StageHitTimes,
+        StageCommentCount
+    }
+}

@@ -1,0 +1,9 @@
+namespace DalroNia.News
+{
+    public enum NewsManageableCounts
+    {
+        PendingThreadCount,
+        AgainThreadCount,
+        PendingCommentCount
+    }
+}

@@ -1,0 +1,5 @@
+public enum NewsMenuTypes
+{ 
+    Create,
+    ListAll
+}
