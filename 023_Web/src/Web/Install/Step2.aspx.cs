@@ -108,15 +108,15 @@ namespace DalroNia.Web.Install
             {
                 isError = true;
 
-                IndexFilestd.Attributes["class"] = "detectionError-font";
-                IndexFilesExamine.Text = "需要安装Framework3.5 sp1或以上版本";
-                IndexFilesStatus.Text = "失败";
-                IndexFilesSpan.Attributes["class"] = "detectionError";
+                FrameworkVersiontd.Attributes["class"] = "detectionError-font";
+                FrameworkExamine.Text = "需要安装Framework3.5 sp1或以上版本";
+                FrameworkStatus.Text = "失败";
+                FrameworkVersion.Attributes["class"] = "detectionError";
             }
 
-            FileInfo info = new FileInfo(Server.MapPath("~/Web.config "));
+            FileInfo info = new FileInfo(Server.MapPath("~/web.config"));
             if (!info.Exists)
-                throw new Exception(string.Format("文件 : {0} 不存在", Server.MapPath("~/Web.config")));
+                throw new Exception(string.Format("文件 : {0} 不存在", Server.MapPath("~/web.config")));
             XmlDocument xdoc = new XmlDocument();
             xdoc.Load(info.FullName);
             //HttpModules 只有部署到IIS7才启用

@@ -9,7 +9,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
 using System.IO;
-using DalroNia.Utility;
+using DalroNia.Utils;
 
 namespace DalroNia.Web.Install
 {

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+namespace DalroNia.Tests
+{
+    /// <summary>
+    /// A browser stand-in for the tests: keeps cookies, follows redirects and posts WebForms
+    /// postbacks (__EVENTTARGET with the page's hidden fields) as a click on a LinkButton does.
+    /// </summary>
+    public class WebClient
+    {
+        private readonly HttpClient client;
+
+        public WebClient(string baseUrl)
+        {
+            client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+            client.BaseAddress = new Uri(baseUrl);
+            client.Timeout = TimeSpan.FromMinutes(5);
+        }
+
+        /// <summary>Address of the last page received.</summary>
+        public Uri Url { get; private set; }
+
+        /// <summary>Body of the last page received.</summary>
+        public string Html { get; private set; }
+
+        public HttpStatusCode Status { get; private set; }
+
+        public string Get(string url)
+        {
+            return Receive(client.GetAsync(url).Result);
+        }
+
+        public string Post(string url, IDictionary<string, string> fields)
+        {
+            return Receive(client.PostAsync(url, new FormUrlEncodedContent(fields)).Result);
+        }
+
+        /// <summary>Clicks a LinkButton of the page last received, with these form fields filled in.</summary>
+        public string PostBack(string eventTarget, IDictionary<string, string> fields = null)
+        {
+            var form = new Dictionary<string, string>();
+            foreach (Match m in Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+            form["__EVENTTARGET"] = eventTarget;
+            form["__EVENTARGUMENT"] = string.Empty;
+            if (fields != null)
+                foreach (var field in fields)
+                    form[field.Key] = field.Value;
+            return Post(Url.PathAndQuery, form);
+        }
+
+        private string Receive(HttpResponseMessage response)
+        {
+            Url = response.RequestMessage.RequestUri;
+            Status = response.StatusCode;
+            Html = response.Content.ReadAsStringAsync().Result;
+            return Html;
+        }
+    }
+}
