@@ -19,6 +19,7 @@ namespace DalroNia.Tests
         public static readonly string Password = Setting("DB_PASSWORD", "pribenix");
         public const string DatabaseName = "pribenix_test";
         public const string AdminName = "admin";
+        public const string AdminPassword = "pribenix";
 
         private readonly string webConfigPath;
         private readonly string webConfig;

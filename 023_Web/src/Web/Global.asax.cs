@@ -1,5 +1,10 @@
 using System;
+using System.Reflection;
 using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+
+using DalroNia.Common;
 
 namespace DalroNia.Web
 {
@@ -10,6 +15,40 @@ namespace DalroNia.Web
     {
         protected void Application_Start(object sender, EventArgs e)
         {
+            RegisterRoutes(RouteTable.Routes);
+
+            ViewEngines.Engines.Clear();
+            ViewEngines.Engines.Add(new ThemeViewEngine());
+        }
+
+        /// <summary>
+        /// SiteUrls 生成的地址（IIS7 的无扩展名形式与 IIS6 的 .aspx 形式）
+        /// </summary>
+        public static void RegisterRoutes(RouteCollection routes)
+        {
+            routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+
+            routes.MapPageRoute("ShowExceptionMessage", "ShowExceptionMessage/{exceptionType}", "~/ShowExceptionMessage.aspx");
+
+            routes.MapRoute("Manage_Home", "Manage/Default.aspx", new { controller = "Manage", action = "Home" });
+            routes.MapRoute("Manage", "Manage/Manage.aspx/{action}", new { controller = "Manage", action = "Home" });
+        }
+
+        /// <summary>
+        /// 请求中抛出的 PRIBENIXException 交给全局事件 PRIBENIXException（ExceptionModule 转到错误页）
+        /// </summary>
+        protected void Application_Error(object sender, EventArgs e)
+        {
+            Exception exception = Server.GetLastError();
+            while (exception != null && !(exception is PRIBENIXException) && exception.InnerException != null)
+                exception = exception.InnerException;
+
+            PRIBENIXException pribenixException = exception as PRIBENIXException;
+            if (pribenixException != null)
+            {
+                Server.ClearError();
+                GlobalEventManager.Instance().ExecutePRIBENIXException(pribenixException);
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using DalroNia.Common;
+using DalroNia.Configuration;
 using System.Web.Mvc;
 using System.Collections.Generic;
 

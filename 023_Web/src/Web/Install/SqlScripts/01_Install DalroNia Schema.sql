@@ -4,10 +4,10 @@
 
 CREATE TABLE pribenix_Users (
     UserID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    MembershipID CHAR(36) NOT NULL DEFAULT (UUID()),
     UserName VARCHAR(64) NOT NULL,
     DisplayName VARCHAR(64) NOT NULL DEFAULT '',
     Password VARCHAR(128) NOT NULL DEFAULT '',
-    PasswordFormat INT NOT NULL DEFAULT 1,
     PrivateEmail VARCHAR(256) NOT NULL DEFAULT '',
     PublicEmail VARCHAR(256) NOT NULL DEFAULT '',
     UserType INT NOT NULL DEFAULT 1,
@@ -17,8 +17,8 @@ CREATE TABLE pribenix_Users (
     Theme VARCHAR(64) NOT NULL DEFAULT '',
     ThemeAppearance VARCHAR(64) NOT NULL DEFAULT '',
     `Rank` INT NOT NULL DEFAULT 0,
-    DatabaseQuota INT NOT NULL DEFAULT 0,
-    DatabaseQuotaUsed INT NOT NULL DEFAULT 0,
+    DatabaseQuota BIGINT NOT NULL DEFAULT 0,
+    DatabaseQuotaUsed BIGINT NOT NULL DEFAULT 0,
     CreateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     LastActivity DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     UNIQUE KEY IX_pribenix_Users_UserName (UserName)
@@ -44,14 +44,80 @@ CREATE TABLE pribenix_UsersInRoles (
 GO
 
 -- Creates the site administrator named by the install wizard (Step3_2_1).
--- The initial password is "pribenix", stored as the upper-case hex MD5 hash (PasswordFormat 1).
+-- The initial password is "pribenix", stored as the upper-case hex MD5 hash.
 CREATE PROCEDURE pribenix_system_CreateAdminUser(IN p_adminName VARCHAR(64))
 BEGIN
     DECLARE v_UserID INT;
-    INSERT INTO pribenix_Users (UserName, DisplayName, Password, PasswordFormat)
-        VALUES (p_adminName, p_adminName, UPPER(MD5('pribenix')), 1);
+    INSERT INTO pribenix_Users (UserName, DisplayName, Password)
+        VALUES (p_adminName, p_adminName, UPPER(MD5('pribenix')));
     SET v_UserID = LAST_INSERT_ID();
     INSERT INTO pribenix_UsersInRoles (UserID, RoleID)
         SELECT v_UserID, RoleID FROM pribenix_Roles WHERE RoleName IN ('RegisteredUsers', 'Administrators');
+END
+GO
+
+-- Users: get one user (by ID when p_UserID > 0, else by name) and the names of its roles
+CREATE PROCEDURE pribenix_User_Get(IN p_UserID INT, IN p_UserName VARCHAR(64))
+BEGIN
+    DECLARE v_UserID INT;
+    IF p_UserID > 0 THEN
+        SET v_UserID = p_UserID;
+    ELSE
+        SELECT UserID INTO v_UserID FROM pribenix_Users WHERE UserName = p_UserName;
+    END IF;
+    SELECT * FROM pribenix_Users WHERE UserID = v_UserID;
+    SELECT r.RoleName FROM pribenix_Roles r JOIN pribenix_UsersInRoles ur ON ur.RoleID = r.RoleID WHERE ur.UserID = v_UserID;
+END
+GO
+
+-- Users: create a user in the RegisteredUsers role; p_UserID is 0 when the name is taken
+CREATE PROCEDURE pribenix_User_Create(IN p_UserName VARCHAR(64), IN p_DisplayName VARCHAR(64), IN p_Password VARCHAR(128),
+    IN p_PrivateEmail VARCHAR(256), IN p_UserType INT, IN p_Language VARCHAR(32), OUT p_UserID INT)
+BEGIN
+    IF EXISTS (SELECT 1 FROM pribenix_Users WHERE UserName = p_UserName) THEN
+        SET p_UserID = 0;
+    ELSE
+        INSERT INTO pribenix_Users (UserName, DisplayName, Password, PrivateEmail, UserType, Language)
+            VALUES (p_UserName, p_DisplayName, p_Password, p_PrivateEmail, p_UserType, p_Language);
+        SET p_UserID = LAST_INSERT_ID();
+        INSERT INTO pribenix_UsersInRoles (UserID, RoleID)
+            SELECT p_UserID, RoleID FROM pribenix_Roles WHERE RoleName = 'RegisteredUsers';
+    END IF;
+END
+GO
+
+-- Site settings: one row holding SiteSettings as XML
+CREATE TABLE pribenix_SiteSettings (
+    SettingsID INT NOT NULL PRIMARY KEY,
+    SettingsXML LONGTEXT NOT NULL
+)
+GO
+
+CREATE PROCEDURE pribenix_SiteSettings_Get()
+BEGIN
+    SELECT SettingsXML FROM pribenix_SiteSettings WHERE SettingsID = 1;
+END
+GO
+
+CREATE PROCEDURE pribenix_SiteSettings_Save(IN p_SettingsXML LONGTEXT)
+BEGIN
+    INSERT INTO pribenix_SiteSettings (SettingsID, SettingsXML) VALUES (1, p_SettingsXML)
+        ON DUPLICATE KEY UPDATE SettingsXML = p_SettingsXML;
+END
+GO
+
+-- Present areas (user domain, club, channel, manage ...) and where their themes live
+CREATE TABLE pribenix_PresentAreas (
+    PresentAreaID INT NOT NULL PRIMARY KEY,
+    ThemeLocation VARCHAR(256) NOT NULL,
+    DefaultTheme VARCHAR(64) NOT NULL DEFAULT 'default',
+    DefaultAppearance VARCHAR(64) NOT NULL DEFAULT 'default',
+    EnableThemes TINYINT(1) NOT NULL DEFAULT 1
+)
+GO
+
+CREATE PROCEDURE pribenix_PresentAreas_Get()
+BEGIN
+    SELECT * FROM pribenix_PresentAreas ORDER BY PresentAreaID;
 END
 GO

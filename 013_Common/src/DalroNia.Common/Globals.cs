@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Web;
+
+using DalroNia.Utils;
+
+namespace DalroNia.Common
+{
+    /// <summary>
+    /// 全局工具：当前用户、站点名称、URL
+    /// </summary>
+    public static class Globals
+    {
+        private const string CurrentUserKey = "Globals:CurrentUser";
+
+        /// <summary>
+        /// 浏览器标题中各部分的分隔符
+        /// </summary>
+        public const string BrowserTitleSeparator = " - ";
+
+        /// <summary>
+        /// 站点名称
+        /// </summary>
+        public static string SiteName
+        {
+            get { return SiteSettingsManager.GetSiteSettings().SiteName; }
+        }
+
+        /// <summary>
+        /// 当前登录用户（来自表单身份验证Cookie），未登录时返回null
+        /// </summary>
+        public static User GetCurrentUser()
+        {
+            HttpContext context = HttpContext.Current;
+            if (context == null || context.User == null || !context.User.Identity.IsAuthenticated)
+                return null;
+
+            User user = context.Items[CurrentUserKey] as User;
+            if (user == null)
+            {
+                user = Users.GetUser(context.User.Identity.Name);
+                context.Items[CurrentUserKey] = user;
+            }
+            return user;
+        }
+
+        /// <summary>
+        /// 当前用户的语言，未登录时为站点语言
+        /// </summary>
+        public static string GetCurrentUserLanguage()
+        {
+            User user = GetCurrentUser();
+            if (user != null && !string.IsNullOrEmpty(user.Language))
+                return user.Language;
+            return SiteSettingsManager.GetSiteSettings().Language;
+        }
+
+        /// <summary>
+        /// 文件扩展名（小写，不含"."）
+        /// </summary>
+        public static string GetExtension(string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName))
+                return string.Empty;
+            return Path.GetExtension(fileName).TrimStart('.').ToLowerInvariant();
+        }
+
+        /// <summary>
+        /// 主站上的完整URL
+        /// </summary>
+        public static string GetFullUrlInMainSite(string url)
+        {
+            return WebUtils.FullPath(url);
+        }
+
+        /// <summary>
+        /// 资源（样式、图片）的URL；资源与主站在同一站点
+        /// </summary>
+        public static string GetFullUrlInResourceSite(string url)
+        {
+            return WebUtils.ResolveUrl(url);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using DalroNia.Configuration;
+
+namespace DalroNia.Common
+{
+    /// <summary>
+    /// 用户数据提供者
+    /// </summary>
+    public abstract class UserDataProvider
+    {
+        /// <summary>
+        /// PRIBENIX.config 中的提供者名称
+        /// </summary>
+        public static readonly string UserDataProviderName = "UserDataProvider";
+
+        private static UserDataProvider _defaultInstance = null;
+        private static readonly object sync = new object();
+
+        /// <summary>
+        /// 获取配置的实例
+        /// </summary>
+        public static UserDataProvider Instance()
+        {
+            if (_defaultInstance == null)
+            {
+                lock (sync)
+                {
+                    if (_defaultInstance == null)
+                        _defaultInstance = DataProviders.CreateInstance(PRIBENIXConfig.Instance().Providers[UserDataProviderName]) as UserDataProvider;
+                }
+            }
+            return _defaultInstance;
+        }
+
+        /// <summary>
+        /// 按用户ID（大于0时）或用户名获取用户及其角色，不存在时返回null
+        /// </summary>
+        public abstract User GetUser(int userID, string userName);
+
+        /// <summary>
+        /// 创建用户并加入注册用户角色，返回新用户的ID；用户名已存在时返回0
+        /// </summary>
+        public abstract int CreateUser(User user);
+    }
+}
