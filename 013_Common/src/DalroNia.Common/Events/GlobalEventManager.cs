@@ -20,6 +20,10 @@ namespace DalroNia.Common
 
         private static readonly object EventKey_PRIBENIXException = new object();
         private static readonly object EventKey_AfterUserChange = new object();
+        private static readonly object EventKey_UpdateAvatar = new object();
+        private static readonly object EventKey_UserDelete = new object();
+        private static readonly object EventKey_UserDeleteAndReassignContent = new object();
+        private static readonly object EventKey_UserRankChange = new object();
 
         private GlobalEventManager()
         {
@@ -85,6 +89,42 @@ namespace DalroNia.Common
             remove { Events.RemoveHandler(EventKey_AfterUserChange, value); }
         }
 
+        /// <summary>
+        /// 用户更新头像之后
+        /// </summary>
+        public event UserEventHandler UpdateAvatar
+        {
+            add { Events.AddHandler(EventKey_UpdateAvatar, value); }
+            remove { Events.RemoveHandler(EventKey_UpdateAvatar, value); }
+        }
+
+        /// <summary>
+        /// 删除用户（同时删除其内容）
+        /// </summary>
+        public event UserDeleteEventHandler UserDelete
+        {
+            add { Events.AddHandler(EventKey_UserDelete, value); }
+            remove { Events.RemoveHandler(EventKey_UserDelete, value); }
+        }
+
+        /// <summary>
+        /// 删除用户，其内容转给另一用户
+        /// </summary>
+        public event UserDeleteEventHandler UserDeleteAndReassignContent
+        {
+            add { Events.AddHandler(EventKey_UserDeleteAndReassignContent, value); }
+            remove { Events.RemoveHandler(EventKey_UserDeleteAndReassignContent, value); }
+        }
+
+        /// <summary>
+        /// 用户等级变化之后
+        /// </summary>
+        public event UserRankChangedHandler UserRankChange
+        {
+            add { Events.AddHandler(EventKey_UserRankChange, value); }
+            remove { Events.RemoveHandler(EventKey_UserRankChange, value); }
+        }
+
         #endregion
 
         #region Execute Events
@@ -107,6 +147,37 @@ namespace DalroNia.Common
             UserEventHandler handler = Events[EventKey_AfterUserChange] as UserEventHandler;
             if (handler != null)
                 handler(user, new GlobalEventArgs(state));
+        }
+
+        /// <summary>
+        /// 引发更新头像事件
+        /// </summary>
+        public void ExecuteUpdateAvatar(User user)
+        {
+            UserEventHandler handler = Events[EventKey_UpdateAvatar] as UserEventHandler;
+            if (handler != null)
+                handler(user, new GlobalEventArgs(ObjectState.Update));
+        }
+
+        /// <summary>
+        /// 引发删除用户事件：指定接管用户时引发 UserDeleteAndReassignContent，否则引发 UserDelete
+        /// </summary>
+        public void ExecuteUserDelete(User user, string reassignUserName)
+        {
+            object key = string.IsNullOrEmpty(reassignUserName) ? EventKey_UserDelete : EventKey_UserDeleteAndReassignContent;
+            UserDeleteEventHandler handler = Events[key] as UserDeleteEventHandler;
+            if (handler != null)
+                handler(user, reassignUserName);
+        }
+
+        /// <summary>
+        /// 引发用户等级变化事件
+        /// </summary>
+        public void ExecuteUserRankChange(User user, int oldRank)
+        {
+            UserRankChangedHandler handler = Events[EventKey_UserRankChange] as UserRankChangedHandler;
+            if (handler != null)
+                handler(user, oldRank);
         }
 
         #endregion

@@ -33,7 +33,8 @@ namespace DalroNia.Common
                     if (!dr.Read())
                         return null;
 
-                    User user = new User();
+                    UserTypes userType = (UserTypes)(int)dr["UserType"];
+                    User user = userType == UserTypes.Person ? new PersonUser() : new User();
                     user.UserID = (int)dr["UserID"];
                     user.MembershipID = (Guid)dr["MembershipID"];
                     user.UserName = (string)dr["UserName"];
@@ -41,7 +42,7 @@ namespace DalroNia.Common
                     user.Password = (string)dr["Password"];
                     user.PrivateEmail = (string)dr["PrivateEmail"];
                     user.PublicEmail = (string)dr["PublicEmail"];
-                    user.UserType = (UserTypes)(int)dr["UserType"];
+                    user.UserType = userType;
                     user.IsActivated = (bool)dr["IsActivated"];
                     user.IsBanned = (bool)dr["IsBanned"];
                     user.Language = (string)dr["Language"];
@@ -56,7 +57,71 @@ namespace DalroNia.Common
                     dr.NextResult();
                     while (dr.Read())
                         user.RoleNames.Add((string)dr["RoleName"]);
+                    dr.Close();
+
+                    PersonUser personUser = user as PersonUser;
+                    if (personUser != null)
+                        PopulatePersonUserProfile(personUser);
                     return user;
+                }
+            }
+        }
+
+        /// <summary>
+        /// 读取个人用户的资料（尚未填写资料时保持默认值）
+        /// </summary>
+        private void PopulatePersonUserProfile(PersonUser user)
+        {
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_PersonUser_Get", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@UserID", SqlDbType.Int).Value = user.UserID;
+
+                connection.Open();
+                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    if (!dr.Read())
+                        return;
+
+                    user.CommonName = (string)dr["CommonName"];
+                    user.NickName = (string)dr["NickName"];
+                    user.Gender = (Genders)(int)dr["Gender"];
+                    user.Birthday = (DateTime)dr["Birthday"];
+                    user.NowAreaID = (int)dr["NowAreaID"];
+                    user.HomeAreaID = (int)dr["HomeAreaID"];
+                    user.AvatarUrl = (string)dr["AvatarUrl"];
+                    user.EnableDisplayInMemberList = (bool)dr["EnableDisplayInMemberList"];
+                    user.Degree = (int)dr["Degree"];
+                    user.School = (string)dr["School"];
+                    user.Interest = (string)dr["Interest"];
+                    user.Expertise = (string)dr["Expertise"];
+                    user.Stature = (int)dr["Stature"];
+                    user.Weight = (int)dr["Weight"];
+                    user.Shape = (int)dr["Shape"];
+                    user.Blood = (int)dr["Blood"];
+                    user.Marriage = (int)dr["Marriage"];
+                    user.Mobile = (string)dr["Mobile"];
+                    user.MsnIM = (string)dr["MsnIM"];
+                    user.YahooIM = (string)dr["YahooIM"];
+                    user.QQIM = (string)dr["QQIM"];
+                    user.SkypeIM = (string)dr["SkypeIM"];
+                    user.HomeTel = (string)dr["HomeTel"];
+                    user.HomeFax = (string)dr["HomeFax"];
+                    user.PersonAddress = (string)dr["PersonAddress"];
+                    user.PersonPostcode = (string)dr["PersonPostcode"];
+                    user.PersonalHomepage = (string)dr["PersonalHomepage"];
+                    user.Title = (string)dr["Title"];
+                    user.TitleLevel = (int)dr["TitleLevel"];
+                    user.JobSort = (string)dr["JobSort"];
+                    user.CompanyName = (string)dr["CompanyName"];
+                    user.CompanyTrade = (int)dr["CompanyTrade"];
+                    user.CompanyAreaID = (int)dr["CompanyAreaID"];
+                    user.WorkTel = (string)dr["WorkTel"];
+                    user.CompanyFax = (string)dr["CompanyFax"];
+                    user.CompanyAddress = (string)dr["CompanyAddress"];
+                    user.CompanyPostcode = (string)dr["CompanyPostcode"];
+                    user.CompanyWebAddress = (string)dr["CompanyWebAddress"];
                 }
             }
         }
@@ -78,6 +143,36 @@ namespace DalroNia.Common
                 connection.Open();
                 command.ExecuteNonQuery();
                 return (int)command.Parameters["@UserID"].Value;
+            }
+        }
+
+        public override void UpdateThemeAppearance(User user)
+        {
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_User_UpdateThemeAppearance", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@UserID", SqlDbType.Int).Value = user.UserID;
+                command.Parameters.Add("@Theme", SqlDbType.NVarChar, 64).Value = user.Theme ?? string.Empty;
+                command.Parameters.Add("@ThemeAppearance", SqlDbType.NVarChar, 64).Value = user.ThemeAppearance ?? string.Empty;
+
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public override void UpdateDatabaseQuota(User user)
+        {
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_User_UpdateDatabaseQuota", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@UserID", SqlDbType.Int).Value = user.UserID;
+                command.Parameters.Add("@DatabaseQuota", SqlDbType.BigInt).Value = user.DatabaseQuota;
+                command.Parameters.Add("@DatabaseQuotaUsed", SqlDbType.BigInt).Value = user.DatabaseQuotaUsed;
+
+                connection.Open();
+                command.ExecuteNonQuery();
             }
         }
     }

@@ -39,6 +39,41 @@ namespace DalroNia.Common
         public string Password { get; set; }
 
         /// <summary>
+        /// 真实姓名（个人用户的资料）
+        /// </summary>
+        public string CommonName { get; set; }
+
+        /// <summary>
+        /// 昵称（个人用户的资料）
+        /// </summary>
+        public string NickName { get; set; }
+
+        /// <summary>
+        /// 手机号码
+        /// </summary>
+        public string Mobile { get; set; }
+
+        /// <summary>
+        /// MSN
+        /// </summary>
+        public string MsnIM { get; set; }
+
+        /// <summary>
+        /// 雅虎通
+        /// </summary>
+        public string YahooIM { get; set; }
+
+        /// <summary>
+        /// QQ
+        /// </summary>
+        public string QQIM { get; set; }
+
+        /// <summary>
+        /// Skype
+        /// </summary>
+        public string SkypeIM { get; set; }
+
+        /// <summary>
         /// 私人邮箱（用于接收系统邮件）
         /// </summary>
         public string PrivateEmail { get; set; }

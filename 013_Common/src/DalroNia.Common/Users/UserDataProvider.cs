@@ -40,5 +40,15 @@ namespace DalroNia.Common
         /// 创建用户并加入注册用户角色，返回新用户的ID；用户名已存在时返回0
         /// </summary>
         public abstract int CreateUser(User user);
+
+        /// <summary>
+        /// 保存用户的主题与皮肤
+        /// </summary>
+        public abstract void UpdateThemeAppearance(User user);
+
+        /// <summary>
+        /// 保存用户的存储空间配额与已用空间
+        /// </summary>
+        public abstract void UpdateDatabaseQuota(User user);
     }
 }

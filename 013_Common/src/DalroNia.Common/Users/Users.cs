@@ -68,6 +68,23 @@ namespace DalroNia.Common
             return user;
         }
 
+        /// <summary>
+        /// 用户的标识与称呼，用户不存在时返回null
+        /// </summary>
+        public static UserIdentifier GetUserIdentifier(int userID)
+        {
+            User user = GetUser(userID);
+            if (user == null)
+                return null;
+
+            UserIdentifier identifier = new UserIdentifier();
+            identifier.UserID = user.UserID;
+            identifier.UserName = user.UserName;
+            identifier.CommonName = user.CommonName ?? string.Empty;
+            identifier.NickName = user.NickName ?? string.Empty;
+            return identifier;
+        }
+
         private static User GetCachedUser(string key, bool isCacheable, Func<User> load)
         {
             HttpContext context = HttpContext.Current;
@@ -85,6 +102,38 @@ namespace DalroNia.Common
                 }
             }
             return user;
+        }
+
+        #endregion
+
+        #region Update
+
+        /// <summary>
+        /// 保存用户（个人空间）的主题与皮肤
+        /// </summary>
+        public static void UpdateThemeAppearance(User user)
+        {
+            UserDataProvider.Instance().UpdateThemeAppearance(user);
+            RemoveCachedUser(user);
+        }
+
+        /// <summary>
+        /// 保存用户的存储空间配额与已用空间
+        /// </summary>
+        public static void UpdateDatabaseQuotaUsed(User user)
+        {
+            UserDataProvider.Instance().UpdateDatabaseQuota(user);
+            RemoveCachedUser(user);
+        }
+
+        private static void RemoveCachedUser(User user)
+        {
+            HttpContext context = HttpContext.Current;
+            if (context == null)
+                return;
+            context.Items.Remove(UserCacheKeyPrefix + user.UserID);
+            if (!string.IsNullOrEmpty(user.UserName))
+                context.Items.Remove(UserCacheKeyPrefix + user.UserName.ToLowerInvariant());
         }
 
         #endregion

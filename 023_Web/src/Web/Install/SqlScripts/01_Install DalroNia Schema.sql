@@ -121,3 +121,68 @@ BEGIN
     SELECT * FROM pribenix_PresentAreas ORDER BY PresentAreaID;
 END
 GO
+
+-- Person users: the profile of a user of UserType 1 (one row per user; a user without a row has an empty profile)
+CREATE TABLE pribenix_PersonUsers (
+    UserID INT NOT NULL PRIMARY KEY,
+    CommonName VARCHAR(64) NOT NULL DEFAULT '',
+    NickName VARCHAR(64) NOT NULL DEFAULT '',
+    Gender INT NOT NULL DEFAULT 0,
+    Birthday DATETIME(3) NOT NULL DEFAULT '1900-01-01',
+    NowAreaID INT NOT NULL DEFAULT 0,
+    HomeAreaID INT NOT NULL DEFAULT 0,
+    AvatarUrl VARCHAR(256) NOT NULL DEFAULT '',
+    EnableDisplayInMemberList TINYINT(1) NOT NULL DEFAULT 1,
+    Degree INT NOT NULL DEFAULT 0,
+    School VARCHAR(128) NOT NULL DEFAULT '',
+    Interest VARCHAR(512) NOT NULL DEFAULT '',
+    Expertise VARCHAR(512) NOT NULL DEFAULT '',
+    Stature INT NOT NULL DEFAULT 0,
+    Weight INT NOT NULL DEFAULT 0,
+    Shape INT NOT NULL DEFAULT 0,
+    Blood INT NOT NULL DEFAULT 0,
+    Marriage INT NOT NULL DEFAULT 0,
+    Mobile VARCHAR(32) NOT NULL DEFAULT '',
+    MsnIM VARCHAR(128) NOT NULL DEFAULT '',
+    YahooIM VARCHAR(128) NOT NULL DEFAULT '',
+    QQIM VARCHAR(32) NOT NULL DEFAULT '',
+    SkypeIM VARCHAR(128) NOT NULL DEFAULT '',
+    HomeTel VARCHAR(32) NOT NULL DEFAULT '',
+    HomeFax VARCHAR(32) NOT NULL DEFAULT '',
+    PersonAddress VARCHAR(256) NOT NULL DEFAULT '',
+    PersonPostcode VARCHAR(16) NOT NULL DEFAULT '',
+    PersonalHomepage VARCHAR(256) NOT NULL DEFAULT '',
+    Title VARCHAR(64) NOT NULL DEFAULT '',
+    TitleLevel INT NOT NULL DEFAULT 0,
+    JobSort VARCHAR(64) NOT NULL DEFAULT '',
+    CompanyName VARCHAR(128) NOT NULL DEFAULT '',
+    CompanyTrade INT NOT NULL DEFAULT 0,
+    CompanyAreaID INT NOT NULL DEFAULT 0,
+    WorkTel VARCHAR(32) NOT NULL DEFAULT '',
+    CompanyFax VARCHAR(32) NOT NULL DEFAULT '',
+    CompanyAddress VARCHAR(256) NOT NULL DEFAULT '',
+    CompanyPostcode VARCHAR(16) NOT NULL DEFAULT '',
+    CompanyWebAddress VARCHAR(256) NOT NULL DEFAULT ''
+)
+GO
+
+-- Users: the profile of a person user (no row when the profile was never filled in)
+CREATE PROCEDURE pribenix_PersonUser_Get(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_PersonUsers WHERE UserID = p_UserID;
+END
+GO
+
+-- Users: save the theme and appearance of the user's own space
+CREATE PROCEDURE pribenix_User_UpdateThemeAppearance(IN p_UserID INT, IN p_Theme VARCHAR(64), IN p_ThemeAppearance VARCHAR(64))
+BEGIN
+    UPDATE pribenix_Users SET Theme = p_Theme, ThemeAppearance = p_ThemeAppearance WHERE UserID = p_UserID;
+END
+GO
+
+-- Users: save the storage quota and the storage used
+CREATE PROCEDURE pribenix_User_UpdateDatabaseQuota(IN p_UserID INT, IN p_DatabaseQuota BIGINT, IN p_DatabaseQuotaUsed BIGINT)
+BEGIN
+    UPDATE pribenix_Users SET DatabaseQuota = p_DatabaseQuota, DatabaseQuotaUsed = p_DatabaseQuotaUsed WHERE UserID = p_UserID;
+END
+GO

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Xml;
+using System.Xml.Linq;
+
+using DalroNia.Configuration;
+
+namespace DalroNia.Common
+{
+    /// <summary>
+    /// 服务事件管理器：加载 PRIBENIX.config 中 DalroNia/ServiceModules 注册的模块，并引发应用支撑服务（评分、推荐、邀请、私信等）的事件
+    /// </summary>
+    public class ServiceEventManager
+    {
+        private static ServiceEventManager _instance = null;
+        private static readonly object sync = new object();
+
+        private readonly EventHandlerList Events = new EventHandlerList();
+        private readonly Dictionary<string, IServiceModule> modules = new Dictionary<string, IServiceModule>();
+
+        private ServiceEventManager()
+        {
+        }
+
+        /// <summary>
+        /// 获取实例（首次调用时加载模块）
+        /// </summary>
+        public static ServiceEventManager Instance()
+        {
+            if (_instance == null)
+            {
+                lock (sync)
+                {
+                    if (_instance == null)
+                    {
+                        ServiceEventManager manager = new ServiceEventManager();
+                        XmlNode modulesSection = PRIBENIXConfig.Instance().GetConfigSection("DalroNia/ServiceModules");
+                        if (modulesSection != null)
+                        {
+                            foreach (XmlNode moduleNode in modulesSection.ChildNodes)
+                            {
+                                if (moduleNode.NodeType != XmlNodeType.Element || moduleNode.Name != "add")
+                                    continue;
+
+                                string attribType = moduleNode.Attributes["type"].Value;
+                                Type moduleType = Type.GetType(attribType);
+                                if (moduleType == null)
+                                    throw new Exception(attribType + " does not exist");
+
+                                IServiceModule module = Activator.CreateInstance(moduleType) as IServiceModule;
+                                if (module == null)
+                                    throw new Exception(attribType + " does not implement IServiceModule or is not configured correctly");
+
+                                module.Init(manager, XElement.Parse(moduleNode.OuterXml));
+                                manager.modules[moduleNode.Attributes["name"].Value] = module;
+                            }
+                        }
+                        _instance = manager;
+                    }
+                }
+            }
+            return _instance;
+        }
+    }
+}
