@@ -1,6 +1,6 @@
 using System.Data.Common;
 
-using DalroNia.Common;
+using DalroNia.Configuration;
 
 namespace DalroNia.MicroBlog
 {

@@ -1,4 +1,4 @@
-using DalroNia.Common;
+using DalroNia.Configuration;
 
 namespace DalroNia.MiniBlog
 {

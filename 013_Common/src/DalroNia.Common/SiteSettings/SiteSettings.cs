@@ -18,6 +18,7 @@ namespace DalroNia.Common
             EnableAnonymousBrowse = true;
             ManageTheme = "default";
             ManageThemeAppearance = "default";
+            DatabaseQuotaIntervalValue = 5;
         }
 
         /// <summary>
@@ -69,6 +70,11 @@ namespace DalroNia.Common
         /// 是否启用积分
         /// </summary>
         public bool EnablePoints { get; set; }
+
+        /// <summary>
+        /// 用户等级每升（降）一级，存储空间配额增加（减少）的量（MB）
+        /// </summary>
+        public int DatabaseQuotaIntervalValue { get; set; }
 
         /// <summary>
         /// 后台管理的主题

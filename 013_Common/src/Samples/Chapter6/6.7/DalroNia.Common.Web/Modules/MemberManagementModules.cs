@@ -5,7 +5,7 @@ namespace DalroNia.Common.Modules
     /// </summary>
     public class DisposeUserRankChanged : IGlobalModule
     {
-        public void Init(GlobalEventManager gem, System.Xml.Linq.XElement node)
+        public void Init(GlobalEventManager gem, System.Xml.XmlNode node)
         {
             gem.UserRankChange += new UserRankChangedHandler(gem_UserRankChange);
         }
