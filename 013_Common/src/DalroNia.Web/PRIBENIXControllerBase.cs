@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Web.Mvc;
 
 using DalroNia.Common;
@@ -10,6 +11,7 @@ namespace DalroNia.Web
     public abstract class PRIBENIXControllerBase : Controller
     {
         private User currentUser = null;
+        private string currentUserLanguage = null;
 
         /// <summary>
         /// 视图所属的主题类别
@@ -30,11 +32,50 @@ namespace DalroNia.Web
         }
 
         /// <summary>
-        /// 设置页面标题（视图从 ViewData["PageTitle"] 读取）
+        /// 当前用户的语言
+        /// </summary>
+        protected string CurrentUserLanguage
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(currentUserLanguage))
+                    currentUserLanguage = Globals.GetCurrentUserLanguage();
+                return currentUserLanguage;
+            }
+        }
+
+        /// <summary>
+        /// 获取当前用户语言的资源字符串
+        /// </summary>
+        protected string GetResourceString(string resourceKey)
+        {
+            return ResourceManager.GetString(resourceKey, CurrentUserLanguage);
+        }
+
+        /// <summary>
+        /// 获取应用程序在当前用户语言下的资源字符串
+        /// </summary>
+        protected string GetResourceString(string resourceKey, int applicationID)
+        {
+            return ResourceManager.GetString(resourceKey, CurrentUserLanguage, applicationID);
+        }
+
+        /// <summary>
+        /// 设置页面标题（标题 - 站点名称）
         /// </summary>
         protected void SetPageTitle(string title)
         {
-            ViewData["PageTitle"] = string.IsNullOrEmpty(title) ? Globals.SiteName : title + Globals.BrowserTitleSeparator + Globals.SiteName;
+            SetBrowserTitle(title, Globals.SiteName);
+        }
+
+        /// <summary>
+        /// 以分隔符连接各部分（空的部分略过）作为浏览器标题：写入 ViewData["PageTitle"] 和页头
+        /// </summary>
+        internal void SetBrowserTitle(params string[] titleParts)
+        {
+            string title = string.Join(Globals.BrowserTitleSeparator, titleParts.Where(part => !string.IsNullOrEmpty(part)).ToArray());
+            ViewData["PageTitle"] = title;
+            Header.AddTitle(title);
         }
     }
 }

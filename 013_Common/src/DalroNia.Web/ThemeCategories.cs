@@ -23,6 +23,11 @@ namespace DalroNia.Web
         /// <summary>
         /// 论坛
         /// </summary>
-        Forum = 3
+        Forum = 3,
+
+        /// <summary>
+        /// 频道
+        /// </summary>
+        Channel = 4
     }
 }

@@ -16,7 +16,7 @@ namespace DalroNia.Web
             if (viewPath == null)
                 return base.FindView(controllerContext, viewName, masterName, useCache);
             string masterPath = string.IsNullOrEmpty(masterName) ? null : GetThemeViewPath(controllerContext, masterName);
-            return new ViewEngineResult(new WebFormView(controllerContext, viewPath, masterPath), this);
+            return new ViewEngineResult(new ThemeWebFormView(controllerContext, viewPath, masterPath), this);
         }
 
         public override ViewEngineResult FindPartialView(ControllerContext controllerContext, string partialViewName, bool useCache)
@@ -24,7 +24,17 @@ namespace DalroNia.Web
             string viewPath = GetThemeViewPath(controllerContext, partialViewName);
             if (viewPath == null)
                 return base.FindPartialView(controllerContext, partialViewName, useCache);
-            return new ViewEngineResult(new WebFormView(controllerContext, viewPath, null), this);
+            return new ViewEngineResult(new ThemeWebFormView(controllerContext, viewPath, null), this);
+        }
+
+        protected override IView CreateView(ControllerContext controllerContext, string viewPath, string masterPath)
+        {
+            return new ThemeWebFormView(controllerContext, viewPath, masterPath);
+        }
+
+        protected override IView CreatePartialView(ControllerContext controllerContext, string partialPath)
+        {
+            return new ThemeWebFormView(controllerContext, partialPath, null);
         }
 
         /// <summary>
@@ -43,6 +53,10 @@ namespace DalroNia.Web
                 case ThemeCategories.Manage:
                     themeManager = ManageThemeManager.Instance();
                     presentAreaThemeManager = ManagePresentAreaThemeManager.Instance();
+                    break;
+                case ThemeCategories.UserDomain:
+                    themeManager = UserDomainThemeManager.Instance();
+                    presentAreaThemeManager = UserDomainPresentAreaThemeManager.Instance();
                     break;
                 default:
                     return null;
