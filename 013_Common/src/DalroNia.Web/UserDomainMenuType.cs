@@ -1,22 +1,22 @@
 namespace DalroNia.Web
 {
     /// <summary>
-    /// 个人空间的菜单（频道入口）
+    /// 个人空间的菜单（频道入口）；值从1开始（UserDomainChannelRedirectHandler 只处理大于0的值）
     /// </summary>
     public enum UserDomainMenuType
     {
-        Home = 0,
-        Message = 1,
-        Settings = 2,
-        Friend = 3,
-        Blog = 4,
-        Gallery = 5,
-        Bookmark = 6,
-        FileGallery = 7,
-        Reward = 8,
-        Job = 9,
-        Club = 10,
-        MiniBlog = 11,
-        Arcticle = 12
+        Home = 1,
+        Message = 2,
+        Settings = 3,
+        Friend = 4,
+        Blog = 5,
+        Gallery = 6,
+        Bookmark = 7,
+        FileGallery = 8,
+        Reward = 9,
+        Job = 10,
+        Club = 11,
+        MiniBlog = 12,
+        Arcticle = 13
     }
 }

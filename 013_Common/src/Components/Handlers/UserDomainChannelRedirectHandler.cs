@@ -24,7 +24,7 @@ namespace DalroNia.Common.Handlers
                 if (!string.IsNullOrEmpty(context.Request.QueryString["MenuType"]))
                     int.TryParse(context.Request.QueryString["MenuType"], out moduleType);
 
-                if (!currUser.IsAnonymous && moduleType>0)
+                if (currUser != null && !currUser.IsAnonymous && moduleType>0)
                 {
                     UserDomainMenuType type=(UserDomainMenuType)moduleType;
 

@@ -79,6 +79,39 @@ namespace DalroNia.Configuration
             }
         }
         /// <summary>
+        /// 显示错误信息的页面
+        /// </summary>
+        public string Error(string message)
+        {
+            return ShowExceptionMessage(ExceptionType.Custom, message);
+        }
+        /// <summary>
+        /// 显示"找不到"信息的错误页面
+        /// </summary>
+        public string Error404(string message)
+        {
+            return ShowExceptionMessage(ExceptionType.Custom, message);
+        }
+        /// <summary>
+        /// 公共样式表（~/Themes/Shared/Styles/）
+        /// </summary>
+        public string TN_CoreCss()
+        {
+            return WebUtils.ResolveUrl("~/Themes/Shared/Styles/tn.core.css");
+        }
+        public string TN_ThemeCss()
+        {
+            return WebUtils.ResolveUrl("~/Themes/Shared/Styles/tn.theme.css");
+        }
+        public string TN_WidgetsCss()
+        {
+            return WebUtils.ResolveUrl("~/Themes/Shared/Styles/tn.widgets.css");
+        }
+        public string CommonCss()
+        {
+            return WebUtils.ResolveUrl("~/Themes/Shared/Styles/common.css");
+        }
+        /// <summary>
         /// 用于返回验证码图片
         /// </summary>
         /// <returns></returns>
@@ -134,6 +167,22 @@ namespace DalroNia.Configuration
         public string UserChannelHome(int userID, UserDomainMenuType menuType)
         {
             return WebUtils.ResolveUrl(String.Format("~/services/UserDomainChannelRedirect.ashx?UserID={0}&MenuType={1}",userID, (int)menuType));
+        }
+        /// <summary>
+        /// 获取用户某个应用在个人空间中的首页URL（应用没有对应的菜单时为个人空间首页）
+        /// </summary>
+        /// <param name="userID"></param>
+        /// <param name="applicationID">应用ID，或 UserDomainSpecialAppIDs</param>
+        /// <returns></returns>
+        public string UserChannelHome(int userID, int applicationID)
+        {
+            if (applicationID == ApplicationIDs.Instance().Friend())
+                return UserChannelHome(userID, UserDomainMenuType.Friend);
+            return UserChannelHome(userID, UserDomainMenuType.Home);
+        }
+        public string UserChannelHome(User user, int applicationID)
+        {
+            return UserChannelHome(user.UserID, applicationID);
         }
         /// <summary>
         /// 获取用户头像的URL
