@@ -144,7 +144,7 @@ namespace DalroNia.Web
 
                 foreach (DirectoryInfo themeDirInfo in dir.GetDirectories())
                 { 
-                    themeConfigPath = themeDirInfo.FullName + "\\Theme.config";
+                    themeConfigPath = Path.Combine(themeDirInfo.FullName, "Theme.config");
                     themeConfigDoc = new XmlDocument();
                     themeConfigDoc.XmlResolver = null;
                     themeConfigDoc.Load(themeConfigPath);
