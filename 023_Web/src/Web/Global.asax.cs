@@ -30,6 +30,9 @@ namespace DalroNia.Web
 
             routes.MapPageRoute("ShowExceptionMessage", "ShowExceptionMessage/{exceptionType}", "~/ShowExceptionMessage.aspx");
 
+            routes.MapRoute("UserDomain_Home_IIS6", "u/{userDomainName}.aspx", new { controller = "UserDomain", action = "Home" });
+            routes.MapRoute("UserDomain_Home", "u/{userDomainName}", new { controller = "UserDomain", action = "Home" });
+
             routes.MapRoute("Manage_Home", "Manage/Default.aspx", new { controller = "Manage", action = "Home" });
             routes.MapRoute("Manage", "Manage/Manage.aspx/{action}", new { controller = "Manage", action = "Home" });
         }
