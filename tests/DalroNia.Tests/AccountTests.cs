@@ -12,21 +12,15 @@ namespace DalroNia.Tests
         {
         }
 
-        private static void Login(WebClient browser, string url, string userName, string password)
-        {
-            browser.Get(url);
-            browser.PostBack("", new Dictionary<string, string> { { "UserName", userName }, { "Password", password }, { "LoginButton", "登录" } });
-        }
-
         [Fact]
         public void Admin_SignsIn_AtTheLoginPage_AndAWrongPasswordIsRefused()
         {
             var browser = new WebClient(InstalledSite.BaseUrl);
-            Login(browser, "User/login.aspx", InstalledSite.AdminName, "wrong");
+            browser.SignIn("User/login.aspx", InstalledSite.AdminName, "wrong");
             Assert.Equal("/User/login.aspx", browser.Url.AbsolutePath);
             Assert.Contains("用户名或密码错误", browser.Html);
 
-            Login(browser, "User/login.aspx?ReturnUrl=%2fManage%2fDefault.aspx", InstalledSite.AdminName, InstalledSite.AdminPassword);
+            browser.SignIn("User/login.aspx?ReturnUrl=%2fManage%2fDefault.aspx", InstalledSite.AdminName, InstalledSite.AdminPassword);
             Assert.Equal("/Manage/Default.aspx", browser.Url.AbsolutePath);
             Assert.Contains("管理员：" + InstalledSite.AdminName, browser.Html);
         }
@@ -51,21 +45,14 @@ namespace DalroNia.Tests
         public void NewUser_Registers_ThenSignsIn_ButNotIntoManage_AndATakenNameIsRefused()
         {
             var browser = new WebClient(InstalledSite.BaseUrl);
-            var form = new Dictionary<string, string>
-            {
-                { "UserName", "alice" }, { "Password", "secret1" }, { "ConfirmPassword", "secret1" },
-                { "Email", "alice@example.com" }, { "RegisterButton", "注册" }
-            };
-            browser.Get("User/Register.aspx");
-            browser.PostBack("", form);
+            browser.Register("alice", "secret1");
             Assert.Equal("/User/login.aspx", browser.Url.AbsolutePath);
 
-            browser.Get("User/Register.aspx");
-            browser.PostBack("", form);
+            browser.Register("alice", "other1");
             Assert.Equal("/User/Register.aspx", browser.Url.AbsolutePath);
             Assert.Contains("该用户名已被使用", browser.Html);
 
-            Login(browser, "User/login.aspx?ReturnUrl=%2fDefault.aspx", "alice", "secret1");
+            browser.SignIn("User/login.aspx?ReturnUrl=%2fDefault.aspx", "alice", "secret1");
             Assert.Equal("/Default.aspx", browser.Url.AbsolutePath);
 
             browser.Get("Manage/Default.aspx");

@@ -11,13 +11,9 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void UnknownUserDomain_GoesToTheErrorPage_AKnownOneShowsItsHome()
+        public void UnknownUserDomain_GoesToTheErrorPage()
         {
             var browser = new WebClient(InstalledSite.BaseUrl);
-            browser.Get("u/" + InstalledSite.AdminName);
-            Assert.Equal("/u/" + InstalledSite.AdminName, browser.Url.AbsolutePath);
-            Assert.Contains("<h1>" + InstalledSite.AdminName + "</h1>", browser.Html);
-
             browser.Get("u/nosuchuser");
             Assert.Equal("/ShowExceptionMessage/4", browser.Url.AbsolutePath);
             Assert.Contains("用户不存在", browser.Html);

@@ -53,6 +53,24 @@ namespace DalroNia.Tests
             return Post(Url.PathAndQuery, form);
         }
 
+        /// <summary>Signs in at ~/User/login.aspx.</summary>
+        public string SignIn(string url, string userName, string password)
+        {
+            Get(url);
+            return PostBack("", new Dictionary<string, string> { { "UserName", userName }, { "Password", password }, { "LoginButton", "登录" } });
+        }
+
+        /// <summary>Registers at ~/User/Register.aspx.</summary>
+        public string Register(string userName, string password)
+        {
+            Get("User/Register.aspx");
+            return PostBack("", new Dictionary<string, string>
+            {
+                { "UserName", userName }, { "Password", password }, { "ConfirmPassword", password },
+                { "Email", userName + "@example.com" }, { "RegisterButton", "注册" }
+            });
+        }
+
         private string Receive(HttpResponseMessage response)
         {
             Url = response.RequestMessage.RequestUri;

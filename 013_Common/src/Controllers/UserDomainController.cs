@@ -12,6 +12,7 @@ namespace DalroNia.Common.Controllers
         /// <summary>
         /// 个人空间首页；空间主人不存在时 GetCurrentDomainUser 抛出 UserSpecifiedNotFound，转到错误页
         /// </summary>
+        [UserVisitAndUserDomainHitTime]
         public ActionResult Home(string userDomainName)
         {
             User domainUser = GetCurrentDomainUser(userDomainName);

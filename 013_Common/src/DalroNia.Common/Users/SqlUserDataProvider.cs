@@ -175,5 +175,19 @@ namespace DalroNia.Common
                 command.ExecuteNonQuery();
             }
         }
+
+        public override void CreateUserVisit(int userID, int visitorUserID)
+        {
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_UserVisit_Create", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@UserID", SqlDbType.Int).Value = userID;
+                command.Parameters.Add("@VisitorUserID", SqlDbType.Int).Value = visitorUserID;
+
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
     }
 }

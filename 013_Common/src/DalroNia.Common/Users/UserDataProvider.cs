@@ -50,5 +50,10 @@ namespace DalroNia.Common
         /// 保存用户的存储空间配额与已用空间
         /// </summary>
         public abstract void UpdateDatabaseQuota(User user);
+
+        /// <summary>
+        /// 记录一次个人空间的访问：点击数加一，访客（大于0且不是空间主人时）记入最近访客
+        /// </summary>
+        public abstract void CreateUserVisit(int userID, int visitorUserID);
     }
 }

@@ -186,3 +186,29 @@ BEGIN
     UPDATE pribenix_Users SET DatabaseQuota = p_DatabaseQuota, DatabaseQuotaUsed = p_DatabaseQuotaUsed WHERE UserID = p_UserID;
 END
 GO
+
+-- User domain visits: hit count of each user's space and its recent visitors
+CREATE TABLE pribenix_UserDomainHits (
+    UserID INT NOT NULL PRIMARY KEY,
+    HitTimes INT NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE pribenix_UserVisits (
+    UserID INT NOT NULL,
+    VisitorUserID INT NOT NULL,
+    LastVisitDate DATETIME(3) NOT NULL,
+    PRIMARY KEY (UserID, VisitorUserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserVisit_Create(IN p_UserID INT, IN p_VisitorUserID INT)
+BEGIN
+    INSERT INTO pribenix_UserDomainHits (UserID, HitTimes) VALUES (p_UserID, 1)
+        ON DUPLICATE KEY UPDATE HitTimes = HitTimes + 1;
+    IF p_VisitorUserID > 0 AND p_VisitorUserID <> p_UserID THEN
+        INSERT INTO pribenix_UserVisits (UserID, VisitorUserID, LastVisitDate) VALUES (p_UserID, p_VisitorUserID, NOW(3))
+            ON DUPLICATE KEY UPDATE LastVisitDate = NOW(3);
+    END IF;
+END
+GO
