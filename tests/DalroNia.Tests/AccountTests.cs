@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Net;
 using Xunit;
 
@@ -57,6 +58,35 @@ namespace DalroNia.Tests
 
             browser.Get("Manage/Default.aspx");
             Assert.Equal("/Manage/Manage.aspx/ManageLogin", browser.Url.AbsolutePath);
+        }
+
+        [Fact]
+        public void ManageLogin_RefusesNonAdministrators_AndSendsOffSiteReturnUrlsHome()
+        {
+            var browser = new WebClient(InstalledSite.BaseUrl);
+            browser.Register("dave", "secret4");
+            browser.Post("Manage/Manage.aspx/ManageLogin", new Dictionary<string, string> { { "userName", "dave" }, { "password", "secret4" }, { "returnUrl", "/Manage/Default.aspx" } });
+            Assert.Equal("/Manage/Manage.aspx/ManageLogin", browser.Url.AbsolutePath);
+            Assert.Contains("用户名或密码错误", browser.Html);
+
+            browser.Post("Manage/Manage.aspx/ManageLogin", new Dictionary<string, string> { { "userName", InstalledSite.AdminName }, { "password", InstalledSite.AdminPassword }, { "returnUrl", "http://example.com/" } });
+            Assert.Equal("/Manage/Default.aspx", browser.Url.AbsolutePath);
+        }
+
+        [Fact]
+        public void BannedUser_CannotSignIn()
+        {
+            var browser = new WebClient(InstalledSite.BaseUrl);
+            browser.Register("erin", "secret5");
+            using (var connection = new SqlConnection(InstalledSite.ConnectionString))
+            {
+                connection.Open();
+                new SqlCommand("update pribenix_Users set IsBanned = 1 where UserName = 'erin'", connection).ExecuteNonQuery();
+            }
+
+            browser.SignIn("User/login.aspx?ReturnUrl=%2fDefault.aspx", "erin", "secret5");
+            Assert.Equal("/User/login.aspx", browser.Url.AbsolutePath);
+            Assert.Contains("用户名或密码错误", browser.Html);
         }
     }
 }
