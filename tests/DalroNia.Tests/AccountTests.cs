@@ -21,6 +21,9 @@ namespace DalroNia.Tests
             Assert.Equal("/User/login.aspx", browser.Url.AbsolutePath);
             Assert.Contains("用户名或密码错误", browser.Html);
 
+            browser.SignIn("User/login.aspx?ReturnUrl=http%3a%2f%2fexample.com%2f", InstalledSite.AdminName, InstalledSite.AdminPassword);
+            Assert.Equal("/", browser.Url.AbsolutePath);
+
             browser.SignIn("User/login.aspx?ReturnUrl=%2fManage%2fDefault.aspx", InstalledSite.AdminName, InstalledSite.AdminPassword);
             Assert.Equal("/Manage/Default.aspx", browser.Url.AbsolutePath);
             Assert.Contains("管理员：" + InstalledSite.AdminName, browser.Html);

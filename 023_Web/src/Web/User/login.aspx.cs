@@ -1,8 +1,10 @@
 using System;
+using System.Web.Mvc;
 using System.Web.Security;
 using System.Web.UI.WebControls;
 
 using DalroNia.Common;
+using DalroNia.Configuration;
 
 namespace DalroNia.Web
 {
@@ -32,7 +34,11 @@ namespace DalroNia.Web
                 Message.Text = ResourceManager.GetString("Message_LoginFailed", Globals.GetCurrentUserLanguage());
                 return;
             }
-            FormsAuthentication.RedirectFromLoginPage(Users.GetUser(userName, false).UserName, RememberMe.Checked);
+            FormsAuthentication.SetAuthCookie(Users.GetUser(userName, false).UserName, RememberMe.Checked);
+            string returnUrl = Request.QueryString["ReturnUrl"];
+            if (string.IsNullOrEmpty(returnUrl) || !new UrlHelper(Request.RequestContext).IsLocalUrl(returnUrl))
+                returnUrl = SiteUrls.Instance().Home();
+            Response.Redirect(returnUrl);
         }
     }
 }
