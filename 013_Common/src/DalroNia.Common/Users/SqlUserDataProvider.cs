@@ -57,11 +57,11 @@ namespace DalroNia.Common
                     dr.NextResult();
                     while (dr.Read())
                         user.RoleNames.Add((string)dr["RoleName"]);
-                    dr.Close();
 
+                    dr.NextResult();
                     PersonUser personUser = user as PersonUser;
-                    if (personUser != null)
-                        PopulatePersonUserProfile(personUser);
+                    if (personUser != null && dr.Read())
+                        PopulatePersonUserProfile(personUser, dr);
                     return user;
                 }
             }
@@ -70,60 +70,46 @@ namespace DalroNia.Common
         /// <summary>
         /// 读取个人用户的资料（尚未填写资料时保持默认值）
         /// </summary>
-        private void PopulatePersonUserProfile(PersonUser user)
+        private void PopulatePersonUserProfile(PersonUser user, SqlDataReader dr)
         {
-            using (SqlConnection connection = new SqlConnection(connectionString))
-            {
-                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_PersonUser_Get", connection);
-                command.CommandType = CommandType.StoredProcedure;
-                command.Parameters.Add("@UserID", SqlDbType.Int).Value = user.UserID;
-
-                connection.Open();
-                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
-                {
-                    if (!dr.Read())
-                        return;
-
-                    user.CommonName = (string)dr["CommonName"];
-                    user.NickName = (string)dr["NickName"];
-                    user.Gender = (Genders)(int)dr["Gender"];
-                    user.Birthday = (DateTime)dr["Birthday"];
-                    user.NowAreaID = (int)dr["NowAreaID"];
-                    user.HomeAreaID = (int)dr["HomeAreaID"];
-                    user.AvatarUrl = (string)dr["AvatarUrl"];
-                    user.EnableDisplayInMemberList = (bool)dr["EnableDisplayInMemberList"];
-                    user.Degree = (int)dr["Degree"];
-                    user.School = (string)dr["School"];
-                    user.Interest = (string)dr["Interest"];
-                    user.Expertise = (string)dr["Expertise"];
-                    user.Stature = (int)dr["Stature"];
-                    user.Weight = (int)dr["Weight"];
-                    user.Shape = (int)dr["Shape"];
-                    user.Blood = (int)dr["Blood"];
-                    user.Marriage = (int)dr["Marriage"];
-                    user.Mobile = (string)dr["Mobile"];
-                    user.MsnIM = (string)dr["MsnIM"];
-                    user.YahooIM = (string)dr["YahooIM"];
-                    user.QQIM = (string)dr["QQIM"];
-                    user.SkypeIM = (string)dr["SkypeIM"];
-                    user.HomeTel = (string)dr["HomeTel"];
-                    user.HomeFax = (string)dr["HomeFax"];
-                    user.PersonAddress = (string)dr["PersonAddress"];
-                    user.PersonPostcode = (string)dr["PersonPostcode"];
-                    user.PersonalHomepage = (string)dr["PersonalHomepage"];
-                    user.Title = (string)dr["Title"];
-                    user.TitleLevel = (int)dr["TitleLevel"];
-                    user.JobSort = (string)dr["JobSort"];
-                    user.CompanyName = (string)dr["CompanyName"];
-                    user.CompanyTrade = (int)dr["CompanyTrade"];
-                    user.CompanyAreaID = (int)dr["CompanyAreaID"];
-                    user.WorkTel = (string)dr["WorkTel"];
-                    user.CompanyFax = (string)dr["CompanyFax"];
-                    user.CompanyAddress = (string)dr["CompanyAddress"];
-                    user.CompanyPostcode = (string)dr["CompanyPostcode"];
-                    user.CompanyWebAddress = (string)dr["CompanyWebAddress"];
-                }
-            }
+            user.CommonName = (string)dr["CommonName"];
+            user.NickName = (string)dr["NickName"];
+            user.Gender = (Genders)(int)dr["Gender"];
+            user.Birthday = (DateTime)dr["Birthday"];
+            user.NowAreaID = (int)dr["NowAreaID"];
+            user.HomeAreaID = (int)dr["HomeAreaID"];
+            user.AvatarUrl = (string)dr["AvatarUrl"];
+            user.EnableDisplayInMemberList = (bool)dr["EnableDisplayInMemberList"];
+            user.Degree = (int)dr["Degree"];
+            user.School = (string)dr["School"];
+            user.Interest = (string)dr["Interest"];
+            user.Expertise = (string)dr["Expertise"];
+            user.Stature = (int)dr["Stature"];
+            user.Weight = (int)dr["Weight"];
+            user.Shape = (int)dr["Shape"];
+            user.Blood = (int)dr["Blood"];
+            user.Marriage = (int)dr["Marriage"];
+            user.Mobile = (string)dr["Mobile"];
+            user.MsnIM = (string)dr["MsnIM"];
+            user.YahooIM = (string)dr["YahooIM"];
+            user.QQIM = (string)dr["QQIM"];
+            user.SkypeIM = (string)dr["SkypeIM"];
+            user.HomeTel = (string)dr["HomeTel"];
+            user.HomeFax = (string)dr["HomeFax"];
+            user.PersonAddress = (string)dr["PersonAddress"];
+            user.PersonPostcode = (string)dr["PersonPostcode"];
+            user.PersonalHomepage = (string)dr["PersonalHomepage"];
+            user.Title = (string)dr["Title"];
+            user.TitleLevel = (int)dr["TitleLevel"];
+            user.JobSort = (string)dr["JobSort"];
+            user.CompanyName = (string)dr["CompanyName"];
+            user.CompanyTrade = (int)dr["CompanyTrade"];
+            user.CompanyAreaID = (int)dr["CompanyAreaID"];
+            user.WorkTel = (string)dr["WorkTel"];
+            user.CompanyFax = (string)dr["CompanyFax"];
+            user.CompanyAddress = (string)dr["CompanyAddress"];
+            user.CompanyPostcode = (string)dr["CompanyPostcode"];
+            user.CompanyWebAddress = (string)dr["CompanyWebAddress"];
         }
 
         public override int CreateUser(User user)

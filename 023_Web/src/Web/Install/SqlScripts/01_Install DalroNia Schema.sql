@@ -56,7 +56,7 @@ BEGIN
 END
 GO
 
--- Users: get one user (by ID when p_UserID > 0, else by name) and the names of its roles
+-- Users: get one user (by ID when p_UserID > 0, else by name), the names of its roles and its person profile
 CREATE PROCEDURE pribenix_User_Get(IN p_UserID INT, IN p_UserName VARCHAR(64))
 BEGIN
     DECLARE v_UserID INT;
@@ -67,6 +67,7 @@ BEGIN
     END IF;
     SELECT * FROM pribenix_Users WHERE UserID = v_UserID;
     SELECT r.RoleName FROM pribenix_Roles r JOIN pribenix_UsersInRoles ur ON ur.RoleID = r.RoleID WHERE ur.UserID = v_UserID;
+    SELECT * FROM pribenix_PersonUsers WHERE UserID = v_UserID;
 END
 GO
 
@@ -164,13 +165,6 @@ CREATE TABLE pribenix_PersonUsers (
     CompanyPostcode VARCHAR(16) NOT NULL DEFAULT '',
     CompanyWebAddress VARCHAR(256) NOT NULL DEFAULT ''
 )
-GO
-
--- Users: the profile of a person user (no row when the profile was never filled in)
-CREATE PROCEDURE pribenix_PersonUser_Get(IN p_UserID INT)
-BEGIN
-    SELECT * FROM pribenix_PersonUsers WHERE UserID = p_UserID;
-END
 GO
 
 -- Users: save the theme and appearance of the user's own space
