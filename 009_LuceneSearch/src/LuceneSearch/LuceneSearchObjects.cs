@@ -7,6 +7,8 @@ namespace DalroNia.LuceneSearch
         ForumPost = 21,
         BlogThread = 22,
         Photo = 23,
+        GalleryPhoto = 23,
+        GalleryThread = 23,
         FileThread = 24,
         Bookmark = 25,
         Club = 101,

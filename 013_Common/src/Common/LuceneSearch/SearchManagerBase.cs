@@ -1,4 +1,3 @@
-using Jayrock.Json.Conversion;
 using Lucene.Net.Analysis.PanGu;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
@@ -10,6 +9,7 @@ using PanGu;
 using PanGu.HighLight;
 using PanGu.Match;
 using DalroNia.Common;
+using DalroNia.Configuration;
 using DalroNia.Utils;
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,7 @@ namespace DalroNia.LuceneSearch
         /// <summary>
         /// 当前Lucene版本
         /// </summary>
-        protected readonly Lucene.Net.Util.Version CurrentLuceneVersion = Lucene.Net.Util.Version.LUCENE_29;
+        protected readonly Lucene.Net.Util.LuceneVersion CurrentLuceneVersion = Lucene.Net.Util.LuceneVersion.LUCENE_48;
 
         /// <summary>
         /// 索引存储目录
@@ -115,7 +115,7 @@ namespace DalroNia.LuceneSearch
         {
             get
             {
-                if (isIndexFilesExists == null)
+                if (isIndexFilesExists != true)
                 {
                     isIndexFilesExists = IsExistsIndexFiles(PhysicalIndexDirectory);
                 }
@@ -129,7 +129,7 @@ namespace DalroNia.LuceneSearch
         /// <param name="indexPath">索引文件路径</param>
         protected bool IsExistsIndexFiles(string indexPath)
         {
-            var isExistsIndexFiles = IndexReader.IndexExists(FSDirectory.Open(new DirectoryInfo(indexPath)));
+            var isExistsIndexFiles = DirectoryReader.IndexExists(FSDirectory.Open(new DirectoryInfo(indexPath)));
             return isExistsIndexFiles;
         }
 
@@ -282,10 +282,10 @@ namespace DalroNia.LuceneSearch
             lock (insertLockObject)
             {
                 Lucene.Net.Store.Directory directory = FSDirectory.Open(new DirectoryInfo(indexPath));
-                IndexWriter indexWriter = new IndexWriter(directory, GetChineseAnalyzer(), createIndexFile, IndexWriter.MaxFieldLength.LIMITED);
-                indexWriter.SetMergeFactor(SearchConfiguration.Instance().MergeFactor);
-                indexWriter.SetMaxBufferedDocs(SearchConfiguration.Instance().MaxMergeDocs);
-                indexWriter.SetUseCompoundFile(true);
+                IndexWriter indexWriter = new IndexWriter(directory, new IndexWriterConfig(CurrentLuceneVersion, GetChineseAnalyzer()) { OpenMode = createIndexFile ? OpenMode.CREATE : OpenMode.CREATE_OR_APPEND, MergePolicy = new LogByteSizeMergePolicy() });
+                ((LogMergePolicy)indexWriter.Config.MergePolicy).MergeFactor = SearchConfiguration.Instance().MergeFactor;
+                indexWriter.Config.MaxBufferedDocs = SearchConfiguration.Instance().MaxMergeDocs;
+                indexWriter.Config.UseCompoundFile = true;
                 try
                 {
                     foreach (T obj in objs)
@@ -297,12 +297,12 @@ namespace DalroNia.LuceneSearch
                             indexWriter.AddDocument(doc);
                     }
                     result = true;
-                    indexWriter.Optimize();
+                    indexWriter.ForceMerge(1);
                 }
                 finally
                 {
-                    indexWriter.Close();
-                    directory.Close();
+                    indexWriter.Dispose();
+                    directory.Dispose();
                 }
             }
             return result;
@@ -313,7 +313,7 @@ namespace DalroNia.LuceneSearch
         /// </summary>
         public bool Delete(IList<int> ids, string idIndexFieldName)
         {
-            if (ids == null && ids.Count == 0)
+            if (ids == null || ids.Count == 0)
                 return false;
 
             if (!IsIndexFilesExists)
@@ -325,21 +325,21 @@ namespace DalroNia.LuceneSearch
                 IndexWriter indexWriter = null;
                 try
                 {
-                    indexWriter = new IndexWriter(FSDirectory.Open(new DirectoryInfo(PhysicalIndexDirectory)), GetChineseAnalyzer(), false, IndexWriter.MaxFieldLength.LIMITED);
+                    indexWriter = new IndexWriter(FSDirectory.Open(new DirectoryInfo(PhysicalIndexDirectory)), new IndexWriterConfig(CurrentLuceneVersion, GetChineseAnalyzer()) { OpenMode = OpenMode.APPEND });
                     foreach (var id in ids)
                     {
                         Term term = new Term(idIndexFieldName, id.ToString());
                         indexWriter.DeleteDocuments(term);
                     }
 
-                    indexWriter.Optimize();
+                    indexWriter.ForceMerge(1);
 
                     result = true;
                 }
                 finally
                 {
                     if (indexWriter != null)
-                        indexWriter.Close();
+                        indexWriter.Dispose();
                 }
             }
             return result;
@@ -380,8 +380,8 @@ namespace DalroNia.LuceneSearch
             Stopwatch sw = new Stopwatch();
             sw.Start();
 
-            IndexReader reader = IndexReader.Open(FSDirectory.Open(new DirectoryInfo(PhysicalIndexDirectory)), true);
-            Searcher objSearch = new IndexSearcher(reader);
+            IndexReader reader = DirectoryReader.Open(FSDirectory.Open(new DirectoryInfo(PhysicalIndexDirectory)));
+            IndexSearcher objSearch = new IndexSearcher(reader);
 
             Sort sort;
             if (sortFields != null && sortFields.Length > 0)
@@ -392,22 +392,21 @@ namespace DalroNia.LuceneSearch
             int maxResults = 10000;
             if (pageSize > maxResults)
                 pageSize = maxResults;
-            TopFieldCollector topFieldCollector = TopFieldCollector.create(sort, pageIndex * pageSize, false, true, false, true);
+            TopFieldCollector topFieldCollector = TopFieldCollector.Create(sort, pageIndex * pageSize, false, true, false, true);
             objSearch.Search(searchQuery, filter, topFieldCollector);
 
-            var docs = topFieldCollector.TopDocs().scoreDocs.Skip((pageIndex - 1) * pageSize);
+            var docs = topFieldCollector.GetTopDocs().ScoreDocs.Skip((pageIndex - 1) * pageSize);
             SearchResultDataSet<T> ds = new SearchResultDataSet<T>();
             T obj;
             foreach (ScoreDoc hit in docs)
             {
-                obj = ConvertDocumentToObj(objSearch.Doc(hit.doc));
+                obj = ConvertDocumentToObj(objSearch.Doc(hit.Doc));
                 if (obj != null)
                     ds.Records.Add(obj);
             }
-            objSearch.Close();
-            reader.Close();
+            reader.Dispose();
 
-            ds.TotalRecords = topFieldCollector.GetTotalHits();
+            ds.TotalRecords = topFieldCollector.TotalHits;
             ds.PageIndex = pageIndex;
             ds.PageSize = pageSize;
 
@@ -429,24 +428,23 @@ namespace DalroNia.LuceneSearch
         protected ICollection<T> Search(Query searchQuery, Filter filter, SortField[] sortFields, int topNumber)
         {
             if (sortFields == null || sortFields.Length <= 0)
-                sortFields = new SortField[] { SortField.FIELD_SCORE, new SortField(null, SortField.DOC, true) };
+                sortFields = new SortField[] { SortField.FIELD_SCORE, new SortField(null, SortFieldType.DOC, true) };
 
-            IndexReader reader = IndexReader.Open(FSDirectory.Open(new DirectoryInfo(PhysicalIndexDirectory)), true);
-            Searcher objSearch = new IndexSearcher(reader);
+            IndexReader reader = DirectoryReader.Open(FSDirectory.Open(new DirectoryInfo(PhysicalIndexDirectory)));
+            IndexSearcher objSearch = new IndexSearcher(reader);
             Sort sort = null;
             if (sortFields != null)
                 sort = new Sort(sortFields);
             TopFieldDocs hits = objSearch.Search(searchQuery, filter, topNumber, sort);
             List<T> lst = new List<T>();
             T obj;
-            foreach (ScoreDoc hit in hits.scoreDocs)
+            foreach (ScoreDoc hit in hits.ScoreDocs)
             {
-                obj = ConvertDocumentToObj(objSearch.Doc(hit.doc));
+                obj = ConvertDocumentToObj(objSearch.Doc(hit.Doc));
                 if (obj != null)
                     lst.Add(obj);
             }
-            objSearch.Close();
-            reader.Close();
+            reader.Dispose();
 
             return lst;
         }

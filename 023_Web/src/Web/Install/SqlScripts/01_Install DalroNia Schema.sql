@@ -206,3 +206,34 @@ BEGIN
     END IF;
 END
 GO
+
+-- ===== Issue 8: full-text search index queue =====
+-- Items waiting for the index tasks: SearchTypeCode is a search type settings CODE or a FullTextSearchTypes value
+CREATE TABLE pribenix_ItemsForIndex (
+    ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ItemID INT NOT NULL,
+    SearchTypeCode VARCHAR(32) NOT NULL,
+    DataAction INT NOT NULL,
+    DateCreated DATETIME(3) NOT NULL,
+    KEY IX_ItemsForIndex_SearchTypeCode (SearchTypeCode, ID)
+)
+GO
+
+-- Action 4 (Delete) takes the item off the queue, 2 (Update) saves its new DataAction, any other queues it
+CREATE PROCEDURE pribenix_ItemForIndex_CreateUpdateDelete(IN p_Action INT, IN p_ItemID INT, IN p_SearchTypeCode VARCHAR(32), IN p_DataAction INT)
+BEGIN
+    IF p_Action = 4 THEN
+        DELETE FROM pribenix_ItemsForIndex WHERE ItemID = p_ItemID AND SearchTypeCode = p_SearchTypeCode AND DataAction = p_DataAction;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ItemsForIndex SET DataAction = p_DataAction WHERE ItemID = p_ItemID AND SearchTypeCode = p_SearchTypeCode;
+    ELSE
+        INSERT INTO pribenix_ItemsForIndex (ItemID, SearchTypeCode, DataAction, DateCreated) VALUES (p_ItemID, p_SearchTypeCode, p_DataAction, NOW(3));
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ItemsForIndex_Get(IN p_SearchTypeCode VARCHAR(32), IN p_Count INT)
+BEGIN
+    SELECT ItemID, SearchTypeCode, DataAction FROM pribenix_ItemsForIndex WHERE SearchTypeCode = p_SearchTypeCode ORDER BY ID LIMIT p_Count;
+END
+GO
