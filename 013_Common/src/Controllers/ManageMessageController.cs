@@ -7,6 +7,7 @@ using System.Net.Mail;
 
 using DalroNia.Configuration;
 using DalroNia.Web;
+using DalroNia.Utils;
 
 namespace DalroNia.Common.Controllers
 {
@@ -175,7 +176,7 @@ namespace DalroNia.Common.Controllers
             {
                 TempData["StatusMessageType"] = -1;
                 TempData["StatusMessageContent"] = "抱歉，没有找到收件人";
-                return RedirectToAction("Control_SendMessage");
+                return RedirectToAction("Control_SendMessage", new { toUserName = Request.Form["toUserName"] });
             }
 
             PrivateMessage message = new PrivateMessage();
@@ -190,7 +191,7 @@ namespace DalroNia.Common.Controllers
 
             TempData["StatusMessageType"] = 1;
             TempData["StatusMessageContent"] = "新私信已成功发送";
-            return RedirectToAction("Control_SendMessage", new { toUserName = message.Receiver });
+            return RedirectToAction("Control_SendMessage", new { toUserName = writeToUser.UserName });
         }
 
         public ActionResult ReplyMessage(int threadID)

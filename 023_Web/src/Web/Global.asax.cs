@@ -19,6 +19,8 @@ namespace DalroNia.Web
 
             ViewEngines.Engines.Clear();
             ViewEngines.Engines.Add(new ThemeViewEngine());
+
+            DalroNia.Tasks.TaskManager.Instance().Start();
         }
 
         /// <summary>
@@ -35,6 +37,7 @@ namespace DalroNia.Web
 
             routes.MapRoute("Manage_Home", "Manage/Default.aspx", new { controller = "Manage", action = "Home" });
             routes.MapRoute("Manage", "Manage/Manage.aspx/{action}", new { controller = "Manage", action = "Home" });
+            routes.MapRoute("ManageMessage", "Manage/ManageMessage.aspx/{action}", new { controller = "ManageMessage", action = "MessageInBox" });
         }
 
         /// <summary>

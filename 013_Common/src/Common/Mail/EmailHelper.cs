@@ -1,5 +1,6 @@
 using DalroNia.Common;
 using DalroNia.Utils;
+using DalroNia.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Web;

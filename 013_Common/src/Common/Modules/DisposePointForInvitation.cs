@@ -1,5 +1,6 @@
 using DalroNia.Common;
 using System.Xml.Linq;
+using DalroNia.Configuration;
 
 namespace DalroNia.Common.Modules
 {

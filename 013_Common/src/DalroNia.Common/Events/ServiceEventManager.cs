@@ -62,5 +62,60 @@ namespace DalroNia.Common
             }
             return _instance;
         }
+
+        #region 私信与邀请的事件
+
+        private static readonly object EventKey_NewPrivateMessage = new object();
+        private static readonly object EventKey_ReplyPrivateMessage = new object();
+        private static readonly object EventKey_InvitationStatusChange = new object();
+
+        /// <summary>
+        /// 发送新私信之后
+        /// </summary>
+        public event PrivateMessageEventHandler NewPrivateMessage
+        {
+            add { Events.AddHandler(EventKey_NewPrivateMessage, value); }
+            remove { Events.RemoveHandler(EventKey_NewPrivateMessage, value); }
+        }
+
+        /// <summary>
+        /// 回复私信之后
+        /// </summary>
+        public event PrivateMessageEventHandler ReplyPrivateMessage
+        {
+            add { Events.AddHandler(EventKey_ReplyPrivateMessage, value); }
+            remove { Events.RemoveHandler(EventKey_ReplyPrivateMessage, value); }
+        }
+
+        /// <summary>
+        /// 邀请的状态改变之后
+        /// </summary>
+        public event InvitationEventHandler InvitationStatusChange
+        {
+            add { Events.AddHandler(EventKey_InvitationStatusChange, value); }
+            remove { Events.RemoveHandler(EventKey_InvitationStatusChange, value); }
+        }
+
+        /// <summary>
+        /// 引发新私信事件
+        /// </summary>
+        public void ExecuteNewPrivateMessage(PrivateMessage pm, PrivateMessagePost post)
+        {
+            PrivateMessageEventHandler handler = Events[EventKey_NewPrivateMessage] as PrivateMessageEventHandler;
+            if (handler != null)
+                handler(pm, post, new GlobalEventArgs(ObjectState.Create, ApplicationIDs.Instance().User()));
+        }
+
+        /// <summary>
+        /// 引发回复私信事件
+        /// </summary>
+        public void ExecuteReplyPrivateMessage(PrivateMessage pm, PrivateMessagePost post)
+        {
+            PrivateMessageEventHandler handler = Events[EventKey_ReplyPrivateMessage] as PrivateMessageEventHandler;
+            if (handler != null)
+                handler(pm, post, new GlobalEventArgs(ObjectState.Create, ApplicationIDs.Instance().User()));
+        }
+
+        #endregion
     }
 }

@@ -175,5 +175,58 @@ namespace DalroNia.Common
                 command.ExecuteNonQuery();
             }
         }
+
+        public override System.Collections.Generic.List<int> GetPersonUserIDs(PersonUserQuery query, out int totalRecords)
+        {
+            System.Collections.Generic.List<int> userIDs = new System.Collections.Generic.List<int>();
+            totalRecords = 0;
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_PersonUsers_Get", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@RoleID", SqlDbType.Int).Value = query.RoleID;
+                command.Parameters.Add("@Rank", SqlDbType.Int).Value = query.Rank;
+                command.Parameters.Add("@PageSize", SqlDbType.Int).Value = query.EnablePaging ? query.PageSize : int.MaxValue;
+                command.Parameters.Add("@PageIndex", SqlDbType.Int).Value = query.EnablePaging && query.PageIndex > 0 ? query.PageIndex : 1;
+
+                connection.Open();
+                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    while (dr.Read())
+                        userIDs.Add((int)dr["UserID"]);
+                    dr.NextResult();
+                    if (dr.Read())
+                        totalRecords = (int)dr["TotalRecords"];
+                }
+            }
+            return userIDs;
+        }
+
+        public override System.Collections.Generic.List<Role> GetRoles(int applicationID)
+        {
+            System.Collections.Generic.List<Role> roles = new System.Collections.Generic.List<Role>();
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_Roles_Get", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@ApplicationID", SqlDbType.Int).Value = applicationID;
+
+                connection.Open();
+                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    while (dr.Read())
+                    {
+                        Role role = new Role();
+                        role.RoleID = (int)dr["RoleID"];
+                        role.ApplicationID = (int)dr["ApplicationID"];
+                        role.RoleName = (string)dr["RoleName"];
+                        role.FriendlyRoleName = (string)dr["FriendlyRoleName"];
+                        role.Description = (string)dr["Description"];
+                        roles.Add(role);
+                    }
+                }
+            }
+            return roles;
+        }
     }
 }

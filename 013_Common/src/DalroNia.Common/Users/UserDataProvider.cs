@@ -55,5 +55,15 @@ namespace DalroNia.Common
         /// 记录一次个人空间的访问：点击数加一，访客（大于0且不是空间主人时）记入最近访客
         /// </summary>
         public abstract void CreateUserVisit(int userID, int visitorUserID);
+
+        /// <summary>
+        /// 符合查询的个人用户的ID（不分页时取全部）
+        /// </summary>
+        public abstract System.Collections.Generic.List<int> GetPersonUserIDs(PersonUserQuery query, out int totalRecords);
+
+        /// <summary>
+        /// 应用的角色
+        /// </summary>
+        public abstract System.Collections.Generic.List<Role> GetRoles(int applicationID);
     }
 }

@@ -104,6 +104,25 @@ namespace DalroNia.Common
             return user;
         }
 
+        /// <summary>
+        /// 按查询获取个人用户（角色、等级；不分页时取全部）
+        /// </summary>
+        public static PagingDataSet<PersonUser> GetPersonUsers(PersonUserQuery query)
+        {
+            int totalRecords;
+            PagingDataSet<PersonUser> users = new PagingDataSet<PersonUser>();
+            foreach (int userID in UserDataProvider.Instance().GetPersonUserIDs(query, out totalRecords))
+            {
+                PersonUser user = GetUser(userID, false) as PersonUser;
+                if (user != null)
+                    users.Records.Add(user);
+            }
+            users.TotalRecords = totalRecords;
+            users.PageIndex = query.PageIndex;
+            users.PageSize = query.PageSize;
+            return users;
+        }
+
         #endregion
 
         #region Update

@@ -206,3 +206,393 @@ BEGIN
     END IF;
 END
 GO
+
+-- ===== Issue 6: common services (notices, activities, points, areas) and the message center =====
+
+-- Notices: notice items (NoticeItemKeys) and the notices sent to users (NoticeProcessorFactory)
+CREATE TABLE pribenix_NoticeItems (
+    ItemID INT NOT NULL PRIMARY KEY,
+    ItemKey VARCHAR(64) NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    UNIQUE KEY IX_pribenix_NoticeItems_ItemKey (ItemKey)
+)
+GO
+
+CREATE TABLE pribenix_NoticeRecords (
+    NoticeRecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    NoticeItemID INT NOT NULL,
+    NoticeItemKey VARCHAR(64) NOT NULL DEFAULT '',
+    UserID INT NOT NULL,
+    Receiver VARCHAR(64) NOT NULL DEFAULT '',
+    LeadingActorUserID INT NOT NULL DEFAULT 0,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    LeadingActorUrl VARCHAR(512) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    RelativeItemUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    ProcessUrl VARCHAR(512) NOT NULL DEFAULT '',
+    IsRead TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_NoticeRecords_UserID (UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_NoticeItems_Get()
+BEGIN
+    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_NoticeItems ORDER BY ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NoticeRecord_Create(IN p_ApplicationID INT, IN p_NoticeItemID INT, IN p_NoticeItemKey VARCHAR(64),
+    IN p_UserID INT, IN p_Receiver VARCHAR(64), IN p_LeadingActorUserID INT, IN p_LeadingActor VARCHAR(64), IN p_LeadingActorUrl VARCHAR(512),
+    IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_RelativeItemUrl VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_ProcessUrl VARCHAR(512))
+BEGIN
+    INSERT INTO pribenix_NoticeRecords (ApplicationID, NoticeItemID, NoticeItemKey, UserID, Receiver, LeadingActorUserID, LeadingActor,
+        LeadingActorUrl, RelativeItemID, RelativeItemName, RelativeItemUrl, Subject, Body, ProcessUrl)
+    VALUES (p_ApplicationID, p_NoticeItemID, p_NoticeItemKey, p_UserID, p_Receiver, p_LeadingActorUserID, p_LeadingActor,
+        p_LeadingActorUrl, p_RelativeItemID, p_RelativeItemName, p_RelativeItemUrl, p_Subject, p_Body, p_ProcessUrl);
+END
+GO
+
+-- Activities: activity items (ActivityItemKeys), user activities, friend activities, items a user does not send to friends
+CREATE TABLE pribenix_ActivityItems (
+    ItemID INT NOT NULL PRIMARY KEY,
+    ItemKey VARCHAR(64) NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    UNIQUE KEY IX_pribenix_ActivityItems_ItemKey (ItemKey)
+)
+GO
+
+CREATE TABLE pribenix_UserActivities (
+    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ActivityItemID INT NOT NULL,
+    LeadingActorUserID INT NOT NULL,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserActivities_LeadingActorUserID (LeadingActorUserID)
+)
+GO
+
+CREATE TABLE pribenix_FriendActivities (
+    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ActivityItemID INT NOT NULL,
+    LeadingActorUserID INT NOT NULL,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_FriendActivities_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_UserActivityItemsOfNotSending (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_ActivityItems_Get()
+BEGIN
+    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_ActivityItems ORDER BY ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserActivity_Create(IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
+    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_UserActivities (ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
+    VALUES (p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
+END
+GO
+
+CREATE PROCEDURE pribenix_FriendActivity_Create(IN p_UserID INT, IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
+    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_FriendActivities (UserID, ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
+    VALUES (p_UserID, p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserActivitySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey FROM pribenix_UserActivityItemsOfNotSending WHERE UserID = p_UserID;
+END
+GO
+
+-- The friends of a user (table pribenix_Friends (UserID, FriendUserID) comes with the friends' issue; no friends until it exists)
+CREATE PROCEDURE pribenix_Activity_GetFriendUserIDs(IN p_UserID INT)
+BEGIN
+    IF EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'pribenix_Friends') THEN
+        SELECT FriendUserID AS UserID FROM pribenix_Friends WHERE UserID = p_UserID;
+    ELSE
+        SELECT UserID FROM pribenix_Users WHERE 1 = 0;
+    END IF;
+END
+GO
+
+-- Points: point item rules (UserPointItemKeys) and users' point records
+CREATE TABLE pribenix_UserPointItemRoles (
+    ItemKey VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    BasicPoints INT NOT NULL DEFAULT 0,
+    ReportPoints INT NOT NULL DEFAULT 0,
+    CreditPoints INT NOT NULL DEFAULT 0,
+    TradePoints INT NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE pribenix_UserPointRecords (
+    RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    PointItemName VARCHAR(128) NOT NULL DEFAULT '',
+    PointCategory INT NOT NULL,
+    Points INT NOT NULL,
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserPointRecords_UserID (UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPointItemRoles_Get()
+BEGIN
+    SELECT ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints FROM pribenix_UserPointItemRoles;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserPointRecord_Create(IN p_UserID INT, IN p_PointItemName VARCHAR(128), IN p_PointCategory INT,
+    IN p_Points INT, IN p_Description VARCHAR(512))
+BEGIN
+    INSERT INTO pribenix_UserPointRecords (UserID, PointItemName, PointCategory, Points, Description)
+    VALUES (p_UserID, p_PointItemName, p_PointCategory, p_Points, p_Description);
+END
+GO
+
+-- Areas: regions for the region drop-downs (AreaServices)
+CREATE TABLE pribenix_Areas (
+    AreaID INT NOT NULL PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Name VARCHAR(64) NOT NULL,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_Areas_ParentID (ParentID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Areas_Get()
+BEGIN
+    SELECT AreaID, ParentID, Name FROM pribenix_Areas ORDER BY ParentID, DisplayOrder, AreaID;
+END
+GO
+
+-- Roles of an application; person users by role and rank (mass messages)
+CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
+BEGIN
+    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE ApplicationID = p_ApplicationID ORDER BY RoleID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PersonUsers_Get(IN p_RoleID INT, IN p_Rank INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT u.UserID FROM pribenix_Users u
+        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
+          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID))
+        ORDER BY u.UserID LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_Users u
+        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
+          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID));
+END
+GO
+
+-- Private messages: one thread per message, its posts, and each user's inbox and outbox
+CREATE TABLE pribenix_PrivateMessages (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SenderUserID INT NOT NULL,
+    Sender VARCHAR(64) NOT NULL DEFAULT '',
+    ReceiverUserID INT NOT NULL,
+    Receiver VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    MessageType INT NOT NULL DEFAULT 1,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    CreateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE TABLE pribenix_PrivateMessagePosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ParentPostID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_PrivateMessagePosts_ThreadID (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PrivateMessageInbox (
+    UserID INT NOT NULL,
+    ThreadID INT NOT NULL,
+    IsRead TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserID, ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PrivateMessageOutbox (
+    UserID INT NOT NULL,
+    ThreadID INT NOT NULL,
+    PRIMARY KEY (UserID, ThreadID)
+)
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_Create(IN p_SenderUserID INT, IN p_Sender VARCHAR(64), IN p_ReceiverUserID INT, IN p_Receiver VARCHAR(64),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_MessageType INT, IN p_IsLocked TINYINT(1), OUT p_ThreadID INT, OUT p_PostID INT)
+BEGIN
+    INSERT INTO pribenix_PrivateMessages (SenderUserID, Sender, ReceiverUserID, Receiver, Subject, Body, MessageType, IsLocked)
+        VALUES (p_SenderUserID, p_Sender, p_ReceiverUserID, p_Receiver, p_Subject, p_Body, p_MessageType, IFNULL(p_IsLocked, 0));
+    SET p_ThreadID = LAST_INSERT_ID();
+    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
+        VALUES (p_ThreadID, 0, p_SenderUserID, p_Sender, p_Subject, p_Body);
+    SET p_PostID = LAST_INSERT_ID();
+    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0);
+    INSERT INTO pribenix_PrivateMessageOutbox (UserID, ThreadID) VALUES (p_SenderUserID, p_ThreadID);
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessagePost_Create(IN p_ThreadID INT, IN p_ParentPostID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_ReceiverUserID INT, OUT p_PostID INT)
+BEGIN
+    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
+        VALUES (p_ThreadID, p_ParentPostID, p_UserID, p_Author, p_Subject, p_Body);
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_PrivateMessages SET LastModified = CURRENT_TIMESTAMP(3) WHERE ThreadID = p_ThreadID;
+    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0)
+        ON DUPLICATE KEY UPDATE IsRead = 0;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT * FROM pribenix_PrivateMessages WHERE ThreadID = p_ThreadID;
+    SELECT * FROM pribenix_PrivateMessagePosts WHERE ThreadID = p_ThreadID ORDER BY PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessages_GetInbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT m.ThreadID, m.SenderUserID, m.Sender, m.Subject, b.IsRead, m.LastModified
+        FROM pribenix_PrivateMessageInbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
+        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessages_GetOutbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT m.ThreadID, m.ReceiverUserID, m.Receiver, m.Subject, m.LastModified
+        FROM pribenix_PrivateMessageOutbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
+        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessages_GetNoReadCount(IN p_UserID INT, OUT p_NoReadCount INT)
+BEGIN
+    SELECT COUNT(*) INTO p_NoReadCount FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND IsRead = 0;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_SetReadFlag(IN p_UserID INT, IN p_ThreadID INT, IN p_IsRead TINYINT(1))
+BEGIN
+    UPDATE pribenix_PrivateMessageInbox SET IsRead = p_IsRead WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_DeleteFromBox(IN p_UserID INT, IN p_ThreadID INT, IN p_IsInbox TINYINT(1))
+BEGIN
+    IF p_IsInbox THEN
+        DELETE FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+    ELSE
+        DELETE FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+    END IF;
+END
+GO
+
+-- Impeach (abuse) reports
+CREATE TABLE pribenix_ImpeachReports (
+    ReportID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ReporterUserID INT NOT NULL DEFAULT 0,
+    Reporter VARCHAR(64) NOT NULL DEFAULT '',
+    OriginalUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Remark VARCHAR(1024) NOT NULL DEFAULT '',
+    IsCompleted TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+-- p_CompletedFirst: -1 newest first; 1 completed reports first; 0 uncompleted reports first
+CREATE PROCEDURE pribenix_ImpeachReports_Get(IN p_CompletedFirst INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT * FROM pribenix_ImpeachReports
+        ORDER BY CASE WHEN p_CompletedFirst = 1 THEN -IsCompleted WHEN p_CompletedFirst = 0 THEN IsCompleted ELSE 0 END,
+            DateCreated DESC, ReportID DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_ImpeachReports;
+END
+GO
+
+CREATE PROCEDURE pribenix_ImpeachReport_Delete(IN p_ReportID INT)
+BEGIN
+    DELETE FROM pribenix_ImpeachReports WHERE ReportID = p_ReportID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsCompleted TINYINT(1))
+BEGIN
+    UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
+END
+GO
+
+-- Email queue (Emails.EnqueuEmail)
+CREATE TABLE pribenix_EmailQueue (
+    EmailID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    MailFrom VARCHAR(512) NOT NULL DEFAULT '',
+    MailTo LONGTEXT NOT NULL,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsBodyHtml TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE PROCEDURE pribenix_EmailQueue_Enqueue(IN p_MailFrom VARCHAR(512), IN p_MailTo LONGTEXT, IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsBodyHtml TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_EmailQueue (MailFrom, MailTo, Subject, Body, IsBodyHtml) VALUES (p_MailFrom, p_MailTo, p_Subject, p_Body, p_IsBodyHtml);
+END
+GO

@@ -15,3 +15,47 @@ INSERT INTO pribenix_PresentAreas (PresentAreaID, ThemeLocation, DefaultTheme, D
     (11, '~/Themes/Channel/', 'default', 'default', 0),
     (12, '~/Themes/Manages/', 'default', 'default', 0)
 GO
+
+-- ===== Issue 6: common services (notices, activities, points, areas) =====
+
+-- Site settings: the administrator's address, the sender of mass email (the wizard does not ask for it); other settings keep their defaults
+INSERT IGNORE INTO pribenix_SiteSettings (SettingsID, SettingsXML) VALUES
+    (1, '<?xml version="1.0" encoding="utf-16"?><SiteSettings><AdminEmailAddress>admin@localhost</AdminEmailAddress></SiteSettings>')
+GO
+
+-- NoticeItemKeys: NewPrivateMessage, NewGuestBookPost (ApplicationIDs: User 1, Friend 2)
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (1, 'NewPrivateMessage', 1, '新私信'),
+    (2, 'NewGuestBookPost', 1, '新留言')
+GO
+
+-- ActivityItemKeys: UpdateProfile, UpdateAvatar
+INSERT INTO pribenix_ActivityItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (1, 'UpdateProfile', 1, '更新个人资料'),
+    (2, 'UpdateAvatar', 1, '更新头像')
+GO
+
+-- UserPointItemKeys: InviteFriend
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('InviteFriend', '邀请好友', 10, 5, 0, 0)
+GO
+
+-- Areas: the provinces, municipalities and regions of China (AreaID is the administrative division code)
+INSERT INTO pribenix_Areas (AreaID, ParentID, Name, DisplayOrder) VALUES
+    (110000, 0, '北京市', 1), (120000, 0, '天津市', 2), (130000, 0, '河北省', 3), (140000, 0, '山西省', 4),
+    (150000, 0, '内蒙古自治区', 5), (210000, 0, '辽宁省', 6), (220000, 0, '吉林省', 7), (230000, 0, '黑龙江省', 8),
+    (310000, 0, '上海市', 9), (320000, 0, '江苏省', 10), (330000, 0, '浙江省', 11), (340000, 0, '安徽省', 12),
+    (350000, 0, '福建省', 13), (360000, 0, '江西省', 14), (370000, 0, '山东省', 15), (410000, 0, '河南省', 16),
+    (420000, 0, '湖北省', 17), (430000, 0, '湖南省', 18), (440000, 0, '广东省', 19), (450000, 0, '广西壮族自治区', 20),
+    (460000, 0, '海南省', 21), (500000, 0, '重庆市', 22), (510000, 0, '四川省', 23), (520000, 0, '贵州省', 24),
+    (530000, 0, '云南省', 25), (540000, 0, '西藏自治区', 26), (610000, 0, '陕西省', 27), (620000, 0, '甘肃省', 28),
+    (630000, 0, '青海省', 29), (640000, 0, '宁夏回族自治区', 30), (650000, 0, '新疆维吾尔自治区', 31),
+    (710000, 0, '台湾省', 32), (810000, 0, '香港特别行政区', 33), (820000, 0, '澳门特别行政区', 34),
+    (110101, 110000, '东城区', 1), (110102, 110000, '西城区', 2), (110105, 110000, '朝阳区', 3), (110106, 110000, '丰台区', 4),
+    (110107, 110000, '石景山区', 5), (110108, 110000, '海淀区', 6),
+    (310101, 310000, '黄浦区', 1), (310104, 310000, '徐汇区', 2), (310105, 310000, '长宁区', 3), (310115, 310000, '浦东新区', 4),
+    (440100, 440000, '广州市', 1), (440300, 440000, '深圳市', 2), (440400, 440000, '珠海市', 3), (440600, 440000, '佛山市', 4),
+    (440103, 440100, '荔湾区', 1), (440104, 440100, '越秀区', 2), (440106, 440100, '天河区', 3),
+    (330100, 330000, '杭州市', 1), (330200, 330000, '宁波市', 2), (330300, 330000, '温州市', 3),
+    (320100, 320000, '南京市', 1), (320500, 320000, '苏州市', 2), (320200, 320000, '无锡市', 3)
+GO

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="DalroNia.Common.WebServices.AreaService, DalroNia" %>
