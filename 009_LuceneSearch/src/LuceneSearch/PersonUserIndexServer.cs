@@ -4,16 +4,17 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Lucene.Net.Analysis;
-using Lucene.Net.Analysis.Standard;
+using Lucene.Net.Analysis.Core;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
 using Lucene.Net.Search;
 using Lucene.Net.Store;
+using Lucene.Net.Util;
 using DalroNia.Common;
-using DalroNia.Utility;
+using DalroNia.Configuration;
 using DalroNia.LuceneSearch.Analysis;
-using Occur = Lucene.Net.Search.BooleanClause.Occur;
+using Occur = Lucene.Net.Search.Occur;
 
 namespace DalroNia.LuceneSearch
 {
@@ -50,8 +51,8 @@ namespace DalroNia.LuceneSearch
                 if (!string.IsNullOrEmpty(query.NameKeyword))
                 {
                     string[] namefields = { PersonUserIndexFields.CommonName, PersonUserIndexFields.NickName, PersonUserIndexFields.UserName };
-                    MultiFieldQueryParser namequeryParser = new MultiFieldQueryParser(namefields, new WhitespaceAnalyzer());
-                    namequeryParser.SetDefaultOperator(QueryParser.OR_OPERATOR);
+                    MultiFieldQueryParser namequeryParser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, namefields, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
+                    namequeryParser.DefaultOperator = QueryParser.OR_OPERATOR;
                     Query nameQ = null;
                     if (StringUtilsForLucene.StartsWithLetterOrDigit(query.NameKeyword))
                         nameQ = namequeryParser.Parse(query.NameKeyword.ToLower() + "*");
@@ -69,8 +70,8 @@ namespace DalroNia.LuceneSearch
                 if (!String.IsNullOrEmpty(query.IMKeyword))
                 {
                     string[] imfields = { PersonUserIndexFields.MsnIM, PersonUserIndexFields.QQIM, PersonUserIndexFields.SkypeIM, PersonUserIndexFields.YahooIM };
-                    MultiFieldQueryParser imqueryParser = new MultiFieldQueryParser(imfields, new WhitespaceAnalyzer());
-                    imqueryParser.SetDefaultOperator(QueryParser.OR_OPERATOR);
+                    MultiFieldQueryParser imqueryParser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, imfields, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
+                    imqueryParser.DefaultOperator = QueryParser.OR_OPERATOR;
                     if (StringUtilsForLucene.StartsWithLetterOrDigit(query.IMKeyword))
                         finalQuery.Add(imqueryParser.Parse(query.IMKeyword.ToLower() + "*"), Occur.MUST);
                     else
@@ -81,7 +82,7 @@ namespace DalroNia.LuceneSearch
             //生日
             if (query.Birthday != DateTime.MinValue)
             {
-                Term birthdayTerm = new Term(PersonUserIndexFields.Birthday, DateTools.DateToString(query.Birthday, DateTools.Resolution.DAY));
+                Term birthdayTerm = new Term(PersonUserIndexFields.Birthday, DateTools.DateToString(query.Birthday, DateResolution.DAY));
                 Query tempBirthdayQ = new TermQuery(birthdayTerm);
                 finalQuery.Add(tempBirthdayQ, Occur.MUST);
             }
@@ -89,11 +90,11 @@ namespace DalroNia.LuceneSearch
             //年龄
             if (query.MinAge > 0 || query.MaxAge > 0)
             {
-                QueryParser birthdayYearQuery = new QueryParser(PersonUserIndexFields.BirthdayYear, new WhitespaceAnalyzer());
+                QueryParser birthdayYearQuery = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.BirthdayYear, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
 
                 StringBuilder range = new StringBuilder();
-                int minyear = query.MinAge > 0 ? query.MinAge : 0;
-                int maxyear = query.MaxAge > 0 ? query.MaxAge : 100;
+                int minyear = DateTime.Now.Year - (query.MaxAge > 0 ? query.MaxAge : 100);
+                int maxyear = DateTime.Now.Year - (query.MinAge > 0 ? query.MinAge : 0);
 
                 for (int index = minyear; index <= maxyear; index++)
                 {
@@ -118,7 +119,7 @@ namespace DalroNia.LuceneSearch
             //地区
             if (query.NowAreaID > 0)
             {
-                QueryParser nowAreaParser = new QueryParser(PersonUserIndexFields.NowAreaID, new WhitespaceAnalyzer());
+                QueryParser nowAreaParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.NowAreaID, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
 
                 List<Area> areas = Areas.GetAllChildAreas(query.NowAreaID);
                 string nowAreaString = query.NowAreaID.ToString();
@@ -133,7 +134,7 @@ namespace DalroNia.LuceneSearch
 
             if (query.HomeAreaID > 0)
             {
-                QueryParser homeAreaParser = new QueryParser(PersonUserIndexFields.HomeAreaID, new WhitespaceAnalyzer());
+                QueryParser homeAreaParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.HomeAreaID, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
 
                 List<Area> areas = Areas.GetAllChildAreas(query.HomeAreaID);
                 string homeAreaString = query.HomeAreaID.ToString();
@@ -161,7 +162,7 @@ namespace DalroNia.LuceneSearch
                 query.School = StringUtilsForLucene.LuceneKeywordsScrubber(query.School);
                 if (!string.IsNullOrEmpty(query.School))
                 {
-                    QueryParser schoolParser = new QueryParser(PersonUserIndexFields.School, new ThesaurusAnalyzer());
+                    QueryParser schoolParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.School, new ThesaurusAnalyzer());
                     Query schoolQuery = null;
                     if (StringUtilsForLucene.StartsWithLetterOrDigit(query.School))
                         schoolQuery = schoolParser.Parse(query.School + "*");
@@ -184,7 +185,7 @@ namespace DalroNia.LuceneSearch
                     {
                         foreach (string word in words)
                         {
-                            QueryParser wordParser = new QueryParser(PersonUserIndexFields.Interest, new ThesaurusAnalyzer());
+                            QueryParser wordParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.Interest, new ThesaurusAnalyzer());
                             if (StringUtilsForLucene.StartsWithLetterOrDigit(word))
                                 tempQuery.Add(wordParser.Parse(word + "*"), Occur.SHOULD);
                             else
@@ -209,7 +210,7 @@ namespace DalroNia.LuceneSearch
                     {
                         foreach (string word in words)
                         {
-                            QueryParser wordParser = new QueryParser(PersonUserIndexFields.Expertise, new ThesaurusAnalyzer());
+                            QueryParser wordParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.Expertise, new ThesaurusAnalyzer());
                             if (StringUtilsForLucene.StartsWithLetterOrDigit(word))
                                 tempQuery.Add(wordParser.Parse(word + "*"), Occur.SHOULD);
                             else
@@ -227,7 +228,7 @@ namespace DalroNia.LuceneSearch
                 query.Title = StringUtilsForLucene.LuceneKeywordsScrubber(query.Title);
                 if (!string.IsNullOrEmpty(query.Title))
                 {
-                    QueryParser titleParser = new QueryParser(PersonUserIndexFields.Title, new ThesaurusAnalyzer());
+                    QueryParser titleParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.Title, new ThesaurusAnalyzer());
                     Query titleQuery = null;
                     if (StringUtilsForLucene.StartsWithLetterOrDigit(query.Title))
                         titleQuery = titleParser.Parse(query.Title + "*");
@@ -244,8 +245,8 @@ namespace DalroNia.LuceneSearch
                 if (!string.IsNullOrEmpty(query.CompanyName))
                 {
                     string[] namefields = { PersonUserIndexFields.CompanyName, PersonUserIndexFields.CompanyName1, PersonUserIndexFields.CompanyName2, PersonUserIndexFields.CompanyName3 };
-                    MultiFieldQueryParser namequeryParser = new MultiFieldQueryParser(namefields, new ThesaurusAnalyzer());
-                    namequeryParser.SetDefaultOperator(QueryParser.OR_OPERATOR);
+                    MultiFieldQueryParser namequeryParser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, namefields, new ThesaurusAnalyzer());
+                    namequeryParser.DefaultOperator = QueryParser.OR_OPERATOR;
                     Query nameQ = namequeryParser.Parse(query.CompanyName.ToLower());
                     finalQuery.Add(nameQ, Occur.MUST);
                 }
@@ -289,7 +290,7 @@ namespace DalroNia.LuceneSearch
                 query.MsnIM = StringUtilsForLucene.LuceneKeywordsScrubber(query.MsnIM);
                 if (!String.IsNullOrEmpty(query.MsnIM))
                 {
-                    QueryParser contentQueryParser = new QueryParser(PersonUserIndexFields.MsnIM, new WhitespaceAnalyzer());
+                    QueryParser contentQueryParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.MsnIM, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
                     Query q = contentQueryParser.Parse(query.MsnIM + "*");
 
                     finalQuery.Add(q, Occur.MUST);
@@ -302,7 +303,7 @@ namespace DalroNia.LuceneSearch
                 query.YahooIM = StringUtilsForLucene.LuceneKeywordsScrubber(query.YahooIM);
                 if (!String.IsNullOrEmpty(query.YahooIM))
                 {
-                    QueryParser contentQueryParser = new QueryParser(PersonUserIndexFields.YahooIM, new WhitespaceAnalyzer());
+                    QueryParser contentQueryParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.YahooIM, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
                     Query q = contentQueryParser.Parse(query.YahooIM + "*");
 
                     finalQuery.Add(q, Occur.MUST);
@@ -315,7 +316,7 @@ namespace DalroNia.LuceneSearch
                 query.QQIM = StringUtilsForLucene.LuceneKeywordsScrubber(query.QQIM);
                 if (!String.IsNullOrEmpty(query.QQIM))
                 {
-                    QueryParser contentQueryParser = new QueryParser(PersonUserIndexFields.QQIM, new WhitespaceAnalyzer());
+                    QueryParser contentQueryParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.QQIM, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
                     Query q = contentQueryParser.Parse(query.QQIM + "*");
 
                     finalQuery.Add(q, Occur.MUST);
@@ -328,7 +329,7 @@ namespace DalroNia.LuceneSearch
                 query.SkypeIM = StringUtilsForLucene.LuceneKeywordsScrubber(query.SkypeIM);
                 if (!String.IsNullOrEmpty(query.SkypeIM))
                 {
-                    QueryParser contentQueryParser = new QueryParser(PersonUserIndexFields.SkypeIM, new WhitespaceAnalyzer());
+                    QueryParser contentQueryParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.SkypeIM, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
                     Query q = contentQueryParser.Parse(query.SkypeIM + "*");
 
                     finalQuery.Add(q, Occur.MUST);
@@ -342,7 +343,7 @@ namespace DalroNia.LuceneSearch
                 query.Mobile = StringUtilsForLucene.LuceneKeywordsScrubber(query.Mobile);
                 if (!String.IsNullOrEmpty(query.Mobile))
                 {
-                    QueryParser contentQueryParser = new QueryParser(PersonUserIndexFields.Mobile, new WhitespaceAnalyzer());
+                    QueryParser contentQueryParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.Mobile, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
                     Query q = contentQueryParser.Parse(query.Mobile + "*");
 
                     finalQuery.Add(q, Occur.MUST);
@@ -355,7 +356,7 @@ namespace DalroNia.LuceneSearch
                 if (!String.IsNullOrEmpty(query.PublicEmail))
                 {
                     query.PublicEmail = StringUtilsForLucene.LuceneKeywordsScrubber(query.PublicEmail);
-                    QueryParser contentQueryParser = new QueryParser(PersonUserIndexFields.PublicEmail, new WhitespaceAnalyzer());
+                    QueryParser contentQueryParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.PublicEmail, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
                     Query q = contentQueryParser.Parse(query.PublicEmail + "*");
                     finalQuery.Add(q, Occur.MUST);
                 }
@@ -418,7 +419,7 @@ namespace DalroNia.LuceneSearch
                         sb.AppendFormat(" {0}", uids[i].ToString());
                     }
 
-                    QueryParser userIDRangeParser = new QueryParser(PersonUserIndexFields.UserID, new WhitespaceAnalyzer());
+                    QueryParser userIDRangeParser = new QueryParser(LuceneVersion.LUCENE_48, PersonUserIndexFields.UserID, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
                     finalQuery.Add(userIDRangeParser.Parse(sb.ToString()), Occur.MUST);
                 }
             }
@@ -426,33 +427,33 @@ namespace DalroNia.LuceneSearch
             //用户更新时间
             if (query.UpdateDateScope.HasValue)
             {
-                Term utcTermFrom = new Term(PersonUserIndexFields.IndexedDate, DateTools.DateToString(DateTime.Now.AddDays((double)(-(int)query.UpdateDateScope.Value)), DateTools.Resolution.DAY));
-                Term utcTermTo = new Term(PersonUserIndexFields.IndexedDate, DateTools.DateToString(DateTime.Now, DateTools.Resolution.DAY));
-                Query rangeQuery = new RangeQuery(utcTermFrom, utcTermTo, true);
+                Term utcTermFrom = new Term(PersonUserIndexFields.IndexedDate, DateTools.DateToString(DateTime.Now.AddDays((double)(-(int)query.UpdateDateScope.Value)), DateResolution.DAY));
+                Term utcTermTo = new Term(PersonUserIndexFields.IndexedDate, DateTools.DateToString(DateTime.Now, DateResolution.DAY));
+                Query rangeQuery = new TermRangeQuery(PersonUserIndexFields.IndexedDate, utcTermFrom.Bytes, utcTermTo.Bytes, true, true);
                 finalQuery.Add(rangeQuery, Occur.MUST);
             }
 
             //开始搜索
-            IndexSearcher s = new IndexSearcher(SearchConfiguration.Instance().PersonUserIndexDirectory);
+            IndexSearcher s = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(SearchConfiguration.Instance().PersonUserIndexDirectory)));
 
-            Hits hits = s.Search(finalQuery);
+            TopDocs hits = s.Search(finalQuery, Math.Max(1, s.IndexReader.MaxDoc));
 
             SearchResultDataSet<PersonUser> result = new SearchResultDataSet<PersonUser>();
 
             int monitorCount = (query.PageIndex - 1) * query.PageSize;
             int limitCount = monitorCount + query.PageSize;
 
-            if (limitCount > hits.Length())
-                limitCount = hits.Length();
+            if (limitCount > hits.TotalHits)
+                limitCount = hits.TotalHits;
 
             for (int i = monitorCount; i < limitCount; i++)
             {
-                result.Records.Add(ConvertDocumentToPersonUser(hits.Doc(i)));
+                result.Records.Add(ConvertDocumentToPersonUser(s.Doc(hits.ScoreDocs[i].Doc)));
             }
 
-            s.Close();
+            s.IndexReader.Dispose();
 
-            result.TotalRecords = hits.Length();
+            result.TotalRecords = hits.TotalHits;
             result.PageIndex = query.PageIndex;
             result.PageSize = query.PageSize;
 
@@ -496,19 +497,19 @@ namespace DalroNia.LuceneSearch
             if (createIndexFile)
             {
                 //创建时使用
-                directory = FSDirectory.GetDirectory(indexPath, true);
-                writer = new IndexWriter(directory, new ThesaurusAnalyzer(), true);
+                directory = FSDirectory.Open(indexPath);
+                writer = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new ThesaurusAnalyzer()) { OpenMode = OpenMode.CREATE, MergePolicy = new LogByteSizeMergePolicy() });
             }
             else
             {
                 //更新时使用
-                directory = FSDirectory.GetDirectory(indexPath, false);
-                writer = new IndexWriter(directory, new ThesaurusAnalyzer(), false);
+                directory = FSDirectory.Open(indexPath);
+                writer = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new ThesaurusAnalyzer()) { OpenMode = OpenMode.APPEND, MergePolicy = new LogByteSizeMergePolicy() });
             }
 
-            writer.SetMergeFactor(SearchConfiguration.Instance().MergeFactor);
-            writer.SetMaxMergeDocs(SearchConfiguration.Instance().MaxMergeDocs);
-            writer.SetMaxBufferedDocs(SearchConfiguration.Instance().MinMergeDocs);
+            ((LogMergePolicy)writer.Config.MergePolicy).MergeFactor = SearchConfiguration.Instance().MergeFactor;
+            ((LogMergePolicy)writer.Config.MergePolicy).MaxMergeDocs = SearchConfiguration.Instance().MaxMergeDocs;
+            writer.Config.MaxBufferedDocs = SearchConfiguration.Instance().MinMergeDocs;
 
             bool success = false;
 
@@ -525,12 +526,12 @@ namespace DalroNia.LuceneSearch
                         writer.AddDocument(document);
                 }
 
-                writer.Optimize();
+                writer.ForceMerge(1);
                 success = true;
             }
             finally
             {
-                writer.Close();
+                writer.Dispose();
             }
 
             return success;
@@ -578,8 +579,8 @@ namespace DalroNia.LuceneSearch
             if (uids == null || uids.Length == 0)
                 return false;
 
-            Lucene.Net.Store.Directory directory = FSDirectory.GetDirectory(SearchConfiguration.Instance().PersonUserIndexDirectory, false);
-            IndexReader reader = IndexReader.Open(directory);
+            Lucene.Net.Store.Directory directory = FSDirectory.Open(SearchConfiguration.Instance().PersonUserIndexDirectory);
+            IndexWriter reader = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new ThesaurusAnalyzer()) { OpenMode = OpenMode.APPEND });
             bool success = false;
             try
             {
@@ -592,20 +593,20 @@ namespace DalroNia.LuceneSearch
                     }
                 }
 
-                reader.Close();
+                reader.Dispose();
 
                 if (needOptimize)
                 {
-                    IndexWriter writer = new IndexWriter(directory, new ThesaurusAnalyzer(), false);
-                    writer.Optimize();
-                    writer.Close();
+                    IndexWriter writer = new IndexWriter(directory, new IndexWriterConfig(LuceneVersion.LUCENE_48, new ThesaurusAnalyzer()) { OpenMode = OpenMode.APPEND });
+                    writer.ForceMerge(1);
+                    writer.Dispose();
                 }
 
                 success = true;
             }
             finally
             {
-                directory.Close();
+                directory.Dispose();
             }
 
             return success;
@@ -620,104 +621,104 @@ namespace DalroNia.LuceneSearch
         {
             Document d = new Document();
 
-            Field field = new Field(PersonUserIndexFields.UserID, pu.UserID.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            Field field = new Field(PersonUserIndexFields.UserID, pu.UserID.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.UserName, pu.UserName, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.UserName, pu.UserName, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.CommonName, pu.CommonName, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.CommonName, pu.CommonName, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.NickName, pu.NickName, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.NickName, pu.NickName, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Gender, ((int)pu.Gender).ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Gender, ((int)pu.Gender).ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Birthday, DateTools.DateToString(pu.Birthday, DateTools.Resolution.DAY), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Birthday, DateTools.DateToString(pu.Birthday, DateResolution.DAY), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.BirthdayYear, pu.Birthday.Year.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.BirthdayYear, pu.Birthday.Year.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.NowAreaID, pu.NowAreaID.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.NowAreaID, pu.NowAreaID.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.HomeAreaID, pu.HomeAreaID.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.HomeAreaID, pu.HomeAreaID.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Degree, pu.Degree.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Degree, pu.Degree.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.School, pu.School, Field.Store.YES, Field.Index.TOKENIZED);
+            field = new Field(PersonUserIndexFields.School, pu.School, Field.Store.YES, Field.Index.ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Interest, pu.Interest, Field.Store.YES, Field.Index.TOKENIZED);
+            field = new Field(PersonUserIndexFields.Interest, pu.Interest, Field.Store.YES, Field.Index.ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Expertise, pu.Expertise, Field.Store.YES, Field.Index.TOKENIZED);
+            field = new Field(PersonUserIndexFields.Expertise, pu.Expertise, Field.Store.YES, Field.Index.ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Title, pu.Title, Field.Store.YES, Field.Index.TOKENIZED);
+            field = new Field(PersonUserIndexFields.Title, pu.Title, Field.Store.YES, Field.Index.ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.TitleLevel, pu.TitleLevel.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.TitleLevel, pu.TitleLevel.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.JobSort, pu.JobSort, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.JobSort, pu.JobSort, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.CompanyName, pu.CompanyName, Field.Store.YES, Field.Index.TOKENIZED);
+            field = new Field(PersonUserIndexFields.CompanyName, pu.CompanyName, Field.Store.YES, Field.Index.ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.CompanyTrade, pu.CompanyTrade.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.CompanyTrade, pu.CompanyTrade.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.MsnIM, pu.MsnIM, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.MsnIM, pu.MsnIM, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.YahooIM, pu.YahooIM, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.YahooIM, pu.YahooIM, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.QQIM, pu.QQIM, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.QQIM, pu.QQIM, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.SkypeIM, pu.SkypeIM, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.SkypeIM, pu.SkypeIM, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Mobile, pu.Mobile, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Mobile, pu.Mobile, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.PublicEmail, pu.PublicEmail, Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.PublicEmail, pu.PublicEmail, Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Stature, pu.Stature.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Stature, pu.Stature.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Weight, pu.Weight.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Weight, pu.Weight.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Shape, pu.Shape.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Shape, pu.Shape.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Blood, pu.Blood.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Blood, pu.Blood.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.Marriage, pu.Marriage.ToString(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.Marriage, pu.Marriage.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
             field = new Field(PersonUserIndexFields.HasAvatar, pu.HasAvatar.ToString().ToLower(), Field.Store.YES, Field.Index.NO);
             d.Add(field);
 
             field = new Field(PersonUserIndexFields.IndexedDate, DateTools.DateToString(System.DateTime.Now,
-                    DateTools.Resolution.DAY), Field.Store.YES, Field.Index.UN_TOKENIZED);
+                    DateResolution.DAY), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.ProfileEnableSearch, pu.EnableDisplayInMemberList.ToString().ToLower(), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.ProfileEnableSearch, pu.EnableDisplayInMemberList.ToString().ToLower(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.ProfileIntegrity, ((int)(pu.ProfileIntegrity * 100)).ToString().PadLeft(3, '0'), Field.Store.YES, Field.Index.UN_TOKENIZED);
+            field = new Field(PersonUserIndexFields.ProfileIntegrity, ((int)(pu.ProfileIntegrity * 100)).ToString().PadLeft(3, '0'), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
             return d;

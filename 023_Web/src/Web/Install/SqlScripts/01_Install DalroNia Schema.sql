@@ -207,7 +207,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 8: full-text search index queue =====
+-- ===== Issue 8: full-text search index queue, friends =====
 -- Items waiting for the index tasks: SearchTypeCode is a search type settings CODE or a FullTextSearchTypes value
 CREATE TABLE pribenix_ItemsForIndex (
     ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -235,6 +235,33 @@ GO
 CREATE PROCEDURE pribenix_ItemsForIndex_Get(IN p_SearchTypeCode VARCHAR(32), IN p_Count INT)
 BEGIN
     SELECT ItemID, SearchTypeCode, DataAction FROM pribenix_ItemsForIndex WHERE SearchTypeCode = p_SearchTypeCode ORDER BY ID LIMIT p_Count;
+END
+GO
+
+-- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
+CREATE TABLE pribenix_Friends (
+    UserID INT NOT NULL,
+    FriendUserID INT NOT NULL,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (UserID, FriendUserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Friends_GetFriendUserIDs(IN p_UserID INT)
+BEGIN
+    SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID ORDER BY DateCreated;
+END
+GO
+
+-- Users reached from p_UserID through at most p_MaxDepth friendships, nearest first
+CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth INT)
+BEGIN
+    WITH RECURSIVE Paths (ToUserID, Depth) AS (
+        SELECT FriendUserID, 1 FROM pribenix_Friends WHERE UserID = p_UserID
+        UNION
+        SELECT F.FriendUserID, P.Depth + 1 FROM Paths P INNER JOIN pribenix_Friends F ON F.UserID = P.ToUserID WHERE P.Depth < p_MaxDepth
+    )
+    SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
 END
 GO
 
