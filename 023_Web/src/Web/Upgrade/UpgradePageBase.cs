@@ -74,7 +74,7 @@ namespace DalroNia.Web.upgrade
                 if (writableConnection == null)
                 {
                     string resultString = string.Empty;
-                    resultString = System.Configuration.ConfigurationManager.ConnectionStrings["writableConnection"].ConnectionString;
+                    resultString = DalroNia.Configuration.PRIBENIXConfig.Instance().GetConnectionString("writableConnection");
                     if (!string.IsNullOrEmpty(resultString))
                     {
                         try

@@ -22,16 +22,16 @@ namespace DalroNia.Web.upgrade
             try
             {
 
-                ExecuteInFile(WritableConnection, Server.MapPath("~/upgrade/SqlScripts/01_v3.1_to_v3.2_upgrade.sql"));
+                ExecuteInFile(WritableConnection, Server.MapPath("~/Upgrade/SqlScripts/01_v3.1_to_v3.2_upgrade.sql"));
                 ExecuteResult.Text += "升级数据库成功！<br/>";
            }
             catch
             {
-                ExecuteResult.Text += "在文件：" + Server.MapPath("~/upgrade/SqlScripts/01_v3.1_to_v3.2_upgrade.sql") + " 中产生异常。<br/>";
+                ExecuteResult.Text += "在文件：" + Server.MapPath("~/Upgrade/SqlScripts/01_v3.1_to_v3.2_upgrade.sql") + " 中产生异常。<br/>";
             
             }
 
-            Response.Redirect("~/upgrade/success.aspx");
+            Response.Redirect("~/Upgrade/success.aspx");
         }
     }
 }
