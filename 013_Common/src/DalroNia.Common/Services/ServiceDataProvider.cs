@@ -39,6 +39,8 @@ namespace DalroNia.Common
 
         public abstract void CreateNoticeRecord(NoticeRecord record);
 
+        public abstract UserNoticeSettings GetUserNoticeSettings(int userID);
+
         #endregion
 
         #region 动态

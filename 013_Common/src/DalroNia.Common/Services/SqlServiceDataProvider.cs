@@ -68,6 +68,24 @@ namespace DalroNia.Common
             }
         }
 
+        public override UserNoticeSettings GetUserNoticeSettings(int userID)
+        {
+            UserNoticeSettings settings = new UserNoticeSettings();
+            settings.UserID = userID;
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = CreateCommand(connection, "pribenix_UserNoticeSettings_Get");
+                command.Parameters.Add("@UserID", SqlDbType.Int).Value = userID;
+                connection.Open();
+                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    while (dr.Read())
+                        settings.SetNoticeItem((string)dr["ItemKey"], (bool)dr["UseEmail"], (bool)dr["UsePrivateMessage"]);
+                }
+            }
+            return settings;
+        }
+
         #endregion
 
         #region 动态

@@ -259,6 +259,22 @@ BEGIN
 END
 GO
 
+-- How a user wants each notice item sent (no row: by private message, not by email)
+CREATE TABLE pribenix_UserNoticeSettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    UseEmail TINYINT(1) NOT NULL DEFAULT 0,
+    UsePrivateMessage TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserNoticeSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, UseEmail, UsePrivateMessage FROM pribenix_UserNoticeSettings WHERE UserID = p_UserID;
+END
+GO
+
 -- Activities: activity items (ActivityItemKeys), user activities, friend activities, items a user does not send to friends
 CREATE TABLE pribenix_ActivityItems (
     ItemID INT NOT NULL PRIMARY KEY,
