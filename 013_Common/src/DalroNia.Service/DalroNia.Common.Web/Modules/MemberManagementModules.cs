@@ -1,4 +1,4 @@
-using DalroNia.Utility;
+using DalroNia.Utils;
 
 namespace DalroNia.Common.Modules
 {
@@ -164,7 +164,7 @@ namespace DalroNia.Common.Modules
     /// </summary>
     public class DisposeActivityForUser : IGlobalModule
     {
-        public void Init(GlobalEventManager gem, System.Xml.Linq.XElement node)
+        public void Init(GlobalEventManager gem, System.Xml.XmlNode node)
         {
             gem.AfterUserChange += new UserEventHandler(gem_AfterUserChange);
             gem.UpdateAvatar += new UserEventHandler(gem_UpdateAvatar);
