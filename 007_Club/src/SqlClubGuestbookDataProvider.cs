@@ -378,7 +378,7 @@ namespace DalroNia.Club
                         sqlWhereClause.AppendFormat(" and P.UserID = {0} ", query.AuthorUserID);
 
                     //Sorting
-                    if (query.SortOrder == SortOrder.Descending)
+                    if (query.SortOrder == Common.SortOrder.Descending)
                         orderBy.Append(" P.PostDate desc ");
                     else
                         orderBy.Append(" P.ParentIDList, P.PostDate ");

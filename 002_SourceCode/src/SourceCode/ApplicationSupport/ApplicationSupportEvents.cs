@@ -13,7 +13,7 @@ namespace DalroNia.Application
         /// </summary>
         public static void BeforeGuestbookPostChange(GuestbookPost post, DalroNia.Common.GlobalEventArgs e)
         {
-            ApplicationSupportEventManager.Instance().ExecuteBeforeGuestbookPostChange(post, e);
+            ApplicationSupportEventManager.Instance().ExecuteBeforeGuestbookPostChange(post, e); DalroNia.Common.ServiceEventManager.Instance().ExecuteBeforeGuestbookPostChange(post, e);
         }
 
         /// <summary>
@@ -21,18 +21,18 @@ namespace DalroNia.Application
         /// </summary>
         public static void AfterGuestbookPostChange(GuestbookPost post, DalroNia.Common.GlobalEventArgs e)
         {
-            ApplicationSupportEventManager.Instance().ExecuteAfterGuestbookPostChange(post, e);
+            ApplicationSupportEventManager.Instance().ExecuteAfterGuestbookPostChange(post, e); DalroNia.Common.ServiceEventManager.Instance().ExecuteAfterGuestbookPostChange(post, e);
         }
 
 
         public static void Rate(Rating rating, int applicationID)
         {
-            ApplicationSupportEventManager.Instance().ExecuteRateEvents(rating, applicationID);
+            ApplicationSupportEventManager.Instance().ExecuteRateEvents(rating, applicationID); DalroNia.Common.ServiceEventManager.Instance().ExecuteRateEvents(rating, applicationID);
         }
 
         public static void BeforeSiteCategoryMerge(SiteCategory fromSiteCategory, SiteCategory toSiteCategory)
         {
-            ApplicationSupportEventManager.Instance().ExecuteBeforeSiteCategoryMerge(fromSiteCategory, toSiteCategory);
+            ApplicationSupportEventManager.Instance().ExecuteBeforeSiteCategoryMerge(fromSiteCategory, toSiteCategory); DalroNia.Common.ServiceEventManager.Instance().ExecuteBeforeSiteCategoryMerge(fromSiteCategory, toSiteCategory);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace DalroNia.Application
     {
         protected static readonly PRIBENIXCacheManager CacheManager = PRIBENIXCacheManagerFactory.GetCacheManager(DalroNia.Configuration.CacheManagerNames.Instance().ApplicationService());
 
-        public abstract AttachmentDataProvider DataProvider { get; }
+        public virtual AttachmentDataProvider DataProvider { get { return null; } }
 
         public abstract AttachmentSettings Settings { get; }
 
@@ -40,7 +40,7 @@ namespace DalroNia.Application
                             siteSettings.WatermarkPosition,
                             siteSettings.WatermarkAlpha,
                             siteSettings.WatermarkQuality,
-                            ref waterMarkedImage);
+                            out waterMarkedImage);
                     }
                     else if (siteSettings.WatermarkType == WatermarkTypes.Image)
                     {
@@ -49,7 +49,7 @@ namespace DalroNia.Application
                             siteSettings.WatermarkPosition,
                             siteSettings.WatermarkAlpha,
                             siteSettings.WatermarkQuality,
-                            ref waterMarkedImage);
+                            out waterMarkedImage);
                     }
                 }
             }

@@ -62,5 +62,74 @@ namespace DalroNia.Common
             }
             return _instance;
         }
+
+        #region 应用支撑服务的事件（留言、评分、站点分类合并）
+
+        private static readonly object EventKey_BeforeGuestbookPostChange = new object();
+        private static readonly object EventKey_AfterGuestbookPostChange = new object();
+        private static readonly object EventKey_Rate = new object();
+        private static readonly object EventKey_BeforeSiteCategoryMerge = new object();
+
+        /// <summary>
+        /// 留言创建/修改/删除之前
+        /// </summary>
+        public event DalroNia.Application.GuestbookPostEventHandler BeforeGuestbookPostChange
+        {
+            add { Events.AddHandler(EventKey_BeforeGuestbookPostChange, value); }
+            remove { Events.RemoveHandler(EventKey_BeforeGuestbookPostChange, value); }
+        }
+
+        /// <summary>
+        /// 留言创建/修改/删除之后
+        /// </summary>
+        public event DalroNia.Application.GuestbookPostEventHandler AfterGuestbookPostChange
+        {
+            add { Events.AddHandler(EventKey_AfterGuestbookPostChange, value); }
+            remove { Events.RemoveHandler(EventKey_AfterGuestbookPostChange, value); }
+        }
+
+        /// <summary>
+        /// 评分
+        /// </summary>
+        public event DalroNia.Application.RateEventHandler Rate
+        {
+            add { Events.AddHandler(EventKey_Rate, value); }
+            remove { Events.RemoveHandler(EventKey_Rate, value); }
+        }
+
+        /// <summary>
+        /// 合并站点分类之前
+        /// </summary>
+        public event DalroNia.Application.SiteCategoryMoveOrMergeEventHandler BeforeSiteCategoryMerge
+        {
+            add { Events.AddHandler(EventKey_BeforeSiteCategoryMerge, value); }
+            remove { Events.RemoveHandler(EventKey_BeforeSiteCategoryMerge, value); }
+        }
+
+        internal void ExecuteBeforeGuestbookPostChange(DalroNia.Application.GuestbookPost post, GlobalEventArgs e)
+        {
+            DalroNia.Application.GuestbookPostEventHandler handler = Events[EventKey_BeforeGuestbookPostChange] as DalroNia.Application.GuestbookPostEventHandler;
+            if (handler != null) handler(post, e);
+        }
+
+        internal void ExecuteAfterGuestbookPostChange(DalroNia.Application.GuestbookPost post, GlobalEventArgs e)
+        {
+            DalroNia.Application.GuestbookPostEventHandler handler = Events[EventKey_AfterGuestbookPostChange] as DalroNia.Application.GuestbookPostEventHandler;
+            if (handler != null) handler(post, e);
+        }
+
+        internal void ExecuteRateEvents(DalroNia.Application.Rating rating, int applicationID)
+        {
+            DalroNia.Application.RateEventHandler handler = Events[EventKey_Rate] as DalroNia.Application.RateEventHandler;
+            if (handler != null) handler(rating, new GlobalEventArgs(ObjectState.Update, applicationID));
+        }
+
+        internal void ExecuteBeforeSiteCategoryMerge(DalroNia.Application.SiteCategory fromSiteCategory, DalroNia.Application.SiteCategory toSiteCategory)
+        {
+            DalroNia.Application.SiteCategoryMoveOrMergeEventHandler handler = Events[EventKey_BeforeSiteCategoryMerge] as DalroNia.Application.SiteCategoryMoveOrMergeEventHandler;
+            if (handler != null) handler(fromSiteCategory, toSiteCategory);
+        }
+
+        #endregion
     }
 }

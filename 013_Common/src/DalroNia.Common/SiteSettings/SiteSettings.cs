@@ -85,5 +85,89 @@ namespace DalroNia.Common
         /// 后台管理的皮肤
         /// </summary>
         public string ManageThemeAppearance { get; set; }
+
+        #region 应用支撑服务（审核、水印、广告位及友情链接图片）
+
+        private AuditingStatusesForDisplay auditingStatusesForPublicDisplay = AuditingStatusesForDisplay.ForDisplay;
+        /// <summary>
+        /// 公开显示内容的审核状态
+        /// </summary>
+        public AuditingStatusesForDisplay AuditingStatusesForPublicDisplay
+        {
+            get { return auditingStatusesForPublicDisplay; }
+            set { auditingStatusesForPublicDisplay = value; }
+        }
+
+        /// <summary>
+        /// 审核严格程度（AuditingStrictDegrees 的值，0 为不审核）：内容要求的程度不超过它时需要审核
+        /// </summary>
+        public int AuditingStrictDegree { get; set; }
+
+        /// <summary>
+        /// 水印类型
+        /// </summary>
+        public WatermarkTypes WatermarkType { get; set; }
+
+        private int watermarkMinWidth = 300;
+        /// <summary>
+        /// 加水印的图片最小宽度
+        /// </summary>
+        public int WatermarkMinWidth
+        {
+            get { return watermarkMinWidth; }
+            set { watermarkMinWidth = value; }
+        }
+
+        private int watermarkMinHeight = 300;
+        /// <summary>
+        /// 加水印的图片最小高度
+        /// </summary>
+        public int WatermarkMinHeight
+        {
+            get { return watermarkMinHeight; }
+            set { watermarkMinHeight = value; }
+        }
+
+        /// <summary>
+        /// 水印文字
+        /// </summary>
+        public string WatermarkText { get; set; }
+
+        private int watermarkPosition = 9;
+        /// <summary>
+        /// 水印位置（九宫格 1-9）
+        /// </summary>
+        public int WatermarkPosition
+        {
+            get { return watermarkPosition; }
+            set { watermarkPosition = value; }
+        }
+
+        private int watermarkAlpha = 60;
+        /// <summary>
+        /// 水印不透明度（0-100）
+        /// </summary>
+        public int WatermarkAlpha
+        {
+            get { return watermarkAlpha; }
+            set { watermarkAlpha = value; }
+        }
+
+        private int watermarkQuality = 90;
+        /// <summary>
+        /// 加水印后的图片质量（0-100）
+        /// </summary>
+        public int WatermarkQuality
+        {
+            get { return watermarkQuality; }
+            set { watermarkQuality = value; }
+        }
+
+        /// <summary>
+        /// 水印图片的物理路径
+        /// </summary>
+        public string WatermarkImagePhysicalPath { get; set; }
+
+        #endregion
     }
 }

@@ -117,7 +117,7 @@ namespace DalroNia.Application
         {
             using (SqlConnection conn = this.GetSqlConnection())
             {
-                TemporaryAttachment temporaryAttachment = new TemporaryAttachment();
+                TemporaryAttachment temporaryAttachment = null;
 
                 SqlCommand cmd = new SqlCommand(databaseOwner + ".pribenix_TemporaryAttachment_Get", conn);
                 cmd.CommandType = CommandType.StoredProcedure;

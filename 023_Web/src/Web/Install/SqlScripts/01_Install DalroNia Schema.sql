@@ -206,3 +206,264 @@ BEGIN
     END IF;
 END
 GO
+
+-- ===== Issue 7: ApplicationSupport and Club =====
+
+-- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
+CREATE TABLE pribenix_SiteCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ApplicationID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ItemCount INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
+    IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_Depth INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        SET v_ParentID = IFNULL(p_ParentID, 0);
+        IF v_ParentID > 0 THEN
+            SELECT Depth + 1 INTO v_Depth FROM pribenix_SiteCategories WHERE CategoryID = v_ParentID;
+        END IF;
+        INSERT INTO pribenix_SiteCategories (ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, PropertyNames, PropertyValues)
+            VALUES (v_ParentID, p_ApplicationID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), v_Depth, p_PropertyNames, p_PropertyValues);
+        SET p_CategoryID = LAST_INSERT_ID();
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = v_ParentID;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_SiteCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0), ItemCount = IFNULL(p_ItemCount, ItemCount),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
+        DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+    END IF;
+END
+GO
+
+-- Merge: the children and item count of the first category go to the second, then the first is deleted
+-- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
+CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_ChildCount INT DEFAULT 0;
+    DECLARE v_ItemCount INT DEFAULT 0;
+    SELECT ParentID, ChildCount, ItemCount INTO v_ParentID, v_ChildCount, v_ItemCount
+        FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE ParentID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + v_ChildCount, ItemCount = ItemCount + v_ItemCount
+        WHERE CategoryID = p_toCategoryID;
+    DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+END
+GO
+
+-- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
+CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    IF v_ParentID <> p_toCategoryID THEN
+        UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE CategoryID = p_fromCategoryID;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = p_toCategoryID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
+BEGIN
+    UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
+BEGIN
+    SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
+        FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
+    SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
+END
+GO
+
+-- Temporary attachments (uploaded before the item they belong to is saved)
+CREATE TABLE pribenix_TemporaryAttachments (
+    AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    SectionID INT NOT NULL DEFAULT 0,
+    FileName VARCHAR(512) NOT NULL,
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
+)
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
+    IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
+BEGIN
+    INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
+        VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
+END
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
+BEGIN
+    DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
+BEGIN
+    SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
+BEGIN
+    SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
+        ORDER BY DateCreated;
+END
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
+BEGIN
+    SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
+END
+GO
+
+-- Clubs (made in the database: no screen creates one), their members and visits.
+-- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
+CREATE TABLE pribenix_Clubs (
+    ClubID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ClubName VARCHAR(128) NOT NULL,
+    DomainName VARCHAR(64) NOT NULL,
+    OwnerUserID INT NOT NULL DEFAULT 0,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    IsEnabled TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    ForumGroupOption INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    UNIQUE KEY IX_pribenix_Clubs_DomainName (DomainName)
+)
+GO
+
+CREATE TABLE pribenix_ClubMembers (
+    ClubID INT NOT NULL,
+    UserID INT NOT NULL,
+    MemberRole INT NOT NULL DEFAULT 1,
+    Status INT NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastVisitTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ClubID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ClubApplicationSettings (
+    ClubID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    DisplayInClubDomain TINYINT(1) NOT NULL DEFAULT 1,
+    DisplayNameInClubDomain VARCHAR(64) NOT NULL DEFAULT '',
+    ItemCount INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ClubID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
+BEGIN
+    IF p_ClubID > 0 THEN
+        SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
+    ELSE
+        SELECT * FROM pribenix_Clubs WHERE DomainName = p_DomainName;
+    END IF;
+END
+GO
+
+-- Clubs of a query (owner, member, public, auditing status for display, name), by points; then the count.
+-- An auditing status for display ending in 9 (19, 29) means "greater than", the others "equal to"; 0 means all.
+CREATE PROCEDURE pribenix_Clubs_Get(IN p_ClubOwnerUserID INT, IN p_ActorUserID INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatus INT,
+    IN p_ClubNameFilter VARCHAR(64), IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT C.* FROM pribenix_Clubs C
+        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
+          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
+          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
+          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
+               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
+          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'))
+        ORDER BY C.Points DESC, C.ClubID DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_Clubs C
+        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
+          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
+          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
+          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
+               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
+          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'));
+END
+GO
+
+-- A visit to a club's space: its hit count goes up, and a visiting member's last visit time is set.
+CREATE PROCEDURE pribenix_ClubVisit_Create(IN p_ClubID INT, IN p_VisitorUserID INT)
+BEGIN
+    UPDATE pribenix_Clubs SET HitTimes = HitTimes + 1 WHERE ClubID = p_ClubID;
+    IF p_VisitorUserID > 0 THEN
+        UPDATE pribenix_ClubMembers SET LastVisitTime = NOW(3) WHERE ClubID = p_ClubID AND UserID = p_VisitorUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT * FROM pribenix_ClubMembers
+        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
+        ORDER BY LastVisitTime DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_ClubMembers
+        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole);
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
+    IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
+BEGIN
+    INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
+        VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
+        ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
+            ItemCount = IFNULL(p_ItemCount, 0);
+END
+GO

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+
+using DalroNia.Common;
+
+namespace DalroNia.Application
+{
+    /// <summary>
+    /// 附件（属于某个内容，存放在该内容的目录中）
+    /// </summary>
+    [Serializable]
+    public class Attachment : AttachmentBase
+    {
+        /// <summary>
+        /// 附件ID
+        /// </summary>
+        public int AttachmentID { get; set; }
+
+        /// <summary>
+        /// 所属内容ID
+        /// </summary>
+        public int AssociateID { get; set; }
+
+        /// <summary>
+        /// 存放目录（物理路径）
+        /// </summary>
+        public string Directory { get; set; }
+
+        /// <summary>
+        /// 创建时间
+        /// </summary>
+        public DateTime DateCreated { get; set; }
+
+        /// <summary>
+        /// 以只读方式打开附件文件
+        /// </summary>
+        public override Stream OpenReadStream()
+        {
+            if (string.IsNullOrEmpty(Directory) || string.IsNullOrEmpty(FileName))
+                return null;
+            IFile file = FileStorageProvider.Instance().GetFile(Directory, FileName);
+            return file == null ? null : file.OpenReadStream();
+        }
+    }
+}
