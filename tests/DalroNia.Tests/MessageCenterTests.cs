@@ -127,5 +127,20 @@ namespace DalroNia.Tests
             admin.Post(Path + "MassSystemMessageAction", new Dictionary<string, string> { { "type", "0" }, { "subject", "" }, { "body", "b" } });
             Assert.Contains("标题和内容都不允许为空", admin.Html);
         }
+
+        [Fact]
+        public void ReplyInAThreadBetweenUsers_RaisesTheNewPrivateMessageNotice_ThroughTheRegisteredModule()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("henry", "secret8");
+            new WebClient(InstalledSite.BaseUrl).Register("iris", "secret9");
+            Scalar("insert into pribenix_PrivateMessages (SenderUserID, Sender, ReceiverUserID, Receiver, Subject, Body) "
+                + "select h.UserID, h.UserName, i.UserID, i.UserName, '问候', '你好' from pribenix_Users h, pribenix_Users i where h.UserName = 'henry' and i.UserName = 'iris'");
+            string id = Scalar("select max(ThreadID) from pribenix_PrivateMessages").ToString();
+            Scalar("insert into pribenix_PrivateMessagePosts (ThreadID, UserID, Author, Subject, Body) select ThreadID, SenderUserID, Sender, Subject, Body from pribenix_PrivateMessages where ThreadID = " + id);
+
+            Admin().Post(Path + "ReplyMessage?threadID=" + id, new Dictionary<string, string> { { "body", "客服回复" } });
+            Assert.Equal(1, (int)Scalar("select count(*) from pribenix_NoticeRecords n join pribenix_Users u on u.UserID = n.UserID where u.UserName = 'henry' "
+                + "and n.NoticeItemKey = 'NewPrivateMessage' and n.LeadingActor = 'iris' and n.RelativeItemID = " + id + " and n.Body = '客服回复'"));
+        }
     }
 }

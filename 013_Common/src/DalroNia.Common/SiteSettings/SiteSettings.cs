@@ -169,5 +169,10 @@ namespace DalroNia.Common
         public string WatermarkImagePhysicalPath { get; set; }
 
         #endregion
+
+        /// <summary>
+        /// 用户动态中的链接是否在新窗口打开
+        /// </summary>
+        public bool OpenNewWindowInUserActivity { get; set; }
     }
 }

@@ -1,4 +1,6 @@
 using DalroNia.Utils;
+using DalroNia.Application;
+using DalroNia.Configuration;
 
 namespace DalroNia.Common.Modules
 {
