@@ -89,7 +89,7 @@ namespace DalroNia.Tests
             return Environment.GetEnvironmentVariable(name) ?? defaultValue;
         }
 
-        private static string Root()
+        internal static string Root()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "DalroNia.csproj")))

@@ -140,7 +140,7 @@ namespace DalroNia.Web.ConvertResource
                 //标识:去掉根目录后的相对路径
                 string pathIdentity = fileName.Substring(resPath.Length);
                 //目录结构的形式如 :50\322301\20090217021159200.Jpeg
-                string[] dirs = pathIdentity.Split('\\');
+                string[] dirs = pathIdentity.Split(Path.DirectorySeparatorChar);
                 if (dirs.Length == 3)
                 {
                     int forumSectionID = Convert.ToInt32(dirs[1]);
@@ -273,7 +273,7 @@ namespace DalroNia.Web.ConvertResource
             bool bRet = true;
 
             string oldResPath = WebUtils.GetPhysicalFilePath(ConfigurationManager.AppSettings["oldPhotoResPath"]);
-            string oldFile = Path.Combine(oldResPath, string.Format("Storage\\{0}\\{1}.{2}.attachment", sectionID, postID, fileName));
+            string oldFile = Path.Combine(oldResPath, string.Format("Storage/{0}/{1}.{2}.attachment", sectionID, postID, fileName));
 
             try
             {
@@ -396,7 +396,7 @@ namespace DalroNia.Web.ConvertResource
             bool bRet = true;
 
             string oldResPath = WebUtils.GetPhysicalFilePath(ConfigurationManager.AppSettings["oldFileResPath"]);
-            string oldFile = Path.Combine(oldResPath, string.Format("{0}\\{1}\\{2}", sectionID, postID, fileName));
+            string oldFile = Path.Combine(oldResPath, string.Format("{0}/{1}/{2}", sectionID, postID, fileName));
 
             try
             {
@@ -966,7 +966,7 @@ namespace DalroNia.Web.ConvertResource
                 i++;
             }
 
-            oldResPath = Path.Combine(oldResPath, "original\\");
+            oldResPath = Path.Combine(oldResPath, "original/");
 
             string[] files = Directory.GetFiles(oldResPath);
 
@@ -1209,15 +1209,15 @@ namespace DalroNia.Web.ConvertResource
             {
                 string cnnStr = string.Empty;
 
-                ConnectionStringSettings connSetting = ConfigurationManager.ConnectionStrings["oldConnection"];
+                string connSetting = DalroNia.Configuration.PRIBENIXConfig.Instance().GetConnectionString("oldConnection");
                 if (connSetting != null)
                 {
-                    cnnStr = connSetting.ConnectionString;
+                    cnnStr = connSetting;
                 }
 
                 if (string.IsNullOrEmpty(cnnStr))
                 {
-                    cnnStr = ConfigurationManager.ConnectionStrings["SiteSqlServer"].ConnectionString;
+                    cnnStr = DalroNia.Configuration.PRIBENIXConfig.Instance().GetConnectionString("SiteSqlServer");
                 }
 
                 oldConnection = new SqlConnection(cnnStr);
@@ -1234,7 +1234,7 @@ namespace DalroNia.Web.ConvertResource
             {
                 string cnnStr = string.Empty;
 
-                cnnStr = ConfigurationManager.ConnectionStrings["SiteSqlServer"].ConnectionString;
+                cnnStr = DalroNia.Configuration.PRIBENIXConfig.Instance().GetConnectionString("SiteSqlServer");
 
                 newConnection = new SqlConnection(cnnStr);
             }
@@ -1258,7 +1258,7 @@ namespace DalroNia.Web.ConvertResource
                     cmd.Connection = cnn;
                     cnn.Open();
 
-                    result = (int)cmd.ExecuteScalar();
+                    result = (cmd.ExecuteScalar() as int?) ?? 0;
 
                     cnn.Close();
                 }

@@ -27,9 +27,9 @@ namespace DalroNia.Common
         public int Height { get; private set; }
 
         /// <summary>
-        /// 读取图片，不是图片时抛出异常；读完把流放回开头
+        /// 读取图片，不是图片时抛出异常；读完把流放回开头。是图片时返回true
         /// </summary>
-        public void Check()
+        public bool Check()
         {
             if (stream.CanSeek)
                 stream.Position = 0;
@@ -40,6 +40,7 @@ namespace DalroNia.Common
             }
             if (stream.CanSeek)
                 stream.Position = 0;
+            return true;
         }
     }
 }

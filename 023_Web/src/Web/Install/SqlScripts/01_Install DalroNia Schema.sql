@@ -594,6 +594,11 @@ BEGIN
 END
 GO
 
+-- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
+CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
+    RETURN LAST_INSERT_ID()
+GO
+
 -- Email queue (Emails.EnqueuEmail)
 CREATE TABLE pribenix_EmailQueue (
     EmailID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
