@@ -14,5 +14,13 @@ namespace DalroNia.Common
         {
             return UserDataProvider.Instance().GetRoles(applicationID);
         }
+
+        /// <summary>
+        /// 按角色名获取角色，不存在时返回null
+        /// </summary>
+        public static Role GetRole(string roleName, bool isCacheable)
+        {
+            return UserDataProvider.Instance().GetRoles(-1).Find(delegate(Role role) { return string.Equals(role.RoleName, roleName, System.StringComparison.OrdinalIgnoreCase); });
+        }
     }
 }

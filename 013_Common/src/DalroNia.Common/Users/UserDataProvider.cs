@@ -62,7 +62,7 @@ namespace DalroNia.Common
         public abstract System.Collections.Generic.List<int> GetPersonUserIDs(PersonUserQuery query, out int totalRecords);
 
         /// <summary>
-        /// 应用的角色
+        /// 应用的角色（applicationID 为 -1 时取所有角色）
         /// </summary>
         public abstract System.Collections.Generic.List<Role> GetRoles(int applicationID);
     }

@@ -419,10 +419,10 @@ BEGIN
 END
 GO
 
--- Roles of an application; person users by role and rank (mass messages)
+-- Roles of an application (-1: all roles); person users by role and rank (mass messages)
 CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
 BEGIN
-    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE ApplicationID = p_ApplicationID ORDER BY RoleID;
+    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE p_ApplicationID = -1 OR ApplicationID = p_ApplicationID ORDER BY RoleID;
 END
 GO
 
