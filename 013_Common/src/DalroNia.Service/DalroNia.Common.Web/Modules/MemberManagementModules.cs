@@ -1,4 +1,6 @@
-using DalroNia.Utility;
+using DalroNia.Utils;
+using DalroNia.Application;
+using DalroNia.Configuration;
 
 namespace DalroNia.Common.Modules
 {
@@ -164,7 +166,7 @@ namespace DalroNia.Common.Modules
     /// </summary>
     public class DisposeActivityForUser : IGlobalModule
     {
-        public void Init(GlobalEventManager gem, System.Xml.Linq.XElement node)
+        public void Init(GlobalEventManager gem, System.Xml.XmlNode node)
         {
             gem.AfterUserChange += new UserEventHandler(gem_AfterUserChange);
             gem.UpdateAvatar += new UserEventHandler(gem_UpdateAvatar);
