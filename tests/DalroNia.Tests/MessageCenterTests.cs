@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using DalroNia.Common;
 using Xunit;
 
 namespace DalroNia.Tests
@@ -141,6 +142,18 @@ namespace DalroNia.Tests
             Admin().Post(Path + "ReplyMessage?threadID=" + id, new Dictionary<string, string> { { "body", "客服回复" } });
             Assert.Equal(1, (int)Scalar("select count(*) from pribenix_NoticeRecords n join pribenix_Users u on u.UserID = n.UserID where u.UserName = 'henry' "
                 + "and n.NoticeItemKey = 'NewPrivateMessage' and n.LeadingActor = 'iris' and n.RelativeItemID = " + id + " and n.Body = '客服回复'"));
+        }
+
+        [Fact]
+        public void ProfileAndAvatarChanges_RecordTheirActivities_ThroughTheRegisteredModule()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("jack", "secret10");
+            InProcessSite.Enter();
+            User jack = Users.GetUser("jack", false);
+            GlobalEventManager.Instance().ExecuteAfterUserChange(jack, ObjectState.Update);
+            GlobalEventManager.Instance().ExecuteUpdateAvatar(jack);
+            Assert.Equal(2, (int)Scalar("select count(*) from pribenix_UserActivities a join pribenix_ActivityItems i on i.ItemID = a.ActivityItemID "
+                + "where i.ItemKey in ('UpdateProfile', 'UpdateAvatar') and a.LeadingActorUserID = " + jack.UserID));
         }
     }
 }
