@@ -74,6 +74,12 @@ namespace DalroNia.Tests
             return string.Format("server={0};uid={1};pwd={2}", Server, Owner, password);
         }
 
+        /// <summary>The web root (023_Web/src/Web).</summary>
+        public static string WebRoot
+        {
+            get { return Path.Combine(Root(), "023_Web", "src", "Web"); }
+        }
+
         public string InstalledWebConfig
         {
             get { return File.ReadAllText(webConfigPath); }

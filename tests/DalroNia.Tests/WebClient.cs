@@ -29,6 +29,9 @@ namespace DalroNia.Tests
 
         public HttpStatusCode Status { get; private set; }
 
+        /// <summary>Content-Type of the last page received.</summary>
+        public string ContentType { get; private set; }
+
         public string Get(string url)
         {
             return Receive(client.GetAsync(url).Result);
@@ -75,6 +78,7 @@ namespace DalroNia.Tests
         {
             Url = response.RequestMessage.RequestUri;
             Status = response.StatusCode;
+            ContentType = response.Content.Headers.ContentType == null ? null : response.Content.Headers.ContentType.ToString();
             Html = response.Content.ReadAsStringAsync().Result;
             return Html;
         }

@@ -58,6 +58,10 @@ namespace DalroNia.Web
                     themeManager = UserDomainThemeManager.Instance();
                     presentAreaThemeManager = UserDomainPresentAreaThemeManager.Instance();
                     break;
+                case ThemeCategories.ClubDomain:
+                    themeManager = ClubDomainThemeManager.Instance();
+                    presentAreaThemeManager = ClubPresentAreaThemeManager.Instance();
+                    break;
                 default:
                     return null;
             }

@@ -1,6 +1,5 @@
 using System.IO;
-
-using DalroNia.Utils;
+using System.Web.Hosting;
 
 namespace DalroNia.Common
 {
@@ -38,7 +37,7 @@ namespace DalroNia.Common
             if (contentStream == null)
                 return;
 
-            string path = WebUtils.GetPhysicalFilePath(fullFilePath);
+            string path = ToPhysicalPath(fullFilePath);
             string directory = Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(directory))
                 Directory.CreateDirectory(directory);
@@ -64,7 +63,7 @@ namespace DalroNia.Common
         /// </summary>
         public void Delete(string fullFilePath)
         {
-            string path = WebUtils.GetPhysicalFilePath(fullFilePath);
+            string path = ToPhysicalPath(fullFilePath);
             if (System.IO.File.Exists(path))
                 System.IO.File.Delete(path);
         }
@@ -74,7 +73,7 @@ namespace DalroNia.Common
         /// </summary>
         public IFile GetFile(string directory, string fileName)
         {
-            string path = WebUtils.GetPhysicalFilePath(Path.Combine(directory, fileName));
+            string path = ToPhysicalPath(Path.Combine(directory, fileName));
             if (!System.IO.File.Exists(path))
                 return null;
             return new LocalFile(path);
@@ -89,7 +88,7 @@ namespace DalroNia.Common
         /// </summary>
         public void DeleteDirectory(string directory)
         {
-            string path = WebUtils.GetPhysicalFilePath(directory);
+            string path = ToPhysicalPath(directory);
             if (Directory.Exists(path))
                 Directory.Delete(path, true);
         }
@@ -103,6 +102,16 @@ namespace DalroNia.Common
         }
 
         #endregion
+
+        /// <summary>
+        /// 虚拟路径（~/...）转为物理路径，其它路径即为物理路径
+        /// </summary>
+        private static string ToPhysicalPath(string path)
+        {
+            if (!string.IsNullOrEmpty(path) && path.StartsWith("~"))
+                return HostingEnvironment.MapPath(path);
+            return path;
+        }
 
         /// <summary>
         /// 文件系统中的文件

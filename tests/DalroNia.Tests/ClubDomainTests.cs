@@ -1,0 +1,49 @@
+using System.Data.SqlClient;
+using Xunit;
+
+namespace DalroNia.Tests
+{
+    /// <summary>The club space ~/c/{club} of a club made in the database, and the visits ClubMemberVisitAndClubDomainHitTime records.</summary>
+    [Collection("Site")]
+    public class ClubDomainTests
+    {
+        public ClubDomainTests(InstalledSite site)
+        {
+            Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, OwnerUserID) select 'Club Seven', 'club7', UserID from pribenix_Users where UserName = 'admin'");
+            Sql("insert ignore into pribenix_ClubMembers (ClubID, UserID, MemberRole, LastVisitTime) select c.ClubID, u.UserID, 3, '2001-01-01' from pribenix_Clubs c, pribenix_Users u where c.DomainName = 'club7' and u.UserName = 'admin'");
+        }
+
+        internal static object Sql(string sql)
+        {
+            using (var connection = new SqlConnection(InstalledSite.ConnectionString))
+            {
+                connection.Open();
+                return new SqlCommand(sql, connection).ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void Home_ShowsTheClubAndItsMembers_CountsTheHit_AndSetsTheVisitingMembersLastVisit()
+        {
+            int hitsBefore = (int)Sql("select HitTimes from pribenix_Clubs where DomainName = 'club7'");
+
+            var admin = new WebClient(InstalledSite.BaseUrl);
+            admin.SignIn("User/login.aspx", InstalledSite.AdminName, InstalledSite.AdminPassword);
+            admin.Get("c/club7");
+
+            Assert.Equal("/c/club7", admin.Url.AbsolutePath);
+            Assert.Contains("<h1>Club Seven</h1>", admin.Html);
+            Assert.Contains(InstalledSite.AdminName + " (ClubOwner)", admin.Html);
+            Assert.Equal(hitsBefore + 1, (int)Sql("select HitTimes from pribenix_Clubs where DomainName = 'club7'"));
+            Assert.Equal(0, (int)Sql("select count(*) from pribenix_ClubMembers m join pribenix_Clubs c on c.ClubID = m.ClubID where c.DomainName = 'club7' and m.LastVisitTime < '2002-01-01'"));
+        }
+
+        [Fact]
+        public void UnknownClub_GoesToTheErrorPage()
+        {
+            var browser = new WebClient(InstalledSite.BaseUrl);
+            browser.Get("c/nosuchclub");
+            Assert.Equal("/ShowExceptionMessage/5", browser.Url.AbsolutePath);
+        }
+    }
+}
