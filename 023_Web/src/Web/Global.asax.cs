@@ -19,6 +19,8 @@ namespace DalroNia.Web
 
             ViewEngines.Engines.Clear();
             ViewEngines.Engines.Add(new ThemeViewEngine());
+
+            DalroNia.Tasks.TaskManager.Instance().Start();
         }
 
         /// <summary>
@@ -38,6 +40,7 @@ namespace DalroNia.Web
 
             routes.MapRoute("ClubDomain_Home_IIS6", "c/{clubDomainName}.aspx", new { controller = "ClubDomain", action = "Home" });
             routes.MapRoute("ClubDomain_Home", "c/{clubDomainName}", new { controller = "ClubDomain", action = "Home" });
+            routes.MapRoute("ManageMessage", "Manage/ManageMessage.aspx/{action}", new { controller = "ManageMessage", action = "MessageInBox" });
         }
 
         /// <summary>
