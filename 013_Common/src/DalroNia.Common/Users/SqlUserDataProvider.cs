@@ -34,7 +34,7 @@ namespace DalroNia.Common
                         return null;
 
                     UserTypes userType = (UserTypes)(int)dr["UserType"];
-                    User user = userType == UserTypes.Person ? new PersonUser() : new User();
+                    User user = userType == UserTypes.Person ? new PersonUser() : userType == UserTypes.Company ? new CompanyUser() : new User();
                     user.UserID = (int)dr["UserID"];
                     user.MembershipID = (Guid)dr["MembershipID"];
                     user.UserName = (string)dr["UserName"];

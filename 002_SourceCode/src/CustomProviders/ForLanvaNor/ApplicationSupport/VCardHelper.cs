@@ -15,20 +15,20 @@ namespace DalroNia.Application
         /// <summary>
         /// Converts the VCard file to a contact.
         /// </summary>
-        public static Contact ImportFromVCard(Stream inStream)
+        public static TunyNet.VCards.Items.Contact ImportFromVCard(Stream inStream)
         {
             VCardImporter importer = new VCardImporter();
-            Contact contact = importer.ImportContact(inStream);
+            TunyNet.VCards.Items.Contact contact = importer.ImportContact(inStream);
             return contact;
         }
 
         /// <summary>
         /// Converts the VCards file to a contact array.
         /// </summary>
-        public static Contact[] ImportFromVCards(Stream inStream)
+        public static TunyNet.VCards.Items.Contact[] ImportFromVCards(Stream inStream)
         {
             VCardImporter importer = new VCardImporter();
-            Contact[] contacts = importer.ImportContacts(inStream);
+            TunyNet.VCards.Items.Contact[] contacts = importer.ImportContacts(inStream);
             return contacts;
         }
 
@@ -39,13 +39,13 @@ namespace DalroNia.Application
         /// <summary>
         /// Exports a contact to a VCard file.
         /// </summary>
-        public static void ExportToVCard(Stream outStream, Contact vCard)
+        public static void ExportToVCard(Stream outStream, TunyNet.VCards.Items.Contact vCard)
         {
             VCardExporter exporter = new VCardExporter();
             exporter.ExportContact(outStream, vCard);
         }
 
-        public static void ExportToVCards(Stream outStream, Contact[] vCards)
+        public static void ExportToVCards(Stream outStream, TunyNet.VCards.Items.Contact[] vCards)
         {
             VCardExporter exporter = new VCardExporter();
             exporter.ExportContacts(outStream, vCards);

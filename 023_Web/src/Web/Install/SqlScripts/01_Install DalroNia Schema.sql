@@ -873,3 +873,18 @@ BEGIN
             ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
+
+-- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
+CREATE TABLE pribenix_UserPrivacySettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PrivacyLevel INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPrivacySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, PrivacyLevel FROM pribenix_UserPrivacySettings WHERE UserID = p_UserID;
+END
+GO
