@@ -10,6 +10,7 @@ namespace DalroNia.Tests
         public ClubDomainTests(InstalledSite site)
         {
             Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, OwnerUserID) select 'Club Seven', 'club7', UserID from pribenix_Users where UserName = 'admin'");
+            Sql("insert into pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID) select c.ClubID, 'Club Seven', 3 from pribenix_Clubs c where c.DomainName = 'club7' and not exists (select 1 from pribenix_ForumSectionGroups g where g.OwnerID = c.ClubID and g.PresentAreaID = 3)");
             Sql("insert ignore into pribenix_ClubMembers (ClubID, UserID, MemberRole, LastVisitTime) select c.ClubID, u.UserID, 3, '2001-01-01' from pribenix_Clubs c, pribenix_Users u where c.DomainName = 'club7' and u.UserName = 'admin'");
         }
 
@@ -36,6 +37,17 @@ namespace DalroNia.Tests
             Assert.Contains(InstalledSite.AdminName + " (ClubOwner)", admin.Html);
             Assert.Equal(hitsBefore + 1, (int)Sql("select HitTimes from pribenix_Clubs where DomainName = 'club7'"));
             Assert.Equal(0, (int)Sql("select count(*) from pribenix_ClubMembers m join pribenix_Clubs c on c.ClubID = m.ClubID where c.DomainName = 'club7' and m.LastVisitTime < '2002-01-01'"));
+        }
+
+        [Fact]
+        public void ClubWaitingForAudit_IsClosedToVisitors()
+        {
+            Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, AuditingStatus) values ('Club Pending', 'clubpending', 20)");
+            Sql("insert into pribenix_ForumSectionGroups (OwnerID, PresentAreaID) select c.ClubID, 3 from pribenix_Clubs c where c.DomainName = 'clubpending' and not exists (select 1 from pribenix_ForumSectionGroups g where g.OwnerID = c.ClubID and g.PresentAreaID = 3)");
+
+            var browser = new WebClient(InstalledSite.BaseUrl);
+            browser.Get("c/clubpending");
+            Assert.Equal("/ShowExceptionMessage/2", browser.Url.AbsolutePath);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Web.Mvc;
 
 using DalroNia.Common;
+using DalroNia.Configuration;
 using DalroNia.Utils;
 using DalroNia.Web;
 

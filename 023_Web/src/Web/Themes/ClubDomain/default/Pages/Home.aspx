@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage<DalroNia.Club.Club>" %>
+<%@ Page Language="C#" Inherits="DalroNia.Web.ClubDomainViewPage<DalroNia.Club.Club>" %>
 <%@ Import Namespace="DalroNia.Club" %>
 <!DOCTYPE html>
 <html>
