@@ -7,6 +7,8 @@ namespace DalroNia.Gallery {
 	{
 		Relevance = 0,
 		LastUpdatedDate = 1,
+		Empty = 0,
+		NewestFirst = 1,
 	}
 
 }

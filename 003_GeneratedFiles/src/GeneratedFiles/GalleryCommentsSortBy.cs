@@ -6,6 +6,8 @@ namespace DalroNia.Gallery {
 	public enum GalleryCommentsSortBy
 	{
 		PostDate = 1,
+		DateCreated = 1,
+		CreatedTime = 1,
 	}
 
 }

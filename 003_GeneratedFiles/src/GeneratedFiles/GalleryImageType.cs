@@ -13,6 +13,8 @@ namespace DalroNia.Gallery {
 		Large = 6,
 		Original = 7,
 		ChannelSlideshow = 11,
+		TinyView = 2,
+		FullView = 6,
 	}
 
 }

@@ -7,6 +7,7 @@ namespace DalroNia.Gallery {
 	{
 		NotActive = 0,
 		IsActive = 1,
+		Actived = 1,
 	}
 
 }

@@ -10,6 +10,13 @@ namespace DalroNia.Gallery {
 		TotalReplies = 2,
 		TotalViews = 3,
 		RatingSum = 4,
+		LastModified = 0,
+		CreatedDate = 1,
+		DateCreated = 1,
+		CreatedTime = 1,
+		TotalComments = 2,
+		ViewCount = 3,
+		Rating = 4,
 	}
 
 }

@@ -11,6 +11,7 @@ namespace DalroNia.Gallery {
 		CommentCount = 6,
 		WeekHitTimes = 11,
 		HitTimes = 12,
+		AlltimeViewTimes = 12,
 	}
 
 }

@@ -1,6 +1,6 @@
 using System;
 
-using TunyNet.ImageMetadata.Exif;
+using MiroVel.ImageMetadata.Exif;
 using DalroNia.Common;
 
 namespace DalroNia.Gallery

@@ -8,7 +8,7 @@ using System.Web.Routing;
 using System.Collections;
 using System.Text;
 using System.Web.Security;
-using TunyNet.ImageMetadata;
+using MiroVel.ImageMetadata;
  
 using DalroNia.ApplicationSupport;
 using DalroNia.Club;
