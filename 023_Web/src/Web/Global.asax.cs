@@ -35,6 +35,13 @@ namespace DalroNia.Web
 
             routes.MapRoute("Manage_Home", "Manage/Default.aspx", new { controller = "Manage", action = "Home" });
             routes.MapRoute("Manage", "Manage/Manage.aspx/{action}", new { controller = "Manage", action = "Home" });
+
+            // Gallery: 用户相册 ~/u/{userDomainName}/Photo/..., 相册频道 ~/Photo/..., 相册后台管理
+            routes.MapRoute("UserDomain_Photo", "u/{userDomainName}/Photo/{action}/{threadID}", new { controller = "Photo", action = "Home", threadID = UrlParameter.Optional });
+            routes.MapRoute("UserDomain_Photo_IIS6", "u/{userDomainName}/Photo.aspx/{action}/{threadID}", new { controller = "Photo", action = "Home", threadID = UrlParameter.Optional });
+            routes.MapRoute("Channel_Photo", "Photo/{action}", new { controller = "ChannelPhoto", action = "Home" });
+            routes.MapRoute("Channel_Photo_IIS6", "Photo.aspx/{action}", new { controller = "ChannelPhoto", action = "Home" });
+            routes.MapRoute("Manage_Gallery", "Manage/Gallery.aspx/{action}", new { controller = "ManageGallery", action = "ListGalleries" });
         }
 
         /// <summary>
