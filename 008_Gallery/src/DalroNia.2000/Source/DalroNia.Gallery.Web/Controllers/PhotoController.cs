@@ -609,7 +609,7 @@ namespace DalroNia.Gallery.Controllers
             ViewData["uploadPhotoTypes"] = s.ToString();
             ViewData["photoAttachmentSettings"] = setting;
 
-            return View("pages/Photos/UploadPhotos.aspx", string.Empty, user);
+            return View("Pages/Photos/UploadPhotos.aspx", string.Empty, user);
         }
 
         [AcceptVerbs(HttpVerbs.Get), UserDomainAuthorize(RequireOwnerOrAdministrator = true)]
@@ -1389,7 +1389,7 @@ namespace DalroNia.Gallery.Controllers
             base.ViewData["pageIndex"] = pageIndex;
             base.ViewData["approvalStatus"] = approvalStatus;
 
-            return View("pages/Photos/ManagePhotoComments.aspx");
+            return View("Pages/Photos/ManagePhotoComments.aspx");
         }
 
         [AcceptVerbs(HttpVerbs.Post)]

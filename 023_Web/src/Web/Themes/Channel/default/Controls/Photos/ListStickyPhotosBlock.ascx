@@ -1,0 +1,10 @@
+<%@ Control Language="C#" Inherits="System.Web.Mvc.ViewUserControl<System.Collections.Generic.IList<DalroNia.Gallery.Photo>>" %>
+<%@ Import Namespace="DalroNia.Common" %>
+<%@ Import Namespace="DalroNia.Configuration" %>
+<%@ Import Namespace="DalroNia.Gallery" %>
+<h3>置顶图片</h3>
+<ul>
+<% foreach (Photo p in Model) { if (p == null) continue; %>
+    <li><a href="<%= SiteUrls.Instance().ShowPicture(Users.GetUser(p.OwnerUserID).UserName, p.ThreadID) %>"><img src="<%= SiteUrls.Instance().PictureUrl(p.ThreadID, GalleryImageType.Icon) %>" alt="<%= Html.Encode(p.Subject) %>" /></a> <span class="subject"><%= Html.Encode(p.Subject) %></span> (<%= Html.Encode(p.Author) %>)</li>
+<% } %>
+</ul>

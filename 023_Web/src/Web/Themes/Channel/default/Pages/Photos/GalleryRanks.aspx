@@ -1,0 +1,20 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" %>
+<%@ Import Namespace="DalroNia.Common" %>
+<%@ Import Namespace="DalroNia.Configuration" %>
+<%@ Import Namespace="DalroNia.Gallery" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title><%= Html.Encode(ViewData["PageTitle"]) %></title>
+</head>
+<body>
+    <% if (TempData["StatusMessageContent"] != null) { %><p class="status"><%= Html.Encode(TempData["StatusMessageContent"]) %></p><% } %>
+    <p><a href="<%= Url.Action("Home", "ChannelPhoto") %>">相册频道</a> <a href="<%= Url.Action("PhotoTagMap", "ChannelPhoto") %>">标签地图</a>
+    <a href="<%= Url.Action("ListPhotosByCategory", "ChannelPhoto") %>">分类</a> <a href="<%= Url.Action("GalleryRanks", "ChannelPhoto") %>">排行</a></p>
+    <form method="post" action="<%= Url.Action("Search", "ChannelPhoto") %>"><input type="text" name="Keyword" /><input type="submit" value="搜索图片" /></form>
+    <p>排序: <% foreach (SortGalleriesBy s in new SortGalleriesBy[] { SortGalleriesBy.HitTimes, SortGalleriesBy.WeekHitTimes, SortGalleriesBy.PictureCount, SortGalleriesBy.CommentCount, SortGalleriesBy.Points, SortGalleriesBy.CreateDate }) { %>
+        <a href="<%= Url.Action("GalleryRanks", "ChannelPhoto", new { sortBy = s }) %>"><%= s %></a> <% } %></p>
+    <% Html.RenderAction("Control_GalleryRanks", "ChannelPhoto", new { sortBy = ViewData["sortBy"], pageIndex = Request.QueryString["pageIndex"] }); %>
+</body>
+</html>

@@ -1,0 +1,18 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" %>
+<%@ Import Namespace="DalroNia.Common" %>
+<%@ Import Namespace="DalroNia.Configuration" %>
+<%@ Import Namespace="DalroNia.Gallery" %>
+<% string u = (string)ViewContext.RouteData.Values["userDomainName"]; %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title><%= Html.Encode(ViewData["PageTitle"]) %></title>
+</head>
+<body>
+    <% if (TempData["StatusMessageContent"] != null) { %><p class="status"><%= Html.Encode(TempData["StatusMessageContent"]) %></p><% } %>
+    <% Html.RenderAction("Control_GalleryMenu", "Photo", new { userDomainName = u }); %>
+    <h2>标签: <%= Html.Encode(ViewContext.RouteData.Values["tagName"] ?? Request.QueryString["tagName"]) %></h2>
+    <% Html.RenderAction("Control_ListThumbnailPhotos", "Photo", new { userDomainName = u, tagName = ViewContext.RouteData.Values["tagName"] ?? Request.QueryString["tagName"], pageIndex = Request.QueryString["pageIndex"] }); %>
+</body>
+</html>
