@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 
 
 using DalroNia;
-using DalroNia.Businesses;
 
 using DalroNia.Configuration;
 using DalroNia.Common;

@@ -6,7 +6,6 @@ using System.Text;
 
 
 using DalroNia;
-using DalroNia.Businesses;
 
 using DalroNia.Configuration;
 using DalroNia.Common;

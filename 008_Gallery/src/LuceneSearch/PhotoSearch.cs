@@ -4,14 +4,17 @@ using System.Text;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
 using Lucene.Net.Documents;
-using Lucene.Net.Highlight;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.Search.Highlight;
+using Lucene.Net.QueryParsers.Classic;
 using Lucene.Net.Search;
 using DalroNia.Application;
 using DalroNia.Common;
 using DalroNia.Configuration;
 using DalroNia.Gallery;
 using Lucene.Net.Index;
+using Lucene.Net.Analysis.Core;
+using Lucene.Net.Store;
+using Lucene.Net.Util;
 using DalroNia.LuceneSearch.Analysis;
 using System.IO;
 using DalroNia.Utils;
@@ -29,18 +32,18 @@ namespace DalroNia.LuceneSearch
             BooleanQuery booleanQuery = new BooleanQuery();
             Term applicationIDTerm = new Term(PostIndexFields.ApplicationID, ApplicationIDs.Instance().Gallery().ToString());
             Query applicationIDQuery = new TermQuery(applicationIDTerm);
-            booleanQuery.Add(applicationIDQuery, BooleanClause.Occur.MUST);
+            booleanQuery.Add(applicationIDQuery, Occur.MUST);
             if (query.UserID > 0)
             {
                 Term userIDTerm = new Term(PostIndexFields.UserID, query.UserID.ToString());
                 Query userIDQuery = new TermQuery(userIDTerm);
-                booleanQuery.Add(userIDQuery, BooleanClause.Occur.MUST);
+                booleanQuery.Add(userIDQuery, Occur.MUST);
             }
             if (query.SiteCategoryID > 0)
             {
                 if (query.IncludeSiteCategoryDescendant)
                 {
-                    QueryParser siteCategoryIDQueryParser = new QueryParser(PostIndexFields.SiteCategoryID, new WhitespaceAnalyzer());
+                    QueryParser siteCategoryIDQueryParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.SiteCategoryID, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
                     List<SiteCategory> siteCategories = SiteCategories.Instance(ApplicationIDs.Instance().Gallery()).GetAllChilds(query.SiteCategoryID);
                     StringBuilder siteCategoryIDQueryString = new StringBuilder();
                     siteCategoryIDQueryString.Append(query.SiteCategoryID.ToString());
@@ -52,20 +55,20 @@ namespace DalroNia.LuceneSearch
                         }
                     }
                     Query siteCategoryIDsQuery = siteCategoryIDQueryParser.Parse(siteCategoryIDQueryString.ToString());
-                    booleanQuery.Add(siteCategoryIDsQuery, BooleanClause.Occur.MUST);
+                    booleanQuery.Add(siteCategoryIDsQuery, Occur.MUST);
                 }
                 else
                 {
                     Term siteCategoryIDTerm = new Term(PostIndexFields.SiteCategoryID, query.SiteCategoryID.ToString());
                     Query siteCategoryIDQuery = new TermQuery(siteCategoryIDTerm);
-                    booleanQuery.Add(siteCategoryIDQuery, BooleanClause.Occur.MUST);
+                    booleanQuery.Add(siteCategoryIDQuery, Occur.MUST);
                 }
             }
             if (query.IsPublicFilter)
             {
                 Term isPublicTerm = new Term(PostIndexFields.IsPublic, "true");
                 Query isPublicQuery = new TermQuery(isPublicTerm);
-                booleanQuery.Add(isPublicQuery, BooleanClause.Occur.MUST);
+                booleanQuery.Add(isPublicQuery, Occur.MUST);
             }
             Query keywordQuery = null;
             
@@ -76,14 +79,14 @@ namespace DalroNia.LuceneSearch
                 if (!string.IsNullOrEmpty(query.Keyword))
                 {
 
-                    MultiFieldQueryParser keywordQueryParser = new MultiFieldQueryParser(new string[] { PostIndexFields.Subject, PostIndexFields.Body, PostIndexFields.Tags, PostIndexFields.UserCategoryName, PostIndexFields.Author }, new ThesaurusAnalyzer());
-                    keywordQueryParser.SetLowercaseExpandedTerms(true);
-                    keywordQueryParser.SetDefaultOperator(QueryParser.OR_OPERATOR);
+                    MultiFieldQueryParser keywordQueryParser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, new string[] { PostIndexFields.Subject, PostIndexFields.Body, PostIndexFields.Tags, PostIndexFields.UserCategoryName, PostIndexFields.Author }, new ThesaurusAnalyzer());
+                    keywordQueryParser.LowercaseExpandedTerms = true;
+                    keywordQueryParser.DefaultOperator = QueryParser.OR_OPERATOR;
                     if (StringUtilsForLucene.StartsWithLetterOrDigit(query.Keyword))
                         keywordQuery = keywordQueryParser.Parse(query.Keyword.ToLower() + "*");
                     else
                         keywordQuery = keywordQueryParser.Parse(query.Keyword);
-                    booleanQuery.Add(keywordQuery, BooleanClause.Occur.MUST);
+                    booleanQuery.Add(keywordQuery, Occur.MUST);
                 }
             }
             if (query.TagNames != null)
@@ -92,8 +95,8 @@ namespace DalroNia.LuceneSearch
                 tagNamesQuery = StringUtilsForLucene.LuceneKeywordsScrubber(tagNamesQuery);
                 if (!string.IsNullOrEmpty(tagNamesQuery))
                 {
-                    QueryParser tagNamesParser = new QueryParser(PostIndexFields.TagKeywords, new ThesaurusAnalyzer());
-                    booleanQuery.Add(tagNamesParser.Parse(tagNamesQuery), BooleanClause.Occur.MUST);
+                    QueryParser tagNamesParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.TagKeywords, new ThesaurusAnalyzer());
+                    booleanQuery.Add(tagNamesParser.Parse(tagNamesQuery), Occur.MUST);
                 }
             }
           
@@ -103,45 +106,46 @@ namespace DalroNia.LuceneSearch
                 query.Author = StringUtilsForLucene.LuceneKeywordsScrubber(query.Author);
                 if (!string.IsNullOrEmpty(query.Author))
                 {
-                    QueryParser authorParser = new QueryParser(PostIndexFields.Author, new WhitespaceAnalyzer());
-                    booleanQuery.Add(authorParser.Parse(query.Author), BooleanClause.Occur.MUST);
+                    QueryParser authorParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.Author, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
+                    booleanQuery.Add(authorParser.Parse(query.Author), Occur.MUST);
                 }
             }
-            IndexSearcher searcher = new IndexSearcher(SearchConfiguration.Instance().PostIndexDirectory);
+            IndexSearcher searcher = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(new DirectoryInfo(SearchConfiguration.Instance().PostIndexDirectory))));
 
-            Hits hits;
+            TopDocs hits;
+            int topCount = Math.Max(1, query.PageIndex * query.PageSize);
             if (query.SortBy != FullTextQueryPhotosSortBy.Empty)
             {
-                Lucene.Net.Search.Sort sort = new Lucene.Net.Search.Sort(PostIndexFields.LastUpdatedDate, true);
+                Lucene.Net.Search.Sort sort = new Lucene.Net.Search.Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
                 if (query.SortBy == FullTextQueryPhotosSortBy.NewestFirst)
-                    sort = new Lucene.Net.Search.Sort(PostIndexFields.LastUpdatedDate, true);
-                hits = searcher.Search(booleanQuery, sort);
+                    sort = new Lucene.Net.Search.Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
+                hits = searcher.Search(booleanQuery, null, topCount, sort);
             }
             else
-                hits = searcher.Search(booleanQuery);
+                hits = searcher.Search(booleanQuery, topCount);
             SearchResultDataSet<Photo> results = new SearchResultDataSet<Photo>();
             int start = (query.PageIndex - 1) * query.PageSize;
             int end = start + query.PageSize;
-            if (end > hits.Length())
-                end = hits.Length();
+            if (end > hits.ScoreDocs.Length)
+                end = hits.ScoreDocs.Length;
             Highlighter highlighter = null;
-            StandardAnalyzer analyzer = new StandardAnalyzer();
+            StandardAnalyzer analyzer = new StandardAnalyzer(LuceneVersion.LUCENE_48);
             if (!string.IsNullOrEmpty(query.Keyword))
             {
-                MultiFieldQueryParser siteTagQueryParser = new MultiFieldQueryParser(new string[] { PostIndexFields.Subject, PostIndexFields.Body }, analyzer);
+                MultiFieldQueryParser siteTagQueryParser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, new string[] { PostIndexFields.Subject, PostIndexFields.Body }, analyzer);
                 Query q = siteTagQueryParser.Parse(query.Keyword);
-                QueryParser queryParser = new QueryParser(PostIndexFields.Body, new ThesaurusAnalyzer());
+                QueryParser queryParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.Body, new ThesaurusAnalyzer());
                 highlighter = new Highlighter(new SimpleHTMLFormatter("<font color=\"#c60a00\">", "</font>"),
                     new QueryScorer(q));
-                highlighter.SetTextFragmenter(new SimpleFragmenter(50));
+                highlighter.TextFragmenter = new SimpleFragmenter(50);
             }
             for (int i = start; i < end; i++)
             {
-                Photo post = ConvertDocumentToPhoto(hits.Doc(i));
+                Photo post = ConvertDocumentToPhoto(searcher.Doc(hits.ScoreDocs[i].Doc));
                 if (!string.IsNullOrEmpty(query.Keyword))
                 {
                     string text = post.Body;
-                    TokenStream tokenStream = analyzer.TokenStream(PostIndexFields.Body, new StringReader(text));
+                    TokenStream tokenStream = analyzer.GetTokenStream(PostIndexFields.Body, new StringReader(text));
                     //result is were we save the text with the highlight made
                     string result = highlighter.GetBestFragments(tokenStream, text, MaxNumFragmentsRequired, FragmentSeparator);
                     if (!string.IsNullOrEmpty(result))
@@ -149,7 +153,7 @@ namespace DalroNia.LuceneSearch
                     else
                         post.Body = HtmlUtils.TrimHtml(post.Body, 100);
                     text = post.Subject;
-                    tokenStream = analyzer.TokenStream(PostIndexFields.Subject, new StringReader(text));
+                    tokenStream = analyzer.GetTokenStream(PostIndexFields.Subject, new StringReader(text));
                     //result is were we save the text with the highlight made
                     result = highlighter.GetBestFragments(tokenStream, text, MaxNumFragmentsRequired, FragmentSeparator);
                     if (!string.IsNullOrEmpty(result))
@@ -157,8 +161,8 @@ namespace DalroNia.LuceneSearch
                 }
                 results.Records.Add(post);
             }
-            searcher.Close();
-            results.TotalRecords = hits.Length();
+            searcher.IndexReader.Dispose();
+            results.TotalRecords = hits.TotalHits;
             DateTime endDate = DateTime.Now;
             results.SearchDuration = (double)(endDate.Ticks - startDate.Ticks) / 10000000;
             results.PageIndex = query.PageIndex;

@@ -7,7 +7,7 @@ using System.Web;
 using DalroNia.Configuration;
 using DalroNia.Application;
 using DalroNia.Common;
-using DalroNia.Utility;
+using DalroNia.Utils;
 
 
 namespace DalroNia.Gallery

@@ -1,7 +1,7 @@
 using DalroNia.Gallery;
 using System.Xml;
 using DalroNia.Common;
-using DalroNia.Utility;
+using DalroNia.Utils;
 using DalroNia.Framework.Security;
 
 namespace DalroNia.LuceneSearch

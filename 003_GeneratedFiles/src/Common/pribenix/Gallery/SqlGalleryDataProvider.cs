@@ -7,7 +7,7 @@ using DalroNia.Utils;
 using DalroNia.Common;
 using DalroNia.Application;
 using DalroNia.Configuration;
-using DalroNia.Utility;
+using DalroNia.Utils;
 using MiroVel.ImageMetadata;
 using DalroNia.Club;
 namespace DalroNia.Gallery

@@ -14,7 +14,7 @@ using DalroNia.ApplicationSupport;
 using DalroNia.Club;
 using DalroNia.Common;
 using DalroNia.Common.Controllers;
-using DalroNia.Common.Utility;
+using DalroNia.Utils;
 using DalroNia.Configuration;
 using DalroNia.Utils;
 using DalroNia.Utils.Internal.Drawing;
