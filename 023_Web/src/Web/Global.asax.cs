@@ -19,6 +19,8 @@ namespace DalroNia.Web
 
             ViewEngines.Engines.Clear();
             ViewEngines.Engines.Add(new ThemeViewEngine());
+
+            DalroNia.Tasks.TaskManager.Instance().Start();
         }
 
         /// <summary>
@@ -42,6 +44,7 @@ namespace DalroNia.Web
             routes.MapRoute("Channel_Photo", "Photo/{action}", new { controller = "ChannelPhoto", action = "Home" });
             routes.MapRoute("Channel_Photo_IIS6", "Photo.aspx/{action}", new { controller = "ChannelPhoto", action = "Home" });
             routes.MapRoute("Manage_Gallery", "Manage/Gallery.aspx/{action}", new { controller = "ManageGallery", action = "ListGalleries" });
+            routes.MapRoute("ManageMessage", "Manage/ManageMessage.aspx/{action}", new { controller = "ManageMessage", action = "MessageInBox" });
         }
 
         /// <summary>
