@@ -85,5 +85,10 @@ namespace DalroNia.Common
         /// 后台管理的皮肤
         /// </summary>
         public string ManageThemeAppearance { get; set; }
+
+        /// <summary>
+        /// 公开显示的内容的审核状态
+        /// </summary>
+        public AuditingStatusesForDisplay AuditingStatusesForPublicDisplay { get; set; } = AuditingStatusesForDisplay.ForDisplay;
     }
 }
