@@ -206,3 +206,601 @@ BEGIN
     END IF;
 END
 GO
+
+-- ===== Issue 9: Bookmark =====
+-- 网摘 (Bookmark, ApplicationID 114): shared bookmarks by URL, each user's copies, comments, votes,
+-- user tags and categories, club recommendations. Action numbers: BookmarkAction/DataAction/
+-- DataProviderAction CREATE=1, UPDATE=2, DELETE=4.
+
+CREATE TABLE pribenix_Bookmarks (
+    BookmarkID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BookmarkUrl VARCHAR(512) NOT NULL,
+    Title VARCHAR(256) NOT NULL DEFAULT '',
+    ThumbnailUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UserCount INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    DayHitTimes INT NOT NULL DEFAULT 0,
+    WeekHitTimes INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    BackerCount INT NOT NULL DEFAULT 0,
+    DissenterCount INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_Bookmarks_Url (BookmarkUrl(255))
+)
+GO
+
+CREATE TABLE pribenix_UserBookmarks (
+    UserBookmarkID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BookmarkID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Title VARCHAR(256) NOT NULL DEFAULT '',
+    ThumbnailUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    Rate INT NOT NULL DEFAULT 0,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserBookmarks_User (UserID),
+    KEY IX_pribenix_UserBookmarks_Bookmark (BookmarkID)
+)
+GO
+
+CREATE TABLE pribenix_BookmarkComments (
+    CommentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BookmarkID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Body TEXT NULL,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    BackerCount INT NOT NULL DEFAULT 0,
+    DissenterCount INT NOT NULL DEFAULT 0,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_BookmarkComments_Bookmark (BookmarkID)
+)
+GO
+
+CREATE TABLE pribenix_BookmarkVotes (
+    VoteID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BookmarkID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    IsBacker TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_BookmarkVotes_UserBookmark (BookmarkID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_BookmarkUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_BookmarkUserTags_User (UserID)
+)
+GO
+
+CREATE TABLE pribenix_UserBookmarksInUserTags (
+    TagID INT NOT NULL,
+    ItemID INT NOT NULL,
+    PRIMARY KEY (TagID, ItemID)
+)
+GO
+
+-- Site tags: every user's tags of one name together
+CREATE VIEW pribenix_BookmarkSiteTags AS
+    SELECT u.TagName, CAST(COUNT(I.ItemID) AS INT) AS ItemCount, CAST(COUNT(DISTINCT u.UserID) AS INT) AS UserCount,
+           MAX(u.DateCreated) AS LastModified, MIN(u.DateCreated) AS DateCreated
+    FROM pribenix_BookmarkUserTags u LEFT JOIN pribenix_UserBookmarksInUserTags I ON I.TagID = u.TagID
+    GROUP BY u.TagName
+GO
+
+CREATE TABLE pribenix_UserBookmarkCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL,
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserBookmarkCategories_User (UserID)
+)
+GO
+
+CREATE TABLE pribenix_ClubCommendBookmarks (
+    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ClubID INT NOT NULL,
+    Commender VARCHAR(256) NOT NULL DEFAULT '',
+    CommenderUserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_ClubCommendBookmarks_Club (ClubID)
+)
+GO
+
+-- The T-SQL that the Bookmark providers build for their paging procedures (SET Transaction Isolation
+-- Level ..., dbo., select Top N ..., COUNT (x), U.TagID) rewritten for MariaDB
+CREATE FUNCTION pribenix_Bookmark_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_Sql LONGTEXT;
+    DECLARE v_Top VARCHAR(16) DEFAULT NULL;
+    SET v_Sql = REGEXP_REPLACE(p_Sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', '');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)\\bCOUNT\\s+\\(', 'COUNT(');
+    -- T-SQL names are case-insensitive: the tag subqueries alias pribenix_BookmarkUserTags as u and write U.TagID
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?-i)\\bU\\.TagID', 'u.TagID');
+    IF v_Sql REGEXP '(?i)^\\s*select\\s+top\\s+[0-9]+' THEN
+        SET v_Top = REGEXP_REPLACE(v_Sql, '(?is)^\\s*select\\s+top\\s+([0-9]+).*$', '\\1');
+        SET v_Sql = CONCAT(REGEXP_REPLACE(v_Sql, '(?i)^\\s*select\\s+top\\s+[0-9]+', 'SELECT '), ' LIMIT ', v_Top);
+    END IF;
+    RETURN v_Sql;
+END
+GO
+
+-- Runs the populate SQL into the temporary table pribenix_tmp_PageIDs (RowNo in key order)
+-- and keeps the rows of page p_PageIndex (0-based) of p_PageSize
+CREATE PROCEDURE pribenix_Bookmark_PageIDs(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS pribenix_tmp_PageIDs;
+    CREATE TEMPORARY TABLE pribenix_tmp_PageIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ID VARCHAR(128) NOT NULL);
+    SET @pribenix_bm_sql = CONCAT('INSERT INTO pribenix_tmp_PageIDs (ID) ', pribenix_Bookmark_ToMaria(p_SqlPopulate));
+    PREPARE pribenix_bm_stmt FROM @pribenix_bm_sql;
+    EXECUTE pribenix_bm_stmt;
+    DEALLOCATE PREPARE pribenix_bm_stmt;
+    DELETE FROM pribenix_tmp_PageIDs WHERE RowNo <= IFNULL(p_PageIndex, 0) * p_PageSize OR RowNo > (IFNULL(p_PageIndex, 0) + 1) * p_PageSize;
+END
+GO
+
+-- Runs the count SQL of a paging procedure when asked to
+CREATE PROCEDURE pribenix_Bookmark_PageCount(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    IF p_returnRecordCount = 1 THEN
+        SET @pribenix_bm_sql = pribenix_Bookmark_ToMaria(p_sqlCount);
+        PREPARE pribenix_bm_stmt FROM @pribenix_bm_sql;
+        EXECUTE pribenix_bm_stmt;
+        DEALLOCATE PREPARE pribenix_bm_stmt;
+    END IF;
+END
+GO
+
+-- User bookmarks: create (finding or creating the shared bookmark of the URL; the comment becomes its
+-- first comment), update, delete (the shared bookmark goes with its last copy)
+CREATE PROCEDURE pribenix_UserBookmark_CreateUpdateDelete(IN p_Action INT, INOUT p_UserBookmarkID INT, INOUT p_BookmarkID INT,
+    IN p_BookmarkUrl VARCHAR(512), IN p_Title VARCHAR(256), IN p_ThumbnailUrl VARCHAR(512), IN p_Body LONGTEXT,
+    IN p_IsPublic TINYINT(1), IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_UserID INT, IN p_Author VARCHAR(256),
+    IN p_Rate INT, IN p_Comment VARCHAR(4000), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
+    OUT p_IsCreatedUpdatedDeleted TINYINT(1))
+BEGIN
+    SET p_IsCreatedUpdatedDeleted = 0;
+    IF p_Action = 1 THEN
+        SET p_BookmarkID = (SELECT MIN(BookmarkID) FROM pribenix_Bookmarks WHERE BookmarkUrl = p_BookmarkUrl);
+        IF p_BookmarkID IS NULL THEN
+            INSERT INTO pribenix_Bookmarks (BookmarkUrl, Title, ThumbnailUrl, Body, IsPublic, AuditingStatus, SiteCategoryID, UserID, Author, UserCount)
+                VALUES (p_BookmarkUrl, IFNULL(p_Title, ''), IFNULL(p_ThumbnailUrl, ''), p_Body, IFNULL(p_IsPublic, 1), IFNULL(p_AuditingStatus, 40),
+                        IFNULL(p_SiteCategoryID, 0), p_UserID, IFNULL(p_Author, ''), 1);
+            SET p_BookmarkID = LAST_INSERT_ID();
+            SET p_IsCreatedUpdatedDeleted = 1;
+        ELSE
+            UPDATE pribenix_Bookmarks SET UserCount = UserCount + 1 WHERE BookmarkID = p_BookmarkID;
+        END IF;
+        INSERT INTO pribenix_UserBookmarks (BookmarkID, UserID, Author, Title, ThumbnailUrl, Body, UserCategoryID, IsPublic, AuditingStatus, Rate, UserHostAddress)
+            VALUES (p_BookmarkID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Title, ''), IFNULL(p_ThumbnailUrl, ''), p_Body, IFNULL(p_UserCategoryID, 0),
+                    IFNULL(p_IsPublic, 1), IFNULL(p_AuditingStatus, 40), IFNULL(p_Rate, 0), IFNULL(p_UserHostAddress, ''));
+        SET p_UserBookmarkID = LAST_INSERT_ID();
+        IF IFNULL(p_Comment, '') <> '' THEN
+            INSERT INTO pribenix_BookmarkComments (BookmarkID, UserID, Author, Body, AuditingStatus, UserHostAddress)
+                VALUES (p_BookmarkID, p_UserID, IFNULL(p_Author, ''), p_Comment, 40, IFNULL(p_UserHostAddress, ''));
+            UPDATE pribenix_Bookmarks SET CommentCount = CommentCount + 1 WHERE BookmarkID = p_BookmarkID;
+        END IF;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_UserBookmarks SET Title = IFNULL(p_Title, ''), ThumbnailUrl = IFNULL(p_ThumbnailUrl, ''), Body = p_Body,
+            IsPublic = IFNULL(p_IsPublic, 1), UserCategoryID = IFNULL(p_UserCategoryID, 0), Rate = IFNULL(p_Rate, 0),
+            AuditingStatus = IFNULL(p_AuditingStatus, AuditingStatus)
+            WHERE UserBookmarkID = p_UserBookmarkID;
+        -- the first collector's copy is the shared bookmark's text
+        IF EXISTS (SELECT 1 FROM pribenix_Bookmarks WHERE BookmarkID = p_BookmarkID AND UserID = (SELECT UserID FROM pribenix_UserBookmarks WHERE UserBookmarkID = p_UserBookmarkID)) THEN
+            UPDATE pribenix_Bookmarks SET Title = IFNULL(p_Title, ''), ThumbnailUrl = IFNULL(p_ThumbnailUrl, ''), Body = p_Body,
+                IsPublic = IFNULL(p_IsPublic, 1), SiteCategoryID = IFNULL(p_SiteCategoryID, SiteCategoryID)
+                WHERE BookmarkID = p_BookmarkID;
+            SET p_IsCreatedUpdatedDeleted = 1;
+        END IF;
+    ELSEIF p_Action = 4 THEN
+        SET p_BookmarkID = IFNULL((SELECT BookmarkID FROM pribenix_UserBookmarks WHERE UserBookmarkID = p_UserBookmarkID), 0);
+        DELETE FROM pribenix_UserBookmarksInUserTags WHERE ItemID = p_UserBookmarkID;
+        DELETE FROM pribenix_UserBookmarks WHERE UserBookmarkID = p_UserBookmarkID;
+        UPDATE pribenix_Bookmarks SET UserCount = UserCount - 1 WHERE BookmarkID = p_BookmarkID;
+        IF NOT EXISTS (SELECT 1 FROM pribenix_UserBookmarks WHERE BookmarkID = p_BookmarkID) THEN
+            DELETE FROM pribenix_BookmarkComments WHERE BookmarkID = p_BookmarkID;
+            DELETE FROM pribenix_BookmarkVotes WHERE BookmarkID = p_BookmarkID;
+            DELETE FROM pribenix_ClubCommendBookmarks WHERE ThreadID = p_BookmarkID;
+            DELETE FROM pribenix_Bookmarks WHERE BookmarkID = p_BookmarkID;
+            SET p_IsCreatedUpdatedDeleted = 1;
+        END IF;
+    END IF;
+    SET p_UserBookmarkID = IFNULL(p_UserBookmarkID, 0);
+    SET p_BookmarkID = IFNULL(p_BookmarkID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmark_UpdateAuditingStatus(IN p_UserBookmarkID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_UserBookmarks SET AuditingStatus = p_AuditingStatus WHERE UserBookmarkID = p_UserBookmarkID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Bookmark_UpdateAuditingStatus(IN p_BookmarkID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_Bookmarks SET AuditingStatus = p_AuditingStatus WHERE BookmarkID = p_BookmarkID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmark_UrlIsExist(OUT p_IsExist TINYINT(1), IN p_UserID INT, IN p_BookmarkUrl VARCHAR(512))
+BEGIN
+    SET p_IsExist = EXISTS (SELECT 1 FROM pribenix_UserBookmarks UB INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = UB.BookmarkID
+                            WHERE UB.UserID = p_UserID AND B.BookmarkUrl = p_BookmarkUrl);
+END
+GO
+
+-- Shared bookmark: update (the back office, content admins) or delete with every copy, comment and vote
+CREATE PROCEDURE pribenix_Bookmark_UpdateDelete(IN p_Action INT, IN p_BookmarkID INT, IN p_Title VARCHAR(256), IN p_ThumbnailUrl VARCHAR(512),
+    IN p_Body VARCHAR(1024), IN p_SiteCategoryID INT, IN p_HitTimes INT, IN p_DayHitTimes INT, IN p_WeekHitTimes INT)
+BEGIN
+    IF p_Action = 2 THEN
+        UPDATE pribenix_Bookmarks SET Title = IFNULL(p_Title, ''), ThumbnailUrl = IFNULL(p_ThumbnailUrl, ''), Body = p_Body,
+            SiteCategoryID = IFNULL(p_SiteCategoryID, 0), HitTimes = IFNULL(p_HitTimes, HitTimes),
+            DayHitTimes = IFNULL(p_DayHitTimes, DayHitTimes), WeekHitTimes = IFNULL(p_WeekHitTimes, WeekHitTimes)
+            WHERE BookmarkID = p_BookmarkID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_UserBookmarksInUserTags WHERE ItemID IN (SELECT UserBookmarkID FROM pribenix_UserBookmarks WHERE BookmarkID = p_BookmarkID);
+        DELETE FROM pribenix_UserBookmarks WHERE BookmarkID = p_BookmarkID;
+        DELETE FROM pribenix_BookmarkComments WHERE BookmarkID = p_BookmarkID;
+        DELETE FROM pribenix_BookmarkVotes WHERE BookmarkID = p_BookmarkID;
+        DELETE FROM pribenix_ClubCommendBookmarks WHERE ThreadID = p_BookmarkID;
+        DELETE FROM pribenix_Bookmarks WHERE BookmarkID = p_BookmarkID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkComment_CreateUpdateDelete(IN p_Action INT, INOUT p_CommentID INT, IN p_BookmarkID INT, IN p_UserID INT,
+    IN p_Author VARCHAR(256), IN p_Body VARCHAR(4000), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64))
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BookmarkComments (BookmarkID, UserID, Author, Body, AuditingStatus, UserHostAddress)
+            VALUES (p_BookmarkID, IFNULL(p_UserID, 0), IFNULL(p_Author, ''), p_Body, IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
+        SET p_CommentID = LAST_INSERT_ID();
+        UPDATE pribenix_Bookmarks SET CommentCount = CommentCount + 1 WHERE BookmarkID = p_BookmarkID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BookmarkComments WHERE CommentID = p_CommentID AND BookmarkID = p_BookmarkID;
+        IF ROW_COUNT() > 0 THEN
+            UPDATE pribenix_Bookmarks SET CommentCount = CommentCount - 1 WHERE BookmarkID = p_BookmarkID;
+        END IF;
+    END IF;
+    SET p_CommentID = IFNULL(p_CommentID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkComment_UpdateAuditingStatus(IN p_commentID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_BookmarkComments SET AuditingStatus = p_AuditingStatus WHERE CommentID = p_commentID;
+END
+GO
+
+-- One vote per user and bookmark; the bookmark keeps its backer and dissenter counts
+CREATE PROCEDURE pribenix_BookmarkVote_Vote(IN p_BookmarkID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_IsBacker TINYINT(1))
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pribenix_BookmarkVotes WHERE BookmarkID = p_BookmarkID AND UserID = p_UserID) THEN
+        INSERT INTO pribenix_BookmarkVotes (BookmarkID, UserID, Author, IsBacker) VALUES (p_BookmarkID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_IsBacker, 1));
+        IF IFNULL(p_IsBacker, 1) = 1 THEN
+            UPDATE pribenix_Bookmarks SET BackerCount = BackerCount + 1 WHERE BookmarkID = p_BookmarkID;
+        ELSE
+            UPDATE pribenix_Bookmarks SET DissenterCount = DissenterCount + 1 WHERE BookmarkID = p_BookmarkID;
+        END IF;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Bookmark_UpdateSiteCategory(IN p_BookmarkID INT, IN p_SiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Bookmarks SET SiteCategoryID = p_SiteCategoryID WHERE BookmarkID = p_BookmarkID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Bookmark_UpdateSiteCategoryByCategoryID(IN p_fromSiteCategoryID INT, IN p_toSiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Bookmarks SET SiteCategoryID = p_toSiteCategoryID WHERE SiteCategoryID = p_fromSiteCategoryID;
+END
+GO
+
+-- RS1 the bookmark; RS2 (p_IncludeTags) the tags of all its copies
+CREATE PROCEDURE pribenix_Bookmark_Get(IN p_BookmarkID INT, IN p_IncludeTags TINYINT(1))
+BEGIN
+    SELECT * FROM pribenix_Bookmarks WHERE BookmarkID = p_BookmarkID;
+    IF p_IncludeTags = 1 THEN
+        SELECT u.TagID, u.UserID, u.TagName, u.DateCreated, 0 AS ItemCount, 0 AS UserCount, 0 AS ItemCountOfSite
+            FROM pribenix_BookmarkUserTags u INNER JOIN pribenix_UserBookmarksInUserTags I ON I.TagID = u.TagID
+            INNER JOIN pribenix_UserBookmarks UB ON UB.UserBookmarkID = I.ItemID
+            WHERE UB.BookmarkID = p_BookmarkID ORDER BY u.TagID;
+    END IF;
+END
+GO
+
+-- RS1 the user bookmark with its bookmark's URL, site category and counters; RS2 (p_IncludeTags) its tags
+CREATE PROCEDURE pribenix_UserBookmark_Get(IN p_UserBookmarkID INT, IN p_IncludeTags TINYINT(1))
+BEGIN
+    SELECT UB.*, B.BookmarkUrl, B.SiteCategoryID, B.UserCount, B.HitTimes, B.DayHitTimes, B.WeekHitTimes, B.CommentCount, B.BackerCount, B.DissenterCount
+        FROM pribenix_UserBookmarks UB INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = UB.BookmarkID
+        WHERE UB.UserBookmarkID = p_UserBookmarkID;
+    IF p_IncludeTags = 1 THEN
+        SELECT u.TagID, u.UserID, u.TagName, u.DateCreated, 0 AS ItemCount, 0 AS UserCount, 0 AS ItemCountOfSite
+            FROM pribenix_BookmarkUserTags u INNER JOIN pribenix_UserBookmarksInUserTags I ON I.TagID = u.TagID
+            WHERE I.ItemID = p_UserBookmarkID ORDER BY u.TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Bookmarks_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1),
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT B.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = T.ID ORDER BY T.RowNo;
+    IF p_IncludeTags = 1 THEN
+        SELECT UB.BookmarkID, u.TagID, u.UserID, u.TagName, u.DateCreated, 0 AS ItemCount, 0 AS UserCount, 0 AS ItemCountOfSite
+            FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_UserBookmarks UB ON UB.BookmarkID = T.ID
+            INNER JOIN pribenix_UserBookmarksInUserTags I ON I.ItemID = UB.UserBookmarkID
+            INNER JOIN pribenix_BookmarkUserTags u ON u.TagID = I.TagID ORDER BY T.RowNo, u.TagID;
+    END IF;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarks_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1),
+    IN p_IncludeBookmarks TINYINT(1), IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    IF p_IncludeBookmarks = 1 THEN
+        SELECT UB.*, B.BookmarkUrl, B.SiteCategoryID, B.UserCount, B.HitTimes, B.DayHitTimes, B.WeekHitTimes, B.CommentCount, B.BackerCount, B.DissenterCount
+            FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_UserBookmarks UB ON UB.UserBookmarkID = T.ID
+            INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = UB.BookmarkID ORDER BY T.RowNo;
+    ELSE
+        SELECT UB.*, B.BookmarkUrl FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_UserBookmarks UB ON UB.UserBookmarkID = T.ID
+            INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = UB.BookmarkID ORDER BY T.RowNo;
+    END IF;
+    IF p_IncludeTags = 1 THEN
+        SELECT I.ItemID AS UserBookmarkID, u.TagID, u.UserID, u.TagName, u.DateCreated, 0 AS ItemCount, 0 AS UserCount, 0 AS ItemCountOfSite
+            FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_UserBookmarksInUserTags I ON I.ItemID = T.ID
+            INNER JOIN pribenix_BookmarkUserTags u ON u.TagID = I.TagID ORDER BY T.RowNo, u.TagID;
+    END IF;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkComment_Get(IN p_CommentID INT)
+BEGIN
+    SELECT * FROM pribenix_BookmarkComments WHERE CommentID = p_CommentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkComments_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT C.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_BookmarkComments C ON C.CommentID = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkVotes_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT V.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_BookmarkVotes V ON V.VoteID = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+-- Counter flush: the views counted since the last flush
+CREATE PROCEDURE pribenix_BookmarkView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
+BEGIN
+    UPDATE pribenix_Bookmarks SET HitTimes = HitTimes + p_WebViewCount, DayHitTimes = DayHitTimes + p_WebViewCount,
+        WeekHitTimes = WeekHitTimes + p_WebViewCount WHERE BookmarkID = p_ItemID;
+END
+GO
+
+-- A deleted user's bookmarks: their copies go (shared bookmarks with no other copy too), their comments and votes go
+CREATE PROCEDURE pribenix_Bookmark_DeleteUser(IN p_UserID INT)
+BEGIN
+    DELETE FROM pribenix_UserBookmarksInUserTags WHERE TagID IN (SELECT TagID FROM pribenix_BookmarkUserTags WHERE UserID = p_UserID);
+    DELETE FROM pribenix_BookmarkUserTags WHERE UserID = p_UserID;
+    DELETE FROM pribenix_UserBookmarkCategories WHERE UserID = p_UserID;
+    UPDATE pribenix_Bookmarks B SET UserCount = UserCount - (SELECT COUNT(*) FROM pribenix_UserBookmarks UB WHERE UB.BookmarkID = B.BookmarkID AND UB.UserID = p_UserID);
+    DELETE FROM pribenix_UserBookmarks WHERE UserID = p_UserID;
+    DELETE FROM pribenix_BookmarkComments WHERE UserID = p_UserID;
+    DELETE FROM pribenix_BookmarkVotes WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ClubCommendBookmarks WHERE ThreadID IN (SELECT BookmarkID FROM pribenix_Bookmarks WHERE UserCount <= 0);
+    DELETE FROM pribenix_BookmarkComments WHERE BookmarkID IN (SELECT BookmarkID FROM pribenix_Bookmarks WHERE UserCount <= 0);
+    DELETE FROM pribenix_BookmarkVotes WHERE BookmarkID IN (SELECT BookmarkID FROM pribenix_Bookmarks WHERE UserCount <= 0);
+    DELETE FROM pribenix_Bookmarks WHERE UserCount <= 0;
+    UPDATE pribenix_Bookmarks B SET CommentCount = (SELECT COUNT(*) FROM pribenix_BookmarkComments C WHERE C.BookmarkID = B.BookmarkID),
+        BackerCount = (SELECT COUNT(*) FROM pribenix_BookmarkVotes V WHERE V.BookmarkID = B.BookmarkID AND V.IsBacker = 1),
+        DissenterCount = (SELECT COUNT(*) FROM pribenix_BookmarkVotes V WHERE V.BookmarkID = B.BookmarkID AND V.IsBacker = 0);
+END
+GO
+
+-- A deleted user's bookmarks, comments, votes, tags and categories pass to the user named p_ReassignUserName
+CREATE PROCEDURE pribenix_Bookmark_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_UserID INT;
+    DECLARE v_Author VARCHAR(256);
+    SELECT UserID, DisplayName INTO v_UserID, v_Author FROM pribenix_Users WHERE UserName = p_ReassignUserName;
+    IF v_UserID IS NULL THEN
+        CALL pribenix_Bookmark_DeleteUser(p_UserID);
+    ELSE
+        UPDATE pribenix_UserBookmarks SET UserID = v_UserID, Author = v_Author WHERE UserID = p_UserID;
+        UPDATE pribenix_Bookmarks SET UserID = v_UserID, Author = v_Author WHERE UserID = p_UserID;
+        UPDATE pribenix_BookmarkComments SET UserID = v_UserID, Author = v_Author WHERE UserID = p_UserID;
+        UPDATE pribenix_BookmarkVotes SET UserID = v_UserID, Author = v_Author WHERE UserID = p_UserID
+            AND BookmarkID NOT IN (SELECT BookmarkID FROM (SELECT BookmarkID FROM pribenix_BookmarkVotes WHERE UserID = v_UserID) X);
+        DELETE FROM pribenix_BookmarkVotes WHERE UserID = p_UserID;
+        UPDATE pribenix_BookmarkUserTags SET UserID = v_UserID WHERE UserID = p_UserID;
+        UPDATE pribenix_UserBookmarkCategories SET UserID = v_UserID WHERE UserID = p_UserID;
+        UPDATE pribenix_ClubCommendBookmarks SET AuthorUserID = v_UserID, Author = v_Author WHERE AuthorUserID = p_UserID;
+    END IF;
+END
+GO
+
+-- User tags (no SET NOCOUNT: the provider reads the affected rows)
+CREATE PROCEDURE pribenix_BookmarkUserTag_CreateUpdateDelete(IN p_Action INT, IN p_UserID INT, IN p_TagName VARCHAR(64), INOUT p_TagID INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BookmarkUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SET p_TagID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BookmarkUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_UserBookmarksInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_BookmarkUserTags WHERE TagID = p_TagID;
+    END IF;
+    SET p_TagID = IFNULL(p_TagID, 0);
+END
+GO
+
+-- A user's tags with the number of their bookmarks under each, and the site's numbers of the name
+CREATE PROCEDURE pribenix_BookmarkUserTags_Get(IN p_UserID INT)
+BEGIN
+    SELECT u.TagID, u.UserID, u.TagName, u.DateCreated,
+           CAST((SELECT COUNT(*) FROM pribenix_UserBookmarksInUserTags I WHERE I.TagID = u.TagID) AS INT) AS ItemCount,
+           IFNULL(S.UserCount, 0) AS UserCount, IFNULL(S.ItemCount, 0) AS ItemCountOfSite
+        FROM pribenix_BookmarkUserTags u LEFT JOIN pribenix_BookmarkSiteTags S ON S.TagName = u.TagName
+        WHERE u.UserID = p_UserID ORDER BY u.TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkUserTags_GetOfItemID(IN p_ItemID INT)
+BEGIN
+    SELECT u.TagID, u.UserID, u.TagName, u.DateCreated,
+           CAST((SELECT COUNT(*) FROM pribenix_UserBookmarksInUserTags X WHERE X.TagID = u.TagID) AS INT) AS ItemCount,
+           0 AS UserCount, 0 AS ItemCountOfSite
+        FROM pribenix_BookmarkUserTags u INNER JOIN pribenix_UserBookmarksInUserTags I ON I.TagID = u.TagID
+        WHERE I.ItemID = p_ItemID ORDER BY u.TagID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarksInUserTag_Delete(IN p_ItemID INT)
+BEGIN
+    DELETE FROM pribenix_UserBookmarksInUserTags WHERE ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarksInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_UserBookmarksInUserTags (TagID, ItemID) VALUES (p_TagID, p_ItemID);
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkSiteTag_Delete(IN p_TagName VARCHAR(64))
+BEGIN
+    DELETE FROM pribenix_UserBookmarksInUserTags WHERE TagID IN (SELECT TagID FROM pribenix_BookmarkUserTags WHERE TagName = p_TagName);
+    DELETE FROM pribenix_BookmarkUserTags WHERE TagName = p_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkSiteTags_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT S.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_BookmarkSiteTags S ON S.TagName = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+-- User categories; ItemCount is counted from the user's bookmarks
+CREATE PROCEDURE pribenix_UserBookmarkCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_UserID INT,
+    IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT, IN p_ItemCount INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_UserBookmarkCategories (UserID, CategoryName, Description, DisplayOrder)
+            VALUES (p_UserID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0));
+        SET p_CategoryID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_UserBookmarkCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0) WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 4 THEN
+        UPDATE pribenix_UserBookmarks SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
+        DELETE FROM pribenix_UserBookmarkCategories WHERE CategoryID = p_CategoryID;
+    END IF;
+    SET p_CategoryID = IFNULL(p_CategoryID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarkCategory_Get(IN p_CategoryID INT)
+BEGIN
+    SELECT C.*, CAST((SELECT COUNT(*) FROM pribenix_UserBookmarks UB WHERE UB.UserCategoryID = C.CategoryID) AS INT) AS ItemCount
+        FROM pribenix_UserBookmarkCategories C WHERE C.CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarkCategories_Get(IN p_UserID INT)
+BEGIN
+    SELECT C.*, CAST((SELECT COUNT(*) FROM pribenix_UserBookmarks UB WHERE UB.UserCategoryID = C.CategoryID) AS INT) AS ItemCount
+        FROM pribenix_UserBookmarkCategories C WHERE C.UserID = p_UserID ORDER BY C.DisplayOrder, C.CategoryID;
+END
+GO
+
+-- Bookmarks recommended to clubs (ThreadID = BookmarkID)
+CREATE PROCEDURE pribenix_ClubCommendBookmark_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
+    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
+    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubCommendBookmarks (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
+            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
+            VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
+                    IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
+                    IFNULL(p_AuditingStatus, 40), p_PropertyNames, p_PropertyValues);
+        SET p_CommendID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubCommendBookmarks SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
+            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
+            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE CommendID = p_CommendID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_ClubCommendBookmarks WHERE CommendID = p_CommendID;
+    END IF;
+    SET p_CommendID = IFNULL(p_CommendID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendBookmark_Get(IN p_CommendID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubCommendBookmarks WHERE CommendID = p_CommendID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendBookmarks_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT T2.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_ClubCommendBookmarks T2 ON T2.CommendID = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
