@@ -306,7 +306,7 @@ namespace DalroNia.Bookmark
                         sbOrderBy.Append(" S.ItemCount ");
                         break;
                 }
-                if (query.SortOrder == SortOrder.Descending) sbOrderBy.Append(" desc");
+                if (query.SortOrder == Common.SortOrder.Descending) sbOrderBy.Append(" desc");
 
                 // get total count and the final SQL string
                 sbSqlGetTotalCount.Append(sbSqlBody.ToString());

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Text;
 
 using DalroNia.Common;
-using DalroNia.Framework;
 using DalroNia.Application;
 
 

@@ -6,9 +6,8 @@ using System.Web.Mvc;
 using DalroNia.Application;
 using DalroNia.Common;
 using DalroNia.Common.Controllers;
-using DalroNia.Common.Utility;
+using DalroNia.Utils;
 using DalroNia.Configuration;
-using DalroNia.Framework;
 using DalroNia.Web;
 
 namespace DalroNia.Bookmark.Controllers

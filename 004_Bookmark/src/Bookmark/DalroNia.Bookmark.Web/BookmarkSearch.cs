@@ -6,15 +6,18 @@ namespace DalroNia.LuceneSearch
     using System.Text;
     using Lucene.Net.Analysis;
     using Lucene.Net.Analysis.Standard;
+    using Lucene.Net.Analysis.Core;
     using Lucene.Net.Documents;
-    using Lucene.Net.Highlight;
+    using Lucene.Net.Search.Highlight;
     using Lucene.Net.Index;
-    using Lucene.Net.QueryParsers;
+    using Lucene.Net.QueryParsers.Classic;
     using Lucene.Net.Search;
+    using Lucene.Net.Store;
+    using Lucene.Net.Util;
     using DalroNia.Application;
     using DalroNia.Bookmark;
     using DalroNia.Common;
-    using WhitespaceAnalyzers = Lucene.Net.Analysis.WhitespaceAnalyzer;
+    using WhitespaceAnalyzers = Lucene.Net.Analysis.Core.WhitespaceAnalyzer;
     using DalroNia.LuceneSearch.Analysis;
     using DalroNia.Configuration;
     using DalroNia.Utils;
@@ -32,7 +35,7 @@ namespace DalroNia.LuceneSearch
         /// </summary>
         /// <param name="query">The query condition.</param>
         /// <returns></returns>
-        public static SearchResultDataSet<Bookmark> Search(BookmarkFullTextQuery query)
+        public static SearchResultDataSet<DalroNia.Bookmark.Bookmark> Search(BookmarkFullTextQuery query)
         {
             DateTime beginTime = DateTime.Now;
 
@@ -42,20 +45,20 @@ namespace DalroNia.LuceneSearch
             //所有操作必须是这个类型的
             Term applicationIDTerm = new Term(PostIndexFields.ApplicationID, ApplicationIDs.Instance().Bookmark().ToString());
             Query applicationIDQuery = new TermQuery(applicationIDTerm);
-            searchQuery.Add(applicationIDQuery, BooleanClause.Occur.MUST);
+            searchQuery.Add(applicationIDQuery, Occur.MUST);
 
             if (query.UserID > 0)
             {
                 Term userTerm = new Term(PostIndexFields.UserID, query.UserID.ToString());
                 Query userQuery = new TermQuery(userTerm);
-                searchQuery.Add(userQuery, BooleanClause.Occur.MUST);
+                searchQuery.Add(userQuery, Occur.MUST);
             }
 
             if (query.SiteCategoryID > 0)
             {
                 if (query.IncludeSiteCategoryDescendant)
                 {
-                    QueryParser siteCategoryParser = new QueryParser(PostIndexFields.SiteCategoryID, new WhitespaceAnalyzers());
+                    QueryParser siteCategoryParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.SiteCategoryID, new WhitespaceAnalyzers(LuceneVersion.LUCENE_48));
                     List<SiteCategory> siteCategories = SiteCategories.Instance(ApplicationIDs.Instance().Bookmark()).GetAllChilds(query.SiteCategoryID);
                     StringBuilder siteCategoryAggregatedQuery = new StringBuilder();
 
@@ -70,13 +73,13 @@ namespace DalroNia.LuceneSearch
                     }
 
                     Query siteCategoryQuery = siteCategoryParser.Parse(siteCategoryAggregatedQuery.ToString());
-                    searchQuery.Add(siteCategoryQuery, BooleanClause.Occur.MUST);
+                    searchQuery.Add(siteCategoryQuery, Occur.MUST);
                 }
                 else
                 {
                     Term siteCategoryTerm = new Term(PostIndexFields.SiteCategoryID, query.SiteCategoryID.ToString());
                     Query siteCategoryQuery = new TermQuery(siteCategoryTerm);
-                    searchQuery.Add(siteCategoryQuery, BooleanClause.Occur.MUST);
+                    searchQuery.Add(siteCategoryQuery, Occur.MUST);
                 }
             }
 
@@ -84,7 +87,7 @@ namespace DalroNia.LuceneSearch
             {
                 Term isPublicTerm = new Term(PostIndexFields.IsPublic, "true");
                 Query isPublicQuery = new TermQuery(isPublicTerm);
-                searchQuery.Add(isPublicQuery, BooleanClause.Occur.MUST);
+                searchQuery.Add(isPublicQuery, Occur.MUST);
 
             }
 
@@ -98,16 +101,16 @@ namespace DalroNia.LuceneSearch
 
                     // Parser for performing fult text search
                     string[] searchField = { PostIndexFields.Subject, PostIndexFields.Body, PostIndexFields.Tags, PostIndexFields.Author };
-                    MultiFieldQueryParser FTSParser = new MultiFieldQueryParser(searchField, new ThesaurusAnalyzer());
-                    FTSParser.SetDefaultOperator(QueryParser.OR_OPERATOR);
-                    FTSParser.SetLowercaseExpandedTerms(true);
+                    MultiFieldQueryParser FTSParser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, searchField, new ThesaurusAnalyzer());
+                    FTSParser.DefaultOperator = QueryParser.OR_OPERATOR;
+                    FTSParser.LowercaseExpandedTerms = true;
 
                     if (StringUtilsForLucene.StartsWithLetterOrDigit(query.Keyword))
                         keywordQuery = FTSParser.Parse(query.Keyword.ToLower() + "*");
                     else
                         keywordQuery = FTSParser.Parse(query.Keyword);
 
-                    searchQuery.Add(keywordQuery, BooleanClause.Occur.MUST);
+                    searchQuery.Add(keywordQuery, Occur.MUST);
                 }
             }
 
@@ -118,9 +121,9 @@ namespace DalroNia.LuceneSearch
 
                 if (!string.IsNullOrEmpty(keyword))
                 {
-                    QueryParser tagsParser = new QueryParser(PostIndexFields.TagKeywords, new ThesaurusAnalyzer());
+                    QueryParser tagsParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.TagKeywords, new ThesaurusAnalyzer());
                     Query tagsQuery = tagsParser.Parse(keyword);
-                    searchQuery.Add(tagsQuery, BooleanClause.Occur.MUST);
+                    searchQuery.Add(tagsQuery, Occur.MUST);
                 }
             }
 
@@ -130,62 +133,62 @@ namespace DalroNia.LuceneSearch
 
                 if (!string.IsNullOrEmpty(query.Author))
                 {
-                    QueryParser authorParser = new QueryParser(PostIndexFields.Author, new WhitespaceAnalyzers());
+                    QueryParser authorParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.Author, new WhitespaceAnalyzers(LuceneVersion.LUCENE_48));
                     Query authorQuery = authorParser.Parse(query.Author);
-                    searchQuery.Add(authorQuery, BooleanClause.Occur.MUST);
+                    searchQuery.Add(authorQuery, Occur.MUST);
                 }
             }
 
-            IndexSearcher searcher = new IndexSearcher(SearchConfiguration.Instance().PostIndexDirectory);
+            IndexSearcher searcher = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(new DirectoryInfo(SearchConfiguration.Instance().PostIndexDirectory))));
 
             // Perform search 
-            Hits hits;
+            TopDocs hits;
 
             // Sort by last updated date
             if (query.SortBy != FullTextSearchBookmarkSortBy.Popular)
             {
-                Sort sort = new Sort(PostIndexFields.LastUpdatedDate, true);
+                Sort sort = new Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
                 if (query.SortBy == FullTextSearchBookmarkSortBy.NewlyCreated)
-                    sort = new Sort(PostIndexFields.LastUpdatedDate, true);
+                    sort = new Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
 
-                hits = searcher.Search(searchQuery, sort);
+                hits = searcher.Search(searchQuery, null, Math.Max(1, searcher.IndexReader.MaxDoc), sort);
 
             }
             else //热门
-                hits = searcher.Search(searchQuery);
+                hits = searcher.Search(searchQuery, Math.Max(1, searcher.IndexReader.MaxDoc));
 
             // Populate dataset
-            SearchResultDataSet<Bookmark> dataset = new SearchResultDataSet<Bookmark>();
+            SearchResultDataSet<DalroNia.Bookmark.Bookmark> dataset = new SearchResultDataSet<DalroNia.Bookmark.Bookmark>();
             int startingIndex = (query.PageIndex - 1) * query.PageSize;
             int lastIndex = startingIndex + (query.PageSize);
 
-            if (lastIndex > hits.Length())
-                lastIndex = hits.Length();
+            if (lastIndex > hits.ScoreDocs.Length)
+                lastIndex = hits.ScoreDocs.Length;
 
             Highlighter highlighter = null;
-            Analyzer highlightingAnalyzer = new Lucene.Net.Analysis.Standard.StandardAnalyzer();
+            Analyzer highlightingAnalyzer = new Lucene.Net.Analysis.Standard.StandardAnalyzer(LuceneVersion.LUCENE_48);
 
             if (!String.IsNullOrEmpty(query.Keyword))
             {
-                MultiFieldQueryParser queryParser = new MultiFieldQueryParser(new string[] { PostIndexFields.Subject, PostIndexFields.Body }, highlightingAnalyzer);
+                MultiFieldQueryParser queryParser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, new string[] { PostIndexFields.Subject, PostIndexFields.Body }, highlightingAnalyzer);
                 Lucene.Net.Search.Query queryOnBody = queryParser.Parse(query.Keyword);
 
                 highlighter = new Highlighter(
                     new SimpleHTMLFormatter("<font color=\"#c60a00\">", "</font>"),
                     new QueryScorer(queryOnBody));
-                highlighter.SetTextFragmenter(new SimpleFragmenter(50));
+                highlighter.TextFragmenter = new SimpleFragmenter(50);
             }
 
             for (int i = startingIndex; i < lastIndex; i++)
             {
-                Bookmark searchMatch = ConvertDocumentToBookmark(hits.Doc(i));
+                DalroNia.Bookmark.Bookmark searchMatch = ConvertDocumentToBookmark(searcher.Doc(hits.ScoreDocs[i].Doc));
 
                 // Highlighting
                 if (!String.IsNullOrEmpty(query.Keyword))
                 {
                     // Get highlighted text fragments
                     string title = searchMatch.Body;
-                    TokenStream tokenStreamBody = highlightingAnalyzer.TokenStream(PostIndexFields.Body, new StringReader(title));
+                    TokenStream tokenStreamBody = highlightingAnalyzer.GetTokenStream(PostIndexFields.Body, new StringReader(title));
                     string fragsBody = highlighter.GetBestFragments(tokenStreamBody, title, MaxNumFragmentsRequired, FragmentSeparator);
                     if (!String.IsNullOrEmpty(fragsBody))
                         searchMatch.Body = fragsBody;
@@ -193,7 +196,7 @@ namespace DalroNia.LuceneSearch
                         searchMatch.Body = HtmlUtils.TrimHtml(searchMatch.Body, 100);
 
                     string body = searchMatch.Title;
-                    TokenStream tokenStreamTitle = highlightingAnalyzer.TokenStream(PostIndexFields.Subject, new StringReader(body));
+                    TokenStream tokenStreamTitle = highlightingAnalyzer.GetTokenStream(PostIndexFields.Subject, new StringReader(body));
                     string fragsTitle = highlighter.GetBestFragments(tokenStreamTitle, body, MaxNumFragmentsRequired, FragmentSeparator);
                     if (!String.IsNullOrEmpty(fragsTitle))
                         searchMatch.Title = fragsTitle;
@@ -202,9 +205,9 @@ namespace DalroNia.LuceneSearch
                 dataset.Records.Add(searchMatch);
             }
 
-            searcher.Close();
+            searcher.IndexReader.Dispose();
 
-            dataset.TotalRecords = hits.Length();
+            dataset.TotalRecords = hits.TotalHits;
 
             DateTime endTime = DateTime.Now;
             dataset.SearchDuration = ((endTime.Ticks - beginTime.Ticks) / 10000000.0f);
@@ -214,9 +217,9 @@ namespace DalroNia.LuceneSearch
             return dataset;
         }
 
-        private static Bookmark ConvertDocumentToBookmark(Document doc)
+        private static DalroNia.Bookmark.Bookmark ConvertDocumentToBookmark(Document doc)
         {
-            Bookmark searchMatch = new Bookmark();
+            DalroNia.Bookmark.Bookmark searchMatch = new DalroNia.Bookmark.Bookmark();
 
 
             int userID;

@@ -12,7 +12,7 @@ namespace DalroNia.LuceneSearch
             em.AfterUserBookmarkChange += new UserBookmarkEventHandler(em_AfterUserBookmarkChange);
         }
 
-        void em_AfterBookmarkChange(Bookmark bookmark, Common.GlobalEventArgs e)
+        void em_AfterBookmarkChange(DalroNia.Bookmark.Bookmark bookmark, Common.GlobalEventArgs e)
         {
             if (bookmark == null || (e.State != Common.ObjectState.Create && e.State != Common.ObjectState.Update && e.State != Common.ObjectState.Delete)) { return; }
 

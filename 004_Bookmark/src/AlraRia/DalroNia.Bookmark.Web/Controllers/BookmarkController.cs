@@ -12,8 +12,6 @@ using DalroNia.Configuration;
 using DalroNia.Utils;
 using DalroNia.Web;
 using DalroNia.Bookmark;
-using DalroNia.Bookmark.Web;
-using DalroNia.Bookmark.Utility;
 using System.Web.Routing;
 
 namespace DalroNia.Bookmark.Controllers
