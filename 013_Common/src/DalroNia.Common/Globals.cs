@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Web;
+using System.Web.Security;
 
 using DalroNia.Utils;
 
@@ -64,6 +65,30 @@ namespace DalroNia.Common
                 return string.Empty;
             return Path.GetExtension(fileName).TrimStart('.').ToLowerInvariant();
         }
+
+        /// <summary>
+        /// 验证码图片（~/Services/VerifyCodeImage.ashx）写入Cookie的验证码；没有或无效时返回null
+        /// </summary>
+        public static string GetVerifyCodeFromCookie(HttpCookieCollection cookies)
+        {
+            HttpCookie cookie = cookies[VerifyCodeCookieName];
+            if (cookie == null || string.IsNullOrEmpty(cookie.Value))
+                return null;
+            try
+            {
+                FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(cookie.Value);
+                return ticket == null || ticket.Expired ? null : ticket.UserData;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// 保存验证码的Cookie名称
+        /// </summary>
+        public const string VerifyCodeCookieName = "VerifyCode";
 
         /// <summary>
         /// 主站上的完整URL

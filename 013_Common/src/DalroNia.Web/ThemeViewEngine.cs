@@ -58,6 +58,9 @@ namespace DalroNia.Web
                     themeManager = UserDomainThemeManager.Instance();
                     presentAreaThemeManager = UserDomainPresentAreaThemeManager.Instance();
                     break;
+                case ThemeCategories.Channel:
+                    // 频道不启用主题(PresentAreas 中 EnableThemes 为 0), 视图在默认主题下
+                    return "~/Themes/Channel/default/" + viewName;
                 default:
                     return null;
             }

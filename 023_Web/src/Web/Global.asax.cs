@@ -38,6 +38,17 @@ namespace DalroNia.Web
             routes.MapRoute("Manage_Home", "Manage/Default.aspx", new { controller = "Manage", action = "Home" });
             routes.MapRoute("Manage", "Manage/Manage.aspx/{action}", new { controller = "Manage", action = "Home" });
             routes.MapRoute("ManageMessage", "Manage/ManageMessage.aspx/{action}", new { controller = "ManageMessage", action = "MessageInBox" });
+
+            // Bookmark: 用户网摘 ~/u/{userDomainName}/Bookmark/..., 网摘频道 ~/Bookmark/...（书签 ~/Bookmark/B-{bookmarkID}）, 群组网摘 ~/c/{clubDomainName}/Bookmark/..., 网摘后台管理
+            routes.MapRoute("UserDomain_Bookmark", "u/{userDomainName}/Bookmark/{action}", new { controller = "Bookmark", action = "Home" });
+            routes.MapRoute("UserDomain_Bookmark_IIS6", "u/{userDomainName}/Bookmark.aspx/{action}", new { controller = "Bookmark", action = "Home" });
+            routes.MapRoute("Channel_Bookmark_Show", "Bookmark/B-{bookmarkID}", new { controller = "ChannelBookmark", action = "ShowBookmark" });
+            routes.MapRoute("Channel_Bookmark_Show_IIS6", "Bookmark.aspx/B-{bookmarkID}", new { controller = "ChannelBookmark", action = "ShowBookmark" });
+            routes.MapRoute("Channel_Bookmark", "Bookmark/{action}", new { controller = "ChannelBookmark", action = "Home" });
+            routes.MapRoute("Channel_Bookmark_IIS6", "Bookmark.aspx/{action}", new { controller = "ChannelBookmark", action = "Home" });
+            routes.MapRoute("ClubDomain_Bookmark", "c/{clubDomainName}/Bookmark/{action}", new { controller = "ClubBookmark", action = "Home" });
+            routes.MapRoute("ClubDomain_Bookmark_IIS6", "c/{clubDomainName}/Bookmark.aspx/{action}", new { controller = "ClubBookmark", action = "Home" });
+            routes.MapRoute("Manage_Bookmark", "Manage/ManageBookmark.aspx/{action}", new { controller = "ManageBookmark", action = "ManageBookmarks" });
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace DalroNia.Bookmark.Modules
 
             if (e.State == Common.ObjectState.Create)
             {
-                if (Configuration.SiteSettingsManager.GetSiteSettings().EnableTrackPostsByIP)
+                if (Common.SiteSettingsManager.GetSiteSettings().EnableTrackPostsByIP)
                 {
                     userBookmark.UserHostAddress = WebUtils.IPAddress;
                 }
@@ -27,7 +27,7 @@ namespace DalroNia.Bookmark.Modules
             userBookmark.Title = WebUtils.HtmlEncode(userBookmark.Title);
             userBookmark.Body = HtmlScrubber.Clean(userBookmark.Body, false, true);
 
-            if (Configuration.SiteSettingsManager.GetSiteSettings().EnableCensorship)
+            if (Common.SiteSettingsManager.GetSiteSettings().EnableCensorship)
             {
                 userBookmark.Title = Common.Censors.CensorPost(userBookmark.Title);
                 userBookmark.Body = Common.Censors.CensorPost(userBookmark.Body);

@@ -90,5 +90,20 @@ namespace DalroNia.Common
         /// 公开显示的内容的审核状态
         /// </summary>
         public AuditingStatusesForDisplay AuditingStatusesForPublicDisplay { get; set; } = AuditingStatusesForDisplay.ForDisplay;
+
+        /// <summary>
+        /// 是否记录发帖人的IP
+        /// </summary>
+        public bool EnableTrackPostsByIP { get; set; } = true;
+
+        /// <summary>
+        /// 是否启用敏感词过滤
+        /// </summary>
+        public bool EnableCensorship { get; set; } = true;
+
+        /// <summary>
+        /// 动态中的链接是否在新窗口打开
+        /// </summary>
+        public bool OpenNewWindowInUserActivity { get; set; }
     }
 }
