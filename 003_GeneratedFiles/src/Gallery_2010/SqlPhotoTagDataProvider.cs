@@ -270,7 +270,7 @@ namespace DalroNia.Gallery
                         break;
                 }
 
-                if (query.SortOrder == SortOrder.Descending)
+                if (query.SortOrder == DalroNia.Common.SortOrder.Descending)
                     order.Append(" desc");
 
                 sb.Append(select.ToString());

@@ -263,7 +263,7 @@ namespace DalroNia.Gallery
                             break;
                     }
 
-                    if (query.SortOrder == SortOrder.Descending)
+                    if (query.SortOrder == DalroNia.Common.SortOrder.Descending)
                     {
                         sqlOrder.Append(" desc ");
                     }

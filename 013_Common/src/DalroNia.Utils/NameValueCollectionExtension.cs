@@ -52,5 +52,34 @@ namespace DalroNia.Utils
                 return defaultValue;
             }
         }
+            /// <summary>
+        /// 取指定类型的值，不存在时返回该类型的默认值
+        /// </summary>
+        public static T Get<T>(this NameValueCollection collection, string key)
+        {
+            return Get<T>(collection, key, default(T));
+        }
+
+        /// <summary>
+        /// 取指定类型的值，不存在或无法转换时返回默认值
+        /// </summary>
+        public static T Get<T>(this NameValueCollection collection, string key, T defaultValue)
+        {
+            string value = collection[key];
+            if (value == null)
+                return defaultValue;
+            try
+            {
+                return (T)Convert.ChangeType(value, typeof(T));
+            }
+            catch (FormatException)
+            {
+                return defaultValue;
+            }
+            catch (InvalidCastException)
+            {
+                return defaultValue;
+            }
+        }
     }
 }

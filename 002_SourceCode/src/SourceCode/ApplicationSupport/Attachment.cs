@@ -32,6 +32,29 @@ namespace DalroNia.Application
         public DateTime DateCreated { get; set; }
 
         /// <summary>
+        /// 附件所有者（如相册主人）
+        /// </summary>
+        public int OwnerID { get; set; }
+
+        /// <summary>
+        /// 上传附件的用户
+        /// </summary>
+        public int UserID { get; set; }
+
+        /// <summary>
+        /// 存储中的附件文件，没有时为 null
+        /// </summary>
+        public IFile File
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(Directory) || string.IsNullOrEmpty(FileName))
+                    return null;
+                return FileStorageProvider.Instance().GetFile(Directory, FileName);
+            }
+        }
+
+        /// <summary>
         /// 以只读方式打开附件文件
         /// </summary>
         public override Stream OpenReadStream()

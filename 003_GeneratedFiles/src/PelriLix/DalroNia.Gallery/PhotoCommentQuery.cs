@@ -32,7 +32,7 @@ namespace DalroNia.Gallery
         public Nullable<ApprovalStatuses> ApproveStatus = null;
 
 
-        public Nullable<AuditingStatusesForDisplay> AuditingStatusForDisplay = new Nullable<AuditingStatusesForDisplay>(DalroNia.Configuration.SiteSettingsManager.GetSiteSettings().AuditingStatusesForPublicDisplay);
+        public Nullable<AuditingStatusesForDisplay> AuditingStatusForDisplay = new Nullable<AuditingStatusesForDisplay>(SiteSettingsManager.GetSiteSettings().AuditingStatusesForPublicDisplay);
 
         /// <summary>
         /// Gets or sets the UserID (defalult = -1)

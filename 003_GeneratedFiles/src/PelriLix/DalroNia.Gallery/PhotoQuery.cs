@@ -46,7 +46,7 @@ namespace DalroNia.Gallery
         /// <summary>
         /// 审核状态
         /// </summary>
-        public Nullable<AuditingStatusesForDisplay> AuditingStatusForDisplay = new Nullable<AuditingStatusesForDisplay>(DalroNia.Configuration.SiteSettingsManager.GetSiteSettings().AuditingStatusesForPublicDisplay);
+        public Nullable<AuditingStatusesForDisplay> AuditingStatusForDisplay = new Nullable<AuditingStatusesForDisplay>(SiteSettingsManager.GetSiteSettings().AuditingStatusesForPublicDisplay);
 
         /// <summary>
         /// 相册主人的用户ID列表(以逗号分隔)

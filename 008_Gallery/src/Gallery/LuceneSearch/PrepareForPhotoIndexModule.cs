@@ -2,7 +2,6 @@ using DalroNia.Gallery;
 using System.Xml;
 using DalroNia.Common;
 using DalroNia.Utils;
-using DalroNia.Framework.Security;
 
 namespace DalroNia.LuceneSearch
 {

@@ -23,11 +23,12 @@ namespace DalroNia.Common
         #region 文件
 
         /// <summary>
-        /// 添加或更新文件（流从当前位置起写入）
+        /// 添加或更新文件（流从当前位置起写入），返回写入的文件
         /// </summary>
-        public void AddUpdateFile(string directory, string fileName, Stream contentStream)
+        public IFile AddUpdateFile(string directory, string fileName, Stream contentStream)
         {
             AddUpdateFile(Path.Combine(directory, fileName), contentStream);
+            return GetFile(directory, fileName);
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using DalroNia.Application;
 using DalroNia.Gallery;
 using DalroNia.Framework;
 using DalroNia.Common.Controllers;
+using DalroNia.Utils;
 
 namespace DalroNia.Gallery.Controllers
 {

@@ -242,7 +242,7 @@ namespace DalroNia.Gallery
                 if (type == null)
                     continue;
 
-                Directory directory = metadata.GetDirectory(type);
+                MiroVel.ImageMetadata.Directory directory = metadata.GetDirectory(type);
                 if (directory.GetObject(tagType) != null)
                     tags.Add(new Tag(tagType, directory));
             }

@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.Mvc;
 using DalroNia.Common;
 using DalroNia.Common.Controllers;
+using DalroNia.Utils;
 using DalroNia.Web;
 
 namespace DalroNia.Gallery.Controllers

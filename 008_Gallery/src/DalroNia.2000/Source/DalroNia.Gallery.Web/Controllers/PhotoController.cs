@@ -17,7 +17,6 @@ using DalroNia.Common.Controllers;
 using DalroNia.Utils;
 using DalroNia.Configuration;
 using DalroNia.Utils;
-using DalroNia.Utils.Internal.Drawing;
 using DalroNia.Web;
 
 using HtmlUtils = DalroNia.Utils.HtmlUtils;
