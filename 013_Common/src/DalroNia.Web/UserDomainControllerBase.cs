@@ -26,6 +26,16 @@ namespace DalroNia.Web
         }
 
         /// <summary>
+        /// 计数器中对象的网页浏览数加1（计数任务把队列写入数据库）
+        /// </summary>
+        /// <param name="counterType">计数器类型（Counter 的子类）</param>
+        /// <param name="itemID">对象ID</param>
+        protected void AddWebCount(System.Type counterType, int itemID)
+        {
+            CounterFactory.GetCounter(counterType).AddWebView(itemID);
+        }
+
+        /// <summary>
         /// 当前用户是否是个人空间的主人
         /// </summary>
         protected bool IsUserDomainOwner(string userDomainName)

@@ -228,5 +228,82 @@ namespace DalroNia.Common
             }
             return roles;
         }
+
+        public override System.Collections.Generic.List<int> GetDisabledApplicationIDs()
+        {
+            System.Collections.Generic.List<int> applicationIDs = new System.Collections.Generic.List<int>();
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_Applications_GetDisabled", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                connection.Open();
+                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    while (dr.Read())
+                        applicationIDs.Add(Convert.ToInt32(dr["ApplicationID"]));
+                }
+            }
+            return applicationIDs;
+        }
+
+        public override System.Collections.Generic.Dictionary<int, UserApplicationSetting> GetUserApplicationSettings(int userID)
+        {
+            System.Collections.Generic.Dictionary<int, UserApplicationSetting> settings = new System.Collections.Generic.Dictionary<int, UserApplicationSetting>();
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_UserApplicationSettings_Get", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@UserID", SqlDbType.Int).Value = userID;
+                connection.Open();
+                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    while (dr.Read())
+                    {
+                        UserApplicationSetting setting = new UserApplicationSetting();
+                        setting.UserID = Convert.ToInt32(dr["UserID"]);
+                        setting.ApplicationID = Convert.ToInt32(dr["ApplicationID"]);
+                        setting.DisplayInUserDomain = Convert.ToBoolean(dr["DisplayInUserDomain"]);
+                        settings[setting.ApplicationID] = setting;
+                    }
+                }
+            }
+            return settings;
+        }
+
+        public override PagingDataSet<RecommendedItem> GetRecommendedItems(RecommendedItemQuery query)
+        {
+            PagingDataSet<RecommendedItem> items = new PagingDataSet<RecommendedItem>();
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_RecommendedItems_Get", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@ApplicationID", SqlDbType.Int).Value = query.ApplicationID;
+                command.Parameters.Add("@CommendTypeID", SqlDbType.Int).Value = query.CommendTypeID;
+                command.Parameters.Add("@SortDescending", SqlDbType.Bit).Value = query.SortOrder == SortOrder.Descending;
+                command.Parameters.Add("@PageIndex", SqlDbType.Int).Value = query.EnablePaging ? query.PageIndex : 1;
+                command.Parameters.Add("@PageSize", SqlDbType.Int).Value = query.PageSize;
+                connection.Open();
+                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    while (dr.Read())
+                    {
+                        RecommendedItem item = new RecommendedItem();
+                        item.RecommendID = Convert.ToInt32(dr["RecommendID"]);
+                        item.ApplicationID = Convert.ToInt32(dr["ApplicationID"]);
+                        item.CommendTypeID = Convert.ToInt32(dr["CommendTypeID"]);
+                        item.ItemID = Convert.ToInt32(dr["ItemID"]);
+                        item.ItemName = Convert.ToString(dr["ItemName"]);
+                        item.AuthorUserID = Convert.ToInt32(dr["AuthorUserID"]);
+                        item.DateCreated = Convert.ToDateTime(dr["DateCreated"]);
+                        items.Records.Add(item);
+                    }
+                    if (dr.NextResult() && dr.Read())
+                        items.TotalRecords = Convert.ToInt32(dr[0]);
+                }
+            }
+            items.PageIndex = query.PageIndex;
+            items.PageSize = query.PageSize;
+            return items;
+        }
     }
 }

@@ -65,5 +65,20 @@ namespace DalroNia.Common
         /// 应用的角色
         /// </summary>
         public abstract System.Collections.Generic.List<Role> GetRoles(int applicationID);
+
+        /// <summary>
+        /// 站点停用的应用的ID
+        /// </summary>
+        public abstract System.Collections.Generic.List<int> GetDisabledApplicationIDs();
+
+        /// <summary>
+        /// 用户各应用的设置（按ApplicationID）
+        /// </summary>
+        public abstract System.Collections.Generic.Dictionary<int, UserApplicationSetting> GetUserApplicationSettings(int userID);
+
+        /// <summary>
+        /// 站点推荐的内容
+        /// </summary>
+        public abstract PagingDataSet<RecommendedItem> GetRecommendedItems(RecommendedItemQuery query);
     }
 }

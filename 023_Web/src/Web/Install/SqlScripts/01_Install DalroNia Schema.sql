@@ -2144,3 +2144,57 @@ BEGIN
             ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
+
+-- ===== Issue 10: Gallery (the applications, user application settings and recommended items it reads) =====
+-- 站点的应用: 停用的应用(IsEnabled = 0); 没有记录的应用是启用的
+CREATE TABLE pribenix_Applications (
+    ApplicationID INT NOT NULL PRIMARY KEY,
+    IsEnabled TINYINT(1) NOT NULL DEFAULT 1
+)
+GO
+
+CREATE PROCEDURE pribenix_Applications_GetDisabled()
+BEGIN
+    SELECT ApplicationID FROM pribenix_Applications WHERE IsEnabled = 0;
+END
+GO
+
+-- 用户的应用设置(是否在个人空间中显示)
+CREATE TABLE pribenix_UserApplicationSettings (
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    DisplayInUserDomain TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
+END
+GO
+
+-- 站点推荐的内容(由数据库输入)
+CREATE TABLE pribenix_RecommendedItems (
+    RecommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    CommendTypeID INT NOT NULL DEFAULT 0,
+    ItemID INT NOT NULL,
+    ItemName VARCHAR(512) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_SortDescending TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset INT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT * FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY CASE WHEN p_SortDescending = 1 THEN DateCreated END DESC, CASE WHEN p_SortDescending = 0 THEN DateCreated END ASC, RecommendID
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO

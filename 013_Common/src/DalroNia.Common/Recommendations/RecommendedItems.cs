@@ -1,0 +1,29 @@
+using DalroNia.Caching;
+using DalroNia.Configuration;
+
+namespace DalroNia.Common
+{
+    /// <summary>
+    /// 站点推荐的内容
+    /// </summary>
+    public static class RecommendedItems
+    {
+        private static readonly PRIBENIXCacheManager CacheManager = PRIBENIXCacheManagerFactory.GetCacheManager(CacheManagerNames.Instance().Configuration());
+
+        /// <summary>
+        /// 获取推荐的内容
+        /// </summary>
+        public static PagingDataSet<RecommendedItem> GetRecommendedItems(RecommendedItemQuery query)
+        {
+            string key = string.Format("RecommendedItems:A{0}-T{1}-SB{2}-SO{3}-EP{4}-PI{5}-PS{6}", query.ApplicationID, query.CommendTypeID,
+                (int)query.SortBy, (int)query.SortOrder, query.EnablePaging, query.PageIndex, query.PageSize);
+            PagingDataSet<RecommendedItem> data = CacheManager.Get(key) as PagingDataSet<RecommendedItem>;
+            if (data == null)
+            {
+                data = UserDataProvider.Instance().GetRecommendedItems(query);
+                CacheManager.Add(key, data, PRIBENIXCacheManager.CachingExpirationType.UsualObjectCollection);
+            }
+            return data;
+        }
+    }
+}
