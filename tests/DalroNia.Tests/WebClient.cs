@@ -71,6 +71,26 @@ namespace DalroNia.Tests
             });
         }
 
+        /// <summary>Posts a multipart form with one file, as a file input does.</summary>
+        public string PostFile(string url, IDictionary<string, string> fields, string fileField, string fileName, byte[] content)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var field in fields)
+                form.Add(new StringContent(field.Value), field.Key);
+            var file = new ByteArrayContent(content);
+            file.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(fileName.EndsWith(".jpg") ? "image/jpeg" : "text/plain");
+            form.Add(file, fileField, fileName);
+            return Receive(client.PostAsync(url, form).Result);
+        }
+
+        /// <summary>Gets the raw bytes of an address (an image).</summary>
+        public byte[] GetBytes(string url)
+        {
+            HttpResponseMessage response = client.GetAsync(url).Result;
+            Status = response.StatusCode;
+            return response.Content.ReadAsByteArrayAsync().Result;
+        }
+
         private string Receive(HttpResponseMessage response)
         {
             Url = response.RequestMessage.RequestUri;
