@@ -29,7 +29,7 @@ namespace DalroNia.Gallery.Handlers
                 return;
             }
 
-            Photo photo = Photos.GetPhoto(threadID, true, false, true);
+            Photo photo = Photos.GetPhoto(threadID);
             if (photo == null)
             {
                 context.Response.StatusCode = 404;

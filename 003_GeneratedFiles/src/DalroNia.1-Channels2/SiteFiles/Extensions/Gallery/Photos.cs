@@ -143,9 +143,9 @@ namespace DalroNia.Gallery
         /// <summary>
         /// 获取照片
         /// </summary>
-        /// <param name="isPublicFilter">是否只取公开的照片</param>
         /// <param name="includeTags">是否同时取出标签</param>
-        public static Photo GetPhoto(int threadID, bool isPublicFilter, bool includeTags, bool useCache)
+        /// <param name="isPublicFilter">是否只取公开的照片</param>
+        public static Photo GetPhoto(int threadID, bool includeTags, bool isPublicFilter, bool useCache)
         {
             string key = string.Format("Photo:{0}-PF:{1}-IT:{2}", threadID, isPublicFilter, includeTags);
 
