@@ -1,8 +1,7 @@
 using DalroNia.Gallery;
 using System.Xml;
 using DalroNia.Common;
-using DalroNia.Utility;
-using DalroNia.Framework.Security;
+using DalroNia.Utils;
 
 namespace DalroNia.LuceneSearch
 {

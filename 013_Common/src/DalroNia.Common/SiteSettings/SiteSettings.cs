@@ -171,7 +171,17 @@ namespace DalroNia.Common
         #endregion
 
         /// <summary>
-        /// 用户动态中的链接是否在新窗口打开
+        /// 是否记录发帖人的IP
+        /// </summary>
+        public bool EnableTrackPostsByIP { get; set; } = true;
+
+        /// <summary>
+        /// 是否启用敏感词过滤
+        /// </summary>
+        public bool EnableCensorship { get; set; } = true;
+
+        /// <summary>
+        /// 动态中的链接是否在新窗口打开
         /// </summary>
         public bool OpenNewWindowInUserActivity { get; set; }
     }
