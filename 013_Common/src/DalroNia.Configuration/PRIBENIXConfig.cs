@@ -126,6 +126,14 @@ namespace DalroNia.Configuration
         }
 
         /// <summary>
+        /// 广告资源（广告位示意图）的存放路径
+        /// </summary>
+        public string AdvertisingResourcePath
+        {
+            get { return GetSetting("advertisingResourcePath", "~/Uploads/Advertisings/"); }
+        }
+
+        /// <summary>
         /// 临时附件的存放路径
         /// </summary>
         public string TemporaryAttachmentPath

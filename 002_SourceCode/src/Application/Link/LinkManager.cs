@@ -51,7 +51,7 @@ namespace DalroNia.Application
                     imageSettings.EnabledCrop = true;
 
                     string extension = Globals.GetExtension(httpPostedFile.FileName);
-                    MemoryStream resizeImageStream = ImageUtils.HandleImage(httpPostedFile.InputStream, imageSettings, ref extension);
+                    MemoryStream resizeImageStream = ImageUtils.HandleImage(httpPostedFile.InputStream, imageSettings, out extension);
 
                     string imageFileName = String.Format("{0}.{1}", link.LinkID, extension);
 
@@ -82,7 +82,7 @@ namespace DalroNia.Application
 
                 string extension = Globals.GetExtension(httpPostedFile.FileName);
 
-                MemoryStream resizeImageStream = ImageUtils.HandleImage(httpPostedFile.InputStream, imageSettings, ref extension);
+                MemoryStream resizeImageStream = ImageUtils.HandleImage(httpPostedFile.InputStream, imageSettings, out extension);
 
                 string imageFileName = String.Format("{0}.{1}", link.LinkID, extension);
 

@@ -168,6 +168,46 @@ namespace DalroNia.Common
         /// </summary>
         public string WatermarkImagePhysicalPath { get; set; }
 
+        private int advertisingPositionImageMaxWidth = 600;
+        /// <summary>
+        /// 广告位示意图的最大宽度
+        /// </summary>
+        public int AdvertisingPositionImageMaxWidth
+        {
+            get { return advertisingPositionImageMaxWidth; }
+            set { advertisingPositionImageMaxWidth = value; }
+        }
+
+        private int advertisingPositionImageMaxHeight = 400;
+        /// <summary>
+        /// 广告位示意图的最大高度
+        /// </summary>
+        public int AdvertisingPositionImageMaxHeight
+        {
+            get { return advertisingPositionImageMaxHeight; }
+            set { advertisingPositionImageMaxHeight = value; }
+        }
+
+        private int linkImageMaxWidth = 88;
+        /// <summary>
+        /// 友情链接图片的最大宽度
+        /// </summary>
+        public int LinkImageMaxWidth
+        {
+            get { return linkImageMaxWidth; }
+            set { linkImageMaxWidth = value; }
+        }
+
+        private int linkImageMaxHeight = 31;
+        /// <summary>
+        /// 友情链接图片的最大高度
+        /// </summary>
+        public int LinkImageMaxHeight
+        {
+            get { return linkImageMaxHeight; }
+            set { linkImageMaxHeight = value; }
+        }
+
         #endregion
 
         /// <summary>
