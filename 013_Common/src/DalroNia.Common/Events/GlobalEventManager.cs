@@ -19,6 +19,7 @@ namespace DalroNia.Common
         private readonly Dictionary<string, IGlobalModule> modules = new Dictionary<string, IGlobalModule>();
 
         private static readonly object EventKey_PRIBENIXException = new object();
+        private static readonly object EventKey_NewInvitation = new object();
         private static readonly object EventKey_AfterUserChange = new object();
         private static readonly object EventKey_UpdateAvatar = new object();
         private static readonly object EventKey_UserDelete = new object();
@@ -78,6 +79,15 @@ namespace DalroNia.Common
         {
             add { Events.AddHandler(EventKey_PRIBENIXException, value); }
             remove { Events.RemoveHandler(EventKey_PRIBENIXException, value); }
+        }
+
+        /// <summary>
+        /// 发出新邀请（如邀请加入群组）
+        /// </summary>
+        public event InvitationEventHandler NewInvitation
+        {
+            add { Events.AddHandler(EventKey_NewInvitation, value); }
+            remove { Events.RemoveHandler(EventKey_NewInvitation, value); }
         }
 
         /// <summary>
