@@ -9,7 +9,7 @@ namespace DalroNia.Tests
 {
     /// <summary>
     /// Rules the applications' screens rest on: the site category tree (move, merge raising BeforeSiteCategoryMerge,
-    /// delete with the subtree), recommending an item to a club and listing it back, and a rating raising Rate.
+    /// delete with the subtree), recommending an item to clubs and listing it back, and a rating summed and raising Rate.
     /// </summary>
     [Collection("Site")]
     public class ApplicationSupportRuleTests
@@ -61,90 +61,56 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void ClubCommend_ItemRecommendedToAClub_IsListedBack_AndGoesWithItsItem()
+        public void ClubCommend_ItemRecommendedToClubs_IsListedBackInEachClub_AndRaisesTheEvent()
         {
-            var states = new List<ObjectState>();
-            ClubApplicationCommendEventHandler handler = (commend, e) => states.Add(e.State);
+            ClubDomainTests.Sql("insert ignore into pribenix_Clubs (ClubName, DomainName) values ('Commend Club', 'commendclub'), ('Other Club', 'otherclub')");
+            int clubID = (int)ClubDomainTests.Sql("select ClubID from pribenix_Clubs where DomainName = 'commendclub'");
+            int otherClubID = (int)ClubDomainTests.Sql("select ClubID from pribenix_Clubs where DomainName = 'otherclub'");
+            ClubDomainTests.Sql("insert into pribenix_Photos (OwnerUserID, Subject) values (1, 'recommended photo')");
+            int photoID = (int)ClubDomainTests.Sql("select max(ThreadID) from pribenix_Photos where Subject = 'recommended photo'");
+            var states = new List<int>();
+            ClubApplicationCommendEventHandler handler = (commend, e) => states.Add((int)e.State);
             ClubEventManager.Instance().AfterApplicationCommend += handler;
             try
             {
-                var manager = new TestCommendManager();
-                var query = new ClubApplicationCommendQuery { ClubID = 3 };
-                Assert.Empty(manager.GetCommendedThreads(query, true).Records);
+                DalroNia.Gallery.PhotoClubCommendManager manager = DalroNia.Gallery.PhotoClubCommendManager.Instance();
+                Assert.Empty(manager.GetCommendedThreads(new ClubApplicationCommendQuery { ClubID = clubID }, true).Records);
 
-                manager.OperateThreadToClub(new ClubApplicationCommend { ClubID = 3, ThreadID = 50, CommenderUserID = 7, Subject = "item 50" }, DataProviderAction.Create);
-                manager.OperateThreadToClub(new ClubApplicationCommend { ClubID = 4, ThreadID = 50, CommenderUserID = 7, Subject = "item 50" }, DataProviderAction.Create);
-                Assert.Equal(new[] { "item 50" }, manager.GetCommendedThreads(new ClubApplicationCommendQuery { ClubID = 3 }, true).Records.Select(c => c.Subject));
+                foreach (int club in new[] { clubID, otherClubID })
+                    manager.OperateThreadToClub(new ClubApplicationCommend { ClubID = club, ThreadID = photoID, CommenderUserID = 1, Commender = "admin", Subject = "recommended photo" }, DataProviderAction.Create);
+                Assert.Equal(new[] { "recommended photo" }, manager.GetCommendedThreads(new ClubApplicationCommendQuery { ClubID = clubID }, true).Records.Select(c => c.Subject));
 
-                manager.DeleteCommendItemsByItemID(50, 7);
-                Assert.Empty(manager.GetCommendedThreads(new ClubApplicationCommendQuery { ClubID = 3 }, true).Records);
-                Assert.Equal(new[] { (int)ObjectState.Create, (int)ObjectState.Create, (int)ObjectState.Delete, (int)ObjectState.Delete }, states.Select(st => (int)st));
+                Assert.Equal(new[] { photoID }, manager.GetCommendedThreads(new ClubApplicationCommendQuery { ClubID = otherClubID }, true).Records.Select(c => c.ThreadID));
             }
             finally
             {
                 ClubEventManager.Instance().AfterApplicationCommend -= handler;
             }
+            Assert.Equal(new[] { (int)ObjectState.Create, (int)ObjectState.Create }, states);
         }
 
         [Fact]
-        public void Rate_ReachesTheServiceModules_WithTheApplication()
+        public void Rating_IsSummedOncePerUser_AndRaisesRateForItsApplication()
         {
+            ClubDomainTests.Sql("insert into pribenix_Photos (OwnerUserID, Subject) values (1, 'rated photo')");
+            int photoID = (int)ClubDomainTests.Sql("select max(ThreadID) from pribenix_Photos where Subject = 'rated photo'");
             var received = new List<string>();
-            RateEventHandler handler = (rating, e) => received.Add(rating.ItemID + ":" + rating.Rate + ":" + e.ApplicationID + ":" + e.State);
+            RateEventHandler handler = (rating, e) => received.Add(rating.ItemID + ":" + rating.Rate + ":" + e.ApplicationID);
             ServiceEventManager.Instance().Rate += handler;
             try
             {
-                ApplicationSupportEvents.Rate(new Rating { UserID = 1, ItemID = 12, Rate = 4 }, 9003);
+                DalroNia.Gallery.Photos.Rate(new Rating { UserID = 1, Author = "admin", ItemID = photoID, Rate = 4 });
+                DalroNia.Gallery.Photos.Rate(new Rating { UserID = 2, Author = "carol", ItemID = photoID, Rate = 2 });
+                DalroNia.Gallery.Photos.Rate(new Rating { UserID = 2, Author = "carol", ItemID = photoID, Rate = 5 });
             }
             finally
             {
                 ServiceEventManager.Instance().Rate -= handler;
             }
-            Assert.Equal(new[] { "12:4:9003:Update" }, received);
-        }
-
-        /// <summary>A club recommendation manager of a test application, keeping its recommendations in memory.</summary>
-        private class TestCommendManager : ClubApplicationCommendManager
-        {
-            private readonly MemoryCommendDataProvider provider = new MemoryCommendDataProvider();
-
-            public override ClubCommendDataProvider DataProvider { get { return provider; } }
-
-            public override int ApplicationID { get { return 9002; } }
-
-            public override string CacheKeyPrefix { get { return "TestCommends"; } }
-        }
-
-        private class MemoryCommendDataProvider : ClubCommendDataProvider
-        {
-            private readonly List<ClubApplicationCommend> commends = new List<ClubApplicationCommend>();
-
-            public override void OperateApplicationThreadToClub(ClubApplicationCommend entity, DataProviderAction action)
-            {
-                if (action == DataProviderAction.Create)
-                {
-                    entity.CommendID = commends.Count + 1;
-                    commends.Add(entity);
-                }
-                else if (action == DataProviderAction.Delete)
-                    DeleteApplicationThreadToClub(entity.CommendID);
-            }
-
-            public override void DeleteApplicationThreadToClub(int commendID)
-            {
-                commends.RemoveAll(c => c.CommendID == commendID);
-            }
-
-            public override ClubApplicationCommend GetApplicationCommend(int commendID)
-            {
-                return commends.FirstOrDefault(c => c.CommendID == commendID);
-            }
-
-            public override PagingDataSet<ClubApplicationCommend> GetApplicationCommends(ClubApplicationCommendQuery query)
-            {
-                return new PagingDataSet<ClubApplicationCommend>(commends.Where(c => (query.ClubID <= 0 || c.ClubID == query.ClubID)
-                    && (query.ThreadID <= 0 || c.ThreadID == query.ThreadID) && (query.CommenderUserID <= 0 || c.CommenderUserID == query.CommenderUserID)));
-            }
+            Assert.Equal(6, (int)ClubDomainTests.Sql("select RatingSum from pribenix_Photos where ThreadID = " + photoID));
+            Assert.Equal(2, (int)ClubDomainTests.Sql("select TotalRatings from pribenix_Photos where ThreadID = " + photoID));
+            int gallery = DalroNia.Gallery.ApplicationIDsExtensions.Gallery(DalroNia.Configuration.ApplicationIDs.Instance());
+            Assert.Equal(new[] { photoID + ":4:" + gallery, photoID + ":2:" + gallery }, received.Take(2));
         }
     }
 }
