@@ -90,6 +90,28 @@ namespace DalroNia.Tests
         }
 
         [Fact]
+        public void GuestbookPosts_AreListedWithTheirReplies_AndNotifyTheOwnerAndTheRepliedAuthor()
+        {
+            ClubDomainTests.Sql("insert ignore into pribenix_Users (UserName, DisplayName) values ('gbvisitor', 'GB Visitor')");
+            int visitorID = (int)ClubDomainTests.Sql("select UserID from pribenix_Users where UserName = 'gbvisitor'");
+            int ownerID = (int)ClubDomainTests.Sql("select UserID from pribenix_Users where UserName = 'admin'");
+            UserGuestbookManager manager = UserGuestbookManager.Instance();
+            Assert.Empty(manager.GetGuestbookPosts(new GuestbookPostQuery { GuestBookID = ownerID }).Records);
+
+            var post = new GuestbookPost { GuestbookID = ownerID, UserID = visitorID, Author = "GB Visitor", Subject = "hello", Body = "hello owner" };
+            manager.Create(post);
+            manager.Create(new GuestbookPost { GuestbookID = ownerID, UserID = ownerID, Author = "admin", ParentID = post.PostID, Subject = "re", Body = "hello visitor" });
+
+            IList<GuestbookPost> posts = manager.GetGuestbookPosts(new GuestbookPostQuery { GuestBookID = ownerID, SortOrder = SortOrder.Ascending }).Records;
+            Assert.Equal(new[] { "hello owner", "hello visitor" }, posts.Select(p => p.Body));
+            Assert.Equal(1, posts[1].Depth);
+            Assert.Equal("," + post.PostID.ToString().PadLeft(10, '0'), posts[1].ParentIDList);
+            Assert.Equal(2, manager.GetGuestbook(ownerID, false).PostCount);
+            Assert.Equal(1, (int)ClubDomainTests.Sql("select count(*) from pribenix_NoticeRecords where NoticeItemKey = 'NewGuestBookPost' and UserID = " + ownerID));
+            Assert.Equal(1, (int)ClubDomainTests.Sql("select count(*) from pribenix_NoticeRecords where NoticeItemKey = 'NewGuestBookPost' and UserID = " + visitorID));
+        }
+
+        [Fact]
         public void Rating_IsSummedOncePerUser_AndRaisesRateForItsApplication()
         {
             ClubDomainTests.Sql("insert into pribenix_Photos (OwnerUserID, Subject) values (1, 'rated photo')");

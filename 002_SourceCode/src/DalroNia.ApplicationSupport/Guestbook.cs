@@ -50,7 +50,7 @@ namespace DalroNia.Application
 
         public string CacheKey
         {
-            get { return string.Format("GuestBookPosts::GuestBookID:{0}-AuditingStatusForDisplay:{1}-ApprovalStatus:{2}-AuthorUserID:{3}-PI:{4}-PS:{5}-EnablePaging:{6}-MaxRecords:{7}-SortOrder:{8}"
+            get { return string.Format("GuestbookPosts::GuestBookID:{0}-AuditingStatusForDisplay:{1}-ApprovalStatus:{2}-AuthorUserID:{3}-PI:{4}-PS:{5}-EnablePaging:{6}-MaxRecords:{7}-SortOrder:{8}"
                 , this.GuestBookID, this.AuditingStatusForDisplay.ToString(), this.ApprovalStatus.ToString(), this.AuthorUserID, this.PageIndex, this.PageSize, this.EnablePaging, this.MaxRecords, (int)this.SortOrder); }
         }
     }
