@@ -37,6 +37,9 @@ namespace DalroNia.Tests
             Assert.Contains(InstalledSite.AdminName + " (ClubOwner)", admin.Html);
             Assert.Equal(hitsBefore + 1, (int)Sql("select HitTimes from pribenix_Clubs where DomainName = 'club7'"));
             Assert.Equal(0, (int)Sql("select count(*) from pribenix_ClubMembers m join pribenix_Clubs c on c.ClubID = m.ClubID where c.DomainName = 'club7' and m.LastVisitTime < '2002-01-01'"));
+
+            admin.Get("c/ShowClubWithClubID/" + (int)Sql("select ClubID from pribenix_Clubs where DomainName = 'club7'"));
+            Assert.Equal("/c/club7", admin.Url.AbsolutePath);
         }
 
         [Fact]

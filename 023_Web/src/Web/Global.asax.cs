@@ -38,6 +38,8 @@ namespace DalroNia.Web
             routes.MapRoute("Manage_Home", "Manage/Default.aspx", new { controller = "Manage", action = "Home" });
             routes.MapRoute("Manage", "Manage/Manage.aspx/{action}", new { controller = "Manage", action = "Home" });
 
+            routes.MapRoute("ClubDomain_ShowClubWithClubID_IIS6", "c/ShowClubWithClubID/{clubID}.aspx", new { controller = "ClubDomain", action = "ShowClubWithClubID" });
+            routes.MapRoute("ClubDomain_ShowClubWithClubID", "c/ShowClubWithClubID/{clubID}", new { controller = "ClubDomain", action = "ShowClubWithClubID" });
             routes.MapRoute("ClubDomain_Home_IIS6", "c/{clubDomainName}.aspx", new { controller = "ClubDomain", action = "Home" });
             routes.MapRoute("ClubDomain_Home", "c/{clubDomainName}", new { controller = "ClubDomain", action = "Home" });
 

@@ -22,5 +22,16 @@ namespace DalroNia.Club.Controllers
             ViewData["Members"] = ClubMembers.GetMembers(club.ClubID, ClubMemberStatuses.IsApproved, null, 20, 1);
             return View("Pages/Home.aspx", club);
         }
+
+        /// <summary>
+        /// 按群组ID访问群组空间（SiteUrls.ClubDomainHome(int)，如邀请邮件中的链接）：转到 ~/c/{clubDomainName}
+        /// </summary>
+        public ActionResult ShowClubWithClubID(int clubID)
+        {
+            Club club = Clubs.GetClub(clubID, true);
+            if (club == null)
+                throw new PRIBENIXException(ExceptionType.ItemNotExists, string.Format(GetResourceString("Exception_Pattern_ClubNotFound"), clubID));
+            return Redirect(DalroNia.Configuration.SiteUrls.Instance().ClubDomainHome(club.DomainName));
+        }
     }
 }
