@@ -54,6 +54,23 @@ namespace DalroNia.Tests
         }
 
         [Fact]
+        public void PrivateClub_SendsVisitorsToSignIn_AndSignedInNonMembersToTheErrorPage()
+        {
+            Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, IsPublic) values ('Club Private', 'clubprivate', 0)");
+            Sql("insert into pribenix_ForumSectionGroups (OwnerID, PresentAreaID) select c.ClubID, 3 from pribenix_Clubs c where c.DomainName = 'clubprivate' and not exists (select 1 from pribenix_ForumSectionGroups g where g.OwnerID = c.ClubID and g.PresentAreaID = 3)");
+
+            var browser = new WebClient(InstalledSite.BaseUrl);
+            browser.Get("c/clubprivate");
+            Assert.Equal("/User/login.aspx", browser.Url.AbsolutePath);
+
+            browser.Register("outsider7", "secret7");
+            browser.SignIn("User/login.aspx", "outsider7", "secret7");
+            browser.Get("c/clubprivate");
+            Assert.StartsWith("/ShowExceptionMessage/", browser.Url.AbsolutePath);
+            Assert.DoesNotContain("Club Private", browser.Html);
+        }
+
+        [Fact]
         public void UnknownClub_GoesToTheErrorPage()
         {
             var browser = new WebClient(InstalledSite.BaseUrl);

@@ -2,6 +2,7 @@ using System.Web.Mvc;
 
 using DalroNia.Common;
 using DalroNia.Common.Controllers;
+using DalroNia.Configuration;
 using DalroNia.Web;
 
 namespace DalroNia.Club.Controllers
@@ -12,12 +13,15 @@ namespace DalroNia.Club.Controllers
     public class ClubDomainController : ClubDomainControllerBase
     {
         /// <summary>
-        /// 群组空间首页：群组及其成员；群组不存在时 GetCurrentClub 抛出 ItemNotExists，转到错误页
+        /// 群组空间首页：群组及其成员；群组不存在时 GetCurrentClub 抛出 ItemNotExists，转到错误页；
+        /// 不公开的群组只有成员能浏览（ClubPermission）
         /// </summary>
         [ClubMemberVisitAndClubDomainHitTime]
         public ActionResult Home(string clubDomainName)
         {
             Club club = GetCurrentClub(clubDomainName);
+            if (!ClubPermission.AccessCheck(club, CurrentUser, PermissionItemKeys.Instance().ViewClub(), HttpContext, SiteUrls.Instance().Login(true)))
+                return new EmptyResult();
             SetPageTitle(GetResourceString("Title_ClubDomainHome"), clubDomainName);
             ViewData["Members"] = ClubMembers.GetMembers(club.ClubID, ClubMemberStatuses.IsApproved, null, 20, 1);
             return View("Pages/Home.aspx", club);
