@@ -56,8 +56,12 @@ namespace DalroNia.Tests
             Assert.Equal(1, tree.Get(a1x.CategoryID).Depth);
             Assert.Equal(new[] { "A", "B" }, tree.GetRoots().Select(c => c.CategoryName).OrderBy(n => n));
 
+            ClubDomainTests.Sql("update pribenix_SiteCategories set CategoryName = 'A renamed' where CategoryID = " + a.CategoryID);
+            Assert.Equal("A", tree.Get(a.CategoryID, false).CategoryName);
+            Assert.Equal("A renamed", tree.Get(a.CategoryID, true).CategoryName);
+
             tree.Delete(b.CategoryID);
-            Assert.Equal(new[] { "A" }, tree.GetAll().Select(c => c.CategoryName));
+            Assert.Equal(new[] { "A renamed" }, tree.GetAll().Select(c => c.CategoryName));
         }
 
         [Fact]

@@ -369,6 +369,25 @@ namespace DalroNia.Application
             return siteCategories;
         }
 
+        //各应用调用的重载：refresh 为 true 时先清除缓存，从数据库重新读取分类
+        public SiteCategory Get(int categoryID, bool refresh)
+        {
+            if (refresh) ClearCache();
+            return Get(categoryID);
+        }
+
+        public List<SiteCategory> GetRoots(bool refresh)
+        {
+            if (refresh) ClearCache();
+            return GetRoots();
+        }
+
+        public List<SiteCategory> GetAllChilds(int parentCategoryID, bool refresh)
+        {
+            if (refresh) ClearCache();
+            return GetAllChilds(parentCategoryID);
+        }
+
         //Private methods
         private void ClearCache()
         {
