@@ -936,3 +936,1624 @@ BEGIN
             ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
+
+-- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
+CREATE TABLE pribenix_UserPrivacySettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PrivacyLevel INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPrivacySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, PrivacyLevel FROM pribenix_UserPrivacySettings WHERE UserID = p_UserID;
+END
+GO
+
+-- Forum section groups, as far as the club space needs them (ClubDomainViewPage sends a club without a group of the
+-- club domain, PresentAreaID 3, to its channel group): owner to group, and one group.
+CREATE TABLE pribenix_ForumSectionGroups (
+    GroupID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerID INT NOT NULL DEFAULT 0,
+    GroupName VARCHAR(128) NOT NULL DEFAULT '',
+    PresentAreaID INT NOT NULL,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_ForumSectionGroups_Owner (PresentAreaID, OwnerID)
+)
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroups_GetOwnerIDs(IN p_PresentAreaID INT)
+BEGIN
+    SELECT OwnerID, GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
+END
+GO
+
+-- ===== Issue 10: Gallery =====
+-- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
+
+-- 把 C# 拼出的 T-SQL 查询(SET Transaction Isolation Level ..., dbo., select Top n ...)改写为 MariaDB 语句
+CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_sql LONGTEXT;
+    DECLARE v_top VARCHAR(64);
+    SET v_sql = REGEXP_REPLACE(p_sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
+    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bdbo\\.', '');
+    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bcount\\s+\\(', 'count(');
+    SET v_top = REGEXP_SUBSTR(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
+    IF v_top IS NOT NULL AND v_top <> '' THEN
+        SET v_sql = CONCAT(REGEXP_REPLACE(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_top, '[0-9]+'));
+    END IF;
+    RETURN v_sql;
+END
+GO
+
+CREATE TABLE pribenix_PhotoSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    SectionName VARCHAR(512) NOT NULL DEFAULT '',
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    MostRecentPostDate DATETIME(3) NULL,
+    PhotoCount INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    WeekHitTimes INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_Photos (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    Password VARCHAR(64) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    HitTimes INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    RssViewTimes INT NOT NULL DEFAULT 0,
+    RatingSum INT NOT NULL DEFAULT 0,
+    TotalRatings INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_Photos_OwnerUserID (OwnerUserID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoComments (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ThreadID INT NOT NULL,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_PhotoComments_ThreadID (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_PhotoUserTags_UserTag (UserID, TagName)
+)
+GO
+
+CREATE TABLE pribenix_PhotosInUserTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoSiteTags (
+    TagName VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemCount INT NOT NULL DEFAULT 0,
+    UserCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE TABLE pribenix_PhotoUserCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    ItemCount INT NOT NULL DEFAULT 0,
+    MostRecentUpdateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    FeatureItemID INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_PhotoUserCategories_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoMetaData (
+    ThreadID INT NOT NULL,
+    MetaKey VARCHAR(256) NOT NULL,
+    MetaType VARCHAR(256) NOT NULL DEFAULT '',
+    MetaValue LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_PhotoMetaData_ThreadID (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoRatings (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    Rate INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ClubCommendPhotos (
+    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ClubID INT NOT NULL,
+    Commender VARCHAR(256) NOT NULL DEFAULT '',
+    CommenderUserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
+-- 相册: 创建(1)、更新(2)、删除(3)
+CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
+    IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
+            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
+                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_PhotoSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''),
+            IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE OwnerUserID = p_OwnerUserID;
+    ELSEIF p_Action = 3 THEN
+        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSection_Get(IN p_OwnerUserID VARCHAR(256))
+BEGIN
+    SELECT * FROM pribenix_PhotoSections WHERE OwnerUserID = CAST(p_OwnerUserID AS SIGNED);
+END
+GO
+
+-- 按 C# 拼出的查询取一页的 ID, 存入临时表 tmp_GalleryIDs(RowNo 为排序序号)
+CREATE PROCEDURE pribenix_gallery_FillIDs(IN p_sqlPopulate LONGTEXT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryIDs;
+    CREATE TEMPORARY TABLE tmp_GalleryIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', gallery_tsql_to_maria(p_sqlPopulate));
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
+-- 返回计数查询的结果(一行一列)
+CREATE PROCEDURE pribenix_gallery_Count(IN p_sqlCount LONGTEXT)
+BEGIN
+    SET @gallery_sql = gallery_tsql_to_maria(p_sqlCount);
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSections_Get(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_SqlPopulate LONGTEXT,
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
+    SELECT S.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoSections S ON S.OwnerUserID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSectionView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
+BEGIN
+    UPDATE pribenix_PhotoSections SET HitTimes = HitTimes + p_WebViewCount, WeekHitTimes = WeekHitTimes + p_WebViewCount
+        WHERE OwnerUserID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoView_Add(IN p_ItemID INT, IN p_RssViewCount INT, IN p_WebViewCount INT)
+BEGIN
+    UPDATE pribenix_Photos SET HitTimes = HitTimes + IFNULL(p_WebViewCount, 0), RssViewTimes = RssViewTimes + IFNULL(p_RssViewCount, 0)
+        WHERE ThreadID = p_ItemID;
+END
+GO
+
+-- 重新统计用户相册与相簿的照片数
+CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
+BEGIN
+    UPDATE pribenix_PhotoSections S SET
+        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
+        MostRecentPostDate = (SELECT MAX(T.PostDate) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID)
+        WHERE S.OwnerUserID = p_OwnerUserID;
+    UPDATE pribenix_PhotoUserCategories C SET
+        ItemCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.UserCategoryID = C.CategoryID)
+        WHERE C.UserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_ThreadID INT,
+    IN p_OwnerUserID INT, IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_Author VARCHAR(256), IN p_IsPublic TINYINT(1),
+    IN p_Password VARCHAR(64), IN p_AuditingStatus INT, IN p_IsLocked TINYINT(1), IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT,
+    IN p_StickyDate DATETIME(3), IN p_Subject VARCHAR(512), IN p_Body LONGTEXT, IN p_ContentType VARCHAR(64), IN p_ContentSize INT,
+    IN p_Height INT, IN p_Width INT, IN p_FileName VARCHAR(512), IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_Photos (OwnerUserID, UserCategoryID, SiteCategoryID, Author, IsPublic, Password, AuditingStatus, IsLocked,
+            IsEssential, SpecialOrder, StickyDate, Subject, Body, ContentType, ContentSize, Height, Width, FileName, UserHostAddress,
+            PropertyNames, PropertyValues)
+        VALUES (p_OwnerUserID, IFNULL(p_UserCategoryID, 0), IFNULL(p_SiteCategoryID, 0), IFNULL(p_Author, ''), IFNULL(p_IsPublic, 1),
+            IFNULL(p_Password, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_IsLocked, 0), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0),
+            IFNULL(p_StickyDate, NOW(3)), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_ContentType, ''), IFNULL(p_ContentSize, 0),
+            IFNULL(p_Height, 0), IFNULL(p_Width, 0), IFNULL(p_FileName, ''), IFNULL(p_UserHostAddress, ''),
+            IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+        SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_Photos SET OwnerUserID = p_OwnerUserID, UserCategoryID = IFNULL(p_UserCategoryID, 0),
+            SiteCategoryID = IFNULL(p_SiteCategoryID, 0), Author = IFNULL(p_Author, ''), IsPublic = IFNULL(p_IsPublic, 1),
+            Password = IFNULL(p_Password, ''), AuditingStatus = IFNULL(p_AuditingStatus, 40), IsLocked = IFNULL(p_IsLocked, 0),
+            IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0), StickyDate = IFNULL(p_StickyDate, NOW(3)),
+            Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, ''), ContentType = IFNULL(p_ContentType, ''),
+            ContentSize = IFNULL(p_ContentSize, 0), Height = IFNULL(p_Height, 0), Width = IFNULL(p_Width, 0),
+            FileName = IFNULL(p_FileName, ''), UserHostAddress = IFNULL(p_UserHostAddress, ''),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE ThreadID = p_ThreadID;
+    END IF;
+    IF p_UpdateSectionStatistics = 1 THEN
+        CALL pribenix_gallery_UpdateCounts(p_OwnerUserID);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_Get(IN p_ThreadID INT, IN p_IsPublicFilter TINYINT(1), IN p_IncludeTags TINYINT(1))
+BEGIN
+    SELECT * FROM pribenix_Photos WHERE ThreadID = p_ThreadID AND (p_IsPublicFilter = 0 OR IsPublic = 1);
+    IF p_IncludeTags = 1 THEN
+        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
+            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID WHERE Item.ItemID = p_ThreadID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1))
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    DELETE FROM tmp_GalleryIDs WHERE RowNo <= p_PageIndex * p_PageSize OR RowNo > (p_PageIndex + 1) * p_PageSize;
+    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_Photos T ON T.ThreadID = I.ItemID ORDER BY I.RowNo;
+    IF p_IncludeTags = 1 THEN
+        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
+            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
+            WHERE Item.ItemID IN (SELECT ItemID FROM tmp_GalleryIDs);
+    END IF;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_GetPreviousThreadCount_Get(IN p_sqlCount LONGTEXT)
+BEGIN
+    CALL pribenix_gallery_Count(p_sqlCount);
+END
+GO
+
+-- 照片在(不分页)查询结果中的序号, 从 1 开始; 不在结果中时为 0
+CREATE PROCEDURE pribenix_Photo_GetSortOrder(IN p_ThreadID INT, IN p_sqlPopulate LONGTEXT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    SELECT CAST(IFNULL((SELECT MIN(RowNo) FROM tmp_GalleryIDs WHERE ItemID = p_ThreadID), 0) AS INT) AS SortOrder;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
+BEGIN
+    DECLARE v_OwnerUserID INT;
+    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
+    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID;
+    DELETE FROM pribenix_PhotoComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ClubCommendPhotos WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
+    CALL pribenix_gallery_UpdateCounts(v_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoIDs_GetByOwnerID(IN p_OwnerUserID INT)
+BEGIN
+    SELECT ThreadID FROM pribenix_Photos WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_Photos SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateSiteCategory(IN p_ThreadID INT, IN p_SiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Photos SET SiteCategoryID = p_SiteCategoryID WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_SetSticky(IN p_ThreadID INT, IN p_SpecialOrder INT)
+BEGIN
+    UPDATE pribenix_Photos SET SpecialOrder = p_SpecialOrder, StickyDate = NOW(3) WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
+BEGIN
+    UPDATE pribenix_Photos SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateSiteCategoryByCategoryID(IN p_fromSiteCategoryID INT, IN p_toSiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Photos SET SiteCategoryID = p_toSiteCategoryID WHERE SiteCategoryID = p_fromSiteCategoryID;
+END
+GO
+
+-- 删除用户时把其照片与评论转给 p_ReassignUserName
+CREATE PROCEDURE pribenix_Photo_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT 0;
+    SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
+    IF v_ReassignUserID > 0 THEN
+        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
+        UPDATE pribenix_Photos SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName, UserCategoryID = 0
+            WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_PhotoComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_PhotoComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+        UPDATE pribenix_PhotoUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
+            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_PhotoUserTags WHERE UserID = v_ReassignUserID) X);
+        DELETE FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID;
+        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_UserID;
+        CALL pribenix_gallery_UpdateCounts(v_ReassignUserID);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Task_Photo_Statistics()
+BEGIN
+    UPDATE pribenix_PhotoSections S SET
+        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
+        WeekHitTimes = 0;
+    UPDATE pribenix_Photos T SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.ThreadID = T.ThreadID);
+END
+GO
+
+-- EXIF: p_MetadataList 为 <entries><entry key=".." type=".." value=".."/></entries> 或 NULL
+CREATE PROCEDURE pribenix_PhotoMetaData_Update(IN p_ThreadID INT, IN p_MetadataList LONGTEXT)
+BEGIN
+    DECLARE v_Count INT DEFAULT 0;
+    DECLARE i INT DEFAULT 1;
+    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+    IF p_MetadataList IS NOT NULL AND p_MetadataList <> '' THEN
+        SET v_Count = CAST(ExtractValue(p_MetadataList, 'count(/entries/entry)') AS SIGNED);
+        WHILE i <= v_Count DO
+            INSERT INTO pribenix_PhotoMetaData (ThreadID, MetaKey, MetaType, MetaValue) VALUES (p_ThreadID,
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@key')),
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@type')),
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@value')));
+            SET i = i + 1;
+        END WHILE;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoMetaData_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT MetaKey, MetaType, MetaValue FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 评分: 每个用户对一张照片只计一次
+CREATE PROCEDURE pribenix_PhotoRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID AND UserID = p_UserID) THEN
+        INSERT INTO pribenix_PhotoRatings (ThreadID, UserID, Rate, Author) VALUES (p_ThreadID, p_UserID, p_Rate, IFNULL(p_Author, ''));
+        UPDATE pribenix_Photos SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoRatings_GetByThreadID(IN p_ThreadID INT)
+BEGIN
+    SELECT UserID, ThreadID, Rate, Author FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
+END
+GO
+
+-- 评论
+CREATE PROCEDURE pribenix_PhotoComment_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_PostID INT,
+    IN p_ThreadID INT, IN p_ParentID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body LONGTEXT,
+    IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_IsApproved TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    INSERT INTO pribenix_PhotoComments (ParentID, ThreadID, OwnerUserID, UserID, Author, Body, IsApproved, AuditingStatus, UserHostAddress,
+        PropertyNames, PropertyValues)
+    VALUES (IFNULL(p_ParentID, 0), p_ThreadID, p_OwnerUserID, IFNULL(p_UserID, 0), IFNULL(p_Author, ''), IFNULL(p_Body, ''),
+        IFNULL(p_IsApproved, 1), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_Photos SET CommentCount = CommentCount + 1, LastRepliedDate = NOW(3) WHERE ThreadID = p_ThreadID;
+    IF p_UpdateSectionStatistics = 1 THEN
+        UPDATE pribenix_PhotoSections SET CommentCount = CommentCount + 1 WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Delete(IN p_PostID INT)
+BEGIN
+    DECLARE v_ThreadID INT DEFAULT 0;
+    DECLARE v_OwnerUserID INT DEFAULT 0;
+    SELECT ThreadID, OwnerUserID INTO v_ThreadID, v_OwnerUserID FROM pribenix_PhotoComments WHERE PostID = p_PostID;
+    DELETE FROM pribenix_PhotoComments WHERE PostID = p_PostID;
+    UPDATE pribenix_Photos SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
+    UPDATE pribenix_PhotoSections SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE OwnerUserID = v_OwnerUserID)
+        WHERE OwnerUserID = v_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Approve(IN p_PostID INT, IN p_IsApproved INT)
+BEGIN
+    UPDATE pribenix_PhotoComments SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_PhotoComments SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Get(IN p_PostID INT, IN p_IsApprovedFilter TINYINT(1))
+BEGIN
+    SELECT * FROM pribenix_PhotoComments WHERE PostID = p_PostID AND (p_IsApprovedFilter = 0 OR IsApproved = 1);
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComments_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    SELECT P.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoComments P ON P.PostID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+-- 用户标签: 创建(传 p_UserID)、更新(只传 p_TagID, p_TagName)、删除(p_DeleteTag = 1); 不设 NOCOUNT, 调用方读受影响的行数
+CREATE PROCEDURE pribenix_PhotoUserTag_CreateUpdateDelete(INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64), IN p_DeleteTag TINYINT(1))
+BEGIN
+    IF p_DeleteTag = 1 THEN
+        DELETE FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
+    ELSEIF p_UserID IS NOT NULL THEN
+        INSERT IGNORE INTO pribenix_PhotoUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SELECT TagID INTO p_TagID FROM pribenix_PhotoUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
+        INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (p_TagName);
+        UPDATE pribenix_PhotoSiteTags S SET UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
+            WHERE S.TagName = p_TagName;
+    ELSE
+        UPDATE pribenix_PhotoUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserTags_GetByUserID(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserTags WHERE UserID = p_UserID ORDER BY TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserTags_GetByThreadID(IN p_ItemID INT)
+BEGIN
+    SELECT Tag.*, Item.ItemID FROM pribenix_PhotosInUserTags Item JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
+        WHERE Item.ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotosInUserTag_Delete(IN p_ItemID INT)
+BEGIN
+    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
+    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotosInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    DECLARE v_TagName VARCHAR(64);
+    INSERT IGNORE INTO pribenix_PhotosInUserTags (ItemID, TagID) VALUES (p_ItemID, p_TagID);
+    UPDATE pribenix_PhotoUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
+    SELECT TagName INTO v_TagName FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
+    INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (v_TagName);
+    UPDATE pribenix_PhotoSiteTags S SET
+        ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags I JOIN pribenix_PhotoUserTags U ON U.TagID = I.TagID WHERE U.TagName = S.TagName),
+        UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
+        WHERE S.TagName = v_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSiteTag_Delete(IN p_TagName VARCHAR(64))
+BEGIN
+    DELETE FROM pribenix_PhotoSiteTags WHERE TagName = p_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSiteTags_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, OUT p_TotalRecords INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryNames;
+    CREATE TEMPORARY TABLE tmp_GalleryNames (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagName VARCHAR(64) NOT NULL);
+    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryNames (TagName) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+    SELECT COUNT(*) INTO p_TotalRecords FROM tmp_GalleryNames;
+    SELECT S.* FROM tmp_GalleryNames I JOIN pribenix_PhotoSiteTags S ON S.TagName = I.TagName
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+END
+GO
+
+-- 相簿(用户分类)
+CREATE PROCEDURE pribenix_PhotoUserCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_UserID INT,
+    IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT, IN p_FeatureItemID INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_PhotoUserCategories (UserID, CategoryName, Description, DisplayOrder, FeatureItemID)
+            VALUES (p_UserID, IFNULL(p_CategoryName, ''), IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), IFNULL(p_FeatureItemID, 0));
+        SET p_CategoryID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
+            WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 3 THEN
+        UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
+        DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserCategory_Get(IN p_CategoryID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserCategories_Get(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID ORDER BY DisplayOrder, CategoryID;
+END
+GO
+
+-- 圈子推荐照片
+CREATE PROCEDURE pribenix_ClubCommendPhoto_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
+    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
+    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubCommendPhotos (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
+            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
+        VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
+            IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
+            IFNULL(p_AuditingStatus, 40), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+        SET p_CommendID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubCommendPhotos SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
+            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
+            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE CommendID = p_CommendID;
+    ELSEIF p_Action = 3 THEN
+        DELETE FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendPhoto_Get(IN p_CommendID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendPhotos_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
+    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_ClubCommendPhotos T ON T.CommendID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+-- ===== Issue 9: Bookmark =====
+-- 网摘 (Bookmark, ApplicationID 114): shared bookmarks by URL, each user's copies, comments, votes,
+-- user tags and categories, club recommendations. Action numbers: BookmarkAction/DataAction/
+-- DataProviderAction CREATE=1, UPDATE=2, DELETE=4.
+
+CREATE TABLE pribenix_Bookmarks (
+    BookmarkID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BookmarkUrl VARCHAR(512) NOT NULL,
+    Title VARCHAR(256) NOT NULL DEFAULT '',
+    ThumbnailUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UserCount INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    DayHitTimes INT NOT NULL DEFAULT 0,
+    WeekHitTimes INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    BackerCount INT NOT NULL DEFAULT 0,
+    DissenterCount INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_Bookmarks_Url (BookmarkUrl(255))
+)
+GO
+
+CREATE TABLE pribenix_UserBookmarks (
+    UserBookmarkID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BookmarkID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Title VARCHAR(256) NOT NULL DEFAULT '',
+    ThumbnailUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    Rate INT NOT NULL DEFAULT 0,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserBookmarks_User (UserID),
+    KEY IX_pribenix_UserBookmarks_Bookmark (BookmarkID)
+)
+GO
+
+CREATE TABLE pribenix_BookmarkComments (
+    CommentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BookmarkID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Body TEXT NULL,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    BackerCount INT NOT NULL DEFAULT 0,
+    DissenterCount INT NOT NULL DEFAULT 0,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_BookmarkComments_Bookmark (BookmarkID)
+)
+GO
+
+CREATE TABLE pribenix_BookmarkVotes (
+    VoteID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    BookmarkID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    IsBacker TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_BookmarkVotes_UserBookmark (BookmarkID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_BookmarkUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_BookmarkUserTags_User (UserID)
+)
+GO
+
+CREATE TABLE pribenix_UserBookmarksInUserTags (
+    TagID INT NOT NULL,
+    ItemID INT NOT NULL,
+    PRIMARY KEY (TagID, ItemID)
+)
+GO
+
+-- Site tags: every user's tags of one name together
+CREATE VIEW pribenix_BookmarkSiteTags AS
+    SELECT u.TagName, CAST(COUNT(I.ItemID) AS INT) AS ItemCount, CAST(COUNT(DISTINCT u.UserID) AS INT) AS UserCount,
+           MAX(u.DateCreated) AS LastModified, MIN(u.DateCreated) AS DateCreated
+    FROM pribenix_BookmarkUserTags u LEFT JOIN pribenix_UserBookmarksInUserTags I ON I.TagID = u.TagID
+    GROUP BY u.TagName
+GO
+
+CREATE TABLE pribenix_UserBookmarkCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL,
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserBookmarkCategories_User (UserID)
+)
+GO
+
+CREATE TABLE pribenix_ClubCommendBookmarks (
+    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ClubID INT NOT NULL,
+    Commender VARCHAR(256) NOT NULL DEFAULT '',
+    CommenderUserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_ClubCommendBookmarks_Club (ClubID)
+)
+GO
+
+-- The T-SQL that the Bookmark providers build for their paging procedures (SET Transaction Isolation
+-- Level ..., dbo., select Top N ..., COUNT (x), U.TagID) rewritten for MariaDB
+CREATE FUNCTION pribenix_Bookmark_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_Sql LONGTEXT;
+    DECLARE v_Top VARCHAR(16) DEFAULT NULL;
+    SET v_Sql = REGEXP_REPLACE(p_Sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', '');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)\\bCOUNT\\s+\\(', 'COUNT(');
+    -- T-SQL names are case-insensitive: the tag subqueries alias pribenix_BookmarkUserTags as u and write U.TagID
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?-i)\\bU\\.TagID', 'u.TagID');
+    IF v_Sql REGEXP '(?i)^\\s*select\\s+top\\s+[0-9]+' THEN
+        SET v_Top = REGEXP_REPLACE(v_Sql, '(?is)^\\s*select\\s+top\\s+([0-9]+).*$', '\\1');
+        SET v_Sql = CONCAT(REGEXP_REPLACE(v_Sql, '(?i)^\\s*select\\s+top\\s+[0-9]+', 'SELECT '), ' LIMIT ', v_Top);
+    END IF;
+    RETURN v_Sql;
+END
+GO
+
+-- Runs the populate SQL into the temporary table pribenix_tmp_PageIDs (RowNo in key order)
+-- and keeps the rows of page p_PageIndex (0-based) of p_PageSize
+CREATE PROCEDURE pribenix_Bookmark_PageIDs(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS pribenix_tmp_PageIDs;
+    CREATE TEMPORARY TABLE pribenix_tmp_PageIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ID VARCHAR(128) NOT NULL);
+    SET @pribenix_bm_sql = CONCAT('INSERT INTO pribenix_tmp_PageIDs (ID) ', pribenix_Bookmark_ToMaria(p_SqlPopulate));
+    PREPARE pribenix_bm_stmt FROM @pribenix_bm_sql;
+    EXECUTE pribenix_bm_stmt;
+    DEALLOCATE PREPARE pribenix_bm_stmt;
+    DELETE FROM pribenix_tmp_PageIDs WHERE RowNo <= IFNULL(p_PageIndex, 0) * p_PageSize OR RowNo > (IFNULL(p_PageIndex, 0) + 1) * p_PageSize;
+END
+GO
+
+-- Runs the count SQL of a paging procedure when asked to
+CREATE PROCEDURE pribenix_Bookmark_PageCount(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    IF p_returnRecordCount = 1 THEN
+        SET @pribenix_bm_sql = pribenix_Bookmark_ToMaria(p_sqlCount);
+        PREPARE pribenix_bm_stmt FROM @pribenix_bm_sql;
+        EXECUTE pribenix_bm_stmt;
+        DEALLOCATE PREPARE pribenix_bm_stmt;
+    END IF;
+END
+GO
+
+-- User bookmarks: create (finding or creating the shared bookmark of the URL; the comment becomes its
+-- first comment), update, delete (the shared bookmark goes with its last copy)
+CREATE PROCEDURE pribenix_UserBookmark_CreateUpdateDelete(IN p_Action INT, INOUT p_UserBookmarkID INT, INOUT p_BookmarkID INT,
+    IN p_BookmarkUrl VARCHAR(512), IN p_Title VARCHAR(256), IN p_ThumbnailUrl VARCHAR(512), IN p_Body LONGTEXT,
+    IN p_IsPublic TINYINT(1), IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_UserID INT, IN p_Author VARCHAR(256),
+    IN p_Rate INT, IN p_Comment VARCHAR(4000), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
+    OUT p_IsCreatedUpdatedDeleted TINYINT(1))
+BEGIN
+    SET p_IsCreatedUpdatedDeleted = 0;
+    IF p_Action = 1 THEN
+        SET p_BookmarkID = (SELECT MIN(BookmarkID) FROM pribenix_Bookmarks WHERE BookmarkUrl = p_BookmarkUrl);
+        IF p_BookmarkID IS NULL THEN
+            INSERT INTO pribenix_Bookmarks (BookmarkUrl, Title, ThumbnailUrl, Body, IsPublic, AuditingStatus, SiteCategoryID, UserID, Author, UserCount)
+                VALUES (p_BookmarkUrl, IFNULL(p_Title, ''), IFNULL(p_ThumbnailUrl, ''), p_Body, IFNULL(p_IsPublic, 1), IFNULL(p_AuditingStatus, 40),
+                        IFNULL(p_SiteCategoryID, 0), p_UserID, IFNULL(p_Author, ''), 1);
+            SET p_BookmarkID = LAST_INSERT_ID();
+            SET p_IsCreatedUpdatedDeleted = 1;
+        ELSE
+            UPDATE pribenix_Bookmarks SET UserCount = UserCount + 1 WHERE BookmarkID = p_BookmarkID;
+        END IF;
+        INSERT INTO pribenix_UserBookmarks (BookmarkID, UserID, Author, Title, ThumbnailUrl, Body, UserCategoryID, IsPublic, AuditingStatus, Rate, UserHostAddress)
+            VALUES (p_BookmarkID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Title, ''), IFNULL(p_ThumbnailUrl, ''), p_Body, IFNULL(p_UserCategoryID, 0),
+                    IFNULL(p_IsPublic, 1), IFNULL(p_AuditingStatus, 40), IFNULL(p_Rate, 0), IFNULL(p_UserHostAddress, ''));
+        SET p_UserBookmarkID = LAST_INSERT_ID();
+        IF IFNULL(p_Comment, '') <> '' THEN
+            INSERT INTO pribenix_BookmarkComments (BookmarkID, UserID, Author, Body, AuditingStatus, UserHostAddress)
+                VALUES (p_BookmarkID, p_UserID, IFNULL(p_Author, ''), p_Comment, 40, IFNULL(p_UserHostAddress, ''));
+            UPDATE pribenix_Bookmarks SET CommentCount = CommentCount + 1 WHERE BookmarkID = p_BookmarkID;
+        END IF;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_UserBookmarks SET Title = IFNULL(p_Title, ''), ThumbnailUrl = IFNULL(p_ThumbnailUrl, ''), Body = p_Body,
+            IsPublic = IFNULL(p_IsPublic, 1), UserCategoryID = IFNULL(p_UserCategoryID, 0), Rate = IFNULL(p_Rate, 0),
+            AuditingStatus = IFNULL(p_AuditingStatus, AuditingStatus)
+            WHERE UserBookmarkID = p_UserBookmarkID;
+        -- the first collector's copy is the shared bookmark's text
+        IF EXISTS (SELECT 1 FROM pribenix_Bookmarks WHERE BookmarkID = p_BookmarkID AND UserID = (SELECT UserID FROM pribenix_UserBookmarks WHERE UserBookmarkID = p_UserBookmarkID)) THEN
+            UPDATE pribenix_Bookmarks SET Title = IFNULL(p_Title, ''), ThumbnailUrl = IFNULL(p_ThumbnailUrl, ''), Body = p_Body,
+                IsPublic = IFNULL(p_IsPublic, 1), SiteCategoryID = IFNULL(p_SiteCategoryID, SiteCategoryID)
+                WHERE BookmarkID = p_BookmarkID;
+            SET p_IsCreatedUpdatedDeleted = 1;
+        END IF;
+    ELSEIF p_Action = 4 THEN
+        SET p_BookmarkID = IFNULL((SELECT BookmarkID FROM pribenix_UserBookmarks WHERE UserBookmarkID = p_UserBookmarkID), 0);
+        DELETE FROM pribenix_UserBookmarksInUserTags WHERE ItemID = p_UserBookmarkID;
+        DELETE FROM pribenix_UserBookmarks WHERE UserBookmarkID = p_UserBookmarkID;
+        UPDATE pribenix_Bookmarks SET UserCount = UserCount - 1 WHERE BookmarkID = p_BookmarkID;
+        IF NOT EXISTS (SELECT 1 FROM pribenix_UserBookmarks WHERE BookmarkID = p_BookmarkID) THEN
+            DELETE FROM pribenix_BookmarkComments WHERE BookmarkID = p_BookmarkID;
+            DELETE FROM pribenix_BookmarkVotes WHERE BookmarkID = p_BookmarkID;
+            DELETE FROM pribenix_ClubCommendBookmarks WHERE ThreadID = p_BookmarkID;
+            DELETE FROM pribenix_Bookmarks WHERE BookmarkID = p_BookmarkID;
+            SET p_IsCreatedUpdatedDeleted = 1;
+        END IF;
+    END IF;
+    SET p_UserBookmarkID = IFNULL(p_UserBookmarkID, 0);
+    SET p_BookmarkID = IFNULL(p_BookmarkID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmark_UpdateAuditingStatus(IN p_UserBookmarkID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_UserBookmarks SET AuditingStatus = p_AuditingStatus WHERE UserBookmarkID = p_UserBookmarkID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Bookmark_UpdateAuditingStatus(IN p_BookmarkID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_Bookmarks SET AuditingStatus = p_AuditingStatus WHERE BookmarkID = p_BookmarkID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmark_UrlIsExist(OUT p_IsExist TINYINT(1), IN p_UserID INT, IN p_BookmarkUrl VARCHAR(512))
+BEGIN
+    SET p_IsExist = EXISTS (SELECT 1 FROM pribenix_UserBookmarks UB INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = UB.BookmarkID
+                            WHERE UB.UserID = p_UserID AND B.BookmarkUrl = p_BookmarkUrl);
+END
+GO
+
+-- Shared bookmark: update (the back office, content admins) or delete with every copy, comment and vote
+CREATE PROCEDURE pribenix_Bookmark_UpdateDelete(IN p_Action INT, IN p_BookmarkID INT, IN p_Title VARCHAR(256), IN p_ThumbnailUrl VARCHAR(512),
+    IN p_Body VARCHAR(1024), IN p_SiteCategoryID INT, IN p_HitTimes INT, IN p_DayHitTimes INT, IN p_WeekHitTimes INT)
+BEGIN
+    IF p_Action = 2 THEN
+        UPDATE pribenix_Bookmarks SET Title = IFNULL(p_Title, ''), ThumbnailUrl = IFNULL(p_ThumbnailUrl, ''), Body = p_Body,
+            SiteCategoryID = IFNULL(p_SiteCategoryID, 0), HitTimes = IFNULL(p_HitTimes, HitTimes),
+            DayHitTimes = IFNULL(p_DayHitTimes, DayHitTimes), WeekHitTimes = IFNULL(p_WeekHitTimes, WeekHitTimes)
+            WHERE BookmarkID = p_BookmarkID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_UserBookmarksInUserTags WHERE ItemID IN (SELECT UserBookmarkID FROM pribenix_UserBookmarks WHERE BookmarkID = p_BookmarkID);
+        DELETE FROM pribenix_UserBookmarks WHERE BookmarkID = p_BookmarkID;
+        DELETE FROM pribenix_BookmarkComments WHERE BookmarkID = p_BookmarkID;
+        DELETE FROM pribenix_BookmarkVotes WHERE BookmarkID = p_BookmarkID;
+        DELETE FROM pribenix_ClubCommendBookmarks WHERE ThreadID = p_BookmarkID;
+        DELETE FROM pribenix_Bookmarks WHERE BookmarkID = p_BookmarkID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkComment_CreateUpdateDelete(IN p_Action INT, INOUT p_CommentID INT, IN p_BookmarkID INT, IN p_UserID INT,
+    IN p_Author VARCHAR(256), IN p_Body VARCHAR(4000), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64))
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BookmarkComments (BookmarkID, UserID, Author, Body, AuditingStatus, UserHostAddress)
+            VALUES (p_BookmarkID, IFNULL(p_UserID, 0), IFNULL(p_Author, ''), p_Body, IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
+        SET p_CommentID = LAST_INSERT_ID();
+        UPDATE pribenix_Bookmarks SET CommentCount = CommentCount + 1 WHERE BookmarkID = p_BookmarkID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BookmarkComments WHERE CommentID = p_CommentID AND BookmarkID = p_BookmarkID;
+        IF ROW_COUNT() > 0 THEN
+            UPDATE pribenix_Bookmarks SET CommentCount = CommentCount - 1 WHERE BookmarkID = p_BookmarkID;
+        END IF;
+    END IF;
+    SET p_CommentID = IFNULL(p_CommentID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkComment_UpdateAuditingStatus(IN p_commentID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_BookmarkComments SET AuditingStatus = p_AuditingStatus WHERE CommentID = p_commentID;
+END
+GO
+
+-- One vote per user and bookmark; the bookmark keeps its backer and dissenter counts
+CREATE PROCEDURE pribenix_BookmarkVote_Vote(IN p_BookmarkID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_IsBacker TINYINT(1))
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pribenix_BookmarkVotes WHERE BookmarkID = p_BookmarkID AND UserID = p_UserID) THEN
+        INSERT INTO pribenix_BookmarkVotes (BookmarkID, UserID, Author, IsBacker) VALUES (p_BookmarkID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_IsBacker, 1));
+        IF IFNULL(p_IsBacker, 1) = 1 THEN
+            UPDATE pribenix_Bookmarks SET BackerCount = BackerCount + 1 WHERE BookmarkID = p_BookmarkID;
+        ELSE
+            UPDATE pribenix_Bookmarks SET DissenterCount = DissenterCount + 1 WHERE BookmarkID = p_BookmarkID;
+        END IF;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Bookmark_UpdateSiteCategory(IN p_BookmarkID INT, IN p_SiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Bookmarks SET SiteCategoryID = p_SiteCategoryID WHERE BookmarkID = p_BookmarkID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Bookmark_UpdateSiteCategoryByCategoryID(IN p_fromSiteCategoryID INT, IN p_toSiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Bookmarks SET SiteCategoryID = p_toSiteCategoryID WHERE SiteCategoryID = p_fromSiteCategoryID;
+END
+GO
+
+-- RS1 the bookmark; RS2 (p_IncludeTags) the tags of all its copies
+CREATE PROCEDURE pribenix_Bookmark_Get(IN p_BookmarkID INT, IN p_IncludeTags TINYINT(1))
+BEGIN
+    SELECT * FROM pribenix_Bookmarks WHERE BookmarkID = p_BookmarkID;
+    IF p_IncludeTags = 1 THEN
+        SELECT u.TagID, u.UserID, u.TagName, u.DateCreated, 0 AS ItemCount, 0 AS UserCount, 0 AS ItemCountOfSite
+            FROM pribenix_BookmarkUserTags u INNER JOIN pribenix_UserBookmarksInUserTags I ON I.TagID = u.TagID
+            INNER JOIN pribenix_UserBookmarks UB ON UB.UserBookmarkID = I.ItemID
+            WHERE UB.BookmarkID = p_BookmarkID ORDER BY u.TagID;
+    END IF;
+END
+GO
+
+-- RS1 the user bookmark with its bookmark's URL, site category and counters; RS2 (p_IncludeTags) its tags
+CREATE PROCEDURE pribenix_UserBookmark_Get(IN p_UserBookmarkID INT, IN p_IncludeTags TINYINT(1))
+BEGIN
+    SELECT UB.*, B.BookmarkUrl, B.SiteCategoryID, B.UserCount, B.HitTimes, B.DayHitTimes, B.WeekHitTimes, B.CommentCount, B.BackerCount, B.DissenterCount
+        FROM pribenix_UserBookmarks UB INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = UB.BookmarkID
+        WHERE UB.UserBookmarkID = p_UserBookmarkID;
+    IF p_IncludeTags = 1 THEN
+        SELECT u.TagID, u.UserID, u.TagName, u.DateCreated, 0 AS ItemCount, 0 AS UserCount, 0 AS ItemCountOfSite
+            FROM pribenix_BookmarkUserTags u INNER JOIN pribenix_UserBookmarksInUserTags I ON I.TagID = u.TagID
+            WHERE I.ItemID = p_UserBookmarkID ORDER BY u.TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Bookmarks_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1),
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT B.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = T.ID ORDER BY T.RowNo;
+    IF p_IncludeTags = 1 THEN
+        SELECT UB.BookmarkID, u.TagID, u.UserID, u.TagName, u.DateCreated, 0 AS ItemCount, 0 AS UserCount, 0 AS ItemCountOfSite
+            FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_UserBookmarks UB ON UB.BookmarkID = T.ID
+            INNER JOIN pribenix_UserBookmarksInUserTags I ON I.ItemID = UB.UserBookmarkID
+            INNER JOIN pribenix_BookmarkUserTags u ON u.TagID = I.TagID ORDER BY T.RowNo, u.TagID;
+    END IF;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarks_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1),
+    IN p_IncludeBookmarks TINYINT(1), IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    IF p_IncludeBookmarks = 1 THEN
+        SELECT UB.*, B.BookmarkUrl, B.SiteCategoryID, B.UserCount, B.HitTimes, B.DayHitTimes, B.WeekHitTimes, B.CommentCount, B.BackerCount, B.DissenterCount
+            FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_UserBookmarks UB ON UB.UserBookmarkID = T.ID
+            INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = UB.BookmarkID ORDER BY T.RowNo;
+    ELSE
+        SELECT UB.*, B.BookmarkUrl FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_UserBookmarks UB ON UB.UserBookmarkID = T.ID
+            INNER JOIN pribenix_Bookmarks B ON B.BookmarkID = UB.BookmarkID ORDER BY T.RowNo;
+    END IF;
+    IF p_IncludeTags = 1 THEN
+        SELECT I.ItemID AS UserBookmarkID, u.TagID, u.UserID, u.TagName, u.DateCreated, 0 AS ItemCount, 0 AS UserCount, 0 AS ItemCountOfSite
+            FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_UserBookmarksInUserTags I ON I.ItemID = T.ID
+            INNER JOIN pribenix_BookmarkUserTags u ON u.TagID = I.TagID ORDER BY T.RowNo, u.TagID;
+    END IF;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkComment_Get(IN p_CommentID INT)
+BEGIN
+    SELECT * FROM pribenix_BookmarkComments WHERE CommentID = p_CommentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkComments_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT C.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_BookmarkComments C ON C.CommentID = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkVotes_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT V.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_BookmarkVotes V ON V.VoteID = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+-- Counter flush: the views counted since the last flush
+CREATE PROCEDURE pribenix_BookmarkView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
+BEGIN
+    UPDATE pribenix_Bookmarks SET HitTimes = HitTimes + p_WebViewCount, DayHitTimes = DayHitTimes + p_WebViewCount,
+        WeekHitTimes = WeekHitTimes + p_WebViewCount WHERE BookmarkID = p_ItemID;
+END
+GO
+
+-- A deleted user's bookmarks: their copies go (shared bookmarks with no other copy too), their comments and votes go
+CREATE PROCEDURE pribenix_Bookmark_DeleteUser(IN p_UserID INT)
+BEGIN
+    DELETE FROM pribenix_UserBookmarksInUserTags WHERE TagID IN (SELECT TagID FROM pribenix_BookmarkUserTags WHERE UserID = p_UserID);
+    DELETE FROM pribenix_BookmarkUserTags WHERE UserID = p_UserID;
+    DELETE FROM pribenix_UserBookmarkCategories WHERE UserID = p_UserID;
+    UPDATE pribenix_Bookmarks B SET UserCount = UserCount - (SELECT COUNT(*) FROM pribenix_UserBookmarks UB WHERE UB.BookmarkID = B.BookmarkID AND UB.UserID = p_UserID);
+    DELETE FROM pribenix_UserBookmarks WHERE UserID = p_UserID;
+    DELETE FROM pribenix_BookmarkComments WHERE UserID = p_UserID;
+    DELETE FROM pribenix_BookmarkVotes WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ClubCommendBookmarks WHERE ThreadID IN (SELECT BookmarkID FROM pribenix_Bookmarks WHERE UserCount <= 0);
+    DELETE FROM pribenix_BookmarkComments WHERE BookmarkID IN (SELECT BookmarkID FROM pribenix_Bookmarks WHERE UserCount <= 0);
+    DELETE FROM pribenix_BookmarkVotes WHERE BookmarkID IN (SELECT BookmarkID FROM pribenix_Bookmarks WHERE UserCount <= 0);
+    DELETE FROM pribenix_Bookmarks WHERE UserCount <= 0;
+    UPDATE pribenix_Bookmarks B SET CommentCount = (SELECT COUNT(*) FROM pribenix_BookmarkComments C WHERE C.BookmarkID = B.BookmarkID),
+        BackerCount = (SELECT COUNT(*) FROM pribenix_BookmarkVotes V WHERE V.BookmarkID = B.BookmarkID AND V.IsBacker = 1),
+        DissenterCount = (SELECT COUNT(*) FROM pribenix_BookmarkVotes V WHERE V.BookmarkID = B.BookmarkID AND V.IsBacker = 0);
+END
+GO
+
+-- A deleted user's bookmarks, comments, votes, tags and categories pass to the user named p_ReassignUserName
+CREATE PROCEDURE pribenix_Bookmark_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_UserID INT;
+    DECLARE v_Author VARCHAR(256);
+    SELECT UserID, DisplayName INTO v_UserID, v_Author FROM pribenix_Users WHERE UserName = p_ReassignUserName;
+    IF v_UserID IS NULL THEN
+        CALL pribenix_Bookmark_DeleteUser(p_UserID);
+    ELSE
+        UPDATE pribenix_UserBookmarks SET UserID = v_UserID, Author = v_Author WHERE UserID = p_UserID;
+        UPDATE pribenix_Bookmarks SET UserID = v_UserID, Author = v_Author WHERE UserID = p_UserID;
+        UPDATE pribenix_BookmarkComments SET UserID = v_UserID, Author = v_Author WHERE UserID = p_UserID;
+        UPDATE pribenix_BookmarkVotes SET UserID = v_UserID, Author = v_Author WHERE UserID = p_UserID
+            AND BookmarkID NOT IN (SELECT BookmarkID FROM (SELECT BookmarkID FROM pribenix_BookmarkVotes WHERE UserID = v_UserID) X);
+        DELETE FROM pribenix_BookmarkVotes WHERE UserID = p_UserID;
+        UPDATE pribenix_BookmarkUserTags SET UserID = v_UserID WHERE UserID = p_UserID;
+        UPDATE pribenix_UserBookmarkCategories SET UserID = v_UserID WHERE UserID = p_UserID;
+        UPDATE pribenix_ClubCommendBookmarks SET AuthorUserID = v_UserID, Author = v_Author WHERE AuthorUserID = p_UserID;
+    END IF;
+END
+GO
+
+-- User tags (no SET NOCOUNT: the provider reads the affected rows)
+CREATE PROCEDURE pribenix_BookmarkUserTag_CreateUpdateDelete(IN p_Action INT, IN p_UserID INT, IN p_TagName VARCHAR(64), INOUT p_TagID INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BookmarkUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SET p_TagID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BookmarkUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_UserBookmarksInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_BookmarkUserTags WHERE TagID = p_TagID;
+    END IF;
+    SET p_TagID = IFNULL(p_TagID, 0);
+END
+GO
+
+-- A user's tags with the number of their bookmarks under each, and the site's numbers of the name
+CREATE PROCEDURE pribenix_BookmarkUserTags_Get(IN p_UserID INT)
+BEGIN
+    SELECT u.TagID, u.UserID, u.TagName, u.DateCreated,
+           CAST((SELECT COUNT(*) FROM pribenix_UserBookmarksInUserTags I WHERE I.TagID = u.TagID) AS INT) AS ItemCount,
+           IFNULL(S.UserCount, 0) AS UserCount, IFNULL(S.ItemCount, 0) AS ItemCountOfSite
+        FROM pribenix_BookmarkUserTags u LEFT JOIN pribenix_BookmarkSiteTags S ON S.TagName = u.TagName
+        WHERE u.UserID = p_UserID ORDER BY u.TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkUserTags_GetOfItemID(IN p_ItemID INT)
+BEGIN
+    SELECT u.TagID, u.UserID, u.TagName, u.DateCreated,
+           CAST((SELECT COUNT(*) FROM pribenix_UserBookmarksInUserTags X WHERE X.TagID = u.TagID) AS INT) AS ItemCount,
+           0 AS UserCount, 0 AS ItemCountOfSite
+        FROM pribenix_BookmarkUserTags u INNER JOIN pribenix_UserBookmarksInUserTags I ON I.TagID = u.TagID
+        WHERE I.ItemID = p_ItemID ORDER BY u.TagID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarksInUserTag_Delete(IN p_ItemID INT)
+BEGIN
+    DELETE FROM pribenix_UserBookmarksInUserTags WHERE ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarksInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_UserBookmarksInUserTags (TagID, ItemID) VALUES (p_TagID, p_ItemID);
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkSiteTag_Delete(IN p_TagName VARCHAR(64))
+BEGIN
+    DELETE FROM pribenix_UserBookmarksInUserTags WHERE TagID IN (SELECT TagID FROM pribenix_BookmarkUserTags WHERE TagName = p_TagName);
+    DELETE FROM pribenix_BookmarkUserTags WHERE TagName = p_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BookmarkSiteTags_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT S.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_BookmarkSiteTags S ON S.TagName = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+-- User categories; ItemCount is counted from the user's bookmarks
+CREATE PROCEDURE pribenix_UserBookmarkCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_UserID INT,
+    IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT, IN p_ItemCount INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_UserBookmarkCategories (UserID, CategoryName, Description, DisplayOrder)
+            VALUES (p_UserID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0));
+        SET p_CategoryID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_UserBookmarkCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0) WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 4 THEN
+        UPDATE pribenix_UserBookmarks SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
+        DELETE FROM pribenix_UserBookmarkCategories WHERE CategoryID = p_CategoryID;
+    END IF;
+    SET p_CategoryID = IFNULL(p_CategoryID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarkCategory_Get(IN p_CategoryID INT)
+BEGIN
+    SELECT C.*, CAST((SELECT COUNT(*) FROM pribenix_UserBookmarks UB WHERE UB.UserCategoryID = C.CategoryID) AS INT) AS ItemCount
+        FROM pribenix_UserBookmarkCategories C WHERE C.CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserBookmarkCategories_Get(IN p_UserID INT)
+BEGIN
+    SELECT C.*, CAST((SELECT COUNT(*) FROM pribenix_UserBookmarks UB WHERE UB.UserCategoryID = C.CategoryID) AS INT) AS ItemCount
+        FROM pribenix_UserBookmarkCategories C WHERE C.UserID = p_UserID ORDER BY C.DisplayOrder, C.CategoryID;
+END
+GO
+
+-- Bookmarks recommended to clubs (ThreadID = BookmarkID)
+CREATE PROCEDURE pribenix_ClubCommendBookmark_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
+    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
+    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubCommendBookmarks (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
+            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
+            VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
+                    IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
+                    IFNULL(p_AuditingStatus, 40), p_PropertyNames, p_PropertyValues);
+        SET p_CommendID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubCommendBookmarks SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
+            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
+            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE CommendID = p_CommendID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_ClubCommendBookmarks WHERE CommendID = p_CommendID;
+    END IF;
+    SET p_CommendID = IFNULL(p_CommendID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendBookmark_Get(IN p_CommendID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubCommendBookmarks WHERE CommendID = p_CommendID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendBookmarks_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT T2.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_ClubCommendBookmarks T2 ON T2.CommendID = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
+-- ===== Issue 10: Gallery (the applications, user application settings and recommended items it reads) =====
+-- 站点的应用: 停用的应用(IsEnabled = 0); 没有记录的应用是启用的
+CREATE TABLE pribenix_Applications (
+    ApplicationID INT NOT NULL PRIMARY KEY,
+    IsEnabled TINYINT(1) NOT NULL DEFAULT 1
+)
+GO
+
+CREATE PROCEDURE pribenix_Applications_GetDisabled()
+BEGIN
+    SELECT ApplicationID FROM pribenix_Applications WHERE IsEnabled = 0;
+END
+GO
+
+-- 用户的应用设置(是否在个人空间中显示)
+CREATE TABLE pribenix_UserApplicationSettings (
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    DisplayInUserDomain TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
+END
+GO
+
+-- 站点推荐的内容(由数据库输入)
+CREATE TABLE pribenix_RecommendedItems (
+    RecommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    CommendTypeID INT NOT NULL DEFAULT 0,
+    ItemID INT NOT NULL,
+    ItemName VARCHAR(512) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_SortDescending TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset INT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT * FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY CASE WHEN p_SortDescending = 1 THEN DateCreated END DESC, CASE WHEN p_SortDescending = 0 THEN DateCreated END ASC, RecommendID
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
+
+-- ===== Issue 7: guestbooks (user and club) =====
+
+CREATE TABLE pribenix_UserGuestbooks (
+    GuestbookID INT NOT NULL PRIMARY KEY,
+    IsActive TINYINT(1) NOT NULL DEFAULT 0,
+    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 1,
+    PostCount INT NOT NULL DEFAULT 0,
+    MostRecentPostDate DATETIME(3) NULL,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL
+)
+GO
+
+CREATE TABLE pribenix_UserGuestbookPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ParentIDList VARCHAR(512) NULL,
+    GuestbookID INT NOT NULL,
+    UserID INT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NULL,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_UserGuestbookPosts_GuestbookID (GuestbookID)
+)
+GO
+
+-- The guestbook of an owner (a user, UserID): GuestbookID is the owner's ID. Action: 1 create, 2 update, 4 delete.
+CREATE PROCEDURE pribenix_UserGuestbook_CreateUpdateDelete(IN p_GuestbookID INT, IN p_Action INT, IN p_IsActive TINYINT(1),
+    IN p_MostRecentPostDate DATETIME(3), IN p_EnableAnonymousPosting TINYINT(1), IN p_PostCount INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_UserGuestbooks (GuestbookID, IsActive, EnableAnonymousPosting, PostCount, MostRecentPostDate, PropertyNames, PropertyValues)
+            VALUES (p_GuestbookID, IFNULL(p_IsActive, 0), IFNULL(p_EnableAnonymousPosting, 1), IFNULL(p_PostCount, 0),
+                NULLIF(p_MostRecentPostDate, '1753-01-01'), p_PropertyNames, p_PropertyValues);
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_UserGuestbooks SET IsActive = IFNULL(p_IsActive, 0), EnableAnonymousPosting = IFNULL(p_EnableAnonymousPosting, 1),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE GuestbookID = p_GuestbookID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_UserGuestbookPosts WHERE GuestbookID = p_GuestbookID;
+        DELETE FROM pribenix_UserGuestbooks WHERE GuestbookID = p_GuestbookID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbook_Get(IN p_GuestbookID INT)
+BEGIN
+    SELECT * FROM pribenix_UserGuestbooks WHERE GuestbookID = p_GuestbookID;
+END
+GO
+
+-- A post: created with its guestbook's post count and last post date and its parent's reply count; deleted likewise.
+CREATE PROCEDURE pribenix_UserGuestbookPost_CreateUpdateDelete(IN p_Action INT, INOUT p_PostID INT, IN p_ParentID INT, IN p_Depth INT,
+    IN p_ParentIDList VARCHAR(512), IN p_GuestbookID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsApproved TINYINT(1), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_GuestbookID INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_UserGuestbookPosts (ParentID, Depth, ParentIDList, GuestbookID, UserID, Author, Subject, Body, IsApproved,
+            AuditingStatus, UserHostAddress, PropertyNames, PropertyValues)
+            VALUES (IFNULL(p_ParentID, 0), IFNULL(p_Depth, 0), p_ParentIDList, p_GuestbookID, p_UserID, IFNULL(p_Author, ''),
+                IFNULL(p_Subject, ''), p_Body, IFNULL(p_IsApproved, 1), p_AuditingStatus, IFNULL(p_UserHostAddress, ''),
+                p_PropertyNames, p_PropertyValues);
+        SET p_PostID = LAST_INSERT_ID();
+        UPDATE pribenix_UserGuestbookPosts SET ChildCount = ChildCount + 1 WHERE PostID = IFNULL(p_ParentID, 0);
+        INSERT INTO pribenix_UserGuestbooks (GuestbookID, PostCount, MostRecentPostDate) VALUES (p_GuestbookID, 1, NOW(3))
+            ON DUPLICATE KEY UPDATE PostCount = PostCount + 1, MostRecentPostDate = NOW(3);
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID, GuestbookID INTO v_ParentID, v_GuestbookID FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+        DELETE FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+        IF ROW_COUNT() > 0 THEN
+            UPDATE pribenix_UserGuestbookPosts SET ChildCount = ChildCount - 1 WHERE PostID = v_ParentID AND ChildCount > 0;
+            UPDATE pribenix_UserGuestbooks SET PostCount = PostCount - 1 WHERE GuestbookID = v_GuestbookID AND PostCount > 0;
+        END IF;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbookPost_UpdateApprovalStatus(IN p_PostID INT, IN p_IsApproved TINYINT(1))
+BEGIN
+    UPDATE pribenix_UserGuestbookPosts SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbookPost_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_UserGuestbookPosts SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+-- Posts older than the given days go; the count of deleted posts is the result.
+CREATE PROCEDURE pribenix_UserGuestbookPosts_BatchDelete(IN p_beforeDays INT)
+BEGIN
+    DELETE FROM pribenix_UserGuestbookPosts WHERE PostDate < NOW(3) - INTERVAL p_beforeDays DAY;
+    SELECT ROW_COUNT();
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbookPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+END
+GO
+
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
+CREATE PROCEDURE pribenix_UserGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
+    CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE guestbook_stmt FROM @guestbook_sql;
+    EXECUTE guestbook_stmt;
+    DEALLOCATE PREPARE guestbook_stmt;
+    SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_UserGuestbookPosts P ON P.PostID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
+        PREPARE guestbook_stmt FROM @guestbook_sql;
+        EXECUTE guestbook_stmt;
+        DEALLOCATE PREPARE guestbook_stmt;
+    END IF;
+END
+GO
+
+CREATE TABLE pribenix_ClubGuestbooks (
+    GuestbookID INT NOT NULL PRIMARY KEY,
+    IsActive TINYINT(1) NOT NULL DEFAULT 0,
+    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 1,
+    PostCount INT NOT NULL DEFAULT 0,
+    MostRecentPostDate DATETIME(3) NULL,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL
+)
+GO
+
+CREATE TABLE pribenix_ClubGuestbookPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ParentIDList VARCHAR(512) NULL,
+    GuestbookID INT NOT NULL,
+    UserID INT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NULL,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_ClubGuestbookPosts_GuestbookID (GuestbookID)
+)
+GO
+
+-- The guestbook of an owner (a club, ClubID): GuestbookID is the owner's ID. Action: 1 create, 2 update, 4 delete.
+CREATE PROCEDURE pribenix_ClubGuestbook_CreateUpdateDelete(IN p_GuestbookID INT, IN p_Action INT, IN p_IsActive TINYINT(1),
+    IN p_MostRecentPostDate DATETIME(3), IN p_EnableAnonymousPosting TINYINT(1), IN p_PostCount INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_ClubGuestbooks (GuestbookID, IsActive, EnableAnonymousPosting, PostCount, MostRecentPostDate, PropertyNames, PropertyValues)
+            VALUES (p_GuestbookID, IFNULL(p_IsActive, 0), IFNULL(p_EnableAnonymousPosting, 1), IFNULL(p_PostCount, 0),
+                NULLIF(p_MostRecentPostDate, '1753-01-01'), p_PropertyNames, p_PropertyValues);
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubGuestbooks SET IsActive = IFNULL(p_IsActive, 0), EnableAnonymousPosting = IFNULL(p_EnableAnonymousPosting, 1),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE GuestbookID = p_GuestbookID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_ClubGuestbookPosts WHERE GuestbookID = p_GuestbookID;
+        DELETE FROM pribenix_ClubGuestbooks WHERE GuestbookID = p_GuestbookID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbook_Get(IN p_GuestbookID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubGuestbooks WHERE GuestbookID = p_GuestbookID;
+END
+GO
+
+-- A post: created with its guestbook's post count and last post date and its parent's reply count; deleted likewise.
+CREATE PROCEDURE pribenix_ClubGuestbookPost_CreateUpdateDelete(IN p_Action INT, INOUT p_PostID INT, IN p_ParentID INT, IN p_Depth INT,
+    IN p_ParentIDList VARCHAR(512), IN p_GuestbookID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsApproved TINYINT(1), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_GuestbookID INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubGuestbookPosts (ParentID, Depth, ParentIDList, GuestbookID, UserID, Author, Subject, Body, IsApproved,
+            AuditingStatus, UserHostAddress, PropertyNames, PropertyValues)
+            VALUES (IFNULL(p_ParentID, 0), IFNULL(p_Depth, 0), p_ParentIDList, p_GuestbookID, p_UserID, IFNULL(p_Author, ''),
+                IFNULL(p_Subject, ''), p_Body, IFNULL(p_IsApproved, 1), p_AuditingStatus, IFNULL(p_UserHostAddress, ''),
+                p_PropertyNames, p_PropertyValues);
+        SET p_PostID = LAST_INSERT_ID();
+        UPDATE pribenix_ClubGuestbookPosts SET ChildCount = ChildCount + 1 WHERE PostID = IFNULL(p_ParentID, 0);
+        INSERT INTO pribenix_ClubGuestbooks (GuestbookID, PostCount, MostRecentPostDate) VALUES (p_GuestbookID, 1, NOW(3))
+            ON DUPLICATE KEY UPDATE PostCount = PostCount + 1, MostRecentPostDate = NOW(3);
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID, GuestbookID INTO v_ParentID, v_GuestbookID FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+        DELETE FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+        IF ROW_COUNT() > 0 THEN
+            UPDATE pribenix_ClubGuestbookPosts SET ChildCount = ChildCount - 1 WHERE PostID = v_ParentID AND ChildCount > 0;
+            UPDATE pribenix_ClubGuestbooks SET PostCount = PostCount - 1 WHERE GuestbookID = v_GuestbookID AND PostCount > 0;
+        END IF;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_UpdateApprovalStatus(IN p_PostID INT, IN p_IsApproved TINYINT(1))
+BEGIN
+    UPDATE pribenix_ClubGuestbookPosts SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_ClubGuestbookPosts SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+-- Posts older than the given days go; the count of deleted posts is the result.
+CREATE PROCEDURE pribenix_ClubGuestbookPosts_BatchDelete(IN p_beforeDays INT)
+BEGIN
+    DELETE FROM pribenix_ClubGuestbookPosts WHERE PostDate < NOW(3) - INTERVAL p_beforeDays DAY;
+    SELECT ROW_COUNT();
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+END
+GO
+
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
+CREATE PROCEDURE pribenix_ClubGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
+    CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE guestbook_stmt FROM @guestbook_sql;
+    EXECUTE guestbook_stmt;
+    DEALLOCATE PREPARE guestbook_stmt;
+    SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_ClubGuestbookPosts P ON P.PostID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
+        PREPARE guestbook_stmt FROM @guestbook_sql;
+        EXECUTE guestbook_stmt;
+        DEALLOCATE PREPARE guestbook_stmt;
+    END IF;
+END
+GO
