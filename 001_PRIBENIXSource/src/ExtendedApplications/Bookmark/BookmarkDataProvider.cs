@@ -228,6 +228,7 @@ namespace DalroNia.Bookmark
                 bookmark.CommentCount = Convert.ToInt32(dr["CommentCount"]);
                 bookmark.BackerCount = Convert.ToInt32(dr["BackerCount"]);
                 bookmark.DissenterCount = Convert.ToInt32(dr["DissenterCount"]);
+                bookmark.SiteCategoryID = Convert.ToInt32(dr["SiteCategoryID"]);
 
                 userBookmark.Bookmark = bookmark;
             }

@@ -38,7 +38,7 @@ namespace DalroNia.Bookmark
 
         public static string CopyToMyBookmarkByRightClick(this SiteUrls siteUrls)
         {
-            return WebUtils.ResolveUrl("~/Bookmark.aspx/CopyToMyBookmark");
+            return WebUtils.ResolveUrl("~/Bookmark.aspx/CopyToMyBookmarkByRightClick");
         }
 
     }

@@ -769,7 +769,7 @@ namespace DalroNia.Bookmark.Controllers
 
                 if (Bookmarks.UrlIsExist(url, user.UserID))
                 {
-                    TempData["StatusMessage"] = "您已经收藏该网摘，无需再次收藏";
+                    TempData["StatusMessageContent"] = "您已经收藏该网摘，无需再次收藏";
                     TempData["StatusMessageType"] = 0;
                     return RedirectToAction("Control_NewBookmark");
                 }
@@ -809,6 +809,7 @@ namespace DalroNia.Bookmark.Controllers
                 string memo = Request.Form.GetString("comment", string.Empty).Trim();
 
                 Bookmarks.CreateUserBookmark(bookmark, 0, memo);
+                UserBookmarkTagManager.Instance().UpdateUserTagsOfItem(bookmark.UserBookmarkID, tagIDs);
                 TempData["StatusMessageType"] = 1;
             }
 
@@ -839,7 +840,7 @@ namespace DalroNia.Bookmark.Controllers
 
                 if (Bookmarks.UrlIsExist(url, user.UserID))
                 {
-                    TempData["StatusMessage"] = "您已经收藏该网摘，无需再次收藏";
+                    TempData["StatusMessageContent"] = "您已经收藏该网摘，无需再次收藏";
                     TempData["StatusMessageType"] = 0;
                     return RedirectToAction("Control_NewBookmark");
                 }
@@ -880,6 +881,7 @@ namespace DalroNia.Bookmark.Controllers
                 string memo = Request.Form.GetString("comment", string.Empty).Trim();
 
                 Bookmarks.CreateUserBookmark(bookmark, siteCategoryID, memo);
+                UserBookmarkTagManager.Instance().UpdateUserTagsOfItem(bookmark.UserBookmarkID, tagIDs);
                 TempData["StatusMessageType"] = 1;
             }
 

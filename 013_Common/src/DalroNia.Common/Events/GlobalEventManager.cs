@@ -125,6 +125,17 @@ namespace DalroNia.Common
             remove { Events.RemoveHandler(EventKey_UserRankChange, value); }
         }
 
+        private static readonly object EventKey_RecommendedItemChange = new object();
+
+        /// <summary>
+        /// 推荐内容改变之后
+        /// </summary>
+        public event RecommendedItemEventHandler RecommendedItemChange
+        {
+            add { Events.AddHandler(EventKey_RecommendedItemChange, value); }
+            remove { Events.RemoveHandler(EventKey_RecommendedItemChange, value); }
+        }
+
         #endregion
 
         #region Execute Events

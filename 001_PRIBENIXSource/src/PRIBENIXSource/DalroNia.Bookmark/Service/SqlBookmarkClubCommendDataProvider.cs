@@ -239,7 +239,7 @@ namespace DalroNia.Bookmark
 
                     }
 
-                    if (query.SortOrder == SortOrder.Descending)
+                    if (query.SortOrder == Common.SortOrder.Descending)
                     {
                         sqlOrderClause.Append(" desc ");
                     }

@@ -224,7 +224,7 @@ namespace DalroNia.Bookmark.Controllers
         {
             User currentUser = this.GetCurrentDomainUser(userDomainName);
             
-            UserBookmarkTagManager.Instance().DeleteUserTag(tagID, this.CurrentUser.UserID);
+            UserBookmarkTagManager.Instance().DeleteUserTag(tagID, currentUser.UserID);
             return RedirectToAction("Control_ManageUserTags", new { userDomainName = userDomainName });
         }
         #endregion
@@ -612,16 +612,16 @@ namespace DalroNia.Bookmark.Controllers
             {
                 foreach (string tagName in Tags)
                 {
-                    if (UserBookmarkTagManager.Instance().GetUserTag(tagName, this.CurrentUser.UserID) == null)
+                    if (UserBookmarkTagManager.Instance().GetUserTag(tagName, currentUser.UserID) == null)
                     {
                         UserTag newTag = new UserTag();
                         newTag.TagName = tagName.Trim();
-                        newTag.UserID = this.CurrentUser.UserID;
+                        newTag.UserID = currentUser.UserID;
                         tagIDList.Add(UserBookmarkTagManager.Instance().CreateUserTag(newTag));
                     }
                     else
                     {
-                        tagIDList.Add(UserBookmarkTagManager.Instance().GetUserTag(tagName, this.CurrentUser.UserID).TagID);
+                        tagIDList.Add(UserBookmarkTagManager.Instance().GetUserTag(tagName, currentUser.UserID).TagID);
                     }
                 }
             }
@@ -702,7 +702,7 @@ namespace DalroNia.Bookmark.Controllers
         [UserDomainAuthorizeAttribute(RequireOwnerOrAdministrator = true)]
         public ActionResult DeleteBookmark(int bookmarkID, string userDomainName, int? pageIndex)
         {
-            Bookmark bookmark = Bookmarks.GetBookmark(bookmarkID, false);
+            UserBookmark bookmark = Bookmarks.GetUserBookmark(bookmarkID, false);
             
             if (bookmark == null)
             {
@@ -711,7 +711,7 @@ namespace DalroNia.Bookmark.Controllers
             }
             this.ValidateItemOwner(bookmark.UserID);
 
-            Bookmarks.DeleteBookmark(bookmarkID);
+            Bookmarks.DeleteUserBookmark(bookmark.UserID, bookmarkID);
             pageIndex = pageIndex == null ? 1 : pageIndex.Value;
             return RedirectToAction("Control_ListBookmarks", new { userDomainName = userDomainName, pageIndex = pageIndex.Value, categoryID = System.Convert.ToInt32(Request.QueryString["categoryID"]) });
         }
@@ -952,7 +952,7 @@ namespace DalroNia.Bookmark.Controllers
         {
             string tagName = Request.Params.GetString("tag", string.Empty);
             int top = 20;//限定取20条值
-            JsonResult result = new JsonResult();
+            JsonResult result = new JsonResult() { JsonRequestBehavior = JsonRequestBehavior.AllowGet };
             if (!string.IsNullOrEmpty(tagName))
             {
                 SiteTagQuery query = new SiteTagQuery();

@@ -46,7 +46,7 @@ namespace DalroNia.LuceneSearch
 
             IList<PostSearchItem> postSearchItemsForCreate = new List<PostSearchItem>();
             foreach (ItemForIndex itemForIndex in createItemForIndex) {
-                postSearchItemsForCreate.Add(PopulatePostSearchItemFromItemForIndex(itemForIndex));
+                PostSearchItem postSearchItem = PopulatePostSearchItemFromItemForIndex(itemForIndex); if (postSearchItem != null) postSearchItemsForCreate.Add(postSearchItem);
             }
 
             if (PostIndexServer.Insert(postSearchItemsForCreate)) {
@@ -61,7 +61,7 @@ namespace DalroNia.LuceneSearch
 
             IList<PostSearchItem> postSearchItemsForUpdate = new List<PostSearchItem>();
             foreach (ItemForIndex itemForIndex in updateItemForIndex) {
-                postSearchItemsForUpdate.Add(PopulatePostSearchItemFromItemForIndex(itemForIndex));
+                PostSearchItem postSearchItem = PopulatePostSearchItemFromItemForIndex(itemForIndex); if (postSearchItem != null) postSearchItemsForUpdate.Add(postSearchItem);
             }
 
             if (PostIndexServer.Update(postSearchItemsForUpdate)) {

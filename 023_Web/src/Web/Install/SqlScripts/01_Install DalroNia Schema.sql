@@ -1486,3 +1486,30 @@ BEGIN
             ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
+
+-- ===== Issue 9: Bookmark (site recommendations) =====
+-- Site recommendations (RecommendedItems): items of the applications recommended by the site
+CREATE TABLE pribenix_RecommendedItems (
+    RecommendedItemID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    CommendTypeID INT NOT NULL DEFAULT 0,
+    ItemID INT NOT NULL,
+    ItemName VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_RecommendedItems_App (ApplicationID, CommendTypeID)
+)
+GO
+
+-- RS1 one page of the recommendations (newest first, p_ApplicationID/p_CommendTypeID 0 = all); RS2 their count
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset INT DEFAULT IFNULL(p_PageIndex, 0) * IFNULL(p_PageSize, 20);
+    DECLARE v_Size INT DEFAULT IFNULL(p_PageSize, 20);
+    SELECT * FROM pribenix_RecommendedItems
+        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
+    SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
+        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
