@@ -22,5 +22,32 @@ namespace DalroNia.Common
             User user = Users.GetUser(userID, false);
             return user == null || !user.IsContentAdministrator;
         }
+
+        /// <summary>
+        /// 审核状态是否在应用公开显示的范围内（站点设置的公开显示审核状态）
+        /// </summary>
+        public static bool IsInAllowScope(AuditingStatuses auditingStatus, int applicationID)
+        {
+            int scope = (int)SiteSettingsManager.GetSiteSettings().AuditingStatusesForPublicDisplay;
+            if (scope == 0)
+                return true;
+            if (scope % 10 == 9)
+                return (int)auditingStatus > scope;
+            return (int)auditingStatus == scope;
+        }
+
+        /// <summary>
+        /// 审核状态变化引起的积分变化方向：由不可见变为可见时增加，由可见变为不可见时扣除，否则为null
+        /// </summary>
+        public static UserPointDirection? ResolvePointChangeStatus(AuditingStatuses oldStatus, AuditingStatuses newStatus)
+        {
+            bool wasVisible = oldStatus >= AuditingStatuses.DisplayInTimeLine;
+            bool isVisible = newStatus >= AuditingStatuses.DisplayInTimeLine;
+            if (!wasVisible && isVisible)
+                return UserPointDirection.Increase;
+            if (wasVisible && !isVisible)
+                return UserPointDirection.Deduction;
+            return null;
+        }
     }
 }

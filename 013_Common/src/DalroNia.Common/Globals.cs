@@ -105,5 +105,13 @@ namespace DalroNia.Common
         {
             return WebUtils.ResolveUrl(url);
         }
+
+        /// <summary>
+        /// 请求的来源是否允许（防盗链）：无来源或来源为本站
+        /// </summary>
+        public static bool IsAllowableReferrer(HttpRequest request)
+        {
+            return request.UrlReferrer == null || string.Equals(request.UrlReferrer.Host, request.Url.Host, StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

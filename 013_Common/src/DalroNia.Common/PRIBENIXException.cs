@@ -27,6 +27,11 @@ namespace DalroNia.Common
             this.exceptionType = exceptionType;
         }
 
+        public PRIBENIXException(string message)
+            : this(ExceptionType.Custom, message)
+        {
+        }
+
         /// <summary>
         /// 以 ExceptionTypes 中的名称创建，如 ExceptionTypes.Instance().AccessDenied()
         /// </summary>

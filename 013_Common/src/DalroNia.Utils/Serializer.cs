@@ -23,5 +23,20 @@ namespace DalroNia.Utils
                 return serializer.Deserialize(reader);
             }
         }
+
+        /// <summary>
+        /// 把配置中的 XML 元素反序列化为指定类型的对象；元素为 null 时返回 null
+        /// </summary>
+        public static T ConvertToObject<T>(System.Xml.Linq.XElement element) where T : class
+        {
+            if (element == null)
+                return null;
+
+            XmlSerializer serializer = new XmlSerializer(typeof(T), new XmlRootAttribute(element.Name.LocalName));
+            using (XmlReader reader = element.CreateReader())
+            {
+                return serializer.Deserialize(reader) as T;
+            }
+        }
     }
 }

@@ -51,7 +51,7 @@ namespace DalroNia.Forum
                 {
                     ImageSettings imageSettings = ForumConfiguration.Instance().SectionLogoImageSettings;
                     string fileExtension = string.Empty;
-                    Stream finalImageToSaveOnFileSystem = ImageUtils.HandleImage(httpPostedFile.InputStream, imageSettings, ref fileExtension);
+                    Stream finalImageToSaveOnFileSystem = ImageUtils.HandleImage(httpPostedFile.InputStream, imageSettings, out fileExtension);
                     string photoFileName = string.Format("{0}{1}", section.SectionID, fileExtension);
                     if (finalImageToSaveOnFileSystem != null)
                     {
@@ -111,7 +111,7 @@ namespace DalroNia.Forum
             {
                 ImageSettings settings = ForumConfiguration.Instance().SectionLogoImageSettings;
                 string fileExtension = System.IO.Path.GetExtension(httpPostedFile.FileName);
-                Stream finalImageToSaveOnFileSystem = ImageUtils.HandleImage(httpPostedFile.InputStream, settings, ref fileExtension);
+                Stream finalImageToSaveOnFileSystem = ImageUtils.HandleImage(httpPostedFile.InputStream, settings, out fileExtension);
                 if (finalImageToSaveOnFileSystem != null)
                 {
                     string photoFileName = string.Format("{0}{1}", section.SectionID, fileExtension);

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using System.Web;
-using DalroNia.Utils.IO;
-using DalroNia.Utils.Web;
 using DalroNia.Utils;
 using DalroNia.Common;
-using DalroNia.Common.Configuration;
 
 namespace DalroNia.Forum.Handlers
 {

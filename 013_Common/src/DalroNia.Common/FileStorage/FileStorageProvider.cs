@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Web;
 
 using DalroNia.Utils;
 
@@ -9,15 +12,61 @@ namespace DalroNia.Common
     /// </summary>
     public class FileStorageProvider
     {
-        private static readonly FileStorageProvider _instance = new FileStorageProvider();
+        private static readonly FileStorageProvider _instance = new FileStorageProvider(string.Empty);
+        private static readonly Dictionary<string, FileStorageProvider> namedInstances = new Dictionary<string, FileStorageProvider>();
 
-        private FileStorageProvider()
+        /// <summary>
+        /// 存储的根目录（虚拟路径），默认存储为空：路径由调用者给出
+        /// </summary>
+        private readonly string rootPath;
+
+        private FileStorageProvider(string rootPath)
         {
+            this.rootPath = rootPath;
         }
 
         public static FileStorageProvider Instance()
         {
             return _instance;
+        }
+
+        /// <summary>
+        /// 按名称获取存储：文件存放在 ~/Uploads/{名称}/ 下，目录为相对路径
+        /// </summary>
+        public static FileStorageProvider Instance(string storageProviderName)
+        {
+            lock (namedInstances)
+            {
+                FileStorageProvider provider;
+                if (!namedInstances.TryGetValue(storageProviderName, out provider))
+                {
+                    provider = new FileStorageProvider("~/Uploads/" + storageProviderName);
+                    namedInstances[storageProviderName] = provider;
+                }
+                return provider;
+            }
+        }
+
+        private string GetPath(string path)
+        {
+            return WebUtils.GetPhysicalFilePath(string.IsNullOrEmpty(rootPath) ? path : rootPath + "/" + path.Replace('\\', '/'));
+        }
+
+        /// <summary>
+        /// 添加或更新文件
+        /// </summary>
+        public IFile AddOrUpdateFile(string directory, string fileName, Stream contentStream)
+        {
+            return AddUpdateFile(directory, fileName, contentStream);
+        }
+
+        /// <summary>
+        /// 获取文件的直接访问地址
+        /// </summary>
+        public string GetDirectlyUrl(string directory, string fileName, DateTime lastModified)
+        {
+            string url = VirtualPathUtility.ToAbsolute(rootPath + "/" + Path.Combine(directory, fileName).Replace('\\', '/'));
+            return lastModified == DateTime.MinValue ? url : url + "?lm=" + lastModified.Ticks;
         }
 
         #region 文件
@@ -39,7 +88,7 @@ namespace DalroNia.Common
             if (contentStream == null)
                 return;
 
-            string path = WebUtils.GetPhysicalFilePath(fullFilePath);
+            string path = GetPath(fullFilePath);
             string directory = Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(directory))
                 Directory.CreateDirectory(directory);
@@ -65,7 +114,7 @@ namespace DalroNia.Common
         /// </summary>
         public void Delete(string fullFilePath)
         {
-            string path = WebUtils.GetPhysicalFilePath(fullFilePath);
+            string path = GetPath(fullFilePath);
             if (System.IO.File.Exists(path))
                 System.IO.File.Delete(path);
         }
@@ -75,10 +124,10 @@ namespace DalroNia.Common
         /// </summary>
         public IFile GetFile(string directory, string fileName)
         {
-            string path = WebUtils.GetPhysicalFilePath(Path.Combine(directory, fileName));
+            string path = GetPath(Path.Combine(directory, fileName));
             if (!System.IO.File.Exists(path))
                 return null;
-            return new LocalFile(path);
+            return new FileSystemFile(path);
         }
 
         #endregion
@@ -90,7 +139,7 @@ namespace DalroNia.Common
         /// </summary>
         public void DeleteDirectory(string directory)
         {
-            string path = WebUtils.GetPhysicalFilePath(directory);
+            string path = GetPath(directory);
             if (Directory.Exists(path))
                 Directory.Delete(path, true);
         }
@@ -104,23 +153,5 @@ namespace DalroNia.Common
         }
 
         #endregion
-
-        /// <summary>
-        /// 文件系统中的文件
-        /// </summary>
-        private class LocalFile : IFile
-        {
-            private readonly string path;
-
-            public LocalFile(string path)
-            {
-                this.path = path;
-            }
-
-            public Stream OpenReadStream()
-            {
-                return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-            }
-        }
     }
 }

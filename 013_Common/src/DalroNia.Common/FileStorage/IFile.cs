@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace DalroNia.Common
@@ -11,5 +12,15 @@ namespace DalroNia.Common
         /// 以只读方式打开文件流
         /// </summary>
         Stream OpenReadStream();
+
+        /// <summary>
+        /// 最后修改时间
+        /// </summary>
+        DateTime LastModified { get; }
+
+        /// <summary>
+        /// 文件大小（字节）
+        /// </summary>
+        int ContentLength { get; }
     }
 }

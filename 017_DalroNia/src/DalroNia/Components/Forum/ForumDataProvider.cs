@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using DalroNia.Common;
+using DalroNia.Application;
+using DalroNia.Configuration;
 
 namespace DalroNia.Forum
 {

@@ -2,7 +2,7 @@ using System;
 using System.Xml.Linq;
 using DalroNia.Utils;
 using DalroNia.Common;
-using DalroNia.Utils.Data;
+using DalroNia.Configuration;
 
 namespace DalroNia.Forum
 {

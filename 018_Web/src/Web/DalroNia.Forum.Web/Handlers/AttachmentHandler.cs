@@ -6,6 +6,7 @@ namespace DalroNia.Forum.Handlers
     using DalroNia.Common;
     using DalroNia.Club;
     using DalroNia.Web;
+    using DalroNia.Configuration;
 
     public class AttachmentHandler:DalroNia.Common.Handlers.DownloadFileHandlerBase
     {
@@ -23,7 +24,7 @@ namespace DalroNia.Forum.Handlers
                 return;
             }
 
-            DalroNia.Common.Attachment attachment = ForumAttachmentManager.Instance().GetAttachment(attachmentID, true);
+            ForumAttachment attachment = ForumAttachmentManager.Instance().GetAttachment(attachmentID, true);
             if (attachment == null)
             {
                 WebUtils.Return404(context);
@@ -115,7 +116,7 @@ namespace DalroNia.Forum.Handlers
                             return;
                         }
 
-                        int chunkSize = attachment.ContentSize > BufferLength ? BufferLength : attachment.ContentSize;
+                        int chunkSize = attachment.ContentSize > BufferLength ? BufferLength : (int)attachment.ContentSize;
                         byte[] buffer = new byte[chunkSize];
                         int length;
 

@@ -209,8 +209,10 @@ GO
 
 -- ===== Issue 10: Gallery =====
 -- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
+
 -- 把 C# 拼出的 T-SQL 查询(SET Transaction Isolation Level ..., dbo., select Top n ...)改写为 MariaDB 语句
 CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
     DECLARE v_sql LONGTEXT;
     DECLARE v_top VARCHAR(64);
     SET v_sql = REGEXP_REPLACE(p_sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
@@ -219,19 +221,29 @@ CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINI
     SET v_top = REGEXP_SUBSTR(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
     IF v_top IS NOT NULL AND v_top <> '' THEN
         SET v_sql = CONCAT(REGEXP_REPLACE(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_top, '[0-9]+'));
+    END IF;
     RETURN v_sql;
+END
+GO
+
 CREATE TABLE pribenix_PhotoSections (
     OwnerUserID INT NOT NULL PRIMARY KEY,
     SectionName VARCHAR(512) NOT NULL DEFAULT '',
     Description VARCHAR(2000) NOT NULL DEFAULT '',
     IsActive TINYINT(1) NOT NULL DEFAULT 1,
     EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     MostRecentPostDate DATETIME(3) NULL,
     PhotoCount INT NOT NULL DEFAULT 0,
     CommentCount INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
     WeekHitTimes INT NOT NULL DEFAULT 0,
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
 CREATE TABLE pribenix_Photos (
     ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     OwnerUserID INT NOT NULL,
@@ -240,7 +252,9 @@ CREATE TABLE pribenix_Photos (
     Author VARCHAR(256) NOT NULL DEFAULT '',
     PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
     Password VARCHAR(64) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
     IsLocked TINYINT(1) NOT NULL DEFAULT 0,
     IsEssential TINYINT(1) NOT NULL DEFAULT 0,
     SpecialOrder INT NOT NULL DEFAULT 0,
@@ -254,11 +268,19 @@ CREATE TABLE pribenix_Photos (
     Body LONGTEXT NOT NULL DEFAULT '',
     UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
     FileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_Photos_OwnerUserID (OwnerUserID)
+)
+GO
+
 CREATE TABLE pribenix_PhotoComments (
     PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
     ThreadID INT NOT NULL,
     OwnerUserID INT NOT NULL,
     UserID INT NOT NULL DEFAULT 0,
@@ -271,25 +293,48 @@ CREATE TABLE pribenix_PhotoComments (
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_PhotoComments_ThreadID (ThreadID)
+)
+GO
+
 CREATE TABLE pribenix_PhotoUserTags (
     TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
     TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     UNIQUE KEY IX_pribenix_PhotoUserTags_UserTag (UserID, TagName)
+)
+GO
+
 CREATE TABLE pribenix_PhotosInUserTags (
     ItemID INT NOT NULL,
     TagID INT NOT NULL,
     PRIMARY KEY (ItemID, TagID)
+)
+GO
+
 CREATE TABLE pribenix_PhotoSiteTags (
     TagName VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemCount INT NOT NULL DEFAULT 0,
     UserCount INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
 )
+GO
+
 CREATE TABLE pribenix_PhotoUserCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
     ItemCount INT NOT NULL DEFAULT 0,
     MostRecentUpdateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     FeatureItemID INT NOT NULL DEFAULT 0,
     KEY IX_pribenix_PhotoUserCategories_UserID (UserID)
 )
+GO
+
 CREATE TABLE pribenix_PhotoMetaData (
     ThreadID INT NOT NULL,
     MetaKey VARCHAR(256) NOT NULL,
@@ -297,6 +342,8 @@ CREATE TABLE pribenix_PhotoMetaData (
     MetaValue LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_PhotoMetaData_ThreadID (ThreadID)
 )
+GO
+
 CREATE TABLE pribenix_PhotoRatings (
     ThreadID INT NOT NULL,
     UserID INT NOT NULL,
@@ -305,9 +352,12 @@ CREATE TABLE pribenix_PhotoRatings (
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     PRIMARY KEY (ThreadID, UserID)
 )
+GO
+
 CREATE TABLE pribenix_ClubCommendPhotos (
     CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ThreadID INT NOT NULL,
+    ClubID INT NOT NULL,
     Commender VARCHAR(256) NOT NULL DEFAULT '',
     CommenderUserID INT NOT NULL DEFAULT 0,
     Author VARCHAR(256) NOT NULL DEFAULT '',
@@ -321,49 +371,84 @@ CREATE TABLE pribenix_ClubCommendPhotos (
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT ''
 )
+GO
+
 -- 相册: 创建(1)、更新(2)、删除(3)
 CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
     IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
         INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
             VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
                 IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
         UPDATE pribenix_PhotoSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''),
             IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
             PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
             WHERE OwnerUserID = p_OwnerUserID;
     ELSEIF p_Action = 3 THEN
         DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_PhotoSection_Get(IN p_OwnerUserID VARCHAR(256))
+BEGIN
     SELECT * FROM pribenix_PhotoSections WHERE OwnerUserID = CAST(p_OwnerUserID AS SIGNED);
+END
+GO
+
 -- 按 C# 拼出的查询取一页的 ID, 存入临时表 tmp_GalleryIDs(RowNo 为排序序号)
 CREATE PROCEDURE pribenix_gallery_FillIDs(IN p_sqlPopulate LONGTEXT)
+BEGIN
     DROP TEMPORARY TABLE IF EXISTS tmp_GalleryIDs;
     CREATE TEMPORARY TABLE tmp_GalleryIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
     SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', gallery_tsql_to_maria(p_sqlPopulate));
     PREPARE gallery_stmt FROM @gallery_sql;
     EXECUTE gallery_stmt;
     DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
 -- 返回计数查询的结果(一行一列)
 CREATE PROCEDURE pribenix_gallery_Count(IN p_sqlCount LONGTEXT)
+BEGIN
     SET @gallery_sql = gallery_tsql_to_maria(p_sqlCount);
     PREPARE gallery_stmt FROM @gallery_sql;
     EXECUTE gallery_stmt;
     DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
 CREATE PROCEDURE pribenix_PhotoSections_Get(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_SqlPopulate LONGTEXT,
     IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
     CALL pribenix_gallery_FillIDs(p_SqlPopulate);
     SELECT S.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoSections S ON S.OwnerUserID = I.ItemID
         WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
     IF p_returnRecordCount = 1 THEN
         CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_PhotoSectionView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
+BEGIN
     UPDATE pribenix_PhotoSections SET HitTimes = HitTimes + p_WebViewCount, WeekHitTimes = WeekHitTimes + p_WebViewCount
         WHERE OwnerUserID = p_ItemID;
+END
+GO
+
 CREATE PROCEDURE pribenix_PhotoView_Add(IN p_ItemID INT, IN p_RssViewCount INT, IN p_WebViewCount INT)
+BEGIN
     UPDATE pribenix_Photos SET HitTimes = HitTimes + IFNULL(p_WebViewCount, 0), RssViewTimes = RssViewTimes + IFNULL(p_RssViewCount, 0)
         WHERE ThreadID = p_ItemID;
+END
+GO
+
 -- 重新统计用户相册与相簿的照片数
 CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
+BEGIN
     UPDATE pribenix_PhotoSections S SET
         PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
         CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
@@ -372,11 +457,16 @@ CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
     UPDATE pribenix_PhotoUserCategories C SET
         ItemCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.UserCategoryID = C.CategoryID)
         WHERE C.UserID = p_OwnerUserID;
+END
+GO
+
 CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_ThreadID INT,
     IN p_OwnerUserID INT, IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_Author VARCHAR(256), IN p_IsPublic TINYINT(1),
     IN p_Password VARCHAR(64), IN p_AuditingStatus INT, IN p_IsLocked TINYINT(1), IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT,
     IN p_StickyDate DATETIME(3), IN p_Subject VARCHAR(512), IN p_Body LONGTEXT, IN p_ContentType VARCHAR(64), IN p_ContentSize INT,
     IN p_Height INT, IN p_Width INT, IN p_FileName VARCHAR(512), IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
     IF p_Action = 1 THEN
         INSERT INTO pribenix_Photos (OwnerUserID, UserCategoryID, SiteCategoryID, Author, IsPublic, Password, AuditingStatus, IsLocked,
             IsEssential, SpecialOrder, StickyDate, Subject, Body, ContentType, ContentSize, Height, Width, FileName, UserHostAddress,
@@ -387,6 +477,7 @@ CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSection
             IFNULL(p_Height, 0), IFNULL(p_Width, 0), IFNULL(p_FileName, ''), IFNULL(p_UserHostAddress, ''),
             IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
         SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
         UPDATE pribenix_Photos SET OwnerUserID = p_OwnerUserID, UserCategoryID = IFNULL(p_UserCategoryID, 0),
             SiteCategoryID = IFNULL(p_SiteCategoryID, 0), Author = IFNULL(p_Author, ''), IsPublic = IFNULL(p_IsPublic, 1),
             Password = IFNULL(p_Password, ''), AuditingStatus = IFNULL(p_AuditingStatus, 40), IsLocked = IFNULL(p_IsLocked, 0),
@@ -396,17 +487,26 @@ CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSection
             FileName = IFNULL(p_FileName, ''), UserHostAddress = IFNULL(p_UserHostAddress, ''),
             PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
             WHERE ThreadID = p_ThreadID;
+    END IF;
     IF p_UpdateSectionStatistics = 1 THEN
         CALL pribenix_gallery_UpdateCounts(p_OwnerUserID);
     END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_Photo_Get(IN p_ThreadID INT, IN p_IsPublicFilter TINYINT(1), IN p_IncludeTags TINYINT(1))
+BEGIN
     SELECT * FROM pribenix_Photos WHERE ThreadID = p_ThreadID AND (p_IsPublicFilter = 0 OR IsPublic = 1);
     IF p_IncludeTags = 1 THEN
         SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
             JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID WHERE Item.ItemID = p_ThreadID;
     END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
     IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1))
+BEGIN
     CALL pribenix_gallery_FillIDs(p_sqlPopulate);
     DELETE FROM tmp_GalleryIDs WHERE RowNo <= p_PageIndex * p_PageSize OR RowNo > (p_PageIndex + 1) * p_PageSize;
     SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_Photos T ON T.ThreadID = I.ItemID ORDER BY I.RowNo;
@@ -418,17 +518,25 @@ CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LO
     IF p_returnRecordCount = 1 THEN
         CALL pribenix_gallery_Count(p_sqlCount);
     END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_GetPreviousThreadCount_Get(IN p_sqlCount LONGTEXT)
+BEGIN
     CALL pribenix_gallery_Count(p_sqlCount);
+END
 GO
 
 -- 照片在(不分页)查询结果中的序号, 从 1 开始; 不在结果中时为 0
 CREATE PROCEDURE pribenix_Photo_GetSortOrder(IN p_ThreadID INT, IN p_sqlPopulate LONGTEXT)
+BEGIN
     CALL pribenix_gallery_FillIDs(p_sqlPopulate);
     SELECT CAST(IFNULL((SELECT MIN(RowNo) FROM tmp_GalleryIDs WHERE ItemID = p_ThreadID), 0) AS INT) AS SortOrder;
+END
 GO
 
 CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
+BEGIN
     DECLARE v_OwnerUserID INT;
     SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
     UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
@@ -440,14 +548,19 @@ CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
     DELETE FROM pribenix_ClubCommendPhotos WHERE ThreadID = p_ThreadID;
     DELETE FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
     CALL pribenix_gallery_UpdateCounts(v_OwnerUserID);
+END
 GO
 
 CREATE PROCEDURE pribenix_PhotoIDs_GetByOwnerID(IN p_OwnerUserID INT)
+BEGIN
     SELECT ThreadID FROM pribenix_Photos WHERE OwnerUserID = p_OwnerUserID;
+END
 GO
 
 CREATE PROCEDURE pribenix_Photo_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
+BEGIN
     UPDATE pribenix_Photos SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
+END
 GO
 
 CREATE PROCEDURE pribenix_Photo_UpdateSiteCategory(IN p_ThreadID INT, IN p_SiteCategoryID INT)
@@ -684,9 +797,11 @@ BEGIN
     IF p_Action = 1 THEN
         INSERT INTO pribenix_PhotoUserCategories (UserID, CategoryName, Description, DisplayOrder, FeatureItemID)
             VALUES (p_UserID, IFNULL(p_CategoryName, ''), IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), IFNULL(p_FeatureItemID, 0));
+        SET p_CategoryID = LAST_INSERT_ID();
     ELSEIF p_Action = 2 THEN
         UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
             DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
+            WHERE CategoryID = p_CategoryID;
     ELSEIF p_Action = 3 THEN
         UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
         DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
@@ -1348,7 +1463,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 8: full-text search index queue =====
+-- ===== Issue 8: full-text search index queue, friends =====
 -- Items waiting for the index tasks: SearchTypeCode is a search type settings CODE or a FullTextSearchTypes value
 CREATE TABLE pribenix_ItemsForIndex (
     ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -1376,6 +1491,33 @@ GO
 CREATE PROCEDURE pribenix_ItemsForIndex_Get(IN p_SearchTypeCode VARCHAR(32), IN p_Count INT)
 BEGIN
     SELECT ItemID, SearchTypeCode, DataAction FROM pribenix_ItemsForIndex WHERE SearchTypeCode = p_SearchTypeCode ORDER BY ID LIMIT p_Count;
+END
+GO
+
+-- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
+CREATE TABLE pribenix_Friends (
+    UserID INT NOT NULL,
+    FriendUserID INT NOT NULL,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (UserID, FriendUserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Friends_GetFriendUserIDs(IN p_UserID INT)
+BEGIN
+    SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID ORDER BY DateCreated;
+END
+GO
+
+-- Users reached from p_UserID through at most p_MaxDepth friendships, nearest first
+CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth INT)
+BEGIN
+    WITH RECURSIVE Paths (ToUserID, Depth) AS (
+        SELECT FriendUserID, 1 FROM pribenix_Friends WHERE UserID = p_UserID
+        UNION
+        SELECT F.FriendUserID, P.Depth + 1 FROM Paths P INNER JOIN pribenix_Friends F ON F.UserID = P.ToUserID WHERE P.Depth < p_MaxDepth
+    )
+    SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
 END
 GO
 
@@ -1591,10 +1733,10 @@ BEGIN
 END
 GO
 
--- Roles of an application; person users by role and rank (mass messages)
+-- Roles of an application (-1: all roles); person users by role and rank (mass messages)
 CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
 BEGIN
-    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE ApplicationID = p_ApplicationID ORDER BY RoleID;
+    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE p_ApplicationID = -1 OR ApplicationID = p_ApplicationID ORDER BY RoleID;
 END
 GO
 
@@ -1764,6 +1906,11 @@ CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsC
 BEGIN
     UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
 END
+GO
+
+-- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
+CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
+    RETURN LAST_INSERT_ID()
 GO
 
 -- Email queue (Emails.EnqueuEmail)
@@ -2046,6 +2193,21 @@ BEGIN
 END
 GO
 
+-- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
+CREATE TABLE pribenix_UserPrivacySettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PrivacyLevel INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPrivacySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, PrivacyLevel FROM pribenix_UserPrivacySettings WHERE UserID = p_UserID;
+END
+GO
+
 -- ===== Issue 9: Bookmark (site recommendations) =====
 -- Site recommendations (RecommendedItems): items of the applications recommended by the site
 CREATE TABLE pribenix_RecommendedItems (
@@ -2073,263 +2235,839 @@ BEGIN
 END
 GO
 
--- ===== Issue 7: ApplicationSupport and Club =====
-
--- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
-CREATE TABLE pribenix_SiteCategories (
-    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    ApplicationID INT NOT NULL,
-    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
-    Description VARCHAR(512) NOT NULL DEFAULT '',
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    Depth INT NOT NULL DEFAULT 0,
-    ChildCount INT NOT NULL DEFAULT 0,
-    ItemCount INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
+-- ===== Issue 10: Gallery (the applications, user application settings and recommended items it reads) =====
+-- 站点的应用: 停用的应用(IsEnabled = 0); 没有记录的应用是启用的
+CREATE TABLE pribenix_Applications (
+    ApplicationID INT NOT NULL PRIMARY KEY,
+    IsEnabled TINYINT(1) NOT NULL DEFAULT 1
 )
 GO
 
-CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
-    IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+CREATE PROCEDURE pribenix_Applications_GetDisabled()
 BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_Depth INT DEFAULT 0;
-    IF p_Action = 1 THEN
-        SET v_ParentID = IFNULL(p_ParentID, 0);
-        IF v_ParentID > 0 THEN
-            SELECT Depth + 1 INTO v_Depth FROM pribenix_SiteCategories WHERE CategoryID = v_ParentID;
-        END IF;
-        INSERT INTO pribenix_SiteCategories (ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, PropertyNames, PropertyValues)
-            VALUES (v_ParentID, p_ApplicationID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), v_Depth, p_PropertyNames, p_PropertyValues);
-        SET p_CategoryID = LAST_INSERT_ID();
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = v_ParentID;
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_SiteCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
-            DisplayOrder = IFNULL(p_DisplayOrder, 0), ItemCount = IFNULL(p_ItemCount, ItemCount),
-            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
-            WHERE CategoryID = p_CategoryID;
-    ELSEIF p_Action = 4 THEN
-        SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
-        DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-    END IF;
+    SELECT ApplicationID FROM pribenix_Applications WHERE IsEnabled = 0;
 END
 GO
 
--- Merge: the children and item count of the first category go to the second, then the first is deleted
--- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
-CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
-BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_ChildCount INT DEFAULT 0;
-    DECLARE v_ItemCount INT DEFAULT 0;
-    SELECT ParentID, ChildCount, ItemCount INTO v_ParentID, v_ChildCount, v_ItemCount
-        FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE ParentID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + v_ChildCount, ItemCount = ItemCount + v_ItemCount
-        WHERE CategoryID = p_toCategoryID;
-    DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-END
-GO
-
--- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
-CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
-BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    IF v_ParentID <> p_toCategoryID THEN
-        UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE CategoryID = p_fromCategoryID;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = p_toCategoryID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
-BEGIN
-    UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
-END
-GO
-
-CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
-BEGIN
-    SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
-        FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
-    SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
-END
-GO
-
--- Temporary attachments (uploaded before the item they belong to is saved)
-CREATE TABLE pribenix_TemporaryAttachments (
-    AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
+-- 用户的应用设置(是否在个人空间中显示)
+CREATE TABLE pribenix_UserApplicationSettings (
     UserID INT NOT NULL,
     ApplicationID INT NOT NULL,
+    DisplayInUserDomain TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
+END
+GO
+
+-- ===== Issue 13: Forum =====
+CREATE TABLE pribenix_ForumSectionGroups (
+    GroupID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerID INT NOT NULL DEFAULT 0,
+    GroupName VARCHAR(256) NOT NULL DEFAULT '',
+    PresentAreaID INT NOT NULL DEFAULT 0,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_ForumSectionGroups_Owner (OwnerID, PresentAreaID)
+)
+GO
+
+CREATE TABLE pribenix_ForumSections (
+    SectionID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    GroupID INT NOT NULL DEFAULT 0,
+    ParentIDList VARCHAR(512) NOT NULL DEFAULT '',
+    ChildCount INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    SectionName VARCHAR(256) NOT NULL DEFAULT '',
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    ForumType INT NOT NULL DEFAULT 0,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnaleSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    TodayPostCount INT NOT NULL DEFAULT 0,
+    ThreadCategoryStatus INT NOT NULL DEFAULT 0,
+    LogoUrl VARCHAR(512) NOT NULL DEFAULT '',
+    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 0,
+    InheriteModerator TINYINT(1) NOT NULL DEFAULT 1,
+    EnableRSS TINYINT(1) NOT NULL DEFAULT 1,
+    MostRecentPostAuthor VARCHAR(256) NULL,
+    MostRecentPostAuthorID INT NULL,
+    MostRecentPostDate DATETIME(3) NULL,
+    MostRecentPostID INT NULL,
+    MostRecentPostSubject VARCHAR(256) NULL,
+    MostRecentThreadID INT NULL,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_ForumSections_GroupID (GroupID)
+)
+GO
+
+CREATE TABLE pribenix_ForumModerators (
+    SectionID INT NOT NULL,
+    UserID INT NOT NULL,
+    Inherited TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (SectionID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumThreads (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PostID INT NOT NULL DEFAULT 0,
+    SectionID INT NOT NULL,
+    GroupID INT NOT NULL DEFAULT 0,
+    CategoryID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    Price INT NOT NULL DEFAULT 0,
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    MostRecentPostAuthor VARCHAR(256) NULL,
+    MostRecentPostAuthorID INT NULL,
+    MostRecentPostID INT NULL,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    IsSticky TINYINT(1) NOT NULL DEFAULT 0,
+    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    ThreadStatus INT NOT NULL DEFAULT 0,
+    EmoticonID INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    ReplyCount INT NOT NULL DEFAULT 0,
+    RssViewTimes INT NOT NULL DEFAULT 0,
+    RatingSum INT NOT NULL DEFAULT 0,
+    TotalRatings INT NOT NULL DEFAULT 0,
+    IsHidden TINYINT(1) NOT NULL DEFAULT 0,
+    HighlightDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    StageHitTimes INT NOT NULL DEFAULT 0,
+    StampID INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_ForumThreads_SectionID (SectionID),
+    KEY IX_pribenix_ForumThreads_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ThreadID INT NOT NULL,
+    SectionID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    HighlightStyle VARCHAR(256) NOT NULL DEFAULT '',
+    AttachmentFilename VARCHAR(512) NOT NULL DEFAULT '',
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_ForumPosts_ThreadID (ThreadID),
+    KEY IX_pribenix_ForumPosts_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumThreadCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SectionID INT NOT NULL,
+    CategoryName VARCHAR(256) NOT NULL DEFAULT '',
+    CategoryDescription VARCHAR(1024) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE pribenix_ForumUserData (
+    UserID INT NOT NULL PRIMARY KEY,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    ExperiencePoints INT NOT NULL DEFAULT 0,
+    Signature VARCHAR(2000) NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_ForumThreadRatings (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Rate INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumThreadExchanges (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    UserName VARCHAR(256) NOT NULL DEFAULT '',
+    Price INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumAttachments (
+    AttachmentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PostID INT NOT NULL DEFAULT 0,
     SectionID INT NOT NULL DEFAULT 0,
-    FileName VARCHAR(512) NOT NULL,
+    UserID INT NOT NULL,
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
     FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
     ContentType VARCHAR(64) NOT NULL DEFAULT '',
     ContentSize INT NOT NULL DEFAULT 0,
     Height INT NOT NULL DEFAULT 0,
     Width INT NOT NULL DEFAULT 0,
+    IsRemote TINYINT(1) NOT NULL DEFAULT 0,
+    IsHidden TINYINT(1) NOT NULL DEFAULT 0,
+    Price INT NOT NULL DEFAULT 0,
+    DownloadCount INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
+    KEY IX_pribenix_ForumAttachments_PostID (PostID)
 )
 GO
 
-CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
-    IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
-BEGIN
-    INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
-        VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
-BEGIN
-    DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
-        ORDER BY DateCreated;
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
-END
-GO
-
--- Clubs (made in the database: no screen creates one), their members and visits.
--- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
-CREATE TABLE pribenix_Clubs (
-    ClubID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ClubName VARCHAR(128) NOT NULL,
-    DomainName VARCHAR(64) NOT NULL,
-    OwnerUserID INT NOT NULL DEFAULT 0,
-    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    IsEnabled TINYINT(1) NOT NULL DEFAULT 1,
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    ForumGroupOption INT NOT NULL DEFAULT 0,
-    Points INT NOT NULL DEFAULT 0,
-    HitTimes INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    UNIQUE KEY IX_pribenix_Clubs_DomainName (DomainName)
-)
-GO
-
-CREATE TABLE pribenix_ClubMembers (
-    ClubID INT NOT NULL,
+-- 购买出售附件的记录（没有写入它的界面：付款记录由数据库中录入）
+CREATE TABLE pribenix_ForumAttachmentPayRecords (
+    AttachmentID INT NOT NULL,
     UserID INT NOT NULL,
-    MemberRole INT NOT NULL DEFAULT 1,
-    Status INT NOT NULL DEFAULT 1,
+    Price INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastVisitTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (ClubID, UserID)
+    PRIMARY KEY (AttachmentID, UserID)
 )
 GO
 
-CREATE TABLE pribenix_ClubApplicationSettings (
-    ClubID INT NOT NULL,
-    ApplicationID INT NOT NULL,
-    DisplayInClubDomain TINYINT(1) NOT NULL DEFAULT 1,
-    DisplayNameInClubDomain VARCHAR(64) NOT NULL DEFAULT '',
-    ItemCount INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (ClubID, ApplicationID)
+CREATE TABLE pribenix_ForumAttachmentDownloads (
+    RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    AttachmentID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    DownloadDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_ForumAttachmentDownloads_AttachmentID (AttachmentID)
 )
 GO
 
-CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
+-- 版块
+CREATE PROCEDURE pribenix_ForumSection_Create(OUT p_SectionID INT, IN p_ParentID INT, IN p_GroupID INT, IN p_ParentIDList VARCHAR(512), IN p_Depth INT,
+    IN p_SectionName VARCHAR(256), IN p_Description VARCHAR(2000), IN p_ForumType INT, IN p_DisplayOrder INT, IN p_IsActive TINYINT(1), IN p_EnaleSearch TINYINT(1),
+    IN p_ThreadCategoryStatus INT, IN p_LogoUrl VARCHAR(512), IN p_EnableAnonymousPosting TINYINT(1), IN p_InheriteModerator TINYINT(1), IN p_EnableRSS TINYINT(1),
+    IN p_ClubID INT, IN p_ClubPresentAreaID INT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
-    IF p_ClubID > 0 THEN
-        SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
+    DECLARE v_GroupID INT DEFAULT IFNULL(p_GroupID, 0);
+    -- 圈子的版块：没有版块组时先建圈子的版块组
+    IF v_GroupID <= 0 AND IFNULL(p_ClubID, 0) > 0 THEN
+        SELECT IFNULL(MAX(GroupID), 0) INTO v_GroupID FROM pribenix_ForumSectionGroups WHERE OwnerID = p_ClubID AND PresentAreaID = p_ClubPresentAreaID;
+        IF v_GroupID <= 0 THEN
+            INSERT INTO pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID)
+                SELECT p_ClubID, IFNULL((SELECT ClubName FROM pribenix_Clubs WHERE ClubID = p_ClubID), ''), p_ClubPresentAreaID;
+            SET v_GroupID = LAST_INSERT_ID();
+        END IF;
+    END IF;
+    INSERT INTO pribenix_ForumSections (ParentID, GroupID, ParentIDList, Depth, SectionName, Description, ForumType, DisplayOrder, IsActive, EnaleSearch,
+        ThreadCategoryStatus, LogoUrl, EnableAnonymousPosting, InheriteModerator, EnableRSS, PropertyNames, PropertyValues)
+    VALUES (p_ParentID, v_GroupID, p_ParentIDList, p_Depth, p_SectionName, p_Description, p_ForumType, p_DisplayOrder, p_IsActive, p_EnaleSearch,
+        p_ThreadCategoryStatus, p_LogoUrl, p_EnableAnonymousPosting, p_InheriteModerator, p_EnableRSS, p_PropertyNames, p_PropertyValues);
+    SET p_SectionID = LAST_INSERT_ID();
+    IF p_ParentID > 0 THEN
+        UPDATE pribenix_ForumSections SET ChildCount = ChildCount + 1 WHERE SectionID = p_ParentID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSection_Update(IN p_SectionID INT, IN p_ParentID INT, IN p_GroupID INT, IN p_ParentIDList VARCHAR(512), IN p_Depth INT,
+    IN p_SectionName VARCHAR(256), IN p_Description VARCHAR(2000), IN p_ForumType INT, IN p_DisplayOrder INT, IN p_IsActive TINYINT(1), IN p_EnaleSearch TINYINT(1),
+    IN p_ThreadCategoryStatus INT, IN p_LogoUrl VARCHAR(512), IN p_EnableAnonymousPosting TINYINT(1), IN p_InheriteModerator TINYINT(1), IN p_EnableRSS TINYINT(1),
+    IN p_ClubID INT, IN p_ClubPresentAreaID INT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    UPDATE pribenix_ForumSections SET ParentID = p_ParentID, GroupID = p_GroupID, ParentIDList = p_ParentIDList, Depth = p_Depth, SectionName = p_SectionName,
+        Description = p_Description, ForumType = p_ForumType, DisplayOrder = p_DisplayOrder, IsActive = p_IsActive, EnaleSearch = p_EnaleSearch,
+        ThreadCategoryStatus = p_ThreadCategoryStatus, LogoUrl = p_LogoUrl, EnableAnonymousPosting = p_EnableAnonymousPosting,
+        InheriteModerator = p_InheriteModerator, EnableRSS = p_EnableRSS, PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+    WHERE SectionID = p_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSection_Delete(IN p_SectionID INT)
+BEGIN
+    UPDATE pribenix_ForumSections SET ChildCount = ChildCount - 1
+        WHERE SectionID = (SELECT ParentID FROM (SELECT ParentID FROM pribenix_ForumSections WHERE SectionID = p_SectionID) S);
+    DELETE FROM pribenix_ForumModerators WHERE SectionID = p_SectionID;
+    DELETE FROM pribenix_ForumThreadCategories WHERE SectionID = p_SectionID;
+    DELETE FROM pribenix_ForumSections WHERE SectionID = p_SectionID;
+END
+GO
+
+-- 合并版块：主题、贴子、子版块并入目标版块，然后删除来源版块
+CREATE PROCEDURE pribenix_ForumSection_Merge(IN p_FromSectionID INT, IN p_ToSectionID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
+    UPDATE pribenix_ForumPosts SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
+    UPDATE pribenix_ForumAttachments SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
+    UPDATE pribenix_ForumSections SET ParentID = p_ToSectionID WHERE ParentID = p_FromSectionID;
+    CALL pribenix_ForumSection_Delete(p_FromSectionID);
+    CALL pribenix_ForumSections_ResetStatistics(CONCAT(p_ToSectionID));
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSection_Move(IN p_FromSectionID INT, IN p_ToSectionID INT)
+BEGIN
+    UPDATE pribenix_ForumSections SET ChildCount = ChildCount - 1
+        WHERE SectionID = (SELECT ParentID FROM (SELECT ParentID FROM pribenix_ForumSections WHERE SectionID = p_FromSectionID) S);
+    UPDATE pribenix_ForumSections SET ParentID = p_ToSectionID WHERE SectionID = p_FromSectionID;
+    UPDATE pribenix_ForumSections SET ChildCount = ChildCount + 1 WHERE SectionID = p_ToSectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSection_GetGroupID(IN p_SectionID INT)
+BEGIN
+    SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSections_GetOfGroup(IN p_GroupID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumSections WHERE GroupID = p_GroupID ORDER BY Depth, DisplayOrder, SectionID;
+    SELECT M.SectionID, M.UserID, M.Inherited, U.UserName, '' AS CommonName, U.DisplayName AS NickName
+        FROM pribenix_ForumModerators M
+        JOIN pribenix_ForumSections S ON S.SectionID = M.SectionID
+        JOIN pribenix_Users U ON U.UserID = M.UserID
+        WHERE S.GroupID = p_GroupID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSections_ResetStatistics(IN p_SectionIDs VARCHAR(4000))
+BEGIN
+    UPDATE pribenix_ForumSections S SET
+        ThreadCount = (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.SectionID = S.SectionID),
+        PostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P WHERE P.SectionID = S.SectionID),
+        TodayPostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P WHERE P.SectionID = S.SectionID AND P.PostDate >= CURDATE())
+    WHERE FIND_IN_SET(S.SectionID, p_SectionIDs) > 0;
+END
+GO
+
+-- 版块组
+CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroup_CreateUpdateDelete(IN p_Action INT, INOUT p_GroupID INT, IN p_OwnerID INT, IN p_GroupName VARCHAR(256),
+    IN p_PresentAreaID INT, IN p_DisplayOrder INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID, DisplayOrder) VALUES (p_OwnerID, p_GroupName, p_PresentAreaID, p_DisplayOrder);
+        SET p_GroupID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ForumSectionGroups SET OwnerID = p_OwnerID, GroupName = p_GroupName, PresentAreaID = p_PresentAreaID, DisplayOrder = p_DisplayOrder
+            WHERE GroupID = p_GroupID;
     ELSE
-        SELECT * FROM pribenix_Clubs WHERE DomainName = p_DomainName;
+        DELETE FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
     END IF;
 END
 GO
 
--- Clubs of a query (owner, member, public, auditing status for display, name), by points; then the count.
--- An auditing status for display ending in 9 (19, 29) means "greater than", the others "equal to"; 0 means all.
-CREATE PROCEDURE pribenix_Clubs_Get(IN p_ClubOwnerUserID INT, IN p_ActorUserID INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatus INT,
-    IN p_ClubNameFilter VARCHAR(64), IN p_PageIndex INT, IN p_PageSize INT)
+CREATE PROCEDURE pribenix_ForumSectionGroup_GetIDByOwnerID(IN p_OwnerID INT)
 BEGIN
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
-    SELECT C.* FROM pribenix_Clubs C
-        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
-          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
-          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
-          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
-               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
-          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'))
-        ORDER BY C.Points DESC, C.ClubID DESC
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_Clubs C
-        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
-          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
-          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
-          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
-               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
-          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'));
+    SELECT GroupID FROM pribenix_ForumSectionGroups WHERE OwnerID = p_OwnerID ORDER BY GroupID LIMIT 1;
 END
 GO
 
--- A visit to a club's space: its hit count goes up, and a visiting member's last visit time is set.
-CREATE PROCEDURE pribenix_ClubVisit_Create(IN p_ClubID INT, IN p_VisitorUserID INT)
+CREATE PROCEDURE pribenix_ForumSectionGroups_GetSiteGroupIDs(IN p_PresentAreaID INT)
 BEGIN
-    UPDATE pribenix_Clubs SET HitTimes = HitTimes + 1 WHERE ClubID = p_ClubID;
-    IF p_VisitorUserID > 0 THEN
-        UPDATE pribenix_ClubMembers SET LastVisitTime = NOW(3) WHERE ClubID = p_ClubID AND UserID = p_VisitorUserID;
+    SELECT GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID ORDER BY DisplayOrder, GroupID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroups_ResetStatistics(IN p_GroupIDs VARCHAR(4000))
+BEGIN
+    UPDATE pribenix_ForumSectionGroups G SET
+        ThreadCount = (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.GroupID = G.GroupID),
+        PostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID WHERE T.GroupID = G.GroupID)
+    WHERE FIND_IN_SET(G.GroupID, p_GroupIDs) > 0;
+END
+GO
+
+-- 主题：主题行及其主题贴（ParentID 为0的贴子）
+CREATE PROCEDURE pribenix_ForumThread_Create(OUT p_ThreadID INT, OUT p_PostID INT, IN p_SectionID INT, IN p_CategoryID INT, IN p_UserID INT,
+    IN p_Author VARCHAR(256), IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_Price INT,
+    IN p_IsHidden TINYINT(1), IN p_IsSticky TINYINT(1), IN p_IsEssential TINYINT(1), IN p_IsLocked TINYINT(1), IN p_ThreadStatus INT, IN p_EmoticonID INT,
+    IN p_HighlightStyle VARCHAR(256), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    INSERT INTO pribenix_ForumThreads (SectionID, GroupID, CategoryID, UserID, Author, Subject, AuditingStatus, Price, IsHidden, IsSticky, IsEssential, IsLocked,
+        ThreadStatus, EmoticonID)
+    SELECT p_SectionID, IFNULL((SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID), 0), p_CategoryID, p_UserID, p_Author, p_Subject,
+        p_AuditingStatus, p_Price, p_IsHidden, p_IsSticky, p_IsEssential, p_IsLocked, p_ThreadStatus, p_EmoticonID;
+    SET p_ThreadID = LAST_INSERT_ID();
+    INSERT INTO pribenix_ForumPosts (ParentID, ThreadID, SectionID, UserID, Author, Subject, Body, AuditingStatus, UserHostAddress, HighlightStyle, PropertyNames, PropertyValues)
+        VALUES (0, p_ThreadID, p_SectionID, p_UserID, p_Author, p_Subject, p_Body, p_AuditingStatus, p_UserHostAddress, p_HighlightStyle, p_PropertyNames, p_PropertyValues);
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_ForumThreads SET PostID = p_PostID WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumSections SET ThreadCount = ThreadCount + 1, PostCount = PostCount + 1, TodayPostCount = TodayPostCount + 1,
+        MostRecentPostAuthor = p_Author, MostRecentPostAuthorID = p_UserID, MostRecentPostDate = NOW(3), MostRecentPostID = p_PostID,
+        MostRecentPostSubject = p_Subject, MostRecentThreadID = p_ThreadID
+        WHERE SectionID = p_SectionID;
+    INSERT INTO pribenix_ForumUserData (UserID, ThreadCount, PostCount) VALUES (p_UserID, 1, 1)
+        ON DUPLICATE KEY UPDATE ThreadCount = ThreadCount + 1, PostCount = PostCount + 1;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_Update(IN p_ThreadID INT, IN p_PostID INT, IN p_SectionID INT, IN p_CategoryID INT, IN p_UserID INT,
+    IN p_Author VARCHAR(256), IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_Price INT,
+    IN p_IsHidden TINYINT(1), IN p_IsSticky TINYINT(1), IN p_IsEssential TINYINT(1), IN p_IsLocked TINYINT(1), IN p_ThreadStatus INT, IN p_EmoticonID INT,
+    IN p_HighlightStyle VARCHAR(256), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET CategoryID = p_CategoryID, Subject = p_Subject, AuditingStatus = p_AuditingStatus, Price = p_Price, IsHidden = p_IsHidden,
+        IsSticky = p_IsSticky, IsEssential = p_IsEssential, IsLocked = p_IsLocked, ThreadStatus = p_ThreadStatus, EmoticonID = p_EmoticonID
+        WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumPosts SET Subject = p_Subject, Body = p_Body, AuditingStatus = p_AuditingStatus, HighlightStyle = p_HighlightStyle,
+        PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+        WHERE PostID = (SELECT PostID FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID);
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_Delete(IN p_ThreadID INT)
+BEGIN
+    DECLARE v_SectionID INT DEFAULT 0;
+    DECLARE v_PostCount INT DEFAULT 0;
+    SELECT SectionID INTO v_SectionID FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID;
+    SELECT COUNT(*) INTO v_PostCount FROM pribenix_ForumPosts WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ForumPosts WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ForumThreadRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumSections SET ThreadCount = GREATEST(ThreadCount - 1, 0), PostCount = GREATEST(PostCount - v_PostCount, 0) WHERE SectionID = v_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_Move(IN p_ThreadID INT, IN p_SectionID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET SectionID = p_SectionID, GroupID = IFNULL((SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID), GroupID)
+        WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumPosts SET SectionID = p_SectionID WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreads_Merge(IN p_SectionIDs VARCHAR(4000), IN p_GroupID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET GroupID = p_GroupID WHERE FIND_IN_SET(SectionID, p_SectionIDs) > 0;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
+BEGIN
+    UPDATE pribenix_ForumThreads SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_SetLock(IN p_ThreadID INT, IN p_IsLocked TINYINT(1))
+BEGIN
+    UPDATE pribenix_ForumThreads SET IsLocked = p_IsLocked WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_SetStamp(IN p_ThreadID INT, IN p_StampID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET StampID = p_StampID WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT T.*, P.ParentID, P.Body, P.UserHostAddress, P.HighlightStyle, P.AttachmentFilename, P.PropertyNames, P.PropertyValues,
+        IFNULL((SELECT MAX(X.ThreadID) FROM pribenix_ForumThreads X WHERE X.SectionID = T.SectionID AND X.ThreadID < T.ThreadID), 0) AS PrevThreadID,
+        IFNULL((SELECT MIN(X.ThreadID) FROM pribenix_ForumThreads X WHERE X.SectionID = T.SectionID AND X.ThreadID > T.ThreadID), 0) AS NextThreadID
+    FROM pribenix_ForumThreads T JOIN pribenix_ForumPosts P ON P.PostID = T.PostID
+    WHERE T.ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_IncreaseViewCounts(IN p_ThreadID INT, IN p_RssViews INT, IN p_WebViews INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET RssViewTimes = RssViewTimes + p_RssViews, HitTimes = HitTimes + p_WebViews, StageHitTimes = StageHitTimes + p_WebViews
+        WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 取主题ID：审核状态参数为 AuditingStatusesForDisplay（NULL 或0为全部，个位为9时取大于它的状态，否则取等于它的状态）
+CREATE PROCEDURE pribenix_ForumThreads_GetUserThreadIDs(IN p_UserID INT, IN p_GroupID INT, IN p_IsFriend TINYINT(1), IN p_PresentAreaID INT,
+    IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT T.ThreadID FROM pribenix_ForumThreads T LEFT JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
+    WHERE (IFNULL(p_IsFriend, 0) = 0 AND T.UserID = p_UserID
+           OR p_IsFriend = 1 AND T.UserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID))
+      AND (p_GroupID IS NULL OR T.GroupID = p_GroupID)
+      AND (p_PresentAreaID IS NULL OR G.PresentAreaID = p_PresentAreaID)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
+    ORDER BY T.ThreadID DESC LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreads_GetIDsSortBy(IN p_SortBy INT, IN p_GroupID INT, IN p_PresentAreaID INT, IN p_IsEssential TINYINT(1), IN p_MaxRecords INT,
+    IN p_AuditingStatus INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT T.ThreadID FROM pribenix_ForumThreads T JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
+    WHERE (p_GroupID IS NULL OR T.GroupID = p_GroupID)
+      AND G.PresentAreaID = p_PresentAreaID
+      AND (p_IsEssential IS NULL OR T.IsEssential = p_IsEssential)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
+    ORDER BY CASE p_SortBy WHEN 2 THEN T.HitTimes WHEN 3 THEN T.ReplyCount ELSE 0 END DESC,
+        CASE p_SortBy WHEN 1 THEN T.LastRepliedDate WHEN 4 THEN T.StickyDate ELSE T.PostDate END DESC, T.ThreadID DESC
+    LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreads_GetIDsOfSection(IN p_SectionID INT, IN p_CategoryID INT, IN p_IsSticky TINYINT(1), IN p_DateScope INT, IN p_SortBy INT,
+    IN p_IsEssential TINYINT(1), IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT T.ThreadID FROM pribenix_ForumThreads T
+    WHERE T.SectionID = p_SectionID
+      AND (p_CategoryID IS NULL OR T.CategoryID = p_CategoryID)
+      AND (p_IsSticky IS NULL OR T.IsSticky = p_IsSticky)
+      AND (p_DateScope IS NULL OR T.PostDate >= DATE_SUB(NOW(3), INTERVAL p_DateScope DAY))
+      AND (p_IsEssential IS NULL OR T.IsEssential = p_IsEssential)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
+    ORDER BY CASE p_SortBy WHEN 2 THEN T.HitTimes WHEN 3 THEN T.ReplyCount ELSE 0 END DESC,
+        CASE p_SortBy WHEN 1 THEN T.LastRepliedDate WHEN 4 THEN T.StickyDate ELSE T.PostDate END DESC, T.ThreadID DESC
+    LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreads_GetIDsForManage(IN p_SubjectKeyword VARCHAR(4000), IN p_GroupID INT, IN p_SectionID INT, IN p_UserID INT,
+    IN p_PresentAreaID INT, IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT T.ThreadID FROM pribenix_ForumThreads T LEFT JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
+    WHERE (IFNULL(p_SubjectKeyword, '') = '' OR T.Subject LIKE CONCAT('%', p_SubjectKeyword, '%'))
+      AND (p_GroupID IS NULL OR T.GroupID = p_GroupID)
+      AND (p_SectionID IS NULL OR T.SectionID = p_SectionID)
+      AND (p_UserID IS NULL OR T.UserID = p_UserID)
+      AND (p_PresentAreaID IS NULL OR G.PresentAreaID = p_PresentAreaID)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
+    ORDER BY T.ThreadID DESC LIMIT v_Max;
+END
+GO
+
+-- 主题分类
+CREATE PROCEDURE pribenix_ForumThreadCategories_GetOfSection(IN p_SectionID INT)
+BEGIN
+    SELECT C.*, (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.CategoryID = C.CategoryID) AS ThreadCount
+        FROM pribenix_ForumThreadCategories C WHERE C.SectionID = p_SectionID ORDER BY C.DisplayOrder, C.CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadCategory_Get(IN p_CategoryID INT)
+BEGIN
+    SELECT C.*, (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.CategoryID = C.CategoryID) AS ThreadCount
+        FROM pribenix_ForumThreadCategories C WHERE C.CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadCategory_Delete(IN p_CategoryID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET CategoryID = 0 WHERE CategoryID = p_CategoryID;
+    DELETE FROM pribenix_ForumThreadCategories WHERE CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadCategory_CreateUpdate(INOUT p_CategoryID INT, IN p_SectionID INT, IN p_CategoryName VARCHAR(256),
+    IN p_CategoryDescription VARCHAR(1024), IN p_DisplayOrder INT)
+BEGIN
+    IF IFNULL(p_CategoryID, 0) <= 0 THEN
+        INSERT INTO pribenix_ForumThreadCategories (SectionID, CategoryName, CategoryDescription, DisplayOrder)
+            VALUES (p_SectionID, p_CategoryName, p_CategoryDescription, p_DisplayOrder);
+        SET p_CategoryID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_ForumThreadCategories SET SectionID = p_SectionID, CategoryName = p_CategoryName, CategoryDescription = p_CategoryDescription,
+            DisplayOrder = p_DisplayOrder WHERE CategoryID = p_CategoryID;
     END IF;
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
+-- 贴子
+CREATE PROCEDURE pribenix_ForumPost_Create(OUT p_PostID INT, IN p_ParentID INT, IN p_ThreadID INT, IN p_SectionID INT, IN p_UserID INT, IN p_Author VARCHAR(256),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_HighlightStyle VARCHAR(256),
+    IN p_AttachmentFilename VARCHAR(512), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
-    SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
+    INSERT INTO pribenix_ForumPosts (ParentID, ThreadID, SectionID, UserID, Author, Subject, Body, AuditingStatus, UserHostAddress, HighlightStyle,
+        AttachmentFilename, PropertyNames, PropertyValues)
+    VALUES (p_ParentID, p_ThreadID, p_SectionID, p_UserID, p_Author, p_Subject, p_Body, p_AuditingStatus, p_UserHostAddress, p_HighlightStyle,
+        p_AttachmentFilename, p_PropertyNames, p_PropertyValues);
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_ForumThreads SET ReplyCount = ReplyCount + 1, LastRepliedDate = NOW(3), MostRecentPostAuthor = p_Author,
+        MostRecentPostAuthorID = p_UserID, MostRecentPostID = p_PostID
+        WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumSections SET PostCount = PostCount + 1, TodayPostCount = TodayPostCount + 1, MostRecentPostAuthor = p_Author,
+        MostRecentPostAuthorID = p_UserID, MostRecentPostDate = NOW(3), MostRecentPostID = p_PostID, MostRecentPostSubject = p_Subject,
+        MostRecentThreadID = p_ThreadID
+        WHERE SectionID = p_SectionID;
+    INSERT INTO pribenix_ForumUserData (UserID, PostCount) VALUES (p_UserID, 1) ON DUPLICATE KEY UPDATE PostCount = PostCount + 1;
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
+CREATE PROCEDURE pribenix_ForumPost_Update(IN p_PostID INT, IN p_ParentID INT, IN p_ThreadID INT, IN p_SectionID INT, IN p_UserID INT, IN p_Author VARCHAR(256),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_HighlightStyle VARCHAR(256),
+    IN p_AttachmentFilename VARCHAR(512), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
-    SELECT * FROM pribenix_ClubMembers
-        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
-        ORDER BY LastVisitTime DESC
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_ClubMembers
-        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole);
+    UPDATE pribenix_ForumPosts SET Subject = p_Subject, Body = p_Body, AuditingStatus = p_AuditingStatus, HighlightStyle = p_HighlightStyle,
+        AttachmentFilename = p_AttachmentFilename, PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+        WHERE PostID = p_PostID;
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
+CREATE PROCEDURE pribenix_ForumPost_Delete(IN p_PostID INT)
 BEGIN
-    SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
+    DECLARE v_ThreadID INT DEFAULT 0;
+    DECLARE v_SectionID INT DEFAULT 0;
+    SELECT ThreadID, SectionID INTO v_ThreadID, v_SectionID FROM pribenix_ForumPosts WHERE PostID = p_PostID;
+    DELETE FROM pribenix_ForumPosts WHERE PostID = p_PostID;
+    UPDATE pribenix_ForumThreads SET ReplyCount = GREATEST(ReplyCount - 1, 0) WHERE ThreadID = v_ThreadID;
+    UPDATE pribenix_ForumSections SET PostCount = GREATEST(PostCount - 1, 0) WHERE SectionID = v_SectionID;
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
-    IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
+CREATE PROCEDURE pribenix_ForumPosts_UpdateAuditingStatus(IN p_PostIDs VARCHAR(4000), IN p_AuditingStatus INT)
 BEGIN
-    INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
-        VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
-        ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
-            ItemCount = IFNULL(p_ItemCount, 0);
+    UPDATE pribenix_ForumPosts SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs) > 0;
+    UPDATE pribenix_ForumThreads SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs) > 0;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumPosts WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetIDsForManage(IN p_BodyKeyword VARCHAR(4000), IN p_GroupID INT, IN p_ThreadID INT, IN p_UserID INT,
+    IN p_SectionIDs VARCHAR(4000), IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
+    WHERE (IFNULL(p_BodyKeyword, '') = '' OR P.Body LIKE CONCAT('%', p_BodyKeyword, '%'))
+      AND (p_GroupID IS NULL OR T.GroupID = p_GroupID)
+      AND (p_ThreadID IS NULL OR P.ThreadID = p_ThreadID)
+      AND (IFNULL(p_SectionIDs, '') = '' AND (p_UserID IS NULL OR P.UserID = p_UserID)
+           OR IFNULL(p_SectionIDs, '') <> '' AND (FIND_IN_SET(P.SectionID, p_SectionIDs) > 0 OR P.UserID = p_UserID))
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND P.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND P.AuditingStatus = p_AuditingStatus))
+    ORDER BY P.PostID DESC LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetIDsOfThread(IN p_ThreadID INT, IN p_UserID INT, IN p_IsDesc TINYINT(1), IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT PostID FROM pribenix_ForumPosts
+    WHERE ThreadID = p_ThreadID AND (p_UserID IS NULL OR UserID = p_UserID)
+    ORDER BY CASE WHEN p_IsDesc = 1 THEN -PostID ELSE PostID END LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetUserPostIDs(IN p_UserID INT, IN p_IsFriend TINYINT(1), IN p_PresentAreaID INT, IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
+        LEFT JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
+    WHERE (IFNULL(p_IsFriend, 0) = 0 AND P.UserID = p_UserID
+           OR p_IsFriend = 1 AND P.UserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID))
+      AND (p_PresentAreaID IS NULL OR G.PresentAreaID = p_PresentAreaID)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND P.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND P.AuditingStatus = p_AuditingStatus))
+    ORDER BY P.PostID DESC LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetReplyUserIDs(IN p_ThreadID INT)
+BEGIN
+    SELECT UserID FROM pribenix_ForumPosts WHERE ThreadID = p_ThreadID AND ParentID > 0 GROUP BY UserID ORDER BY MIN(PostDate);
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetIDsOfGroup(IN p_GroupID INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
+    WHERE T.GroupID = p_GroupID ORDER BY P.PostID DESC LIMIT v_Max;
+END
+GO
+
+-- 用户的论坛数据
+CREATE PROCEDURE pribenix_ForumUserData_ChangeExperiencePoints(IN p_UserID INT, IN p_ChangedPoints INT)
+BEGIN
+    INSERT INTO pribenix_ForumUserData (UserID, ExperiencePoints) VALUES (p_UserID, p_ChangedPoints)
+        ON DUPLICATE KEY UPDATE ExperiencePoints = ExperiencePoints + p_ChangedPoints;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumUserData_Update(IN p_UserID INT, IN p_Signature VARCHAR(2000))
+BEGIN
+    INSERT INTO pribenix_ForumUserData (UserID, Signature) VALUES (p_UserID, p_Signature) ON DUPLICATE KEY UPDATE Signature = p_Signature;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumUserData_Get(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumUserData WHERE UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumUserDatas_GetSortBy(IN p_SortBy INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT UserID FROM pribenix_ForumUserData
+    ORDER BY CASE p_SortBy WHEN 1 THEN PostCount WHEN 2 THEN ExperiencePoints ELSE ThreadCount END DESC, UserID LIMIT v_Max;
+END
+GO
+
+-- 评分、交易
+CREATE PROCEDURE pribenix_ForumThreadRating_Create(IN p_ThreadID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Rate INT)
+BEGIN
+    INSERT INTO pribenix_ForumThreadRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, p_Author, p_Rate);
+    UPDATE pribenix_ForumThreads SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadRatings_Get(IN p_ThreadID INT, IN p_TopNumber INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_TopNumber, 0) <= 0, 2147483647, p_TopNumber);
+    SELECT * FROM pribenix_ForumThreadRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadExchange_Create(IN p_ThreadID INT, IN p_UserID INT, IN p_UserName VARCHAR(256), IN p_Price INT)
+BEGIN
+    INSERT INTO pribenix_ForumThreadExchanges (ThreadID, UserID, UserName, Price) VALUES (p_ThreadID, p_UserID, p_UserName, p_Price);
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadExchanges_Delete(IN p_ThreadID INT)
+BEGIN
+    DELETE FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadExchanges_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
+END
+GO
+
+-- 删除用户：删除其主题（连同回复）及贴子，或把它们转给另一用户
+CREATE PROCEDURE pribenix_Forum_DeleteUser(IN p_UserID INT)
+BEGIN
+    DELETE P FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID WHERE T.UserID = p_UserID;
+    DELETE FROM pribenix_ForumThreads WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumPosts WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumUserData WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
+    UPDATE pribenix_ForumThreads T SET ReplyCount = (SELECT COUNT(*) - 1 FROM pribenix_ForumPosts P WHERE P.ThreadID = T.ThreadID);
+END
+GO
+
+CREATE PROCEDURE pribenix_Forum_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(256))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT 0;
+    SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
+    UPDATE pribenix_ForumThreads SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+    UPDATE pribenix_ForumPosts SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumUserData WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Forum_GetManageableCounts()
+BEGIN
+    SELECT 0, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumThreads WHERE AuditingStatus = 20
+    UNION ALL
+    SELECT 1, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumPosts WHERE AuditingStatus = 20 AND ParentID > 0;
+END
+GO
+
+-- 附件
+CREATE PROCEDURE pribenix_ForumAttachment_Create(OUT p_AttachmentID INT, IN p_PostID INT, IN p_SectionID INT, IN p_UserID INT, IN p_FileName VARCHAR(512),
+    IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT, IN p_IsRemote TINYINT(1),
+    IN p_IsHidden TINYINT(1), IN p_Price INT)
+BEGIN
+    INSERT INTO pribenix_ForumAttachments (PostID, SectionID, UserID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width, IsRemote, IsHidden, Price)
+        VALUES (p_PostID, p_SectionID, p_UserID, p_FileName, p_FriendlyFileName, p_ContentType, p_ContentSize, p_Height, p_Width, p_IsRemote, p_IsHidden, p_Price);
+    SET p_AttachmentID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachment_Delete(IN p_AttachmentID INT)
+BEGIN
+    DELETE FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachments_DeleteByPostID(IN p_PostID INT)
+BEGIN
+    DELETE FROM pribenix_ForumAttachments WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachments_DeleteBySectionID(IN p_SectionID INT)
+BEGIN
+    SELECT DISTINCT PostID FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
+    DELETE FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachment_Get(IN p_AttachmentID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachments_GetByPostID(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumAttachments WHERE PostID = p_PostID ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumTemporaryAttachmentIDs_GetByUserID(IN p_UserID INT, IN p_SectionID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_ForumAttachments
+        WHERE PostID = 0 AND UserID = p_UserID AND (p_SectionID IS NULL OR SectionID = p_SectionID) ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachment_UpdatePostID(IN p_AttachmentID INT, IN p_PostID INT)
+BEGIN
+    UPDATE pribenix_ForumAttachments SET PostID = p_PostID WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachment_IncreaseDownloadCount(IN p_AttachmentID INT, IN p_Count INT)
+BEGIN
+    UPDATE pribenix_ForumAttachments SET DownloadCount = DownloadCount + p_Count WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachmentPayRecord_Get(IN p_AttachmentID INT, IN p_UserID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_ForumAttachmentPayRecords WHERE AttachmentID = p_AttachmentID AND UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachmentDownloads_CountOfIP(IN p_AttachmentID INT, IN p_UserHostAddress VARCHAR(64), IN p_Seconds INT)
+BEGIN
+    SELECT CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumAttachmentDownloads
+        WHERE AttachmentID = p_AttachmentID AND UserHostAddress = p_UserHostAddress AND DownloadDate >= DATE_SUB(NOW(3), INTERVAL p_Seconds SECOND);
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachmentDownload_Create(IN p_AttachmentID INT, IN p_UserID INT, IN p_UserHostAddress VARCHAR(64))
+BEGIN
+    INSERT INTO pribenix_ForumAttachmentDownloads (AttachmentID, UserID, UserHostAddress) VALUES (p_AttachmentID, p_UserID, p_UserHostAddress);
 END
 GO

@@ -5,6 +5,8 @@ using DalroNia.Club;
 using DalroNia.Common;
 using DalroNia.Caching;
 using DalroNia.Utils;
+using DalroNia.Application;
+using DalroNia.Configuration;
 
 namespace DalroNia.Forum
 {

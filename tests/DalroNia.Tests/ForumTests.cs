@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Configuration;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Web.Configuration;
+using DalroNia.Common;
+using Xunit;
+
+namespace DalroNia.Tests
+{
+    /// <summary>
+    /// Forum jobs. Sections, threads and posts are input made in the database (no first-commit screen writes them):
+    /// the tests insert them with SQL, then drive the site's handlers over HTTP.
+    /// </summary>
+    [Collection("Site")]
+    public class ForumTests
+    {
+        private readonly InstalledSite site;
+
+        public ForumTests(InstalledSite site)
+        {
+            this.site = site;
+            InProcessSite.Enter();
+        }
+
+        #region helpers
+
+        internal static object Sql(string sql)
+        {
+            using (var connection = new SqlConnection(InstalledSite.ConnectionString))
+            {
+                connection.Open();
+                new SqlCommand(sql, connection).ExecuteNonQuery();
+                return new SqlCommand("select last_insert_id()", connection).ExecuteScalar();
+            }
+        }
+
+        internal static int Scalar(string sql)
+        {
+            using (var connection = new SqlConnection(InstalledSite.ConnectionString))
+            {
+                connection.Open();
+                return Convert.ToInt32(new SqlCommand(sql, connection).ExecuteScalar());
+            }
+        }
+
+        /// <summary>A channel section (group in the channel area) with one thread by the user; returns (sectionID, threadID, postID).</summary>
+        internal static int[] SectionWithThread(int userID, string userName, string subject, string body)
+        {
+            int groupID = Convert.ToInt32(Sql("insert into pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID) values (0, '频道论坛', 11)"));
+            int sectionID = Convert.ToInt32(Sql("insert into pribenix_ForumSections (GroupID, SectionName) values (" + groupID + ", '版块')"));
+            int threadID = Convert.ToInt32(Sql("insert into pribenix_ForumThreads (SectionID, GroupID, UserID, Author, Subject) values ("
+                + sectionID + ", " + groupID + ", " + userID + ", '" + userName + "', '" + subject + "')"));
+            int postID = Convert.ToInt32(Sql("insert into pribenix_ForumPosts (ThreadID, SectionID, UserID, Author, Subject, Body) values ("
+                + threadID + ", " + sectionID + ", " + userID + ", '" + userName + "', '" + subject + "', '" + body + "')"));
+            Sql("update pribenix_ForumThreads set PostID = " + postID + " where ThreadID = " + threadID);
+            return new[] { sectionID, threadID, postID };
+        }
+
+        internal static WebClient NewUser(string userName, out int userID)
+        {
+            var browser = new WebClient(InstalledSite.BaseUrl);
+            browser.Register(userName, "secret1");
+            browser.SignIn("User/login.aspx", userName, "secret1");
+            userID = Scalar("select UserID from pribenix_Users where UserName = '" + userName + "'");
+            return browser;
+        }
+
+        private static HttpClient Http(WebClient browser)
+        {
+            return (HttpClient)typeof(WebClient).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(browser);
+        }
+
+        /// <summary>
+        /// The token EncryptManager makes on the site for this user: the test process takes the site's machine key from web.config.
+        /// </summary>
+        internal static string Token(int userID)
+        {
+            var section = (MachineKeySection)WebConfigurationManager.GetWebApplicationSection("system.web/machineKey");
+            typeof(ConfigurationElement).GetField("readOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(section, false);
+            string config = File.ReadAllText(Path.Combine(InProcessSite.WebRoot, "web.config"));
+            section.ValidationKey = Regex.Match(config, "validationKey=\"([0-9A-F]+)\"").Groups[1].Value;
+            section.DecryptionKey = Regex.Match(config, "decryptionKey=\"([0-9A-F]+)\"").Groups[1].Value;
+            section.Validation = MachineKeyValidation.SHA1;
+            section.Decryption = "AES";
+            return EncryptManager.EncryptTokenForInviteFriend(userID.ToString());
+        }
+
+        private static string Upload(WebClient browser, int userID, int postID, int sectionID, string fileName, string content)
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new StringContent(Token(userID)), "currentUserID");
+            form.Add(new StringContent(postID.ToString()), "associateID");
+            form.Add(new StringContent(sectionID.ToString()), "ownerID");
+            form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(content)), "Filedata", fileName);
+            return Http(browser).PostAsync("Services/Forum/UploadAttachments.ashx", form).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        #endregion
+
+        [Fact]
+        public void Job1_UploadAttachment_ToPost_AndTemporary_RefusedExtensionNotStored()
+        {
+            int userID;
+            WebClient browser = NewUser("forumup", out userID);
+            int[] ids = SectionWithThread(userID, "forumup", "上传", "正文");
+
+            Assert.Equal("{ok:true}", Upload(browser, userID, ids[2], ids[0], "notes.txt", "attached text"));
+            Assert.Equal(1, Scalar("select count(*) from pribenix_ForumAttachments where PostID = " + ids[2] + " and SectionID = " + ids[0] + " and FriendlyFileName = 'notes.txt'"));
+
+            Upload(browser, userID, 0, ids[0], "draft.txt", "temporary text");
+            Assert.Equal(1, Scalar("select count(*) from pribenix_ForumAttachments where PostID = 0 and UserID = " + userID + " and FriendlyFileName = 'draft.txt'"));
+
+            Upload(browser, userID, ids[2], ids[0], "virus.exe", "MZ");
+            Assert.Equal(0, Scalar("select count(*) from pribenix_ForumAttachments where FriendlyFileName = 'virus.exe'"));
+        }
+
+        [Fact]
+        public void Job2_AttachmentHandler_ChecksPrice_Records_Answers304_And404()
+        {
+            int ownerID, buyerID;
+            WebClient owner = NewUser("forumowner", out ownerID);
+            WebClient buyer = NewUser("forumbuyer", out buyerID);
+            int[] ids = SectionWithThread(ownerID, "forumowner", "下载", "正文");
+            Upload(owner, ownerID, ids[2], ids[0], "book.txt", "the book");
+            int attachmentID = Scalar("select AttachmentID from pribenix_ForumAttachments where PostID = " + ids[2]);
+            string url = "Services/Forum/Attachment.ashx?AttachmentID=" + attachmentID;
+
+            HttpResponseMessage response = Http(buyer).GetAsync(url).Result;
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("the book", response.Content.ReadAsStringAsync().Result);
+            Assert.Equal(1, Scalar("select count(*) from pribenix_ForumAttachmentDownloads where AttachmentID = " + attachmentID + " and UserID = " + buyerID));
+
+            var conditional = new HttpRequestMessage(HttpMethod.Get, url);
+            conditional.Headers.IfModifiedSince = DateTimeOffset.UtcNow.AddMinutes(1);
+            Assert.Equal(HttpStatusCode.NotModified, Http(buyer).SendAsync(conditional).Result.StatusCode);
+
+            Sql("update pribenix_ForumAttachments set Price = 5 where AttachmentID = " + attachmentID);
+            string priced = "Services/Forum/Attachment.ashx?AttachmentID=" + attachmentID + "&p=1";
+            Assert.Equal(HttpStatusCode.NotFound, Http(buyer).GetAsync(priced).Result.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, Http(owner).GetAsync(priced).Result.StatusCode);
+            Sql("insert into pribenix_ForumAttachmentPayRecords (AttachmentID, UserID, Price) values (" + attachmentID + ", " + buyerID + ", 5)");
+            Assert.Equal(HttpStatusCode.OK, Http(buyer).GetAsync(priced + "&paid=1").Result.StatusCode);
+
+            Assert.Equal(HttpStatusCode.NotFound, Http(buyer).GetAsync("Services/Forum/Attachment.ashx?AttachmentID=999999").Result.StatusCode);
+        }
+
+        [Fact]
+        public void Job3_SectionLogoHandler_ServesTheLogo()
+        {
+            int userID;
+            WebClient browser = NewUser("forumlogo", out userID);
+            int sectionID = SectionWithThread(userID, "forumlogo", "标志", "正文")[0];
+            Sql("update pribenix_ForumSections set LogoUrl = '" + sectionID + ".jpg' where SectionID = " + sectionID);
+            string padded = sectionID.ToString().PadLeft(9, '0');
+            string directory = Path.Combine(InProcessSite.WebRoot, "Uploads", "ForumSectionLogoStorage", padded.Substring(0, 3), padded.Substring(3, 3), padded.Substring(6, 3));
+            Directory.CreateDirectory(directory);
+            File.WriteAllBytes(Path.Combine(directory, sectionID + ".jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+
+            HttpResponseMessage response = Http(browser).GetAsync("Services/Forum/SectionLogo.ashx?sectionID=" + sectionID).Result;
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("image/jpeg", response.Content.Headers.ContentType.MediaType);
+            Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }, response.Content.ReadAsByteArrayAsync().Result);
+        }
+    }
+}
