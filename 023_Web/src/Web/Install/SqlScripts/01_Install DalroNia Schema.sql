@@ -1932,22 +1932,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 7: ApplicationSupport and Club =====
 
--- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
-CREATE TABLE pribenix_SiteCategories (
-    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    ApplicationID INT NOT NULL,
-    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
-    Description VARCHAR(512) NOT NULL DEFAULT '',
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    Depth INT NOT NULL DEFAULT 0,
-    ChildCount INT NOT NULL DEFAULT 0,
-    ItemCount INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
 )
 GO
 
@@ -2451,6 +2436,12 @@ CREATE TABLE pribenix_ForumAttachmentDownloads (
     UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
     DownloadDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     KEY IX_pribenix_ForumAttachmentDownloads_AttachmentID (AttachmentID)
+-- Notices: notice items (NoticeItemKeys) and the notices sent to users (NoticeProcessorFactory)
+CREATE TABLE pribenix_NoticeItems (
+    ItemID INT NOT NULL PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    UNIQUE KEY IX_pribenix_NoticeItems_ItemKey (ItemKey)
 )
 GO
 
@@ -2459,7 +2450,6 @@ CREATE PROCEDURE pribenix_ForumSection_Create(OUT p_SectionID INT, IN p_ParentID
     IN p_SectionName VARCHAR(256), IN p_Description VARCHAR(2000), IN p_ForumType INT, IN p_DisplayOrder INT, IN p_IsActive TINYINT(1), IN p_EnaleSearch TINYINT(1),
     IN p_ThreadCategoryStatus INT, IN p_LogoUrl VARCHAR(512), IN p_EnableAnonymousPosting TINYINT(1), IN p_InheriteModerator TINYINT(1), IN p_EnableRSS TINYINT(1),
     IN p_ClubID INT, IN p_ClubPresentAreaID INT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
     DECLARE v_GroupID INT DEFAULT IFNULL(p_GroupID, 0);
     -- 圈子的版块：没有版块组时先建圈子的版块组
     IF v_GroupID <= 0 AND IFNULL(p_ClubID, 0) > 0 THEN
@@ -2468,8 +2458,6 @@ BEGIN
             INSERT INTO pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID)
                 SELECT p_ClubID, IFNULL((SELECT ClubName FROM pribenix_Clubs WHERE ClubID = p_ClubID), ''), p_ClubPresentAreaID;
             SET v_GroupID = LAST_INSERT_ID();
-        END IF;
-    END IF;
     INSERT INTO pribenix_ForumSections (ParentID, GroupID, ParentIDList, Depth, SectionName, Description, ForumType, DisplayOrder, IsActive, EnaleSearch,
         ThreadCategoryStatus, LogoUrl, EnableAnonymousPosting, InheriteModerator, EnableRSS, PropertyNames, PropertyValues)
     VALUES (p_ParentID, v_GroupID, p_ParentIDList, p_Depth, p_SectionName, p_Description, p_ForumType, p_DisplayOrder, p_IsActive, p_EnaleSearch,
@@ -2478,50 +2466,87 @@ BEGIN
     IF p_ParentID > 0 THEN
         UPDATE pribenix_ForumSections SET ChildCount = ChildCount + 1 WHERE SectionID = p_ParentID;
     END IF;
-END
+CREATE TABLE pribenix_NoticeRecords (
+    NoticeRecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    NoticeItemID INT NOT NULL,
+    NoticeItemKey VARCHAR(64) NOT NULL DEFAULT '',
+    UserID INT NOT NULL,
+    Receiver VARCHAR(64) NOT NULL DEFAULT '',
+    LeadingActorUserID INT NOT NULL DEFAULT 0,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    LeadingActorUrl VARCHAR(512) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    RelativeItemUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    ProcessUrl VARCHAR(512) NOT NULL DEFAULT '',
+    IsRead TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_NoticeRecords_UserID (UserID)
+)
 GO
 
 CREATE PROCEDURE pribenix_ForumSection_Update(IN p_SectionID INT, IN p_ParentID INT, IN p_GroupID INT, IN p_ParentIDList VARCHAR(512), IN p_Depth INT,
     IN p_SectionName VARCHAR(256), IN p_Description VARCHAR(2000), IN p_ForumType INT, IN p_DisplayOrder INT, IN p_IsActive TINYINT(1), IN p_EnaleSearch TINYINT(1),
     IN p_ThreadCategoryStatus INT, IN p_LogoUrl VARCHAR(512), IN p_EnableAnonymousPosting TINYINT(1), IN p_InheriteModerator TINYINT(1), IN p_EnableRSS TINYINT(1),
     IN p_ClubID INT, IN p_ClubPresentAreaID INT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+CREATE PROCEDURE pribenix_NoticeItems_Get()
 BEGIN
     UPDATE pribenix_ForumSections SET ParentID = p_ParentID, GroupID = p_GroupID, ParentIDList = p_ParentIDList, Depth = p_Depth, SectionName = p_SectionName,
         Description = p_Description, ForumType = p_ForumType, DisplayOrder = p_DisplayOrder, IsActive = p_IsActive, EnaleSearch = p_EnaleSearch,
         ThreadCategoryStatus = p_ThreadCategoryStatus, LogoUrl = p_LogoUrl, EnableAnonymousPosting = p_EnableAnonymousPosting,
         InheriteModerator = p_InheriteModerator, EnableRSS = p_EnableRSS, PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
     WHERE SectionID = p_SectionID;
+    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_NoticeItems ORDER BY ItemID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumSection_Delete(IN p_SectionID INT)
+CREATE PROCEDURE pribenix_NoticeRecord_Create(IN p_ApplicationID INT, IN p_NoticeItemID INT, IN p_NoticeItemKey VARCHAR(64),
+    IN p_UserID INT, IN p_Receiver VARCHAR(64), IN p_LeadingActorUserID INT, IN p_LeadingActor VARCHAR(64), IN p_LeadingActorUrl VARCHAR(512),
+    IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_RelativeItemUrl VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_ProcessUrl VARCHAR(512))
 BEGIN
     UPDATE pribenix_ForumSections SET ChildCount = ChildCount - 1
         WHERE SectionID = (SELECT ParentID FROM (SELECT ParentID FROM pribenix_ForumSections WHERE SectionID = p_SectionID) S);
     DELETE FROM pribenix_ForumModerators WHERE SectionID = p_SectionID;
     DELETE FROM pribenix_ForumThreadCategories WHERE SectionID = p_SectionID;
     DELETE FROM pribenix_ForumSections WHERE SectionID = p_SectionID;
+    INSERT INTO pribenix_NoticeRecords (ApplicationID, NoticeItemID, NoticeItemKey, UserID, Receiver, LeadingActorUserID, LeadingActor,
+        LeadingActorUrl, RelativeItemID, RelativeItemName, RelativeItemUrl, Subject, Body, ProcessUrl)
+    VALUES (p_ApplicationID, p_NoticeItemID, p_NoticeItemKey, p_UserID, p_Receiver, p_LeadingActorUserID, p_LeadingActor,
+        p_LeadingActorUrl, p_RelativeItemID, p_RelativeItemName, p_RelativeItemUrl, p_Subject, p_Body, p_ProcessUrl);
 END
 GO
 
 -- 合并版块：主题、贴子、子版块并入目标版块，然后删除来源版块
 CREATE PROCEDURE pribenix_ForumSection_Merge(IN p_FromSectionID INT, IN p_ToSectionID INT)
-BEGIN
     UPDATE pribenix_ForumThreads SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
     UPDATE pribenix_ForumPosts SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
     UPDATE pribenix_ForumAttachments SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
     UPDATE pribenix_ForumSections SET ParentID = p_ToSectionID WHERE ParentID = p_FromSectionID;
     CALL pribenix_ForumSection_Delete(p_FromSectionID);
     CALL pribenix_ForumSections_ResetStatistics(CONCAT(p_ToSectionID));
-END
+-- How a user wants each notice item sent (no row: by private message, not by email)
+CREATE TABLE pribenix_UserNoticeSettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    UseEmail TINYINT(1) NOT NULL DEFAULT 0,
+    UsePrivateMessage TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ItemKey)
+)
 GO
 
 CREATE PROCEDURE pribenix_ForumSection_Move(IN p_FromSectionID INT, IN p_ToSectionID INT)
+CREATE PROCEDURE pribenix_UserNoticeSettings_Get(IN p_UserID INT)
 BEGIN
     UPDATE pribenix_ForumSections SET ChildCount = ChildCount - 1
         WHERE SectionID = (SELECT ParentID FROM (SELECT ParentID FROM pribenix_ForumSections WHERE SectionID = p_FromSectionID) S);
     UPDATE pribenix_ForumSections SET ParentID = p_ToSectionID WHERE SectionID = p_FromSectionID;
     UPDATE pribenix_ForumSections SET ChildCount = ChildCount + 1 WHERE SectionID = p_ToSectionID;
+    SELECT ItemKey, UseEmail, UsePrivateMessage FROM pribenix_UserNoticeSettings WHERE UserID = p_UserID;
 END
 GO
 
@@ -2529,9 +2554,41 @@ CREATE PROCEDURE pribenix_ForumSection_GetGroupID(IN p_SectionID INT)
 BEGIN
     SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID;
 END
+-- Activities: activity items (ActivityItemKeys), user activities, friend activities, items a user does not send to friends
+CREATE TABLE pribenix_ActivityItems (
+    ItemID INT NOT NULL PRIMARY KEY,
+    ItemKey VARCHAR(64) NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    UNIQUE KEY IX_pribenix_ActivityItems_ItemKey (ItemKey)
+)
+GO
+
+CREATE TABLE pribenix_UserActivities (
+    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ActivityItemID INT NOT NULL,
+    LeadingActorUserID INT NOT NULL,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserActivities_LeadingActorUserID (LeadingActorUserID)
+CREATE TABLE pribenix_FriendActivities (
+    KEY IX_pribenix_FriendActivities_UserID (UserID)
 GO
 
 CREATE PROCEDURE pribenix_ForumSections_GetOfGroup(IN p_GroupID INT)
+CREATE TABLE pribenix_UserActivityItemsOfNotSending (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_ActivityItems_Get()
 BEGIN
     SELECT * FROM pribenix_ForumSections WHERE GroupID = p_GroupID ORDER BY Depth, DisplayOrder, SectionID;
     SELECT M.SectionID, M.UserID, M.Inherited, U.UserName, '' AS CommonName, U.DisplayName AS NickName
@@ -2539,28 +2596,40 @@ BEGIN
         JOIN pribenix_ForumSections S ON S.SectionID = M.SectionID
         JOIN pribenix_Users U ON U.UserID = M.UserID
         WHERE S.GroupID = p_GroupID;
+    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_ActivityItems ORDER BY ItemID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumSections_ResetStatistics(IN p_SectionIDs VARCHAR(4000))
+CREATE PROCEDURE pribenix_UserActivity_Create(IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
+    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
 BEGIN
     UPDATE pribenix_ForumSections S SET
         ThreadCount = (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.SectionID = S.SectionID),
         PostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P WHERE P.SectionID = S.SectionID),
         TodayPostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P WHERE P.SectionID = S.SectionID AND P.PostDate >= CURDATE())
     WHERE FIND_IN_SET(S.SectionID, p_SectionIDs) > 0;
+    INSERT INTO pribenix_UserActivities (ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
+    VALUES (p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
 END
 GO
 
 -- 版块组
 CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
+CREATE PROCEDURE pribenix_FriendActivity_Create(IN p_UserID INT, IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
+    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
 BEGIN
     SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
+    INSERT INTO pribenix_FriendActivities (UserID, ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
+    VALUES (p_UserID, p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumSectionGroup_CreateUpdateDelete(IN p_Action INT, INOUT p_GroupID INT, IN p_OwnerID INT, IN p_GroupName VARCHAR(256),
     IN p_PresentAreaID INT, IN p_DisplayOrder INT)
+CREATE PROCEDURE pribenix_UserActivitySettings_Get(IN p_UserID INT)
 BEGIN
     IF p_Action = 1 THEN
         INSERT INTO pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID, DisplayOrder) VALUES (p_OwnerID, p_GroupName, p_PresentAreaID, p_DisplayOrder);
@@ -2571,12 +2640,20 @@ BEGIN
     ELSE
         DELETE FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
     END IF;
+    SELECT ItemKey FROM pribenix_UserActivityItemsOfNotSending WHERE UserID = p_UserID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumSectionGroup_GetIDByOwnerID(IN p_OwnerID INT)
+-- The friends of a user (table pribenix_Friends (UserID, FriendUserID) comes with the friends' issue; no friends until it exists)
+CREATE PROCEDURE pribenix_Activity_GetFriendUserIDs(IN p_UserID INT)
 BEGIN
     SELECT GroupID FROM pribenix_ForumSectionGroups WHERE OwnerID = p_OwnerID ORDER BY GroupID LIMIT 1;
+    IF EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'pribenix_Friends') THEN
+        SELECT FriendUserID AS UserID FROM pribenix_Friends WHERE UserID = p_UserID;
+    ELSE
+        SELECT UserID FROM pribenix_Users WHERE 1 = 0;
+    END IF;
 END
 GO
 
@@ -2584,6 +2661,14 @@ CREATE PROCEDURE pribenix_ForumSectionGroups_GetSiteGroupIDs(IN p_PresentAreaID 
 BEGIN
     SELECT GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID ORDER BY DisplayOrder, GroupID;
 END
+-- Points: point item rules (UserPointItemKeys) and users' point records
+CREATE TABLE pribenix_UserPointItemRoles (
+    ItemKey VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    BasicPoints INT NOT NULL DEFAULT 0,
+    ReportPoints INT NOT NULL DEFAULT 0,
+    CreditPoints INT NOT NULL DEFAULT 0,
+    TradePoints INT NOT NULL DEFAULT 0
 GO
 
 CREATE PROCEDURE pribenix_ForumSectionGroups_ResetStatistics(IN p_GroupIDs VARCHAR(4000))
@@ -2593,8 +2678,6 @@ BEGIN
         PostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID WHERE T.GroupID = G.GroupID)
     WHERE FIND_IN_SET(G.GroupID, p_GroupIDs) > 0;
 END
-GO
-
 -- 主题：主题行及其主题贴（ParentID 为0的贴子）
 CREATE PROCEDURE pribenix_ForumThread_Create(OUT p_ThreadID INT, OUT p_PostID INT, IN p_SectionID INT, IN p_CategoryID INT, IN p_UserID INT,
     IN p_Author VARCHAR(256), IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_Price INT,
@@ -2617,12 +2700,20 @@ BEGIN
     INSERT INTO pribenix_ForumUserData (UserID, ThreadCount, PostCount) VALUES (p_UserID, 1, 1)
         ON DUPLICATE KEY UPDATE ThreadCount = ThreadCount + 1, PostCount = PostCount + 1;
 END
+CREATE TABLE pribenix_UserPointRecords (
+    RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PointItemName VARCHAR(128) NOT NULL DEFAULT '',
+    PointCategory INT NOT NULL,
+    Points INT NOT NULL,
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    KEY IX_pribenix_UserPointRecords_UserID (UserID)
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_Update(IN p_ThreadID INT, IN p_PostID INT, IN p_SectionID INT, IN p_CategoryID INT, IN p_UserID INT,
     IN p_Author VARCHAR(256), IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_Price INT,
     IN p_IsHidden TINYINT(1), IN p_IsSticky TINYINT(1), IN p_IsEssential TINYINT(1), IN p_IsLocked TINYINT(1), IN p_ThreadStatus INT, IN p_EmoticonID INT,
     IN p_HighlightStyle VARCHAR(256), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+CREATE PROCEDURE pribenix_UserPointItemRoles_Get()
 BEGIN
     UPDATE pribenix_ForumThreads SET CategoryID = p_CategoryID, Subject = p_Subject, AuditingStatus = p_AuditingStatus, Price = p_Price, IsHidden = p_IsHidden,
         IsSticky = p_IsSticky, IsEssential = p_IsEssential, IsLocked = p_IsLocked, ThreadStatus = p_ThreadStatus, EmoticonID = p_EmoticonID
@@ -2630,10 +2721,13 @@ BEGIN
     UPDATE pribenix_ForumPosts SET Subject = p_Subject, Body = p_Body, AuditingStatus = p_AuditingStatus, HighlightStyle = p_HighlightStyle,
         PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
         WHERE PostID = (SELECT PostID FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID);
+    SELECT ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints FROM pribenix_UserPointItemRoles;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_Delete(IN p_ThreadID INT)
+CREATE PROCEDURE pribenix_UserPointRecord_Create(IN p_UserID INT, IN p_PointItemName VARCHAR(128), IN p_PointCategory INT,
+    IN p_Points INT, IN p_Description VARCHAR(512))
 BEGIN
     DECLARE v_SectionID INT DEFAULT 0;
     DECLARE v_PostCount INT DEFAULT 0;
@@ -2644,39 +2738,72 @@ BEGIN
     DELETE FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID;
     DELETE FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID;
     UPDATE pribenix_ForumSections SET ThreadCount = GREATEST(ThreadCount - 1, 0), PostCount = GREATEST(PostCount - v_PostCount, 0) WHERE SectionID = v_SectionID;
+    INSERT INTO pribenix_UserPointRecords (UserID, PointItemName, PointCategory, Points, Description)
+    VALUES (p_UserID, p_PointItemName, p_PointCategory, p_Points, p_Description);
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_Move(IN p_ThreadID INT, IN p_SectionID INT)
-BEGIN
     UPDATE pribenix_ForumThreads SET SectionID = p_SectionID, GroupID = IFNULL((SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID), GroupID)
         WHERE ThreadID = p_ThreadID;
     UPDATE pribenix_ForumPosts SET SectionID = p_SectionID WHERE ThreadID = p_ThreadID;
-END
+-- Areas: regions for the region drop-downs (AreaServices)
+CREATE TABLE pribenix_Areas (
+    AreaID INT NOT NULL PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Name VARCHAR(64) NOT NULL,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_Areas_ParentID (ParentID)
+)
 GO
 
 CREATE PROCEDURE pribenix_ForumThreads_Merge(IN p_SectionIDs VARCHAR(4000), IN p_GroupID INT)
+CREATE PROCEDURE pribenix_Areas_Get()
 BEGIN
     UPDATE pribenix_ForumThreads SET GroupID = p_GroupID WHERE FIND_IN_SET(SectionID, p_SectionIDs) > 0;
+    SELECT AreaID, ParentID, Name FROM pribenix_Areas ORDER BY ParentID, DisplayOrder, AreaID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
+-- Roles of an application (-1: all roles); person users by role and rank (mass messages)
+CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
 BEGIN
     UPDATE pribenix_ForumThreads SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
+    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE p_ApplicationID = -1 OR ApplicationID = p_ApplicationID ORDER BY RoleID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_SetLock(IN p_ThreadID INT, IN p_IsLocked TINYINT(1))
+CREATE PROCEDURE pribenix_PersonUsers_Get(IN p_RoleID INT, IN p_Rank INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     UPDATE pribenix_ForumThreads SET IsLocked = p_IsLocked WHERE ThreadID = p_ThreadID;
+    DECLARE v_Offset BIGINT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT u.UserID FROM pribenix_Users u
+        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
+          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID))
+        ORDER BY u.UserID LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_Users u
+          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID));
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_SetStamp(IN p_ThreadID INT, IN p_StampID INT)
-BEGIN
     UPDATE pribenix_ForumThreads SET StampID = p_StampID WHERE ThreadID = p_ThreadID;
-END
+-- Private messages: one thread per message, its posts, and each user's inbox and outbox
+CREATE TABLE pribenix_PrivateMessages (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SenderUserID INT NOT NULL,
+    Sender VARCHAR(64) NOT NULL DEFAULT '',
+    ReceiverUserID INT NOT NULL,
+    Receiver VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    MessageType INT NOT NULL DEFAULT 1,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    CreateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_Get(IN p_ThreadID INT)
@@ -2688,12 +2815,21 @@ BEGIN
     WHERE T.ThreadID = p_ThreadID;
 END
 GO
-
 CREATE PROCEDURE pribenix_ForumThread_IncreaseViewCounts(IN p_ThreadID INT, IN p_RssViews INT, IN p_WebViews INT)
 BEGIN
     UPDATE pribenix_ForumThreads SET RssViewTimes = RssViewTimes + p_RssViews, HitTimes = HitTimes + p_WebViews, StageHitTimes = StageHitTimes + p_WebViews
         WHERE ThreadID = p_ThreadID;
 END
+CREATE TABLE pribenix_PrivateMessagePosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ParentPostID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_PrivateMessagePosts_ThreadID (ThreadID)
 GO
 
 -- 取主题ID：审核状态参数为 AuditingStatusesForDisplay（NULL 或0为全部，个位为9时取大于它的状态，否则取等于它的状态）
@@ -2709,10 +2845,34 @@ BEGIN
       AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
     ORDER BY T.ThreadID DESC LIMIT v_Max;
 END
+CREATE TABLE pribenix_PrivateMessageInbox (
+    ThreadID INT NOT NULL,
+    PRIMARY KEY (UserID, ThreadID)
 GO
 
 CREATE PROCEDURE pribenix_ForumThreads_GetIDsSortBy(IN p_SortBy INT, IN p_GroupID INT, IN p_PresentAreaID INT, IN p_IsEssential TINYINT(1), IN p_MaxRecords INT,
     IN p_AuditingStatus INT)
+CREATE TABLE pribenix_PrivateMessageOutbox (
+    UserID INT NOT NULL,
+    ThreadID INT NOT NULL,
+    PRIMARY KEY (UserID, ThreadID)
+)
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_Create(IN p_SenderUserID INT, IN p_Sender VARCHAR(64), IN p_ReceiverUserID INT, IN p_Receiver VARCHAR(64),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_MessageType INT, IN p_IsLocked TINYINT(1), OUT p_ThreadID INT, OUT p_PostID INT)
+BEGIN
+    INSERT INTO pribenix_PrivateMessages (SenderUserID, Sender, ReceiverUserID, Receiver, Subject, Body, MessageType, IsLocked)
+        VALUES (p_SenderUserID, p_Sender, p_ReceiverUserID, p_Receiver, p_Subject, p_Body, p_MessageType, IFNULL(p_IsLocked, 0));
+    SET p_ThreadID = LAST_INSERT_ID();
+    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
+        VALUES (p_ThreadID, 0, p_SenderUserID, p_Sender, p_Subject, p_Body);
+    SET p_PostID = LAST_INSERT_ID();
+    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0);
+    INSERT INTO pribenix_PrivateMessageOutbox (UserID, ThreadID) VALUES (p_SenderUserID, p_ThreadID);
+END
+CREATE PROCEDURE pribenix_PrivateMessagePost_Create(IN p_ThreadID INT, IN p_ParentPostID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_ReceiverUserID INT, OUT p_PostID INT)
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT T.ThreadID FROM pribenix_ForumThreads T JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
@@ -2723,11 +2883,18 @@ BEGIN
     ORDER BY CASE p_SortBy WHEN 2 THEN T.HitTimes WHEN 3 THEN T.ReplyCount ELSE 0 END DESC,
         CASE p_SortBy WHEN 1 THEN T.LastRepliedDate WHEN 4 THEN T.StickyDate ELSE T.PostDate END DESC, T.ThreadID DESC
     LIMIT v_Max;
+    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
+        VALUES (p_ThreadID, p_ParentPostID, p_UserID, p_Author, p_Subject, p_Body);
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_PrivateMessages SET LastModified = CURRENT_TIMESTAMP(3) WHERE ThreadID = p_ThreadID;
+    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0)
+        ON DUPLICATE KEY UPDATE IsRead = 0;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThreads_GetIDsOfSection(IN p_SectionID INT, IN p_CategoryID INT, IN p_IsSticky TINYINT(1), IN p_DateScope INT, IN p_SortBy INT,
     IN p_IsEssential TINYINT(1), IN p_AuditingStatus INT, IN p_MaxRecords INT)
+CREATE PROCEDURE pribenix_PrivateMessage_Get(IN p_ThreadID INT)
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT T.ThreadID FROM pribenix_ForumThreads T
@@ -2740,6 +2907,8 @@ BEGIN
     ORDER BY CASE p_SortBy WHEN 2 THEN T.HitTimes WHEN 3 THEN T.ReplyCount ELSE 0 END DESC,
         CASE p_SortBy WHEN 1 THEN T.LastRepliedDate WHEN 4 THEN T.StickyDate ELSE T.PostDate END DESC, T.ThreadID DESC
     LIMIT v_Max;
+    SELECT * FROM pribenix_PrivateMessages WHERE ThreadID = p_ThreadID;
+    SELECT * FROM pribenix_PrivateMessagePosts WHERE ThreadID = p_ThreadID ORDER BY PostID;
 END
 GO
 
@@ -2771,12 +2940,24 @@ BEGIN
     SELECT C.*, (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.CategoryID = C.CategoryID) AS ThreadCount
         FROM pribenix_ForumThreadCategories C WHERE C.CategoryID = p_CategoryID;
 END
+CREATE PROCEDURE pribenix_PrivateMessages_GetInbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT m.ThreadID, m.SenderUserID, m.Sender, m.Subject, b.IsRead, m.LastModified
+        FROM pribenix_PrivateMessageInbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
+        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID;
 GO
 
 CREATE PROCEDURE pribenix_ForumThreadCategory_Delete(IN p_CategoryID INT)
+CREATE PROCEDURE pribenix_PrivateMessages_GetOutbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     UPDATE pribenix_ForumThreads SET CategoryID = 0 WHERE CategoryID = p_CategoryID;
     DELETE FROM pribenix_ForumThreadCategories WHERE CategoryID = p_CategoryID;
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT m.ThreadID, m.ReceiverUserID, m.Receiver, m.Subject, m.LastModified
+        FROM pribenix_PrivateMessageOutbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
+        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID;
 END
 GO
 
@@ -2792,6 +2973,8 @@ BEGIN
             DisplayOrder = p_DisplayOrder WHERE CategoryID = p_CategoryID;
     END IF;
 END
+CREATE PROCEDURE pribenix_PrivateMessages_GetNoReadCount(IN p_UserID INT, OUT p_NoReadCount INT)
+    SELECT COUNT(*) INTO p_NoReadCount FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND IsRead = 0;
 GO
 
 -- 贴子
@@ -2813,6 +2996,8 @@ BEGIN
         WHERE SectionID = p_SectionID;
     INSERT INTO pribenix_ForumUserData (UserID, PostCount) VALUES (p_UserID, 1) ON DUPLICATE KEY UPDATE PostCount = PostCount + 1;
 END
+CREATE PROCEDURE pribenix_PrivateMessage_SetReadFlag(IN p_UserID INT, IN p_ThreadID INT, IN p_IsRead TINYINT(1))
+    UPDATE pribenix_PrivateMessageInbox SET IsRead = p_IsRead WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
 GO
 
 CREATE PROCEDURE pribenix_ForumPost_Update(IN p_PostID INT, IN p_ParentID INT, IN p_ThreadID INT, IN p_SectionID INT, IN p_UserID INT, IN p_Author VARCHAR(256),
@@ -2823,6 +3008,12 @@ BEGIN
         AttachmentFilename = p_AttachmentFilename, PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
         WHERE PostID = p_PostID;
 END
+CREATE PROCEDURE pribenix_PrivateMessage_DeleteFromBox(IN p_UserID INT, IN p_ThreadID INT, IN p_IsInbox TINYINT(1))
+    IF p_IsInbox THEN
+        DELETE FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+    ELSE
+        DELETE FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+    END IF;
 GO
 
 CREATE PROCEDURE pribenix_ForumPost_Delete(IN p_PostID INT)
@@ -2834,23 +3025,43 @@ BEGIN
     UPDATE pribenix_ForumThreads SET ReplyCount = GREATEST(ReplyCount - 1, 0) WHERE ThreadID = v_ThreadID;
     UPDATE pribenix_ForumSections SET PostCount = GREATEST(PostCount - 1, 0) WHERE SectionID = v_SectionID;
 END
+-- Impeach (abuse) reports
+CREATE TABLE pribenix_ImpeachReports (
+    ReportID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ReporterUserID INT NOT NULL DEFAULT 0,
+    Reporter VARCHAR(64) NOT NULL DEFAULT '',
+    OriginalUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Remark VARCHAR(1024) NOT NULL DEFAULT '',
+    IsCompleted TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
 GO
 
 CREATE PROCEDURE pribenix_ForumPosts_UpdateAuditingStatus(IN p_PostIDs VARCHAR(4000), IN p_AuditingStatus INT)
+-- p_CompletedFirst: -1 newest first; 1 completed reports first; 0 uncompleted reports first
+CREATE PROCEDURE pribenix_ImpeachReports_Get(IN p_CompletedFirst INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     UPDATE pribenix_ForumPosts SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs) > 0;
     UPDATE pribenix_ForumThreads SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs) > 0;
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT * FROM pribenix_ImpeachReports
+        ORDER BY CASE WHEN p_CompletedFirst = 1 THEN -IsCompleted WHEN p_CompletedFirst = 0 THEN IsCompleted ELSE 0 END,
+            DateCreated DESC, ReportID DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_ImpeachReports;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumPost_Get(IN p_PostID INT)
+CREATE PROCEDURE pribenix_ImpeachReport_Delete(IN p_ReportID INT)
 BEGIN
     SELECT * FROM pribenix_ForumPosts WHERE PostID = p_PostID;
+    DELETE FROM pribenix_ImpeachReports WHERE ReportID = p_ReportID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumPosts_GetIDsForManage(IN p_BodyKeyword VARCHAR(4000), IN p_GroupID INT, IN p_ThreadID INT, IN p_UserID INT,
     IN p_SectionIDs VARCHAR(4000), IN p_AuditingStatus INT, IN p_MaxRecords INT)
+CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsCompleted TINYINT(1))
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
@@ -2861,19 +3072,35 @@ BEGIN
            OR IFNULL(p_SectionIDs, '') <> '' AND (FIND_IN_SET(P.SectionID, p_SectionIDs) > 0 OR P.UserID = p_UserID))
       AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND P.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND P.AuditingStatus = p_AuditingStatus))
     ORDER BY P.PostID DESC LIMIT v_Max;
+    UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumPosts_GetIDsOfThread(IN p_ThreadID INT, IN p_UserID INT, IN p_IsDesc TINYINT(1), IN p_MaxRecords INT)
-BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT PostID FROM pribenix_ForumPosts
     WHERE ThreadID = p_ThreadID AND (p_UserID IS NULL OR UserID = p_UserID)
     ORDER BY CASE WHEN p_IsDesc = 1 THEN -PostID ELSE PostID END LIMIT v_Max;
-END
+-- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
+CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
+    RETURN LAST_INSERT_ID()
 GO
 
 CREATE PROCEDURE pribenix_ForumPosts_GetUserPostIDs(IN p_UserID INT, IN p_IsFriend TINYINT(1), IN p_PresentAreaID INT, IN p_AuditingStatus INT, IN p_MaxRecords INT)
+-- Email queue (Emails.EnqueuEmail)
+CREATE TABLE pribenix_EmailQueue (
+    EmailID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    MailFrom VARCHAR(512) NOT NULL DEFAULT '',
+    MailTo LONGTEXT NOT NULL,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsBodyHtml TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE PROCEDURE pribenix_EmailQueue_Enqueue(IN p_MailFrom VARCHAR(512), IN p_MailTo LONGTEXT, IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsBodyHtml TINYINT(1))
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
@@ -2883,6 +3110,7 @@ BEGIN
       AND (p_PresentAreaID IS NULL OR G.PresentAreaID = p_PresentAreaID)
       AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND P.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND P.AuditingStatus = p_AuditingStatus))
     ORDER BY P.PostID DESC LIMIT v_Max;
+    INSERT INTO pribenix_EmailQueue (MailFrom, MailTo, Subject, Body, IsBodyHtml) VALUES (p_MailFrom, p_MailTo, p_Subject, p_Body, p_IsBodyHtml);
 END
 GO
 
@@ -2890,7 +3118,7 @@ CREATE PROCEDURE pribenix_ForumPosts_GetReplyUserIDs(IN p_ThreadID INT)
 BEGIN
     SELECT UserID FROM pribenix_ForumPosts WHERE ThreadID = p_ThreadID AND ParentID > 0 GROUP BY UserID ORDER BY MIN(PostDate);
 END
-GO
+-- ===== Issue 7: ApplicationSupport and Club =====
 
 CREATE PROCEDURE pribenix_ForumPosts_GetIDsOfGroup(IN p_GroupID INT, IN p_MaxRecords INT)
 BEGIN
@@ -2898,19 +3126,69 @@ BEGIN
     SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
     WHERE T.GroupID = p_GroupID ORDER BY P.PostID DESC LIMIT v_Max;
 END
+-- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
+CREATE TABLE pribenix_SiteCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ApplicationID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ItemCount INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
 GO
 
 -- 用户的论坛数据
 CREATE PROCEDURE pribenix_ForumUserData_ChangeExperiencePoints(IN p_UserID INT, IN p_ChangedPoints INT)
+CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
+    IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
     INSERT INTO pribenix_ForumUserData (UserID, ExperiencePoints) VALUES (p_UserID, p_ChangedPoints)
         ON DUPLICATE KEY UPDATE ExperiencePoints = ExperiencePoints + p_ChangedPoints;
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_Depth INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        SET v_ParentID = IFNULL(p_ParentID, 0);
+        IF v_ParentID > 0 THEN
+            SELECT Depth + 1 INTO v_Depth FROM pribenix_SiteCategories WHERE CategoryID = v_ParentID;
+        END IF;
+        INSERT INTO pribenix_SiteCategories (ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, PropertyNames, PropertyValues)
+            VALUES (v_ParentID, p_ApplicationID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), v_Depth, p_PropertyNames, p_PropertyValues);
+        SET p_CategoryID = LAST_INSERT_ID();
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = v_ParentID;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_SiteCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0), ItemCount = IFNULL(p_ItemCount, ItemCount),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
+        DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+    END IF;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumUserData_Update(IN p_UserID INT, IN p_Signature VARCHAR(2000))
+-- Merge: the children and item count of the first category go to the second, then the first is deleted
+-- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
+CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
 BEGIN
     INSERT INTO pribenix_ForumUserData (UserID, Signature) VALUES (p_UserID, p_Signature) ON DUPLICATE KEY UPDATE Signature = p_Signature;
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_ChildCount INT DEFAULT 0;
+    DECLARE v_ItemCount INT DEFAULT 0;
+    SELECT ParentID, ChildCount, ItemCount INTO v_ParentID, v_ChildCount, v_ItemCount
+        FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE ParentID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + v_ChildCount, ItemCount = ItemCount + v_ItemCount
+        WHERE CategoryID = p_toCategoryID;
+    DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
 END
 GO
 
@@ -2918,28 +3196,41 @@ CREATE PROCEDURE pribenix_ForumUserData_Get(IN p_UserID INT)
 BEGIN
     SELECT * FROM pribenix_ForumUserData WHERE UserID = p_UserID;
 END
-GO
-
 CREATE PROCEDURE pribenix_ForumUserDatas_GetSortBy(IN p_SortBy INT, IN p_MaxRecords INT)
+-- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
+CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT UserID FROM pribenix_ForumUserData
     ORDER BY CASE p_SortBy WHEN 1 THEN PostCount WHEN 2 THEN ExperiencePoints ELSE ThreadCount END DESC, UserID LIMIT v_Max;
+    DECLARE v_ParentID INT DEFAULT 0;
+    SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    IF v_ParentID <> p_toCategoryID THEN
+        UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE CategoryID = p_fromCategoryID;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = p_toCategoryID;
+    END IF;
 END
 GO
 
 -- 评分、交易
 CREATE PROCEDURE pribenix_ForumThreadRating_Create(IN p_ThreadID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Rate INT)
+CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
 BEGIN
     INSERT INTO pribenix_ForumThreadRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, p_Author, p_Rate);
     UPDATE pribenix_ForumThreads SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThreadRatings_Get(IN p_ThreadID INT, IN p_TopNumber INT)
+CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_TopNumber, 0) <= 0, 2147483647, p_TopNumber);
     SELECT * FROM pribenix_ForumThreadRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC LIMIT v_Max;
+    SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
+        FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
+    SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
 END
 GO
 
@@ -2947,20 +3238,14 @@ CREATE PROCEDURE pribenix_ForumThreadExchange_Create(IN p_ThreadID INT, IN p_Use
 BEGIN
     INSERT INTO pribenix_ForumThreadExchanges (ThreadID, UserID, UserName, Price) VALUES (p_ThreadID, p_UserID, p_UserName, p_Price);
 END
-GO
-
 CREATE PROCEDURE pribenix_ForumThreadExchanges_Delete(IN p_ThreadID INT)
 BEGIN
     DELETE FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID;
 END
-GO
-
 CREATE PROCEDURE pribenix_ForumThreadExchanges_Get(IN p_ThreadID INT)
 BEGIN
     SELECT * FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
 END
-GO
-
 -- 删除用户：删除其主题（连同回复）及贴子，或把它们转给另一用户
 CREATE PROCEDURE pribenix_Forum_DeleteUser(IN p_UserID INT)
 BEGIN
@@ -2971,9 +3256,24 @@ BEGIN
     DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
     UPDATE pribenix_ForumThreads T SET ReplyCount = (SELECT COUNT(*) - 1 FROM pribenix_ForumPosts P WHERE P.ThreadID = T.ThreadID);
 END
+-- Temporary attachments (uploaded before the item they belong to is saved)
+CREATE TABLE pribenix_TemporaryAttachments (
+    AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    SectionID INT NOT NULL DEFAULT 0,
+    FileName VARCHAR(512) NOT NULL,
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
 GO
 
 CREATE PROCEDURE pribenix_Forum_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(256))
+CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
+    IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
 BEGIN
     DECLARE v_ReassignUserID INT DEFAULT 0;
     SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
@@ -2981,14 +3281,18 @@ BEGIN
     UPDATE pribenix_ForumPosts SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
     DELETE FROM pribenix_ForumUserData WHERE UserID = p_UserID;
     DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
+    INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
+        VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
 END
 GO
 
 CREATE PROCEDURE pribenix_Forum_GetManageableCounts()
+CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
 BEGIN
     SELECT 0, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumThreads WHERE AuditingStatus = 20
     UNION ALL
     SELECT 1, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumPosts WHERE AuditingStatus = 20 AND ParentID > 0;
+    DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
 END
 GO
 
@@ -2996,41 +3300,85 @@ GO
 CREATE PROCEDURE pribenix_ForumAttachment_Create(OUT p_AttachmentID INT, IN p_PostID INT, IN p_SectionID INT, IN p_UserID INT, IN p_FileName VARCHAR(512),
     IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT, IN p_IsRemote TINYINT(1),
     IN p_IsHidden TINYINT(1), IN p_Price INT)
+CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
 BEGIN
     INSERT INTO pribenix_ForumAttachments (PostID, SectionID, UserID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width, IsRemote, IsHidden, Price)
         VALUES (p_PostID, p_SectionID, p_UserID, p_FileName, p_FriendlyFileName, p_ContentType, p_ContentSize, p_Height, p_Width, p_IsRemote, p_IsHidden, p_Price);
     SET p_AttachmentID = LAST_INSERT_ID();
+    SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_Delete(IN p_AttachmentID INT)
+CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
 BEGIN
     DELETE FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
+    SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
+        ORDER BY DateCreated;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_DeleteByPostID(IN p_PostID INT)
+CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
 BEGIN
     DELETE FROM pribenix_ForumAttachments WHERE PostID = p_PostID;
+    SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_DeleteBySectionID(IN p_SectionID INT)
-BEGIN
     SELECT DISTINCT PostID FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
     DELETE FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
-END
+-- Clubs (made in the database: no screen creates one), their members and visits.
+-- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
+CREATE TABLE pribenix_Clubs (
+    ClubID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ClubName VARCHAR(128) NOT NULL,
+    DomainName VARCHAR(64) NOT NULL,
+    OwnerUserID INT NOT NULL DEFAULT 0,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    IsEnabled TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    ForumGroupOption INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    UNIQUE KEY IX_pribenix_Clubs_DomainName (DomainName)
+)
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_Get(IN p_AttachmentID INT)
-BEGIN
     SELECT * FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
-END
+CREATE TABLE pribenix_ClubMembers (
+    ClubID INT NOT NULL,
+    UserID INT NOT NULL,
+    MemberRole INT NOT NULL DEFAULT 1,
+    Status INT NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastVisitTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ClubID, UserID)
+)
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_GetByPostID(IN p_PostID INT)
+CREATE TABLE pribenix_ClubApplicationSettings (
+    ClubID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    DisplayInClubDomain TINYINT(1) NOT NULL DEFAULT 1,
+    DisplayNameInClubDomain VARCHAR(64) NOT NULL DEFAULT '',
+    ItemCount INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ClubID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
 BEGIN
     SELECT * FROM pribenix_ForumAttachments WHERE PostID = p_PostID ORDER BY AttachmentID;
+    IF p_ClubID > 0 THEN
+        SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
+        SELECT * FROM pribenix_Clubs WHERE DomainName = p_DomainName;
 END
 GO
 
@@ -3039,23 +3387,55 @@ BEGIN
     SELECT AttachmentID FROM pribenix_ForumAttachments
         WHERE PostID = 0 AND UserID = p_UserID AND (p_SectionID IS NULL OR SectionID = p_SectionID) ORDER BY AttachmentID;
 END
+-- Clubs of a query (owner, member, public, auditing status for display, name), by points; then the count.
+-- An auditing status for display ending in 9 (19, 29) means "greater than", the others "equal to"; 0 means all.
+CREATE PROCEDURE pribenix_Clubs_Get(IN p_ClubOwnerUserID INT, IN p_ActorUserID INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatus INT,
+    IN p_ClubNameFilter VARCHAR(64), IN p_PageIndex INT, IN p_PageSize INT)
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT C.* FROM pribenix_Clubs C
+        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
+          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
+          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
+          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
+               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
+          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'))
+        ORDER BY C.Points DESC, C.ClubID DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_Clubs C
+          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'));
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_UpdatePostID(IN p_AttachmentID INT, IN p_PostID INT)
+-- A visit to a club's space: its hit count goes up, and a visiting member's last visit time is set.
+CREATE PROCEDURE pribenix_ClubVisit_Create(IN p_ClubID INT, IN p_VisitorUserID INT)
 BEGIN
     UPDATE pribenix_ForumAttachments SET PostID = p_PostID WHERE AttachmentID = p_AttachmentID;
+    UPDATE pribenix_Clubs SET HitTimes = HitTimes + 1 WHERE ClubID = p_ClubID;
+    IF p_VisitorUserID > 0 THEN
+        UPDATE pribenix_ClubMembers SET LastVisitTime = NOW(3) WHERE ClubID = p_ClubID AND UserID = p_VisitorUserID;
+    END IF;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_IncreaseDownloadCount(IN p_AttachmentID INT, IN p_Count INT)
+CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
 BEGIN
     UPDATE pribenix_ForumAttachments SET DownloadCount = DownloadCount + p_Count WHERE AttachmentID = p_AttachmentID;
+    SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachmentPayRecord_Get(IN p_AttachmentID INT, IN p_UserID INT)
+CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     SELECT AttachmentID FROM pribenix_ForumAttachmentPayRecords WHERE AttachmentID = p_AttachmentID AND UserID = p_UserID;
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT * FROM pribenix_ClubMembers
+        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
+        ORDER BY LastVisitTime DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_ClubMembers
+        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole);
 END
 GO
 
@@ -3064,10 +3444,18 @@ BEGIN
     SELECT CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumAttachmentDownloads
         WHERE AttachmentID = p_AttachmentID AND UserHostAddress = p_UserHostAddress AND DownloadDate >= DATE_SUB(NOW(3), INTERVAL p_Seconds SECOND);
 END
+CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
+    SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachmentDownload_Create(IN p_AttachmentID INT, IN p_UserID INT, IN p_UserHostAddress VARCHAR(64))
+CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
+    IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
 BEGIN
     INSERT INTO pribenix_ForumAttachmentDownloads (AttachmentID, UserID, UserHostAddress) VALUES (p_AttachmentID, p_UserID, p_UserHostAddress);
+    INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
+        VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
+        ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
+            ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
