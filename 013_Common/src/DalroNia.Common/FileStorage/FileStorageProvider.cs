@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Web;
+using System.Web.Hosting;
 
 using DalroNia.Utils;
 
@@ -49,7 +50,7 @@ namespace DalroNia.Common
 
         private string GetPath(string path)
         {
-            return WebUtils.GetPhysicalFilePath(string.IsNullOrEmpty(rootPath) ? path : rootPath + "/" + path.Replace('\\', '/'));
+            return ToPhysicalPath(string.IsNullOrEmpty(rootPath) ? path : rootPath + "/" + path.Replace('\\', '/'));
         }
 
         /// <summary>
@@ -153,5 +154,15 @@ namespace DalroNia.Common
         }
 
         #endregion
+
+        /// <summary>
+        /// 虚拟路径（~/...）转为物理路径，其它路径即为物理路径
+        /// </summary>
+        private static string ToPhysicalPath(string path)
+        {
+            if (!string.IsNullOrEmpty(path) && path.StartsWith("~"))
+                return HostingEnvironment.MapPath(path);
+            return path;
+        }
     }
 }
