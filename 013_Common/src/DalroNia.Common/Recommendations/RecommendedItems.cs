@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using System.Configuration;
+using DalroNia.Configuration;
 
 namespace DalroNia.Common
 {
@@ -16,7 +16,7 @@ namespace DalroNia.Common
         public static PagingDataSet<RecommendedItem> GetRecommendedItems(RecommendedItemQuery query)
         {
             PagingDataSet<RecommendedItem> items = new PagingDataSet<RecommendedItem>();
-            using (SqlConnection connection = new SqlConnection(ConfigurationManager.ConnectionStrings["writableConnection"].ConnectionString))
+            using (SqlConnection connection = new SqlConnection(PRIBENIXConfig.Instance().GetConnectionString("writableConnection")))
             {
                 SqlCommand command = new SqlCommand("dbo.pribenix_RecommendedItems_Get", connection);
                 command.CommandType = CommandType.StoredProcedure;

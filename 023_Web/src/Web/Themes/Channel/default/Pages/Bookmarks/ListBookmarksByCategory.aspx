@@ -1,0 +1,35 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage" %>
+<%@ Import Namespace="DalroNia.Common" %>
+<%@ Import Namespace="DalroNia.Bookmark" %>
+<%@ Import Namespace="DalroNia.Configuration" %>
+<%@ Import Namespace="DalroNia.Application" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title><%= Html.Encode(ViewData["PageTitle"] ?? "网摘") %></title>
+</head>
+<body>
+    <p>
+        <a href="<%= Url.Action("Home", "ChannelBookmark") %>">网摘首页</a> |
+        <a href="<%= Url.Action("BookmarkTagMap", "ChannelBookmark") %>">标签地图</a> |
+        <a href="<%= Url.Action("ListCommendBookmarks", "ChannelBookmark") %>">推荐网摘</a> |
+        <a href="<%= Url.Action("CopyToMyBookmarkByRightClick", "ChannelBookmark") %>">添加网摘</a>
+    </p>
+    <form method="post" action="<%= Url.Action("Search", "ChannelBookmark") %>">
+        <input type="text" name="Keyword" /> <input type="submit" value="搜索网摘" />
+    </form>
+
+    <h1><%= Html.Encode(ViewData["categoryName"]) %></h1>
+    <% System.Collections.Generic.List<SiteCategory> childlist = ViewData["childlist"] as System.Collections.Generic.List<SiteCategory>; if (childlist != null) { %>
+    <ul>
+        <% foreach (SiteCategory child in childlist) { %>
+        <li><a href="<%= Url.Action("ListBookmarksByCategory", new { categoryID = child.CategoryID }) %>"><%= Html.Encode(child.CategoryName) %></a></li>
+        <% } %>
+    </ul>
+    <% } %>
+    <% Html.RenderAction("Control_ListBookmarksByCategoryID", new { categoryID = Request.QueryString["categoryID"], pageIndex = Request.QueryString["pageIndex"] }); %>
+    <% Html.RenderAction("Control_Categories", new { categoryID = Request.QueryString["categoryID"] }); %>
+
+</body>
+</html>
