@@ -104,7 +104,7 @@ namespace DalroNia.Blog.Handlers
                 catch
                 {
                 }
-                Common.UserTagManager.Instance(Common.UserTagItemKeys.Instance().BlogThread()).UpdateUserTagsOfItem(blog.ThreadID, blog.OwnerUserID, _tags == null ? new List<string>() : _tags.Select(n => n.TagName).ToList());
+                BlogThreadTagManager.Instance().UpdateUserTagsOfItem(blog.ThreadID, blog.OwnerUserID, _tags == null ? new List<string>() : _tags.Select(n => n.TagName).ToList());
                 BlogThreads.UpdateThread(blog, blog.UserCategoryID, _tags);
                 return true;
             }
@@ -124,7 +124,7 @@ namespace DalroNia.Blog.Handlers
                 {
                     throw new XmlRpcFaultException(0, "User does not exist");
                 }
-                var _rawTages = Common.UserTagManager.Instance(Common.UserTagItemKeys.Instance().BlogThread()).GetUserTags(user.UserID, false);
+                var _rawTages = BlogThreadTagManager.Instance().GetUserTags(user.UserID, false);
                 var _tags = new DalroNia.Blog.MetaWeblogAPI.CategoryInfo[_rawTages.Count];
                 int index = 0;
                 foreach (var _tag in _rawTages)
@@ -133,8 +133,8 @@ namespace DalroNia.Blog.Handlers
                     _info.categoryid = _tag.TagName;
                     _info.title = _tag.TagName;
                     _info.description = _tag.TagName;
-                    _info.htmlUrl = DalroNia.Utils.WebUtils.FullPath(DalroNia.Common.SiteUrls.Instance().ListBlogThreadsByUserTag(user.UserName, _tag.TagName));
-                    _info.rssUrl = DalroNia.Utils.WebUtils.FullPath(DalroNia.Common.SiteUrls.Instance().BlogRss(user.UserName));
+                    _info.htmlUrl = DalroNia.Utils.WebUtils.FullPath(DalroNia.Configuration.SiteUrls.Instance().ListBlogThreadsByUserTag(user.UserName, _tag.TagName));
+                    _info.rssUrl = DalroNia.Utils.WebUtils.FullPath(DalroNia.Configuration.SiteUrls.Instance().BlogRss(user.UserName));
                     _tags[index] = _info;
                     index++;
                 }
@@ -208,7 +208,7 @@ namespace DalroNia.Blog.Handlers
                         DalroNia.Blog.MetaWeblogAPI.UserBlog _blog = new DalroNia.Blog.MetaWeblogAPI.UserBlog();
                         _blog.blogid = user.UserID.ToString();
                         _blog.blogName = blogSection.SectionName;
-                        _blog.url = DalroNia.Utils.WebUtils.FullPath(DalroNia.Common.SiteUrls.Instance().UserChannelHome(blogSection.Owner, DalroNia.Common.ApplicationIDs.Instance().Blog()));
+                        _blog.url = DalroNia.Utils.WebUtils.FullPath(DalroNia.Configuration.SiteUrls.Instance().UserChannelHome(blogSection.Owner, DalroNia.Configuration.ApplicationIDs.Instance().Blog()));
                         return new DalroNia.Blog.MetaWeblogAPI.UserBlog[] { _blog };
                     }
                 }
@@ -240,7 +240,7 @@ namespace DalroNia.Blog.Handlers
                         _result.nickname = user.NickName;
                     else
                         _result.nickname = "";
-                    _result.url = DalroNia.Utils.WebUtils.FullPath(DalroNia.Common.SiteUrls.Instance().UserDomainHome(user));
+                    _result.url = DalroNia.Utils.WebUtils.FullPath(DalroNia.Configuration.SiteUrls.Instance().UserDomainHome(user));
                     return _result;
                 }
             }
@@ -307,7 +307,7 @@ namespace DalroNia.Blog.Handlers
                 string[] categories = new string[blogThread.Tags.Count];
                 for (int index = 0; (index < blogThread.Tags.Count); index++)
                 {
-                    categories[index] = blogThread.Tags[index];
+                    categories[index] = blogThread.Tags[index].TagName;
                 }
                 item.categories = categories;
             }
@@ -317,7 +317,7 @@ namespace DalroNia.Blog.Handlers
             }
             item.dateCreated = blogThread.PostDate;
             item.description = blogThread.GetBody(true);
-            item.link = Common.SiteUrls.Instance().ShowBlogThread(Common.UserID2UserNameDictionary.GetUserName(blogThread.OwnerUserID), blogThread);
+            item.link = Configuration.SiteUrls.Instance().ShowBlogThread(Common.UserID2UserNameDictionary.GetUserName(blogThread.OwnerUserID), blogThread);
             item.permalink = item.link;
             item.postid = blogThread.ThreadID.ToString();
             item.title = blogThread.Subject;
@@ -327,7 +327,7 @@ namespace DalroNia.Blog.Handlers
         /// <summary>
         /// 只创建用户的分类，其他的分类不创建
         /// </summary>
-        private static List<Common.UserTag> SafeTags(Common.User currentUser, string[] existingTags, string keywords)
+        private static List<Application.UserTag> SafeTags(Common.User currentUser, string[] existingTags, string keywords)
         {
             NameValueCollection _collections = new NameValueCollection();
             if ((existingTags != null && existingTags.Length > 0))
@@ -339,15 +339,15 @@ namespace DalroNia.Blog.Handlers
             }
             if ((string.IsNullOrEmpty(keywords) == false))
             {
-                foreach (string tag in keywords.Split(Common.UserTagManager.SplitCharacters, StringSplitOptions.RemoveEmptyEntries))
+                foreach (string tag in keywords.Split(Application.UserTagManager.SplitCharacters, StringSplitOptions.RemoveEmptyEntries))
                 {
                     _collections[tag.Trim()] = tag.Trim();
                 }
             }
-            List<Common.UserTag> results = new List<Common.UserTag>();
+            List<Application.UserTag> results = new List<Application.UserTag>();
             if (_collections.AllKeys.Length > 0)
             {
-                var _existTags = Common.UserTagManager.Instance(Common.UserTagItemKeys.Instance().BlogThread()).GetUserTags(currentUser.UserID, false);
+                var _existTags = BlogThreadTagManager.Instance().GetUserTags(currentUser.UserID, false);
                 foreach (string _name in _collections.AllKeys)
                 {
                     bool isExisted = false;
@@ -362,10 +362,10 @@ namespace DalroNia.Blog.Handlers
                     }
                     if (isExisted == false)
                     {
-                        Common.UserTag _tag = new Common.UserTag();
+                        Application.UserTag _tag = new Application.UserTag();
                         _tag.UserID = currentUser.UserID;
                         _tag.TagName = _name;
-                        bool _isCreated = Common.UserTagManager.Instance(Common.UserTagItemKeys.Instance().BlogThread()).CreateUserTag(_tag);
+                        bool _isCreated = BlogThreadTagManager.Instance().CreateUserTag(_tag) > 0;
                         if (_isCreated)
                             results.Add(_tag);
                     }

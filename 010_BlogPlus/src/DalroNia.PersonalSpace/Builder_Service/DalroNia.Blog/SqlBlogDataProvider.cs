@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.Text;
 using Utils = DalroNia.Utils;
 using DalroNia.Common;
+using DalroNia.Application;
+using DalroNia.Configuration;
 
 namespace DalroNia.Blog
 {
@@ -211,7 +213,7 @@ namespace DalroNia.Blog
 
                     if (categoryID != null && categoryID > 0)
                     {
-                        List<SiteCategory> childCategories = SiteCategories.Instance(ApplicationIDs.Instance().Blog()).GetAllChilds((int)categoryID, false);
+                        List<SiteCategory> childCategories = SiteCategories.Instance(ApplicationIDs.Instance().Blog()).GetAllChilds((int)categoryID);
                         System.Text.StringBuilder categoryIDString = new System.Text.StringBuilder();
                         categoryIDString.Append(categoryID);
                         if (childCategories != null && childCategories.Count > 0)
@@ -412,7 +414,7 @@ namespace DalroNia.Blog
                     {
                         if (ownerUserID > 0)
                         {
-                            UserTagManager manager = UserTagManager.Instance(UserTagItemKeys.Instance().BlogThread());
+                            BlogThreadTagManager manager = BlogThreadTagManager.Instance();
                             UserTag tag = manager.GetUserTag(tagName, ownerUserID, true);
                             if (tag == null)
                                 return new BlockPagingID(new List<int>());

@@ -5,6 +5,7 @@ using System.Web.UI;
 using DalroNia.Web;
 using DalroNia.Common;
 using DalroNia.Utils;
+using DalroNia.Configuration;
 
 namespace DalroNia.Blog.Handlers
 {

@@ -7,7 +7,7 @@ namespace DalroNia.Blog.Modules
 {
     public class DisposeBlogForDeleteUser : IGlobalModule
     {
-        public void Init(GlobalEventManager gem, XElement node)
+        public void Init(GlobalEventManager gem, System.Xml.XmlNode node)
         {
             gem.UserDelete += new UserDeleteEventHandler(gem_UserDelete);
             gem.UserDeleteAndReassignContent += new UserDeleteEventHandler(gem_UserDeleteAndReassignContent);

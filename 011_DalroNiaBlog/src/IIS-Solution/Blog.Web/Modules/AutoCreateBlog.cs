@@ -1,7 +1,6 @@
 using System.Xml;
 using DalroNia.Common;
 using System.Xml.XPath;
-using DalroNia.Common.XmlExtractor;
 using DalroNia;
 using DalroNia.Configuration;
 namespace DalroNia.Blog.Modules
@@ -22,16 +21,16 @@ namespace DalroNia.Blog.Modules
             {
                 if (e.State == ObjectState.Create)
                 {
-                    WeblogConfiguration config = WeblogConfiguration.Instance();
+                    BlogSectionConfiguration config = BlogSectionConfiguration.Instance();
                     if (config.EnableAutoCreate)
                     {
-                        Weblog item = new Weblog();
+                        BlogSection item = new BlogSection();
                         item.OwnerUserID = user.UserID;
-                        item.WeblogName = user.DisplayName + "的博客";
+                        item.SectionName = user.DisplayName + "的博客";
                         item.IsActive = true;
                         item.EnableSearch = true;
                         item.EnableAggBugs = true;
-                        Weblogs.Create(item);
+                        BlogSections.Create(item);
                     }
                 }
             }

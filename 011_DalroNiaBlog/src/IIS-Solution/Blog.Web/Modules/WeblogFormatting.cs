@@ -2,14 +2,13 @@ using System.Xml;
 using DalroNia.Common;
 using DalroNia.Utils;
 using System.Xml.XPath;
-using DalroNia.Common.XmlExtractor;
 using DalroNia.Configuration;
 using DalroNia.Web;
 namespace DalroNia.Blog.Modules
 {
     public class WeblogFormatting : IBlogModule
     {
-        public void Init(BlogEventManager em, XmlNode node)
+        public void Init(BlogEventManager em, System.Xml.Linq.XElement node)
         {
             em.BeforeWeblogChange += new WeblogEventHandler(em_BeforeWeblogChange);
         }

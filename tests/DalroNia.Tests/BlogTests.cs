@@ -1,0 +1,87 @@
+using System.Data.SqlClient;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace DalroNia.Tests
+{
+    /// <summary>The blog: a new user's blog (AutoCreateBlog) and posting over MetaWeblog, found through RSD.</summary>
+    [Collection("Site")]
+    public class BlogTests
+    {
+        public BlogTests(InstalledSite site)
+        {
+        }
+
+        private static object Scalar(string sql)
+        {
+            using (var connection = new SqlConnection(InstalledSite.ConnectionString))
+            {
+                connection.Open();
+                return new SqlCommand(sql, connection).ExecuteScalar();
+            }
+        }
+
+        /// <summary>Posts an XML-RPC methodCall; params are already-encoded &lt;value&gt; elements.</summary>
+        private static string Call(string url, string method, params string[] values)
+        {
+            var body = new StringBuilder("<?xml version=\"1.0\"?><methodCall><methodName>" + method + "</methodName><params>");
+            foreach (var v in values)
+                body.Append("<param><value>" + v + "</value></param>");
+            body.Append("</params></methodCall>");
+            using (var client = new HttpClient())
+                return client.PostAsync(url, new StringContent(body.ToString(), Encoding.UTF8, "text/xml")).Result.Content.ReadAsStringAsync().Result;
+        }
+
+        private static string S(string s) { return "<string>" + s + "</string>"; }
+
+        private static string PostStruct(string title, string body, params string[] categories)
+        {
+            var cats = new StringBuilder();
+            foreach (var c in categories)
+                cats.Append("<value><string>" + c + "</string></value>");
+            return "<struct><member><name>title</name><value><string>" + title + "</string></value></member>"
+                + "<member><name>description</name><value><string>" + body + "</string></value></member>"
+                + "<member><name>categories</name><value><array><data>" + cats + "</data></array></value></member></struct>";
+        }
+
+        [Fact]
+        public void NewUser_GetsABlog()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("blogowner", "secret1");
+            Assert.Equal("blogowner的博客", Scalar("select s.SectionName from pribenix_BlogSections s join pribenix_Users u on u.UserID = s.OwnerUserID where u.UserName = 'blogowner'"));
+        }
+
+        [Fact]
+        public void MetaWeblog_FoundThroughRsd_PostsEditsListsAndDeletes()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("mwuser", "secret2");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'mwuser'");
+            var rsd = new WebClient(InstalledSite.BaseUrl).Get("services/Blog/RSD.ashx?OwnerUserID=" + userID);
+            string api = Regex.Match(rsd, "apiLink=\"([^\"]+)\"").Groups[1].Value;
+            Assert.EndsWith("/services/Blog/MetaWeblog.ashx", api);
+
+            Assert.Contains("<name>blogid</name><value><string>" + userID + "</string>", Call(api, "blogger.getUsersBlogs", S(""), S("mwuser"), S("secret2")));
+            Assert.Contains("<name>blogName</name><value><string>mwuser的博客</string>", Call(api, "blogger.getUserInfo", S(""), S("mwuser"), S("secret2")));
+            Assert.Contains("<fault>", Call(api, "blogger.getUsersBlogs", S(""), S("mwuser"), S("wrong")));
+
+            string created = Call(api, "metaWeblog.newPost", S(userID.ToString()), S("mwuser"), S("secret2"), PostStruct("第一篇 hello", "正文 body", "旅行", "travel"), "<boolean>1</boolean>");
+            string postID = Regex.Match(created, "<params><param><value><string>(\\d+)</string>").Groups[1].Value;
+            Assert.NotEqual("", postID);
+            string categories = Call(api, "metaWeblog.getCategories", S(userID.ToString()), S("mwuser"), S("secret2"));
+            Assert.Contains("<string>旅行</string>", categories);
+            Assert.Contains("<string>travel</string>", categories);
+
+            Assert.Contains("<boolean>1</boolean>", Call(api, "metaWeblog.editPost", S(postID), S("mwuser"), S("secret2"), PostStruct("改过的 edited", "新正文", "travel"), "<boolean>1</boolean>"));
+            string post = Call(api, "metaWeblog.getPost", S(postID), S("mwuser"), S("secret2"));
+            Assert.Contains("<string>改过的 edited</string>", post);
+            Assert.Contains("<string>新正文</string>", post);
+            Assert.DoesNotContain("旅行", post);
+            Assert.Contains("<name>postid</name><value><string>" + postID + "</string>", Call(api, "metaWeblog.getRecentPosts", S(userID.ToString()), S("mwuser"), S("secret2"), "<int>10</int>"));
+
+            Assert.Contains("<boolean>1</boolean>", Call(api, "blogger.deletePost", S(""), S(postID), S("mwuser"), S("secret2"), "<boolean>1</boolean>"));
+            Assert.Equal(0, System.Convert.ToInt32(Scalar("select count(*) from pribenix_BlogThreads where ThreadID = " + postID)));
+        }
+    }
+}
