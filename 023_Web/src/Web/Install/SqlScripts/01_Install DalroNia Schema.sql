@@ -1932,7 +1932,6 @@ BEGIN
 END
 GO
 
-
 )
 GO
 
@@ -2177,7 +2176,6 @@ BEGIN
             ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
-
 -- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
 CREATE TABLE pribenix_UserPrivacySettings (
     UserID INT NOT NULL,
@@ -2225,12 +2223,53 @@ GO
 CREATE TABLE pribenix_Applications (
     ApplicationID INT NOT NULL PRIMARY KEY,
     IsEnabled TINYINT(1) NOT NULL DEFAULT 1
-)
+-- ===== Issue 11: Blog =====
+-- 博客(Blog, ApplicationID 111): 用户博客、日志、评论、日志标签、评分、足迹、日志类型
+-- 把 C# 拼出的 T-SQL 片段(dbo.、with (nolock)、[x])改写为 MariaDB 语句
+CREATE FUNCTION pribenix_Blog_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_Sql LONGTEXT;
+    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)with\\s*\\(\\s*nolock\\s*\\)', ' ');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '\\[([A-Za-z0-9_]+)\\]', '`\\1`');
+    RETURN v_Sql;
+END
 GO
 
 CREATE PROCEDURE pribenix_Applications_GetDisabled()
 BEGIN
     SELECT ApplicationID FROM pribenix_Applications WHERE IsEnabled = 0;
+-- 通用分页: 取第 p_PageIndex(从0开始)页的 p_SelectFields 列, 至多 p_MaxRecords 条; 总数在 p_TotalRecords
+CREATE PROCEDURE pribenix_Common_GetPagingRecords(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
+    IN p_WhereClause VARCHAR(4000), IN p_SortField VARCHAR(256), IN p_SortFieldIsDesc TINYINT(1), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
+    OUT p_TotalRecords INT, OUT p_ReverseOrder TINYINT(1))
+    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
+        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
+    DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
+    DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SET p_ReverseOrder = 0;
+    SET p_TotalRecords = 0;
+    IF IFNULL(p_ReturnRecordCount, 0) = 1 THEN
+        SET @pribenix_blog_sql = CONCAT('SELECT COUNT(*) INTO @pribenix_blog_count', v_From);
+        PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+        EXECUTE pribenix_blog_stmt;
+        DEALLOCATE PREPARE pribenix_blog_stmt;
+        SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
+    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From, ' ORDER BY ', pribenix_Blog_ToMaria(p_SortField), IF(p_SortFieldIsDesc = 1, ' DESC', ''),
+        ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
+    PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+    EXECUTE pribenix_blog_stmt;
+    DEALLOCATE PREPARE pribenix_blog_stmt;
+END
+GO
+
+-- 通用分页(排序子句与唯一字段): 取第 p_PageIndex(从0开始)页
+CREATE PROCEDURE pribenix_common_GetPagingRecordsWithNotIn(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
+    IN p_WhereClause VARCHAR(4000), IN p_OrderByClause VARCHAR(256), IN p_UniqueField VARCHAR(512), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
+    OUT p_TotalRecords INT)
+    END IF;
+    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From,
+        IF(IFNULL(TRIM(p_OrderByClause), '') = '', '', CONCAT(' ORDER BY ', pribenix_Blog_ToMaria(p_OrderByClause))),
 END
 GO
 
@@ -2241,12 +2280,52 @@ CREATE TABLE pribenix_UserApplicationSettings (
     DisplayInUserDomain TINYINT(1) NOT NULL DEFAULT 1,
     PRIMARY KEY (UserID, ApplicationID)
 )
+CREATE TABLE pribenix_BlogSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    SectionName VARCHAR(512) NOT NULL DEFAULT '',
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    MostRecentPostDate DATETIME(3) NULL,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    StageHitTimes INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
 GO
 
 CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
-BEGIN
     SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
-END
+CREATE TABLE pribenix_BlogThreads (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    Excerpt VARCHAR(500) NOT NULL DEFAULT '',
+    BlogThreadTypeID INT NOT NULL DEFAULT 0,
+    PrivacyStatus INT NOT NULL DEFAULT 30,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    CommentCount INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    RssHitTimes INT NOT NULL DEFAULT 0,
+    TotalRatings INT NOT NULL DEFAULT 0,
+    RatingCount INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_BlogThreads_Owner (OwnerUserID)
+)
 GO
 
 -- ===== Issue 13: Forum =====
@@ -2260,6 +2339,23 @@ CREATE TABLE pribenix_ForumSectionGroups (
     DisplayOrder INT NOT NULL DEFAULT 0,
     KEY IX_pribenix_ForumSectionGroups_Owner (OwnerID, PresentAreaID)
 )
+CREATE TABLE pribenix_BlogComments (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ParentID INT NOT NULL DEFAULT 0,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    TitleUrl VARCHAR(256) NOT NULL DEFAULT '',
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_BlogComments_Thread (ThreadID)
 GO
 
 CREATE TABLE pribenix_ForumSections (
@@ -2294,10 +2390,26 @@ CREATE TABLE pribenix_ForumSections (
     PropertyValues LONGTEXT NULL,
     KEY IX_pribenix_ForumSections_GroupID (GroupID)
 )
+CREATE TABLE pribenix_BlogUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    UNIQUE KEY IX_pribenix_BlogUserTags_UserTag (UserID, TagName)
 GO
 
 CREATE TABLE pribenix_ForumModerators (
     SectionID INT NOT NULL,
+CREATE TABLE pribenix_BlogThreadsInUserTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_BlogRatings (
+    ThreadID INT NOT NULL,
     UserID INT NOT NULL,
     Inherited TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (SectionID, UserID)
@@ -2402,14 +2514,8 @@ GO
 CREATE TABLE pribenix_ForumAttachments (
     AttachmentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PostID INT NOT NULL DEFAULT 0,
-    SectionID INT NOT NULL DEFAULT 0,
     UserID INT NOT NULL,
     FileName VARCHAR(512) NOT NULL DEFAULT '',
-    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
-    ContentType VARCHAR(64) NOT NULL DEFAULT '',
-    ContentSize INT NOT NULL DEFAULT 0,
-    Height INT NOT NULL DEFAULT 0,
-    Width INT NOT NULL DEFAULT 0,
     IsRemote TINYINT(1) NOT NULL DEFAULT 0,
     IsHidden TINYINT(1) NOT NULL DEFAULT 0,
     Price INT NOT NULL DEFAULT 0,
@@ -3144,7 +3250,6 @@ END
 CREATE TABLE pribenix_SiteCategories (
     CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ParentID INT NOT NULL DEFAULT 0,
-    ApplicationID INT NOT NULL,
     CategoryName VARCHAR(128) NOT NULL DEFAULT '',
     DisplayOrder INT NOT NULL DEFAULT 0,
     Depth INT NOT NULL DEFAULT 0,
@@ -3275,19 +3380,18 @@ CREATE TABLE pribenix_TemporaryAttachments (
     AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
     ApplicationID INT NOT NULL,
     SectionID INT NOT NULL DEFAULT 0,
-    FileName VARCHAR(512) NOT NULL,
     FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
     ContentType VARCHAR(64) NOT NULL DEFAULT '',
     ContentSize INT NOT NULL DEFAULT 0,
     Height INT NOT NULL DEFAULT 0,
     Width INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
+    PRIMARY KEY (ThreadID, UserID)
 GO
 
 CREATE PROCEDURE pribenix_Forum_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(256))
-CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
-    IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
+CREATE PROCEDURE pribenix_BlogSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512), IN p_Description VARCHAR(2000),
+    IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
     DECLARE v_ReassignUserID INT DEFAULT 0;
     SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
@@ -3295,18 +3399,27 @@ BEGIN
     UPDATE pribenix_ForumPosts SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
     DELETE FROM pribenix_ForumUserData WHERE UserID = p_UserID;
     DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
-    INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
-        VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
+            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
+                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BlogSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''), IsActive = p_IsActive,
+            EnableSearch = p_EnableSearch, PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE OwnerUserID = p_OwnerUserID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
 END
 GO
 
 CREATE PROCEDURE pribenix_Forum_GetManageableCounts()
-CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
+CREATE PROCEDURE pribenix_BlogSection_Get(IN p_OwnerUserID INT)
 BEGIN
     SELECT 0, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumThreads WHERE AuditingStatus = 20
     UNION ALL
     SELECT 1, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumPosts WHERE AuditingStatus = 20 AND ParentID > 0;
-    DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
+    SELECT * FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
 END
 GO
 
@@ -3314,85 +3427,124 @@ GO
 CREATE PROCEDURE pribenix_ForumAttachment_Create(OUT p_AttachmentID INT, IN p_PostID INT, IN p_SectionID INT, IN p_UserID INT, IN p_FileName VARCHAR(512),
     IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT, IN p_IsRemote TINYINT(1),
     IN p_IsHidden TINYINT(1), IN p_Price INT)
-CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
+-- 重新统计用户博客的日志数、评论数及最近发表时间
+CREATE PROCEDURE pribenix_BlogSection_ResetStatistics(IN p_OwnerUserID INT)
 BEGIN
     INSERT INTO pribenix_ForumAttachments (PostID, SectionID, UserID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width, IsRemote, IsHidden, Price)
         VALUES (p_PostID, p_SectionID, p_UserID, p_FileName, p_FriendlyFileName, p_ContentType, p_ContentSize, p_Height, p_Width, p_IsRemote, p_IsHidden, p_Price);
     SET p_AttachmentID = LAST_INSERT_ID();
-    SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
+    UPDATE pribenix_BlogSections SET
+        ThreadCount = (SELECT COUNT(*) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_BlogComments WHERE OwnerUserID = p_OwnerUserID),
+        MostRecentPostDate = (SELECT MAX(PostDate) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID)
+        WHERE OwnerUserID = p_OwnerUserID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_Delete(IN p_AttachmentID INT)
-CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
+CREATE PROCEDURE pribenix_BlogThread_CreateUpdate(IN p_Action INT, INOUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT, IN p_Excerpt VARCHAR(500), IN p_BlogThreadTypeID INT, IN p_PrivacyStatus INT,
+    IN p_SiteCategoryID INT, IN p_UserCategoryID INT, IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_StickyDate DATETIME(3), IN p_AuditingStatus INT,
+    IN p_UserHostAddress VARCHAR(64))
 BEGIN
     DELETE FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
-    SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
-        ORDER BY DateCreated;
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BlogThreads (OwnerUserID, Author, Subject, Body, PropertyNames, PropertyValues, Excerpt, BlogThreadTypeID, PrivacyStatus,
+            SiteCategoryID, UserCategoryID, IsEssential, SpecialOrder, StickyDate, AuditingStatus, UserHostAddress)
+            VALUES (p_OwnerUserID, IFNULL(p_Author, ''), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''),
+                IFNULL(p_Excerpt, ''), IFNULL(p_BlogThreadTypeID, 0), IFNULL(p_PrivacyStatus, 30), IFNULL(p_SiteCategoryID, 0), IFNULL(p_UserCategoryID, 0),
+                IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_StickyDate, NOW(3)), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
+        SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_BlogThreads SET Author = IFNULL(p_Author, ''), Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, Body),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, ''), Excerpt = IFNULL(p_Excerpt, ''),
+            BlogThreadTypeID = IFNULL(p_BlogThreadTypeID, 0), PrivacyStatus = IFNULL(p_PrivacyStatus, 30), SiteCategoryID = IFNULL(p_SiteCategoryID, 0),
+            UserCategoryID = IFNULL(p_UserCategoryID, 0), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            StickyDate = IFNULL(p_StickyDate, StickyDate), AuditingStatus = IFNULL(p_AuditingStatus, 40)
+            WHERE ThreadID = p_ThreadID;
+    END IF;
+    CALL pribenix_BlogSection_ResetStatistics(p_OwnerUserID);
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_DeleteByPostID(IN p_PostID INT)
-CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
+CREATE PROCEDURE pribenix_BlogThread_Delete(IN p_ThreadID INT)
 BEGIN
     DELETE FROM pribenix_ForumAttachments WHERE PostID = p_PostID;
-    SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
+    DECLARE v_OwnerUserID INT;
+    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID;
+    DELETE FROM pribenix_BlogComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
+    CALL pribenix_BlogSection_ResetStatistics(v_OwnerUserID);
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_DeleteBySectionID(IN p_SectionID INT)
     SELECT DISTINCT PostID FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
     DELETE FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
--- Clubs (made in the database: no screen creates one), their members and visits.
--- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
-CREATE TABLE pribenix_Clubs (
-    ClubID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ClubName VARCHAR(128) NOT NULL,
-    DomainName VARCHAR(64) NOT NULL,
-    OwnerUserID INT NOT NULL DEFAULT 0,
-    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    IsEnabled TINYINT(1) NOT NULL DEFAULT 1,
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    ForumGroupOption INT NOT NULL DEFAULT 0,
-    Points INT NOT NULL DEFAULT 0,
-    HitTimes INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    UNIQUE KEY IX_pribenix_Clubs_DomainName (DomainName)
-)
+CREATE PROCEDURE pribenix_BlogThread_Get(IN p_threadID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogThreads WHERE ThreadID = p_threadID;
+END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_Get(IN p_AttachmentID INT)
     SELECT * FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
-CREATE TABLE pribenix_ClubMembers (
-    ClubID INT NOT NULL,
-    UserID INT NOT NULL,
-    MemberRole INT NOT NULL DEFAULT 1,
-    Status INT NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastVisitTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (ClubID, UserID)
-)
+-- 删除用户的博客内容; p_ReassignUserName 是现有用户时把内容转给他
+CREATE PROCEDURE pribenix_Blog_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT NULL;
+    IF IFNULL(p_ReassignUserName, '') <> '' THEN
+        SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName AND UserID <> p_UserID;
+    END IF;
+    IF v_ReassignUserID IS NULL THEN
+        DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogComments WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogRatings WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID;
+        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
+        DELETE FROM pribenix_BlogComments WHERE UserID = p_UserID;
+    ELSE
+        IF NOT EXISTS (SELECT 1 FROM pribenix_BlogSections WHERE OwnerUserID = v_ReassignUserID) THEN
+            INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
+        END IF;
+        UPDATE pribenix_BlogThreads SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_BlogComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_BlogComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+        UPDATE pribenix_BlogUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
+            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_BlogUserTags WHERE UserID = v_ReassignUserID) X);
+        CALL pribenix_BlogSection_ResetStatistics(v_ReassignUserID);
+    DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_UserID;
+END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_GetByPostID(IN p_PostID INT)
-CREATE TABLE pribenix_ClubApplicationSettings (
-    ClubID INT NOT NULL,
-    ApplicationID INT NOT NULL,
-    DisplayInClubDomain TINYINT(1) NOT NULL DEFAULT 1,
-    DisplayNameInClubDomain VARCHAR(64) NOT NULL DEFAULT '',
-    ItemCount INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (ClubID, ApplicationID)
-)
+CREATE PROCEDURE pribenix_BlogRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
+BEGIN
+    INSERT INTO pribenix_BlogRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, IFNULL(p_Author, ''), p_Rate)
+        ON DUPLICATE KEY UPDATE Rate = p_Rate;
+    UPDATE pribenix_BlogThreads SET TotalRatings = (SELECT IFNULL(SUM(Rate), 0) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID),
+        RatingCount = (SELECT COUNT(*) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
+END
 GO
 
-CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
+-- 日志的用户标签: 创建(同名已有时返回已有的)、改名、删除
+CREATE PROCEDURE pribenix_BlogUserTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64))
 BEGIN
     SELECT * FROM pribenix_ForumAttachments WHERE PostID = p_PostID ORDER BY AttachmentID;
-    IF p_ClubID > 0 THEN
-        SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
-        SELECT * FROM pribenix_Clubs WHERE DomainName = p_DomainName;
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_BlogUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SELECT TagID INTO p_TagID FROM pribenix_BlogUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BlogUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+        UPDATE pribenix_BlogThreadsInUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
 END
 GO
 
@@ -3401,76 +3553,61 @@ BEGIN
     SELECT AttachmentID FROM pribenix_ForumAttachments
         WHERE PostID = 0 AND UserID = p_UserID AND (p_SectionID IS NULL OR SectionID = p_SectionID) ORDER BY AttachmentID;
 END
--- Clubs of a query (owner, member, public, auditing status for display, name), by points; then the count.
--- An auditing status for display ending in 9 (19, 29) means "greater than", the others "equal to"; 0 means all.
-CREATE PROCEDURE pribenix_Clubs_Get(IN p_ClubOwnerUserID INT, IN p_ActorUserID INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatus INT,
-    IN p_ClubNameFilter VARCHAR(64), IN p_PageIndex INT, IN p_PageSize INT)
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
-    SELECT C.* FROM pribenix_Clubs C
-        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
-          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
-          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
-          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
-               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
-          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'))
-        ORDER BY C.Points DESC, C.ClubID DESC
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_Clubs C
-          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'));
+CREATE PROCEDURE pribenix_BlogUserTags_GetByUserID(IN p_UserID INT)
+    SELECT * FROM pribenix_BlogUserTags WHERE UserID = p_UserID ORDER BY TagName;
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_UpdatePostID(IN p_AttachmentID INT, IN p_PostID INT)
--- A visit to a club's space: its hit count goes up, and a visiting member's last visit time is set.
-CREATE PROCEDURE pribenix_ClubVisit_Create(IN p_ClubID INT, IN p_VisitorUserID INT)
+CREATE PROCEDURE pribenix_BlogUserTags_GetByThreadID(IN p_ItemID INT)
 BEGIN
     UPDATE pribenix_ForumAttachments SET PostID = p_PostID WHERE AttachmentID = p_AttachmentID;
-    UPDATE pribenix_Clubs SET HitTimes = HitTimes + 1 WHERE ClubID = p_ClubID;
-    IF p_VisitorUserID > 0 THEN
-        UPDATE pribenix_ClubMembers SET LastVisitTime = NOW(3) WHERE ClubID = p_ClubID AND UserID = p_VisitorUserID;
-    END IF;
+    SELECT Tag.*, Item.ItemID FROM pribenix_BlogThreadsInUserTags Item JOIN pribenix_BlogUserTags Tag ON Tag.TagID = Item.TagID
+        WHERE Item.ItemID = p_ItemID ORDER BY Tag.TagName;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_IncreaseDownloadCount(IN p_AttachmentID INT, IN p_Count INT)
-CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
+CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
 BEGIN
     UPDATE pribenix_ForumAttachments SET DownloadCount = DownloadCount + p_Count WHERE AttachmentID = p_AttachmentID;
-    SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
+    INSERT IGNORE INTO pribenix_BlogThreadsInUserTags (ItemID, TagID, TagName)
+        SELECT p_ItemID, TagID, TagName FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
+    UPDATE pribenix_BlogUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachmentPayRecord_Get(IN p_AttachmentID INT, IN p_UserID INT)
-CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
+CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Delete(IN p_ItemID INT)
 BEGIN
     SELECT AttachmentID FROM pribenix_ForumAttachmentPayRecords WHERE AttachmentID = p_AttachmentID AND UserID = p_UserID;
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
-    SELECT * FROM pribenix_ClubMembers
-        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
-        ORDER BY LastVisitTime DESC
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_ClubMembers
-        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole);
+    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachmentDownloads_CountOfIP(IN p_AttachmentID INT, IN p_UserHostAddress VARCHAR(64), IN p_Seconds INT)
+-- 站点标签(各用户同名标签的汇总)
+CREATE PROCEDURE pribenix_BlogSiteTags_Get(IN p_TagNameFilter VARCHAR(64), IN p_SortByUserCount TINYINT(1))
 BEGIN
     SELECT CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumAttachmentDownloads
         WHERE AttachmentID = p_AttachmentID AND UserHostAddress = p_UserHostAddress AND DownloadDate >= DATE_SUB(NOW(3), INTERVAL p_Seconds SECOND);
+    SELECT U.TagName, CAST(SUM(U.ItemCount) AS INT) AS ItemCount, CAST(COUNT(*) AS INT) AS UserCount, MAX(U.DateCreated) AS LastModified
+        FROM pribenix_BlogUserTags U
+        WHERE IFNULL(p_TagNameFilter, '') = '' OR U.TagName LIKE CONCAT('%', p_TagNameFilter, '%')
+        GROUP BY U.TagName
+        ORDER BY IF(p_SortByUserCount = 1, COUNT(*), SUM(U.ItemCount)) DESC, U.TagName;
 END
 CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
     SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachmentDownload_Create(IN p_AttachmentID INT, IN p_UserID INT, IN p_UserHostAddress VARCHAR(64))
-CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
-    IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
+CREATE PROCEDURE pribenix_BlogSiteTag_Delete(IN p_TagName VARCHAR(64))
 BEGIN
     INSERT INTO pribenix_ForumAttachmentDownloads (AttachmentID, UserID, UserHostAddress) VALUES (p_AttachmentID, p_UserID, p_UserHostAddress);
-    INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
-        VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
-        ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
-            ItemCount = IFNULL(p_ItemCount, 0);
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagName = p_TagName;
+    DELETE FROM pribenix_BlogUserTags WHERE TagName = p_TagName;
 END
 GO
 
