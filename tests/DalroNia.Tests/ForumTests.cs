@@ -8,7 +8,9 @@ using System.Configuration;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Web.Configuration;
+using DalroNia.Club;
 using DalroNia.Common;
+using DalroNia.Forum;
 using Xunit;
 
 namespace DalroNia.Tests
@@ -166,6 +168,46 @@ namespace DalroNia.Tests
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.Equal("image/jpeg", response.Content.Headers.ContentType.MediaType);
             Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 }, response.Content.ReadAsByteArrayAsync().Result);
+        }
+
+        /// <summary>
+        /// Raises one of the club event manager's events as club code would (nothing built raises club changes yet).
+        /// </summary>
+        private static void RaiseClubChange(string key, Club.Club club, ObjectState state)
+        {
+            ClubEventManager manager = ClubEventManager.Instance();
+            var events = (System.ComponentModel.EventHandlerList)typeof(ClubEventManager).GetField("Events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            object eventKey = typeof(ClubEventManager).GetField(key, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ((ClubEventHandler)events[eventKey])(club, new GlobalEventArgs(state));
+        }
+
+        [Fact]
+        public void Job4_Modules_TemporaryAttachmentsJoinPost_UserDeletion_ClubForum()
+        {
+            int userID, otherID;
+            WebClient browser = NewUser("forummod", out userID);
+            NewUser("forumheir", out otherID);
+            int[] ids = SectionWithThread(userID, "forummod", "模块", "正文");
+
+            // a temporary attachment joins the reply when ForumPosts creates it
+            Upload(browser, userID, 0, ids[0], "later.txt", "joins the post");
+            ForumPost reply = ForumPosts.CreatePost(new ForumPost { ParentID = ids[2], ThreadID = ids[1], SectionID = ids[0], UserID = userID, Author = "forummod", Subject = "回复", Body = "回复正文" });
+            Assert.True(reply.PostID > 0);
+            Assert.Equal(reply.PostID, Scalar("select PostID from pribenix_ForumAttachments where FriendlyFileName = 'later.txt' and UserID = " + userID));
+
+            // the global event manager raises a user's deletion: content reassigned, or deleted
+            GlobalEventManager.Instance().ExecuteUserDelete(Users.GetUser(userID, false), "forumheir");
+            Assert.Equal(2, Scalar("select count(*) from pribenix_ForumPosts where UserID = " + otherID));
+            GlobalEventManager.Instance().ExecuteUserDelete(Users.GetUser(otherID, false), null);
+            Assert.Equal(0, Scalar("select count(*) from pribenix_ForumPosts where UserID = " + otherID));
+
+            // the club event manager raises a club's creation, then its deletion
+            var club = new Club.Club { ClubID = 7001, ClubName = "论坛圈子", ForumGroupOption = ForumGroupOptions.None };
+            RaiseClubChange("EventKey_AfterClubChange", club, ObjectState.Create);
+            Assert.Equal(1, Scalar("select count(*) from pribenix_ForumSections S join pribenix_ForumSectionGroups G on G.GroupID = S.GroupID where G.OwnerID = 7001 and G.PresentAreaID = 3 and S.SectionName = '默认版块'"));
+            RaiseClubChange("EventKey_BeforeClubChange", club, ObjectState.Delete);
+            Assert.Equal(0, Scalar("select count(*) from pribenix_ForumSectionGroups where OwnerID = 7001"));
+            Assert.Equal(0, Scalar("select count(*) from pribenix_ForumSections where SectionName = '默认版块'"));
         }
     }
 }

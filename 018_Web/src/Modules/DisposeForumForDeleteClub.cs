@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using DalroNia.Utils;
-using DalroNia.Utils.NetFramework;
-using DalroNia.Utils.Web;
-using DalroNia.Utils.IO;
 using System.Xml.Linq;
 using DalroNia.Common;
-using DalroNia.Common.Configuration;
+using DalroNia.Configuration;
 using DalroNia.Common.Modules;
 using DalroNia.Forum;
 using DalroNia.Club;
@@ -28,7 +25,7 @@ namespace DalroNia.Forum.Modules
                 ForumSectionGroup group=ForumSectionGroups.GetGroup(OwnerID2GroupIDDictionary.Instance(PresentAreaIDs.Instance().ClubDomain()).GetGroupID(club.ClubID),true);
                 if(group!=null)
                 {
-                    System.Collections.Generic.IList<ForumSection> sections = ForumSections.GetIndentedSectionsOfGroup(group.GroupID);
+                    System.Collections.Generic.IList<ForumSection> sections = ForumSections.GetIndentedSectionsOfGroup(group.GroupID, null);
                     if(sections!=null)
                     {
                         foreach(ForumSection section in sections)

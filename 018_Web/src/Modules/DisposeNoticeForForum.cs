@@ -2,12 +2,10 @@ using System.Text;
 using System.IO;
 using System.Xml.Linq;
 using DalroNia.Utils;
-using DalroNia.Utils.Web;
 using DalroNia.Web;
 using DalroNia.Common;
 using DalroNia.Common.Modules;
-using DalroNia.Common.Configuration;
-using DalroNia.Common.Web;
+using DalroNia.Configuration;
 using DalroNia.Club;
 
 namespace DalroNia.Forum.Modules

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 
 using DalroNia.Caching;
+using DalroNia.Common;
 using DalroNia.Configuration;
 
 namespace DalroNia.Forum
@@ -33,6 +35,53 @@ namespace DalroNia.Forum
                     CacheManager.Add(cacheKey, group, PRIBENIXCacheManager.CachingExpirationType.SingleObject);
             }
             return group;
+        }
+
+        /// <summary>
+        /// 获取论坛分区，没有时返回null
+        /// </summary>
+        /// <param name="isRealTime">为 true 时不用缓存</param>
+        public static ForumSectionGroup GetGroup(int groupID, bool isRealTime)
+        {
+            if (groupID <= 0)
+                return null;
+
+            string cacheKey = "ForumSectionGroup:" + groupID;
+            ForumSectionGroup group = isRealTime ? null : CacheManager.Get(cacheKey) as ForumSectionGroup;
+            if (group == null)
+            {
+                group = ForumDataProvider.Instance().GetGroup(groupID);
+                if (group != null)
+                    CacheManager.Add(cacheKey, group, PRIBENIXCacheManager.CachingExpirationType.SingleObject);
+            }
+            return group;
+        }
+
+        /// <summary>
+        /// 获取频道（站点）的论坛分区
+        /// </summary>
+        public static IList<ForumSectionGroup> GetSiteGroups(bool isRealTime)
+        {
+            List<ForumSectionGroup> groups = new List<ForumSectionGroup>();
+            foreach (int groupID in ForumDataProvider.Instance().GetSiteGroupIDs())
+            {
+                ForumSectionGroup group = GetGroup(groupID, isRealTime);
+                if (group != null)
+                    groups.Add(group);
+            }
+            return groups;
+        }
+
+        /// <summary>
+        /// 删除论坛分区
+        /// </summary>
+        public static void DeleteGroup(ForumSectionGroup group)
+        {
+            if (group == null)
+                return;
+            ForumDataProvider.Instance().CreateUpdateDeleteGroup(group, DataProviderAction.Delete);
+            CacheManager.Remove("ForumSectionGroup:" + group.GroupID);
+            OwnerID2GroupIDDictionary.Instance(group.PresentAreaID).Remove(group.OwnerID);
         }
 
         private static ForumSectionGroup LoadGroup(int groupID)

@@ -54,6 +54,14 @@ namespace DalroNia.Forum
             return current.TryGetValue(ownerID, out groupID) ? groupID : 0;
         }
 
+        /// <summary>
+        /// 拥有者的分区已删除：下次重新读取
+        /// </summary>
+        internal void Remove(int ownerID)
+        {
+            groupIDs = null;
+        }
+
         private Dictionary<int, int> Load()
         {
             Dictionary<int, int> result = new Dictionary<int, int>();

@@ -1,4 +1,4 @@
-using System.Xml;
+using System.Xml.Linq;
 using DalroNia.Club;
 namespace DalroNia.Forum.Modules
 {
@@ -8,7 +8,7 @@ namespace DalroNia.Forum.Modules
     /// </summary>
     public class AutoCreateForumSection : IClubModule
     {
-        public void Init(ClubEventManager em, XmlNode node)
+        public void Init(ClubEventManager em, XElement node)
         {
             em.AfterClubChange += new ClubEventHandler(em_AfterClubChange);
         }
@@ -21,7 +21,7 @@ namespace DalroNia.Forum.Modules
                 ForumSection s = new ForumSection();
                 s.ClubID = club.ClubID;
                 s.SectionName = "默认版块";
-                ForumSections.Create(s);
+                ForumSections.Create(s, null);
             }
         }
     }

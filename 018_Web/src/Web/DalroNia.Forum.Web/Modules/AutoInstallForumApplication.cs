@@ -1,12 +1,12 @@
 using System.Web;
 using DalroNia.Common;
-using System.Xml.Linq;
+using System.Xml;
 
 namespace DalroNia.Forum.Modules
 {
     public class AutoInstallForumApplication : IGlobalModule
     {
-        public void Init(GlobalEventManager pa, XElement node)
+        public void Init(GlobalEventManager pa, XmlNode node)
         {
             pa.AfterUserChange += new UserEventHandler(pa_PostUserUpdate);
         }

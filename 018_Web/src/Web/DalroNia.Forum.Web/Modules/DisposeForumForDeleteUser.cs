@@ -1,13 +1,13 @@
 namespace DalroNia.Forum.Modules
 {
     using System;
-    using System.Xml.Linq;
+    using System.Xml;
     using DalroNia.Common;
     using DalroNia.Utils;
 
     public class DisposeForumForDeleteUser : IGlobalModule
     {
-        public void Init(GlobalEventManager gem, XElement node)
+        public void Init(GlobalEventManager gem, XmlNode node)
         {
             gem.UserDelete += new UserDeleteEventHandler(gem_UserDelete);
             gem.UserDeleteAndReassignContent += new UserDeleteEventHandler(gem_UserDeleteAndReassignContent);

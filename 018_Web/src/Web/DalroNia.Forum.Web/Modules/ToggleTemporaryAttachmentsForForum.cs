@@ -7,6 +7,7 @@ namespace DalroNia.Forum.Modules
     using DalroNia.Common.Handlers;
     using DalroNia.Utils;
     using DalroNia.Web;
+    using DalroNia.Configuration;
     using DalroNia.Forum.Advanced.WCF;
 
     public class ToggleTemporaryAttachmentsForForum : IForumModule

@@ -1932,6 +1932,22 @@ BEGIN
 END
 GO
 
+-- ===== Issue 7: ApplicationSupport and Club =====
+
+-- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
+CREATE TABLE pribenix_SiteCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ApplicationID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ItemCount INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
 )
 GO
 
@@ -2176,6 +2192,7 @@ BEGIN
             ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
+
 -- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
 CREATE TABLE pribenix_UserPrivacySettings (
     UserID INT NOT NULL,
@@ -2188,6 +2205,32 @@ GO
 CREATE PROCEDURE pribenix_UserPrivacySettings_Get(IN p_UserID INT)
 BEGIN
     SELECT ItemKey, PrivacyLevel FROM pribenix_UserPrivacySettings WHERE UserID = p_UserID;
+END
+GO
+
+-- Forum section groups, as far as the club space needs them (ClubDomainViewPage sends a club without a group of the
+-- club domain, PresentAreaID 3, to its channel group): owner to group, and one group.
+CREATE TABLE pribenix_ForumSectionGroups (
+    GroupID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerID INT NOT NULL DEFAULT 0,
+    GroupName VARCHAR(128) NOT NULL DEFAULT '',
+    PresentAreaID INT NOT NULL,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_ForumSectionGroups_Owner (PresentAreaID, OwnerID)
+)
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroups_GetOwnerIDs(IN p_PresentAreaID INT)
+BEGIN
+    SELECT OwnerID, GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
 END
 GO
 
@@ -2223,8 +2266,33 @@ GO
 CREATE TABLE pribenix_Applications (
     ApplicationID INT NOT NULL PRIMARY KEY,
     IsEnabled TINYINT(1) NOT NULL DEFAULT 1
+)
+GO
+
+CREATE PROCEDURE pribenix_Applications_GetDisabled()
+BEGIN
+    SELECT ApplicationID FROM pribenix_Applications WHERE IsEnabled = 0;
+END
+GO
+
+-- 用户的应用设置(是否在个人空间中显示)
+CREATE TABLE pribenix_UserApplicationSettings (
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    DisplayInUserDomain TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
+END
+GO
+
 -- ===== Issue 11: Blog =====
 -- 博客(Blog, ApplicationID 111): 用户博客、日志、评论、日志标签、评分、足迹、日志类型
+
 -- 把 C# 拼出的 T-SQL 片段(dbo.、with (nolock)、[x])改写为 MariaDB 语句
 CREATE FUNCTION pribenix_Blog_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
 BEGIN
@@ -2236,13 +2304,11 @@ BEGIN
 END
 GO
 
-CREATE PROCEDURE pribenix_Applications_GetDisabled()
-BEGIN
-    SELECT ApplicationID FROM pribenix_Applications WHERE IsEnabled = 0;
 -- 通用分页: 取第 p_PageIndex(从0开始)页的 p_SelectFields 列, 至多 p_MaxRecords 条; 总数在 p_TotalRecords
 CREATE PROCEDURE pribenix_Common_GetPagingRecords(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
     IN p_WhereClause VARCHAR(4000), IN p_SortField VARCHAR(256), IN p_SortFieldIsDesc TINYINT(1), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
     OUT p_TotalRecords INT, OUT p_ReverseOrder TINYINT(1))
+BEGIN
     DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
         IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
     DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
@@ -2255,6 +2321,7 @@ CREATE PROCEDURE pribenix_Common_GetPagingRecords(IN p_PageIndex INT, IN p_PageS
         EXECUTE pribenix_blog_stmt;
         DEALLOCATE PREPARE pribenix_blog_stmt;
         SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
+    END IF;
     SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From, ' ORDER BY ', pribenix_Blog_ToMaria(p_SortField), IF(p_SortFieldIsDesc = 1, ' DESC', ''),
         ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
     PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
@@ -2267,19 +2334,28 @@ GO
 CREATE PROCEDURE pribenix_common_GetPagingRecordsWithNotIn(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
     IN p_WhereClause VARCHAR(4000), IN p_OrderByClause VARCHAR(256), IN p_UniqueField VARCHAR(512), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
     OUT p_TotalRecords INT)
+BEGIN
+    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
+        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
+    DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
+    DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SET p_TotalRecords = 0;
+    IF IFNULL(p_ReturnRecordCount, 0) = 1 THEN
+        SET @pribenix_blog_sql = CONCAT('SELECT COUNT(*) INTO @pribenix_blog_count', v_From);
+        PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+        EXECUTE pribenix_blog_stmt;
+        DEALLOCATE PREPARE pribenix_blog_stmt;
+        SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
     END IF;
     SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From,
         IF(IFNULL(TRIM(p_OrderByClause), '') = '', '', CONCAT(' ORDER BY ', pribenix_Blog_ToMaria(p_OrderByClause))),
+        ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
+    PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+    EXECUTE pribenix_blog_stmt;
+    DEALLOCATE PREPARE pribenix_blog_stmt;
 END
 GO
 
--- 用户的应用设置(是否在个人空间中显示)
-CREATE TABLE pribenix_UserApplicationSettings (
-    UserID INT NOT NULL,
-    ApplicationID INT NOT NULL,
-    DisplayInUserDomain TINYINT(1) NOT NULL DEFAULT 1,
-    PRIMARY KEY (UserID, ApplicationID)
-)
 CREATE TABLE pribenix_BlogSections (
     OwnerUserID INT NOT NULL PRIMARY KEY,
     SectionName VARCHAR(512) NOT NULL DEFAULT '',
@@ -2295,10 +2371,9 @@ CREATE TABLE pribenix_BlogSections (
     StageHitTimes INT NOT NULL DEFAULT 0,
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
 GO
 
-CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
-    SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
 CREATE TABLE pribenix_BlogThreads (
     ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     OwnerUserID INT NOT NULL,
@@ -2328,17 +2403,6 @@ CREATE TABLE pribenix_BlogThreads (
 )
 GO
 
--- ===== Issue 13: Forum =====
-CREATE TABLE pribenix_ForumSectionGroups (
-    GroupID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    OwnerID INT NOT NULL DEFAULT 0,
-    GroupName VARCHAR(256) NOT NULL DEFAULT '',
-    PresentAreaID INT NOT NULL DEFAULT 0,
-    ThreadCount INT NOT NULL DEFAULT 0,
-    PostCount INT NOT NULL DEFAULT 0,
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    KEY IX_pribenix_ForumSectionGroups_Owner (OwnerID, PresentAreaID)
-)
 CREATE TABLE pribenix_BlogComments (
     PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ThreadID INT NOT NULL,
@@ -2356,8 +2420,219 @@ CREATE TABLE pribenix_BlogComments (
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_BlogComments_Thread (ThreadID)
+)
 GO
 
+CREATE TABLE pribenix_BlogUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_BlogUserTags_UserTag (UserID, TagName)
+)
+GO
+
+CREATE TABLE pribenix_BlogThreadsInUserTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_BlogRatings (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Rate INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_BlogSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512), IN p_Description VARCHAR(2000),
+    IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
+            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
+                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BlogSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''), IsActive = p_IsActive,
+            EnableSearch = p_EnableSearch, PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE OwnerUserID = p_OwnerUserID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogSection_Get(IN p_OwnerUserID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+-- 重新统计用户博客的日志数、评论数及最近发表时间
+CREATE PROCEDURE pribenix_BlogSection_ResetStatistics(IN p_OwnerUserID INT)
+BEGIN
+    UPDATE pribenix_BlogSections SET
+        ThreadCount = (SELECT COUNT(*) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_BlogComments WHERE OwnerUserID = p_OwnerUserID),
+        MostRecentPostDate = (SELECT MAX(PostDate) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID)
+        WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_CreateUpdate(IN p_Action INT, INOUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT, IN p_Excerpt VARCHAR(500), IN p_BlogThreadTypeID INT, IN p_PrivacyStatus INT,
+    IN p_SiteCategoryID INT, IN p_UserCategoryID INT, IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_StickyDate DATETIME(3), IN p_AuditingStatus INT,
+    IN p_UserHostAddress VARCHAR(64))
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BlogThreads (OwnerUserID, Author, Subject, Body, PropertyNames, PropertyValues, Excerpt, BlogThreadTypeID, PrivacyStatus,
+            SiteCategoryID, UserCategoryID, IsEssential, SpecialOrder, StickyDate, AuditingStatus, UserHostAddress)
+            VALUES (p_OwnerUserID, IFNULL(p_Author, ''), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''),
+                IFNULL(p_Excerpt, ''), IFNULL(p_BlogThreadTypeID, 0), IFNULL(p_PrivacyStatus, 30), IFNULL(p_SiteCategoryID, 0), IFNULL(p_UserCategoryID, 0),
+                IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_StickyDate, NOW(3)), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
+        SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_BlogThreads SET Author = IFNULL(p_Author, ''), Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, Body),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, ''), Excerpt = IFNULL(p_Excerpt, ''),
+            BlogThreadTypeID = IFNULL(p_BlogThreadTypeID, 0), PrivacyStatus = IFNULL(p_PrivacyStatus, 30), SiteCategoryID = IFNULL(p_SiteCategoryID, 0),
+            UserCategoryID = IFNULL(p_UserCategoryID, 0), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            StickyDate = IFNULL(p_StickyDate, StickyDate), AuditingStatus = IFNULL(p_AuditingStatus, 40)
+            WHERE ThreadID = p_ThreadID;
+    END IF;
+    CALL pribenix_BlogSection_ResetStatistics(p_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_Delete(IN p_ThreadID INT)
+BEGIN
+    DECLARE v_OwnerUserID INT;
+    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID;
+    DELETE FROM pribenix_BlogComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
+    CALL pribenix_BlogSection_ResetStatistics(v_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_Get(IN p_threadID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogThreads WHERE ThreadID = p_threadID;
+END
+GO
+
+-- 删除用户的博客内容; p_ReassignUserName 是现有用户时把内容转给他
+CREATE PROCEDURE pribenix_Blog_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT NULL;
+    IF IFNULL(p_ReassignUserName, '') <> '' THEN
+        SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName AND UserID <> p_UserID;
+    END IF;
+    IF v_ReassignUserID IS NULL THEN
+        DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogComments WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogRatings WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID;
+        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
+        DELETE FROM pribenix_BlogComments WHERE UserID = p_UserID;
+    ELSE
+        IF NOT EXISTS (SELECT 1 FROM pribenix_BlogSections WHERE OwnerUserID = v_ReassignUserID) THEN
+            INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
+        END IF;
+        UPDATE pribenix_BlogThreads SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_BlogComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_BlogComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+        UPDATE pribenix_BlogUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
+            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_BlogUserTags WHERE UserID = v_ReassignUserID) X);
+        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
+        CALL pribenix_BlogSection_ResetStatistics(v_ReassignUserID);
+    END IF;
+    DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
+BEGIN
+    INSERT INTO pribenix_BlogRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, IFNULL(p_Author, ''), p_Rate)
+        ON DUPLICATE KEY UPDATE Rate = p_Rate;
+    UPDATE pribenix_BlogThreads SET TotalRatings = (SELECT IFNULL(SUM(Rate), 0) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID),
+        RatingCount = (SELECT COUNT(*) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 日志的用户标签: 创建(同名已有时返回已有的)、改名、删除
+CREATE PROCEDURE pribenix_BlogUserTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64))
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_BlogUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SELECT TagID INTO p_TagID FROM pribenix_BlogUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BlogUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+        UPDATE pribenix_BlogThreadsInUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogUserTags_GetByUserID(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogUserTags WHERE UserID = p_UserID ORDER BY TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogUserTags_GetByThreadID(IN p_ItemID INT)
+BEGIN
+    SELECT Tag.*, Item.ItemID FROM pribenix_BlogThreadsInUserTags Item JOIN pribenix_BlogUserTags Tag ON Tag.TagID = Item.TagID
+        WHERE Item.ItemID = p_ItemID ORDER BY Tag.TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_BlogThreadsInUserTags (ItemID, TagID, TagName)
+        SELECT p_ItemID, TagID, TagName FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
+    UPDATE pribenix_BlogUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Delete(IN p_ItemID INT)
+BEGIN
+    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID;
+END
+GO
+
+-- 站点标签(各用户同名标签的汇总)
+CREATE PROCEDURE pribenix_BlogSiteTags_Get(IN p_TagNameFilter VARCHAR(64), IN p_SortByUserCount TINYINT(1))
+BEGIN
+    SELECT U.TagName, CAST(SUM(U.ItemCount) AS INT) AS ItemCount, CAST(COUNT(*) AS INT) AS UserCount, MAX(U.DateCreated) AS LastModified
+        FROM pribenix_BlogUserTags U
+        WHERE IFNULL(p_TagNameFilter, '') = '' OR U.TagName LIKE CONCAT('%', p_TagNameFilter, '%')
+        GROUP BY U.TagName
+        ORDER BY IF(p_SortByUserCount = 1, COUNT(*), SUM(U.ItemCount)) DESC, U.TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogSiteTag_Delete(IN p_TagName VARCHAR(64))
+BEGIN
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagName = p_TagName;
+    DELETE FROM pribenix_BlogUserTags WHERE TagName = p_TagName;
+END
+GO
+
+-- ===== Issue 13: Forum =====
+-- 论坛分区表 pribenix_ForumSectionGroups 及 pribenix_ForumSectionGroup_Get 在 Issue 7 一节中
 CREATE TABLE pribenix_ForumSections (
     SectionID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ParentID INT NOT NULL DEFAULT 0,
@@ -2390,26 +2665,10 @@ CREATE TABLE pribenix_ForumSections (
     PropertyValues LONGTEXT NULL,
     KEY IX_pribenix_ForumSections_GroupID (GroupID)
 )
-CREATE TABLE pribenix_BlogUserTags (
-    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserID INT NOT NULL,
-    TagName VARCHAR(64) NOT NULL,
-    ItemCount INT NOT NULL DEFAULT 0,
-    UNIQUE KEY IX_pribenix_BlogUserTags_UserTag (UserID, TagName)
 GO
 
 CREATE TABLE pribenix_ForumModerators (
     SectionID INT NOT NULL,
-CREATE TABLE pribenix_BlogThreadsInUserTags (
-    ItemID INT NOT NULL,
-    TagID INT NOT NULL,
-    TagName VARCHAR(64) NOT NULL,
-    PRIMARY KEY (ItemID, TagID)
-)
-GO
-
-CREATE TABLE pribenix_BlogRatings (
-    ThreadID INT NOT NULL,
     UserID INT NOT NULL,
     Inherited TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (SectionID, UserID)
@@ -2514,8 +2773,14 @@ GO
 CREATE TABLE pribenix_ForumAttachments (
     AttachmentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PostID INT NOT NULL DEFAULT 0,
+    SectionID INT NOT NULL DEFAULT 0,
     UserID INT NOT NULL,
     FileName VARCHAR(512) NOT NULL DEFAULT '',
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
     IsRemote TINYINT(1) NOT NULL DEFAULT 0,
     IsHidden TINYINT(1) NOT NULL DEFAULT 0,
     Price INT NOT NULL DEFAULT 0,
@@ -2534,20 +2799,6 @@ CREATE TABLE pribenix_ForumAttachmentPayRecords (
     PRIMARY KEY (AttachmentID, UserID)
 )
 GO
--- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
-CREATE TABLE pribenix_Friends (
-    FriendUserID INT NOT NULL,
-    PRIMARY KEY (UserID, FriendUserID)
-CREATE PROCEDURE pribenix_Friends_GetFriendUserIDs(IN p_UserID INT)
-    SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID ORDER BY DateCreated;
--- Users reached from p_UserID through at most p_MaxDepth friendships, nearest first
-CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth INT)
-    WITH RECURSIVE Paths (ToUserID, Depth) AS (
-        SELECT FriendUserID, 1 FROM pribenix_Friends WHERE UserID = p_UserID
-        UNION
-        SELECT F.FriendUserID, P.Depth + 1 FROM Paths P INNER JOIN pribenix_Friends F ON F.UserID = P.ToUserID WHERE P.Depth < p_MaxDepth
-    )
-    SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
 
 CREATE TABLE pribenix_ForumAttachmentDownloads (
     RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -2556,12 +2807,6 @@ CREATE TABLE pribenix_ForumAttachmentDownloads (
     UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
     DownloadDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     KEY IX_pribenix_ForumAttachmentDownloads_AttachmentID (AttachmentID)
--- Notices: notice items (NoticeItemKeys) and the notices sent to users (NoticeProcessorFactory)
-CREATE TABLE pribenix_NoticeItems (
-    ItemID INT NOT NULL PRIMARY KEY,
-    ApplicationID INT NOT NULL DEFAULT 0,
-    ItemName VARCHAR(128) NOT NULL DEFAULT '',
-    UNIQUE KEY IX_pribenix_NoticeItems_ItemKey (ItemKey)
 )
 GO
 
@@ -2570,6 +2815,7 @@ CREATE PROCEDURE pribenix_ForumSection_Create(OUT p_SectionID INT, IN p_ParentID
     IN p_SectionName VARCHAR(256), IN p_Description VARCHAR(2000), IN p_ForumType INT, IN p_DisplayOrder INT, IN p_IsActive TINYINT(1), IN p_EnaleSearch TINYINT(1),
     IN p_ThreadCategoryStatus INT, IN p_LogoUrl VARCHAR(512), IN p_EnableAnonymousPosting TINYINT(1), IN p_InheriteModerator TINYINT(1), IN p_EnableRSS TINYINT(1),
     IN p_ClubID INT, IN p_ClubPresentAreaID INT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
     DECLARE v_GroupID INT DEFAULT IFNULL(p_GroupID, 0);
     -- 圈子的版块：没有版块组时先建圈子的版块组
     IF v_GroupID <= 0 AND IFNULL(p_ClubID, 0) > 0 THEN
@@ -2578,6 +2824,8 @@ CREATE PROCEDURE pribenix_ForumSection_Create(OUT p_SectionID INT, IN p_ParentID
             INSERT INTO pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID)
                 SELECT p_ClubID, IFNULL((SELECT ClubName FROM pribenix_Clubs WHERE ClubID = p_ClubID), ''), p_ClubPresentAreaID;
             SET v_GroupID = LAST_INSERT_ID();
+        END IF;
+    END IF;
     INSERT INTO pribenix_ForumSections (ParentID, GroupID, ParentIDList, Depth, SectionName, Description, ForumType, DisplayOrder, IsActive, EnaleSearch,
         ThreadCategoryStatus, LogoUrl, EnableAnonymousPosting, InheriteModerator, EnableRSS, PropertyNames, PropertyValues)
     VALUES (p_ParentID, v_GroupID, p_ParentIDList, p_Depth, p_SectionName, p_Description, p_ForumType, p_DisplayOrder, p_IsActive, p_EnaleSearch,
@@ -2586,87 +2834,50 @@ CREATE PROCEDURE pribenix_ForumSection_Create(OUT p_SectionID INT, IN p_ParentID
     IF p_ParentID > 0 THEN
         UPDATE pribenix_ForumSections SET ChildCount = ChildCount + 1 WHERE SectionID = p_ParentID;
     END IF;
-CREATE TABLE pribenix_NoticeRecords (
-    NoticeRecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ApplicationID INT NOT NULL DEFAULT 0,
-    NoticeItemID INT NOT NULL,
-    NoticeItemKey VARCHAR(64) NOT NULL DEFAULT '',
-    UserID INT NOT NULL,
-    Receiver VARCHAR(64) NOT NULL DEFAULT '',
-    LeadingActorUserID INT NOT NULL DEFAULT 0,
-    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
-    LeadingActorUrl VARCHAR(512) NOT NULL DEFAULT '',
-    RelativeItemID INT NOT NULL DEFAULT 0,
-    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
-    RelativeItemUrl VARCHAR(512) NOT NULL DEFAULT '',
-    Subject VARCHAR(1024) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    ProcessUrl VARCHAR(512) NOT NULL DEFAULT '',
-    IsRead TINYINT(1) NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_NoticeRecords_UserID (UserID)
-)
+END
 GO
 
 CREATE PROCEDURE pribenix_ForumSection_Update(IN p_SectionID INT, IN p_ParentID INT, IN p_GroupID INT, IN p_ParentIDList VARCHAR(512), IN p_Depth INT,
     IN p_SectionName VARCHAR(256), IN p_Description VARCHAR(2000), IN p_ForumType INT, IN p_DisplayOrder INT, IN p_IsActive TINYINT(1), IN p_EnaleSearch TINYINT(1),
     IN p_ThreadCategoryStatus INT, IN p_LogoUrl VARCHAR(512), IN p_EnableAnonymousPosting TINYINT(1), IN p_InheriteModerator TINYINT(1), IN p_EnableRSS TINYINT(1),
     IN p_ClubID INT, IN p_ClubPresentAreaID INT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-CREATE PROCEDURE pribenix_NoticeItems_Get()
 BEGIN
     UPDATE pribenix_ForumSections SET ParentID = p_ParentID, GroupID = p_GroupID, ParentIDList = p_ParentIDList, Depth = p_Depth, SectionName = p_SectionName,
         Description = p_Description, ForumType = p_ForumType, DisplayOrder = p_DisplayOrder, IsActive = p_IsActive, EnaleSearch = p_EnaleSearch,
         ThreadCategoryStatus = p_ThreadCategoryStatus, LogoUrl = p_LogoUrl, EnableAnonymousPosting = p_EnableAnonymousPosting,
         InheriteModerator = p_InheriteModerator, EnableRSS = p_EnableRSS, PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
     WHERE SectionID = p_SectionID;
-    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_NoticeItems ORDER BY ItemID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumSection_Delete(IN p_SectionID INT)
-CREATE PROCEDURE pribenix_NoticeRecord_Create(IN p_ApplicationID INT, IN p_NoticeItemID INT, IN p_NoticeItemKey VARCHAR(64),
-    IN p_UserID INT, IN p_Receiver VARCHAR(64), IN p_LeadingActorUserID INT, IN p_LeadingActor VARCHAR(64), IN p_LeadingActorUrl VARCHAR(512),
-    IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_RelativeItemUrl VARCHAR(512), IN p_Subject VARCHAR(1024),
-    IN p_Body LONGTEXT, IN p_ProcessUrl VARCHAR(512))
 BEGIN
     UPDATE pribenix_ForumSections SET ChildCount = ChildCount - 1
         WHERE SectionID = (SELECT ParentID FROM (SELECT ParentID FROM pribenix_ForumSections WHERE SectionID = p_SectionID) S);
     DELETE FROM pribenix_ForumModerators WHERE SectionID = p_SectionID;
     DELETE FROM pribenix_ForumThreadCategories WHERE SectionID = p_SectionID;
     DELETE FROM pribenix_ForumSections WHERE SectionID = p_SectionID;
-    INSERT INTO pribenix_NoticeRecords (ApplicationID, NoticeItemID, NoticeItemKey, UserID, Receiver, LeadingActorUserID, LeadingActor,
-        LeadingActorUrl, RelativeItemID, RelativeItemName, RelativeItemUrl, Subject, Body, ProcessUrl)
-    VALUES (p_ApplicationID, p_NoticeItemID, p_NoticeItemKey, p_UserID, p_Receiver, p_LeadingActorUserID, p_LeadingActor,
-        p_LeadingActorUrl, p_RelativeItemID, p_RelativeItemName, p_RelativeItemUrl, p_Subject, p_Body, p_ProcessUrl);
 END
 GO
 
 -- 合并版块：主题、贴子、子版块并入目标版块，然后删除来源版块
 CREATE PROCEDURE pribenix_ForumSection_Merge(IN p_FromSectionID INT, IN p_ToSectionID INT)
+BEGIN
     UPDATE pribenix_ForumThreads SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
     UPDATE pribenix_ForumPosts SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
     UPDATE pribenix_ForumAttachments SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
     UPDATE pribenix_ForumSections SET ParentID = p_ToSectionID WHERE ParentID = p_FromSectionID;
     CALL pribenix_ForumSection_Delete(p_FromSectionID);
     CALL pribenix_ForumSections_ResetStatistics(CONCAT(p_ToSectionID));
--- How a user wants each notice item sent (no row: by private message, not by email)
-CREATE TABLE pribenix_UserNoticeSettings (
-    UserID INT NOT NULL,
-    ItemKey VARCHAR(64) NOT NULL,
-    UseEmail TINYINT(1) NOT NULL DEFAULT 0,
-    UsePrivateMessage TINYINT(1) NOT NULL DEFAULT 1,
-    PRIMARY KEY (UserID, ItemKey)
-)
+END
 GO
 
 CREATE PROCEDURE pribenix_ForumSection_Move(IN p_FromSectionID INT, IN p_ToSectionID INT)
-CREATE PROCEDURE pribenix_UserNoticeSettings_Get(IN p_UserID INT)
 BEGIN
     UPDATE pribenix_ForumSections SET ChildCount = ChildCount - 1
         WHERE SectionID = (SELECT ParentID FROM (SELECT ParentID FROM pribenix_ForumSections WHERE SectionID = p_FromSectionID) S);
     UPDATE pribenix_ForumSections SET ParentID = p_ToSectionID WHERE SectionID = p_FromSectionID;
     UPDATE pribenix_ForumSections SET ChildCount = ChildCount + 1 WHERE SectionID = p_ToSectionID;
-    SELECT ItemKey, UseEmail, UsePrivateMessage FROM pribenix_UserNoticeSettings WHERE UserID = p_UserID;
 END
 GO
 
@@ -2674,41 +2885,9 @@ CREATE PROCEDURE pribenix_ForumSection_GetGroupID(IN p_SectionID INT)
 BEGIN
     SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID;
 END
--- Activities: activity items (ActivityItemKeys), user activities, friend activities, items a user does not send to friends
-CREATE TABLE pribenix_ActivityItems (
-    ItemID INT NOT NULL PRIMARY KEY,
-    ItemKey VARCHAR(64) NOT NULL,
-    ApplicationID INT NOT NULL DEFAULT 0,
-    ItemName VARCHAR(128) NOT NULL DEFAULT '',
-    UNIQUE KEY IX_pribenix_ActivityItems_ItemKey (ItemKey)
-)
-GO
-
-CREATE TABLE pribenix_UserActivities (
-    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ActivityItemID INT NOT NULL,
-    LeadingActorUserID INT NOT NULL,
-    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
-    RelativeItemID INT NOT NULL DEFAULT 0,
-    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
-    Subject VARCHAR(1024) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_UserActivities_LeadingActorUserID (LeadingActorUserID)
-CREATE TABLE pribenix_FriendActivities (
-    KEY IX_pribenix_FriendActivities_UserID (UserID)
 GO
 
 CREATE PROCEDURE pribenix_ForumSections_GetOfGroup(IN p_GroupID INT)
-CREATE TABLE pribenix_UserActivityItemsOfNotSending (
-    UserID INT NOT NULL,
-    ItemKey VARCHAR(64) NOT NULL,
-    PRIMARY KEY (UserID, ItemKey)
-)
-GO
-
-CREATE PROCEDURE pribenix_ActivityItems_Get()
 BEGIN
     SELECT * FROM pribenix_ForumSections WHERE GroupID = p_GroupID ORDER BY Depth, DisplayOrder, SectionID;
     SELECT M.SectionID, M.UserID, M.Inherited, U.UserName, '' AS CommonName, U.DisplayName AS NickName
@@ -2716,40 +2895,22 @@ BEGIN
         JOIN pribenix_ForumSections S ON S.SectionID = M.SectionID
         JOIN pribenix_Users U ON U.UserID = M.UserID
         WHERE S.GroupID = p_GroupID;
-    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_ActivityItems ORDER BY ItemID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumSections_ResetStatistics(IN p_SectionIDs VARCHAR(4000))
-CREATE PROCEDURE pribenix_UserActivity_Create(IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
-    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
-    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
 BEGIN
     UPDATE pribenix_ForumSections S SET
         ThreadCount = (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.SectionID = S.SectionID),
         PostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P WHERE P.SectionID = S.SectionID),
         TodayPostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P WHERE P.SectionID = S.SectionID AND P.PostDate >= CURDATE())
     WHERE FIND_IN_SET(S.SectionID, p_SectionIDs) > 0;
-    INSERT INTO pribenix_UserActivities (ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
-    VALUES (p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
 END
 GO
 
 -- 版块组
-CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
-CREATE PROCEDURE pribenix_FriendActivity_Create(IN p_UserID INT, IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
-    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
-    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
-BEGIN
-    SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
-    INSERT INTO pribenix_FriendActivities (UserID, ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
-    VALUES (p_UserID, p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
-END
-GO
-
 CREATE PROCEDURE pribenix_ForumSectionGroup_CreateUpdateDelete(IN p_Action INT, INOUT p_GroupID INT, IN p_OwnerID INT, IN p_GroupName VARCHAR(256),
     IN p_PresentAreaID INT, IN p_DisplayOrder INT)
-CREATE PROCEDURE pribenix_UserActivitySettings_Get(IN p_UserID INT)
 BEGIN
     IF p_Action = 1 THEN
         INSERT INTO pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID, DisplayOrder) VALUES (p_OwnerID, p_GroupName, p_PresentAreaID, p_DisplayOrder);
@@ -2760,20 +2921,12 @@ BEGIN
     ELSE
         DELETE FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
     END IF;
-    SELECT ItemKey FROM pribenix_UserActivityItemsOfNotSending WHERE UserID = p_UserID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumSectionGroup_GetIDByOwnerID(IN p_OwnerID INT)
--- The friends of a user (table pribenix_Friends (UserID, FriendUserID) comes with the friends' issue; no friends until it exists)
-CREATE PROCEDURE pribenix_Activity_GetFriendUserIDs(IN p_UserID INT)
 BEGIN
     SELECT GroupID FROM pribenix_ForumSectionGroups WHERE OwnerID = p_OwnerID ORDER BY GroupID LIMIT 1;
-    IF EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'pribenix_Friends') THEN
-        SELECT FriendUserID AS UserID FROM pribenix_Friends WHERE UserID = p_UserID;
-    ELSE
-        SELECT UserID FROM pribenix_Users WHERE 1 = 0;
-    END IF;
 END
 GO
 
@@ -2781,14 +2934,6 @@ CREATE PROCEDURE pribenix_ForumSectionGroups_GetSiteGroupIDs(IN p_PresentAreaID 
 BEGIN
     SELECT GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID ORDER BY DisplayOrder, GroupID;
 END
--- Points: point item rules (UserPointItemKeys) and users' point records
-CREATE TABLE pribenix_UserPointItemRoles (
-    ItemKey VARCHAR(64) NOT NULL PRIMARY KEY,
-    ItemName VARCHAR(128) NOT NULL DEFAULT '',
-    BasicPoints INT NOT NULL DEFAULT 0,
-    ReportPoints INT NOT NULL DEFAULT 0,
-    CreditPoints INT NOT NULL DEFAULT 0,
-    TradePoints INT NOT NULL DEFAULT 0
 GO
 
 CREATE PROCEDURE pribenix_ForumSectionGroups_ResetStatistics(IN p_GroupIDs VARCHAR(4000))
@@ -2798,6 +2943,8 @@ BEGIN
         PostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID WHERE T.GroupID = G.GroupID)
     WHERE FIND_IN_SET(G.GroupID, p_GroupIDs) > 0;
 END
+GO
+
 -- 主题：主题行及其主题贴（ParentID 为0的贴子）
 CREATE PROCEDURE pribenix_ForumThread_Create(OUT p_ThreadID INT, OUT p_PostID INT, IN p_SectionID INT, IN p_CategoryID INT, IN p_UserID INT,
     IN p_Author VARCHAR(256), IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_Price INT,
@@ -2820,20 +2967,12 @@ BEGIN
     INSERT INTO pribenix_ForumUserData (UserID, ThreadCount, PostCount) VALUES (p_UserID, 1, 1)
         ON DUPLICATE KEY UPDATE ThreadCount = ThreadCount + 1, PostCount = PostCount + 1;
 END
-CREATE TABLE pribenix_UserPointRecords (
-    RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    PointItemName VARCHAR(128) NOT NULL DEFAULT '',
-    PointCategory INT NOT NULL,
-    Points INT NOT NULL,
-    Description VARCHAR(512) NOT NULL DEFAULT '',
-    KEY IX_pribenix_UserPointRecords_UserID (UserID)
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_Update(IN p_ThreadID INT, IN p_PostID INT, IN p_SectionID INT, IN p_CategoryID INT, IN p_UserID INT,
     IN p_Author VARCHAR(256), IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_Price INT,
     IN p_IsHidden TINYINT(1), IN p_IsSticky TINYINT(1), IN p_IsEssential TINYINT(1), IN p_IsLocked TINYINT(1), IN p_ThreadStatus INT, IN p_EmoticonID INT,
     IN p_HighlightStyle VARCHAR(256), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-CREATE PROCEDURE pribenix_UserPointItemRoles_Get()
 BEGIN
     UPDATE pribenix_ForumThreads SET CategoryID = p_CategoryID, Subject = p_Subject, AuditingStatus = p_AuditingStatus, Price = p_Price, IsHidden = p_IsHidden,
         IsSticky = p_IsSticky, IsEssential = p_IsEssential, IsLocked = p_IsLocked, ThreadStatus = p_ThreadStatus, EmoticonID = p_EmoticonID
@@ -2841,13 +2980,10 @@ BEGIN
     UPDATE pribenix_ForumPosts SET Subject = p_Subject, Body = p_Body, AuditingStatus = p_AuditingStatus, HighlightStyle = p_HighlightStyle,
         PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
         WHERE PostID = (SELECT PostID FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID);
-    SELECT ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints FROM pribenix_UserPointItemRoles;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_Delete(IN p_ThreadID INT)
-CREATE PROCEDURE pribenix_UserPointRecord_Create(IN p_UserID INT, IN p_PointItemName VARCHAR(128), IN p_PointCategory INT,
-    IN p_Points INT, IN p_Description VARCHAR(512))
 BEGIN
     DECLARE v_SectionID INT DEFAULT 0;
     DECLARE v_PostCount INT DEFAULT 0;
@@ -2858,72 +2994,39 @@ BEGIN
     DELETE FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID;
     DELETE FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID;
     UPDATE pribenix_ForumSections SET ThreadCount = GREATEST(ThreadCount - 1, 0), PostCount = GREATEST(PostCount - v_PostCount, 0) WHERE SectionID = v_SectionID;
-    INSERT INTO pribenix_UserPointRecords (UserID, PointItemName, PointCategory, Points, Description)
-    VALUES (p_UserID, p_PointItemName, p_PointCategory, p_Points, p_Description);
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_Move(IN p_ThreadID INT, IN p_SectionID INT)
+BEGIN
     UPDATE pribenix_ForumThreads SET SectionID = p_SectionID, GroupID = IFNULL((SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID), GroupID)
         WHERE ThreadID = p_ThreadID;
     UPDATE pribenix_ForumPosts SET SectionID = p_SectionID WHERE ThreadID = p_ThreadID;
--- Areas: regions for the region drop-downs (AreaServices)
-CREATE TABLE pribenix_Areas (
-    AreaID INT NOT NULL PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    Name VARCHAR(64) NOT NULL,
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    KEY IX_pribenix_Areas_ParentID (ParentID)
-)
+END
 GO
 
 CREATE PROCEDURE pribenix_ForumThreads_Merge(IN p_SectionIDs VARCHAR(4000), IN p_GroupID INT)
-CREATE PROCEDURE pribenix_Areas_Get()
 BEGIN
     UPDATE pribenix_ForumThreads SET GroupID = p_GroupID WHERE FIND_IN_SET(SectionID, p_SectionIDs) > 0;
-    SELECT AreaID, ParentID, Name FROM pribenix_Areas ORDER BY ParentID, DisplayOrder, AreaID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
--- Roles of an application (-1: all roles); person users by role and rank (mass messages)
-CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
 BEGIN
     UPDATE pribenix_ForumThreads SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
-    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE p_ApplicationID = -1 OR ApplicationID = p_ApplicationID ORDER BY RoleID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_SetLock(IN p_ThreadID INT, IN p_IsLocked TINYINT(1))
-CREATE PROCEDURE pribenix_PersonUsers_Get(IN p_RoleID INT, IN p_Rank INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     UPDATE pribenix_ForumThreads SET IsLocked = p_IsLocked WHERE ThreadID = p_ThreadID;
-    DECLARE v_Offset BIGINT DEFAULT (p_PageIndex - 1) * p_PageSize;
-    SELECT u.UserID FROM pribenix_Users u
-        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
-          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID))
-        ORDER BY u.UserID LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) AS TotalRecords FROM pribenix_Users u
-          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID));
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_SetStamp(IN p_ThreadID INT, IN p_StampID INT)
+BEGIN
     UPDATE pribenix_ForumThreads SET StampID = p_StampID WHERE ThreadID = p_ThreadID;
--- Private messages: one thread per message, its posts, and each user's inbox and outbox
-CREATE TABLE pribenix_PrivateMessages (
-    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    SenderUserID INT NOT NULL,
-    Sender VARCHAR(64) NOT NULL DEFAULT '',
-    ReceiverUserID INT NOT NULL,
-    Receiver VARCHAR(64) NOT NULL DEFAULT '',
-    Subject VARCHAR(256) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    MessageType INT NOT NULL DEFAULT 1,
-    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
-    CreateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
+END
 GO
 
 CREATE PROCEDURE pribenix_ForumThread_Get(IN p_ThreadID INT)
@@ -2935,21 +3038,12 @@ BEGIN
     WHERE T.ThreadID = p_ThreadID;
 END
 GO
+
 CREATE PROCEDURE pribenix_ForumThread_IncreaseViewCounts(IN p_ThreadID INT, IN p_RssViews INT, IN p_WebViews INT)
 BEGIN
     UPDATE pribenix_ForumThreads SET RssViewTimes = RssViewTimes + p_RssViews, HitTimes = HitTimes + p_WebViews, StageHitTimes = StageHitTimes + p_WebViews
         WHERE ThreadID = p_ThreadID;
 END
-CREATE TABLE pribenix_PrivateMessagePosts (
-    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ThreadID INT NOT NULL,
-    ParentPostID INT NOT NULL DEFAULT 0,
-    UserID INT NOT NULL,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
-    Subject VARCHAR(256) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_PrivateMessagePosts_ThreadID (ThreadID)
 GO
 
 -- 取主题ID：审核状态参数为 AuditingStatusesForDisplay（NULL 或0为全部，个位为9时取大于它的状态，否则取等于它的状态）
@@ -2965,34 +3059,10 @@ BEGIN
       AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
     ORDER BY T.ThreadID DESC LIMIT v_Max;
 END
-CREATE TABLE pribenix_PrivateMessageInbox (
-    ThreadID INT NOT NULL,
-    PRIMARY KEY (UserID, ThreadID)
 GO
 
 CREATE PROCEDURE pribenix_ForumThreads_GetIDsSortBy(IN p_SortBy INT, IN p_GroupID INT, IN p_PresentAreaID INT, IN p_IsEssential TINYINT(1), IN p_MaxRecords INT,
     IN p_AuditingStatus INT)
-CREATE TABLE pribenix_PrivateMessageOutbox (
-    UserID INT NOT NULL,
-    ThreadID INT NOT NULL,
-    PRIMARY KEY (UserID, ThreadID)
-)
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessage_Create(IN p_SenderUserID INT, IN p_Sender VARCHAR(64), IN p_ReceiverUserID INT, IN p_Receiver VARCHAR(64),
-    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_MessageType INT, IN p_IsLocked TINYINT(1), OUT p_ThreadID INT, OUT p_PostID INT)
-BEGIN
-    INSERT INTO pribenix_PrivateMessages (SenderUserID, Sender, ReceiverUserID, Receiver, Subject, Body, MessageType, IsLocked)
-        VALUES (p_SenderUserID, p_Sender, p_ReceiverUserID, p_Receiver, p_Subject, p_Body, p_MessageType, IFNULL(p_IsLocked, 0));
-    SET p_ThreadID = LAST_INSERT_ID();
-    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
-        VALUES (p_ThreadID, 0, p_SenderUserID, p_Sender, p_Subject, p_Body);
-    SET p_PostID = LAST_INSERT_ID();
-    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0);
-    INSERT INTO pribenix_PrivateMessageOutbox (UserID, ThreadID) VALUES (p_SenderUserID, p_ThreadID);
-END
-CREATE PROCEDURE pribenix_PrivateMessagePost_Create(IN p_ThreadID INT, IN p_ParentPostID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
-    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_ReceiverUserID INT, OUT p_PostID INT)
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT T.ThreadID FROM pribenix_ForumThreads T JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
@@ -3003,18 +3073,11 @@ BEGIN
     ORDER BY CASE p_SortBy WHEN 2 THEN T.HitTimes WHEN 3 THEN T.ReplyCount ELSE 0 END DESC,
         CASE p_SortBy WHEN 1 THEN T.LastRepliedDate WHEN 4 THEN T.StickyDate ELSE T.PostDate END DESC, T.ThreadID DESC
     LIMIT v_Max;
-    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
-        VALUES (p_ThreadID, p_ParentPostID, p_UserID, p_Author, p_Subject, p_Body);
-    SET p_PostID = LAST_INSERT_ID();
-    UPDATE pribenix_PrivateMessages SET LastModified = CURRENT_TIMESTAMP(3) WHERE ThreadID = p_ThreadID;
-    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0)
-        ON DUPLICATE KEY UPDATE IsRead = 0;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThreads_GetIDsOfSection(IN p_SectionID INT, IN p_CategoryID INT, IN p_IsSticky TINYINT(1), IN p_DateScope INT, IN p_SortBy INT,
     IN p_IsEssential TINYINT(1), IN p_AuditingStatus INT, IN p_MaxRecords INT)
-CREATE PROCEDURE pribenix_PrivateMessage_Get(IN p_ThreadID INT)
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT T.ThreadID FROM pribenix_ForumThreads T
@@ -3027,8 +3090,6 @@ BEGIN
     ORDER BY CASE p_SortBy WHEN 2 THEN T.HitTimes WHEN 3 THEN T.ReplyCount ELSE 0 END DESC,
         CASE p_SortBy WHEN 1 THEN T.LastRepliedDate WHEN 4 THEN T.StickyDate ELSE T.PostDate END DESC, T.ThreadID DESC
     LIMIT v_Max;
-    SELECT * FROM pribenix_PrivateMessages WHERE ThreadID = p_ThreadID;
-    SELECT * FROM pribenix_PrivateMessagePosts WHERE ThreadID = p_ThreadID ORDER BY PostID;
 END
 GO
 
@@ -3060,24 +3121,12 @@ BEGIN
     SELECT C.*, (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.CategoryID = C.CategoryID) AS ThreadCount
         FROM pribenix_ForumThreadCategories C WHERE C.CategoryID = p_CategoryID;
 END
-CREATE PROCEDURE pribenix_PrivateMessages_GetInbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
-    SELECT m.ThreadID, m.SenderUserID, m.Sender, m.Subject, b.IsRead, m.LastModified
-        FROM pribenix_PrivateMessageInbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
-        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID;
 GO
 
 CREATE PROCEDURE pribenix_ForumThreadCategory_Delete(IN p_CategoryID INT)
-CREATE PROCEDURE pribenix_PrivateMessages_GetOutbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     UPDATE pribenix_ForumThreads SET CategoryID = 0 WHERE CategoryID = p_CategoryID;
     DELETE FROM pribenix_ForumThreadCategories WHERE CategoryID = p_CategoryID;
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
-    SELECT m.ThreadID, m.ReceiverUserID, m.Receiver, m.Subject, m.LastModified
-        FROM pribenix_PrivateMessageOutbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
-        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID;
 END
 GO
 
@@ -3093,8 +3142,6 @@ BEGIN
             DisplayOrder = p_DisplayOrder WHERE CategoryID = p_CategoryID;
     END IF;
 END
-CREATE PROCEDURE pribenix_PrivateMessages_GetNoReadCount(IN p_UserID INT, OUT p_NoReadCount INT)
-    SELECT COUNT(*) INTO p_NoReadCount FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND IsRead = 0;
 GO
 
 -- 贴子
@@ -3116,8 +3163,6 @@ BEGIN
         WHERE SectionID = p_SectionID;
     INSERT INTO pribenix_ForumUserData (UserID, PostCount) VALUES (p_UserID, 1) ON DUPLICATE KEY UPDATE PostCount = PostCount + 1;
 END
-CREATE PROCEDURE pribenix_PrivateMessage_SetReadFlag(IN p_UserID INT, IN p_ThreadID INT, IN p_IsRead TINYINT(1))
-    UPDATE pribenix_PrivateMessageInbox SET IsRead = p_IsRead WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
 GO
 
 CREATE PROCEDURE pribenix_ForumPost_Update(IN p_PostID INT, IN p_ParentID INT, IN p_ThreadID INT, IN p_SectionID INT, IN p_UserID INT, IN p_Author VARCHAR(256),
@@ -3128,12 +3173,6 @@ BEGIN
         AttachmentFilename = p_AttachmentFilename, PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
         WHERE PostID = p_PostID;
 END
-CREATE PROCEDURE pribenix_PrivateMessage_DeleteFromBox(IN p_UserID INT, IN p_ThreadID INT, IN p_IsInbox TINYINT(1))
-    IF p_IsInbox THEN
-        DELETE FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
-    ELSE
-        DELETE FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
-    END IF;
 GO
 
 CREATE PROCEDURE pribenix_ForumPost_Delete(IN p_PostID INT)
@@ -3145,43 +3184,23 @@ BEGIN
     UPDATE pribenix_ForumThreads SET ReplyCount = GREATEST(ReplyCount - 1, 0) WHERE ThreadID = v_ThreadID;
     UPDATE pribenix_ForumSections SET PostCount = GREATEST(PostCount - 1, 0) WHERE SectionID = v_SectionID;
 END
--- Impeach (abuse) reports
-CREATE TABLE pribenix_ImpeachReports (
-    ReportID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ReporterUserID INT NOT NULL DEFAULT 0,
-    Reporter VARCHAR(64) NOT NULL DEFAULT '',
-    OriginalUrl VARCHAR(512) NOT NULL DEFAULT '',
-    Remark VARCHAR(1024) NOT NULL DEFAULT '',
-    IsCompleted TINYINT(1) NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
 GO
 
 CREATE PROCEDURE pribenix_ForumPosts_UpdateAuditingStatus(IN p_PostIDs VARCHAR(4000), IN p_AuditingStatus INT)
--- p_CompletedFirst: -1 newest first; 1 completed reports first; 0 uncompleted reports first
-CREATE PROCEDURE pribenix_ImpeachReports_Get(IN p_CompletedFirst INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     UPDATE pribenix_ForumPosts SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs) > 0;
     UPDATE pribenix_ForumThreads SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs) > 0;
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
-    SELECT * FROM pribenix_ImpeachReports
-        ORDER BY CASE WHEN p_CompletedFirst = 1 THEN -IsCompleted WHEN p_CompletedFirst = 0 THEN IsCompleted ELSE 0 END,
-            DateCreated DESC, ReportID DESC
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) AS TotalRecords FROM pribenix_ImpeachReports;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumPost_Get(IN p_PostID INT)
-CREATE PROCEDURE pribenix_ImpeachReport_Delete(IN p_ReportID INT)
 BEGIN
     SELECT * FROM pribenix_ForumPosts WHERE PostID = p_PostID;
-    DELETE FROM pribenix_ImpeachReports WHERE ReportID = p_ReportID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumPosts_GetIDsForManage(IN p_BodyKeyword VARCHAR(4000), IN p_GroupID INT, IN p_ThreadID INT, IN p_UserID INT,
     IN p_SectionIDs VARCHAR(4000), IN p_AuditingStatus INT, IN p_MaxRecords INT)
-CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsCompleted TINYINT(1))
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
@@ -3192,35 +3211,19 @@ BEGIN
            OR IFNULL(p_SectionIDs, '') <> '' AND (FIND_IN_SET(P.SectionID, p_SectionIDs) > 0 OR P.UserID = p_UserID))
       AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND P.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND P.AuditingStatus = p_AuditingStatus))
     ORDER BY P.PostID DESC LIMIT v_Max;
-    UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumPosts_GetIDsOfThread(IN p_ThreadID INT, IN p_UserID INT, IN p_IsDesc TINYINT(1), IN p_MaxRecords INT)
+BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT PostID FROM pribenix_ForumPosts
     WHERE ThreadID = p_ThreadID AND (p_UserID IS NULL OR UserID = p_UserID)
     ORDER BY CASE WHEN p_IsDesc = 1 THEN -PostID ELSE PostID END LIMIT v_Max;
--- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
-CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
-    RETURN LAST_INSERT_ID()
+END
 GO
 
 CREATE PROCEDURE pribenix_ForumPosts_GetUserPostIDs(IN p_UserID INT, IN p_IsFriend TINYINT(1), IN p_PresentAreaID INT, IN p_AuditingStatus INT, IN p_MaxRecords INT)
--- Email queue (Emails.EnqueuEmail)
-CREATE TABLE pribenix_EmailQueue (
-    EmailID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    MailFrom VARCHAR(512) NOT NULL DEFAULT '',
-    MailTo LONGTEXT NOT NULL,
-    Subject VARCHAR(512) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    IsBodyHtml TINYINT(1) NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
-GO
-
-CREATE PROCEDURE pribenix_EmailQueue_Enqueue(IN p_MailFrom VARCHAR(512), IN p_MailTo LONGTEXT, IN p_Subject VARCHAR(512),
-    IN p_Body LONGTEXT, IN p_IsBodyHtml TINYINT(1))
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
@@ -3230,7 +3233,6 @@ BEGIN
       AND (p_PresentAreaID IS NULL OR G.PresentAreaID = p_PresentAreaID)
       AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND P.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND P.AuditingStatus = p_AuditingStatus))
     ORDER BY P.PostID DESC LIMIT v_Max;
-    INSERT INTO pribenix_EmailQueue (MailFrom, MailTo, Subject, Body, IsBodyHtml) VALUES (p_MailFrom, p_MailTo, p_Subject, p_Body, p_IsBodyHtml);
 END
 GO
 
@@ -3238,7 +3240,7 @@ CREATE PROCEDURE pribenix_ForumPosts_GetReplyUserIDs(IN p_ThreadID INT)
 BEGIN
     SELECT UserID FROM pribenix_ForumPosts WHERE ThreadID = p_ThreadID AND ParentID > 0 GROUP BY UserID ORDER BY MIN(PostDate);
 END
--- ===== Issue 7: ApplicationSupport and Club =====
+GO
 
 CREATE PROCEDURE pribenix_ForumPosts_GetIDsOfGroup(IN p_GroupID INT, IN p_MaxRecords INT)
 BEGIN
@@ -3246,68 +3248,19 @@ BEGIN
     SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
     WHERE T.GroupID = p_GroupID ORDER BY P.PostID DESC LIMIT v_Max;
 END
--- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
-CREATE TABLE pribenix_SiteCategories (
-    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    Depth INT NOT NULL DEFAULT 0,
-    ChildCount INT NOT NULL DEFAULT 0,
-    ItemCount INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
 GO
 
 -- 用户的论坛数据
 CREATE PROCEDURE pribenix_ForumUserData_ChangeExperiencePoints(IN p_UserID INT, IN p_ChangedPoints INT)
-CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
-    IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
     INSERT INTO pribenix_ForumUserData (UserID, ExperiencePoints) VALUES (p_UserID, p_ChangedPoints)
         ON DUPLICATE KEY UPDATE ExperiencePoints = ExperiencePoints + p_ChangedPoints;
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_Depth INT DEFAULT 0;
-    IF p_Action = 1 THEN
-        SET v_ParentID = IFNULL(p_ParentID, 0);
-        IF v_ParentID > 0 THEN
-            SELECT Depth + 1 INTO v_Depth FROM pribenix_SiteCategories WHERE CategoryID = v_ParentID;
-        END IF;
-        INSERT INTO pribenix_SiteCategories (ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, PropertyNames, PropertyValues)
-            VALUES (v_ParentID, p_ApplicationID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), v_Depth, p_PropertyNames, p_PropertyValues);
-        SET p_CategoryID = LAST_INSERT_ID();
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = v_ParentID;
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_SiteCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
-            DisplayOrder = IFNULL(p_DisplayOrder, 0), ItemCount = IFNULL(p_ItemCount, ItemCount),
-            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
-            WHERE CategoryID = p_CategoryID;
-    ELSEIF p_Action = 4 THEN
-        SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
-        DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-    END IF;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumUserData_Update(IN p_UserID INT, IN p_Signature VARCHAR(2000))
--- Merge: the children and item count of the first category go to the second, then the first is deleted
--- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
-CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
 BEGIN
     INSERT INTO pribenix_ForumUserData (UserID, Signature) VALUES (p_UserID, p_Signature) ON DUPLICATE KEY UPDATE Signature = p_Signature;
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_ChildCount INT DEFAULT 0;
-    DECLARE v_ItemCount INT DEFAULT 0;
-    SELECT ParentID, ChildCount, ItemCount INTO v_ParentID, v_ChildCount, v_ItemCount
-        FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE ParentID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + v_ChildCount, ItemCount = ItemCount + v_ItemCount
-        WHERE CategoryID = p_toCategoryID;
-    DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
 END
 GO
 
@@ -3315,41 +3268,28 @@ CREATE PROCEDURE pribenix_ForumUserData_Get(IN p_UserID INT)
 BEGIN
     SELECT * FROM pribenix_ForumUserData WHERE UserID = p_UserID;
 END
+GO
+
 CREATE PROCEDURE pribenix_ForumUserDatas_GetSortBy(IN p_SortBy INT, IN p_MaxRecords INT)
--- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
-CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
     SELECT UserID FROM pribenix_ForumUserData
     ORDER BY CASE p_SortBy WHEN 1 THEN PostCount WHEN 2 THEN ExperiencePoints ELSE ThreadCount END DESC, UserID LIMIT v_Max;
-    DECLARE v_ParentID INT DEFAULT 0;
-    SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    IF v_ParentID <> p_toCategoryID THEN
-        UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE CategoryID = p_fromCategoryID;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = p_toCategoryID;
-    END IF;
 END
 GO
 
 -- 评分、交易
 CREATE PROCEDURE pribenix_ForumThreadRating_Create(IN p_ThreadID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Rate INT)
-CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
 BEGIN
     INSERT INTO pribenix_ForumThreadRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, p_Author, p_Rate);
     UPDATE pribenix_ForumThreads SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
-    UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumThreadRatings_Get(IN p_ThreadID INT, IN p_TopNumber INT)
-CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
 BEGIN
     DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_TopNumber, 0) <= 0, 2147483647, p_TopNumber);
     SELECT * FROM pribenix_ForumThreadRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC LIMIT v_Max;
-    SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
-        FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
-    SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
 END
 GO
 
@@ -3357,14 +3297,20 @@ CREATE PROCEDURE pribenix_ForumThreadExchange_Create(IN p_ThreadID INT, IN p_Use
 BEGIN
     INSERT INTO pribenix_ForumThreadExchanges (ThreadID, UserID, UserName, Price) VALUES (p_ThreadID, p_UserID, p_UserName, p_Price);
 END
+GO
+
 CREATE PROCEDURE pribenix_ForumThreadExchanges_Delete(IN p_ThreadID INT)
 BEGIN
     DELETE FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID;
 END
+GO
+
 CREATE PROCEDURE pribenix_ForumThreadExchanges_Get(IN p_ThreadID INT)
 BEGIN
     SELECT * FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
 END
+GO
+
 -- 删除用户：删除其主题（连同回复）及贴子，或把它们转给另一用户
 CREATE PROCEDURE pribenix_Forum_DeleteUser(IN p_UserID INT)
 BEGIN
@@ -3375,23 +3321,9 @@ BEGIN
     DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
     UPDATE pribenix_ForumThreads T SET ReplyCount = (SELECT COUNT(*) - 1 FROM pribenix_ForumPosts P WHERE P.ThreadID = T.ThreadID);
 END
--- Temporary attachments (uploaded before the item they belong to is saved)
-CREATE TABLE pribenix_TemporaryAttachments (
-    AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
-    ApplicationID INT NOT NULL,
-    SectionID INT NOT NULL DEFAULT 0,
-    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
-    ContentType VARCHAR(64) NOT NULL DEFAULT '',
-    ContentSize INT NOT NULL DEFAULT 0,
-    Height INT NOT NULL DEFAULT 0,
-    Width INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (ThreadID, UserID)
 GO
 
 CREATE PROCEDURE pribenix_Forum_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(256))
-CREATE PROCEDURE pribenix_BlogSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512), IN p_Description VARCHAR(2000),
-    IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
     DECLARE v_ReassignUserID INT DEFAULT 0;
     SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
@@ -3399,27 +3331,14 @@ BEGIN
     UPDATE pribenix_ForumPosts SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
     DELETE FROM pribenix_ForumUserData WHERE UserID = p_UserID;
     DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
-            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
-                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_BlogSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''), IsActive = p_IsActive,
-            EnableSearch = p_EnableSearch, PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
-            WHERE OwnerUserID = p_OwnerUserID;
-    ELSEIF p_Action = 4 THEN
-        DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
-    END IF;
 END
 GO
 
 CREATE PROCEDURE pribenix_Forum_GetManageableCounts()
-CREATE PROCEDURE pribenix_BlogSection_Get(IN p_OwnerUserID INT)
 BEGIN
     SELECT 0, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumThreads WHERE AuditingStatus = 20
     UNION ALL
     SELECT 1, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumPosts WHERE AuditingStatus = 20 AND ParentID > 0;
-    SELECT * FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
 END
 GO
 
@@ -3427,124 +3346,41 @@ GO
 CREATE PROCEDURE pribenix_ForumAttachment_Create(OUT p_AttachmentID INT, IN p_PostID INT, IN p_SectionID INT, IN p_UserID INT, IN p_FileName VARCHAR(512),
     IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT, IN p_IsRemote TINYINT(1),
     IN p_IsHidden TINYINT(1), IN p_Price INT)
--- 重新统计用户博客的日志数、评论数及最近发表时间
-CREATE PROCEDURE pribenix_BlogSection_ResetStatistics(IN p_OwnerUserID INT)
 BEGIN
     INSERT INTO pribenix_ForumAttachments (PostID, SectionID, UserID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width, IsRemote, IsHidden, Price)
         VALUES (p_PostID, p_SectionID, p_UserID, p_FileName, p_FriendlyFileName, p_ContentType, p_ContentSize, p_Height, p_Width, p_IsRemote, p_IsHidden, p_Price);
     SET p_AttachmentID = LAST_INSERT_ID();
-    UPDATE pribenix_BlogSections SET
-        ThreadCount = (SELECT COUNT(*) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID),
-        CommentCount = (SELECT COUNT(*) FROM pribenix_BlogComments WHERE OwnerUserID = p_OwnerUserID),
-        MostRecentPostDate = (SELECT MAX(PostDate) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID)
-        WHERE OwnerUserID = p_OwnerUserID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_Delete(IN p_AttachmentID INT)
-CREATE PROCEDURE pribenix_BlogThread_CreateUpdate(IN p_Action INT, INOUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
-    IN p_Body LONGTEXT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT, IN p_Excerpt VARCHAR(500), IN p_BlogThreadTypeID INT, IN p_PrivacyStatus INT,
-    IN p_SiteCategoryID INT, IN p_UserCategoryID INT, IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_StickyDate DATETIME(3), IN p_AuditingStatus INT,
-    IN p_UserHostAddress VARCHAR(64))
 BEGIN
     DELETE FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_BlogThreads (OwnerUserID, Author, Subject, Body, PropertyNames, PropertyValues, Excerpt, BlogThreadTypeID, PrivacyStatus,
-            SiteCategoryID, UserCategoryID, IsEssential, SpecialOrder, StickyDate, AuditingStatus, UserHostAddress)
-            VALUES (p_OwnerUserID, IFNULL(p_Author, ''), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''),
-                IFNULL(p_Excerpt, ''), IFNULL(p_BlogThreadTypeID, 0), IFNULL(p_PrivacyStatus, 30), IFNULL(p_SiteCategoryID, 0), IFNULL(p_UserCategoryID, 0),
-                IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_StickyDate, NOW(3)), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
-        SET p_ThreadID = LAST_INSERT_ID();
-    ELSE
-        UPDATE pribenix_BlogThreads SET Author = IFNULL(p_Author, ''), Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, Body),
-            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, ''), Excerpt = IFNULL(p_Excerpt, ''),
-            BlogThreadTypeID = IFNULL(p_BlogThreadTypeID, 0), PrivacyStatus = IFNULL(p_PrivacyStatus, 30), SiteCategoryID = IFNULL(p_SiteCategoryID, 0),
-            UserCategoryID = IFNULL(p_UserCategoryID, 0), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
-            StickyDate = IFNULL(p_StickyDate, StickyDate), AuditingStatus = IFNULL(p_AuditingStatus, 40)
-            WHERE ThreadID = p_ThreadID;
-    END IF;
-    CALL pribenix_BlogSection_ResetStatistics(p_OwnerUserID);
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_DeleteByPostID(IN p_PostID INT)
-CREATE PROCEDURE pribenix_BlogThread_Delete(IN p_ThreadID INT)
 BEGIN
     DELETE FROM pribenix_ForumAttachments WHERE PostID = p_PostID;
-    DECLARE v_OwnerUserID INT;
-    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
-    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
-        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
-    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID;
-    DELETE FROM pribenix_BlogComments WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
-    CALL pribenix_BlogSection_ResetStatistics(v_OwnerUserID);
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_DeleteBySectionID(IN p_SectionID INT)
+BEGIN
     SELECT DISTINCT PostID FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
     DELETE FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
-CREATE PROCEDURE pribenix_BlogThread_Get(IN p_threadID INT)
-BEGIN
-    SELECT * FROM pribenix_BlogThreads WHERE ThreadID = p_threadID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_Get(IN p_AttachmentID INT)
-    SELECT * FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
--- 删除用户的博客内容; p_ReassignUserName 是现有用户时把内容转给他
-CREATE PROCEDURE pribenix_Blog_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
 BEGIN
-    DECLARE v_ReassignUserID INT DEFAULT NULL;
-    IF IFNULL(p_ReassignUserName, '') <> '' THEN
-        SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName AND UserID <> p_UserID;
-    END IF;
-    IF v_ReassignUserID IS NULL THEN
-        DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
-        DELETE FROM pribenix_BlogComments WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
-        DELETE FROM pribenix_BlogRatings WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
-        DELETE FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID;
-        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
-        DELETE FROM pribenix_BlogComments WHERE UserID = p_UserID;
-    ELSE
-        IF NOT EXISTS (SELECT 1 FROM pribenix_BlogSections WHERE OwnerUserID = v_ReassignUserID) THEN
-            INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
-        END IF;
-        UPDATE pribenix_BlogThreads SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName WHERE OwnerUserID = p_UserID;
-        UPDATE pribenix_BlogComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
-        UPDATE pribenix_BlogComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
-        UPDATE pribenix_BlogUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
-            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_BlogUserTags WHERE UserID = v_ReassignUserID) X);
-        CALL pribenix_BlogSection_ResetStatistics(v_ReassignUserID);
-    DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_UserID;
+    SELECT * FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachments_GetByPostID(IN p_PostID INT)
-CREATE PROCEDURE pribenix_BlogRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
-BEGIN
-    INSERT INTO pribenix_BlogRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, IFNULL(p_Author, ''), p_Rate)
-        ON DUPLICATE KEY UPDATE Rate = p_Rate;
-    UPDATE pribenix_BlogThreads SET TotalRatings = (SELECT IFNULL(SUM(Rate), 0) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID),
-        RatingCount = (SELECT COUNT(*) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
-END
-GO
-
--- 日志的用户标签: 创建(同名已有时返回已有的)、改名、删除
-CREATE PROCEDURE pribenix_BlogUserTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64))
 BEGIN
     SELECT * FROM pribenix_ForumAttachments WHERE PostID = p_PostID ORDER BY AttachmentID;
-    IF p_Action = 1 THEN
-        INSERT IGNORE INTO pribenix_BlogUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
-        SELECT TagID INTO p_TagID FROM pribenix_BlogUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_BlogUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
-        UPDATE pribenix_BlogThreadsInUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
-    ELSEIF p_Action = 4 THEN
-        DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID;
-        DELETE FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
 END
 GO
 
@@ -3553,101 +3389,35 @@ BEGIN
     SELECT AttachmentID FROM pribenix_ForumAttachments
         WHERE PostID = 0 AND UserID = p_UserID AND (p_SectionID IS NULL OR SectionID = p_SectionID) ORDER BY AttachmentID;
 END
-CREATE PROCEDURE pribenix_BlogUserTags_GetByUserID(IN p_UserID INT)
-    SELECT * FROM pribenix_BlogUserTags WHERE UserID = p_UserID ORDER BY TagName;
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_UpdatePostID(IN p_AttachmentID INT, IN p_PostID INT)
-CREATE PROCEDURE pribenix_BlogUserTags_GetByThreadID(IN p_ItemID INT)
 BEGIN
     UPDATE pribenix_ForumAttachments SET PostID = p_PostID WHERE AttachmentID = p_AttachmentID;
-    SELECT Tag.*, Item.ItemID FROM pribenix_BlogThreadsInUserTags Item JOIN pribenix_BlogUserTags Tag ON Tag.TagID = Item.TagID
-        WHERE Item.ItemID = p_ItemID ORDER BY Tag.TagName;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachment_IncreaseDownloadCount(IN p_AttachmentID INT, IN p_Count INT)
-CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
 BEGIN
     UPDATE pribenix_ForumAttachments SET DownloadCount = DownloadCount + p_Count WHERE AttachmentID = p_AttachmentID;
-    INSERT IGNORE INTO pribenix_BlogThreadsInUserTags (ItemID, TagID, TagName)
-        SELECT p_ItemID, TagID, TagName FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
-    UPDATE pribenix_BlogUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachmentPayRecord_Get(IN p_AttachmentID INT, IN p_UserID INT)
-CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Delete(IN p_ItemID INT)
 BEGIN
     SELECT AttachmentID FROM pribenix_ForumAttachmentPayRecords WHERE AttachmentID = p_AttachmentID AND UserID = p_UserID;
-    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
-        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
-    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID;
 END
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachmentDownloads_CountOfIP(IN p_AttachmentID INT, IN p_UserHostAddress VARCHAR(64), IN p_Seconds INT)
--- 站点标签(各用户同名标签的汇总)
-CREATE PROCEDURE pribenix_BlogSiteTags_Get(IN p_TagNameFilter VARCHAR(64), IN p_SortByUserCount TINYINT(1))
 BEGIN
     SELECT CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumAttachmentDownloads
         WHERE AttachmentID = p_AttachmentID AND UserHostAddress = p_UserHostAddress AND DownloadDate >= DATE_SUB(NOW(3), INTERVAL p_Seconds SECOND);
-    SELECT U.TagName, CAST(SUM(U.ItemCount) AS INT) AS ItemCount, CAST(COUNT(*) AS INT) AS UserCount, MAX(U.DateCreated) AS LastModified
-        FROM pribenix_BlogUserTags U
-        WHERE IFNULL(p_TagNameFilter, '') = '' OR U.TagName LIKE CONCAT('%', p_TagNameFilter, '%')
-        GROUP BY U.TagName
-        ORDER BY IF(p_SortByUserCount = 1, COUNT(*), SUM(U.ItemCount)) DESC, U.TagName;
 END
-CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
-    SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
 GO
 
 CREATE PROCEDURE pribenix_ForumAttachmentDownload_Create(IN p_AttachmentID INT, IN p_UserID INT, IN p_UserHostAddress VARCHAR(64))
-CREATE PROCEDURE pribenix_BlogSiteTag_Delete(IN p_TagName VARCHAR(64))
 BEGIN
     INSERT INTO pribenix_ForumAttachmentDownloads (AttachmentID, UserID, UserHostAddress) VALUES (p_AttachmentID, p_UserID, p_UserHostAddress);
-    DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagName = p_TagName;
-    DELETE FROM pribenix_BlogUserTags WHERE TagName = p_TagName;
-END
-GO
-
--- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
-CREATE TABLE pribenix_UserPrivacySettings (
-    UserID INT NOT NULL,
-    ItemKey VARCHAR(64) NOT NULL,
-    PrivacyLevel INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (UserID, ItemKey)
-)
-GO
-
-CREATE PROCEDURE pribenix_UserPrivacySettings_Get(IN p_UserID INT)
-BEGIN
-    SELECT ItemKey, PrivacyLevel FROM pribenix_UserPrivacySettings WHERE UserID = p_UserID;
-END
-GO
-
--- Forum section groups, as far as the club space needs them (ClubDomainViewPage sends a club without a group of the
--- club domain, PresentAreaID 3, to its channel group): owner to group, and one group.
-CREATE TABLE pribenix_ForumSectionGroups (
-    GroupID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    OwnerID INT NOT NULL DEFAULT 0,
-    GroupName VARCHAR(128) NOT NULL DEFAULT '',
-    PresentAreaID INT NOT NULL,
-    ThreadCount INT NOT NULL DEFAULT 0,
-    PostCount INT NOT NULL DEFAULT 0,
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    KEY IX_pribenix_ForumSectionGroups_Owner (PresentAreaID, OwnerID)
-)
-GO
-
-CREATE PROCEDURE pribenix_ForumSectionGroups_GetOwnerIDs(IN p_PresentAreaID INT)
-BEGIN
-    SELECT OwnerID, GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID;
-END
-GO
-
-CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
-BEGIN
-    SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
 END
 GO
