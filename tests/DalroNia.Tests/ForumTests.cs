@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Configuration;
@@ -11,6 +12,7 @@ using System.Web.Configuration;
 using DalroNia.Club;
 using DalroNia.Common;
 using DalroNia.Forum;
+using DalroNia.LuceneSearch;
 using Xunit;
 
 namespace DalroNia.Tests
@@ -208,6 +210,27 @@ namespace DalroNia.Tests
             RaiseClubChange("EventKey_BeforeClubChange", club, ObjectState.Delete);
             Assert.Equal(0, Scalar("select count(*) from pribenix_ForumSectionGroups where OwnerID = 7001"));
             Assert.Equal(0, Scalar("select count(*) from pribenix_ForumSections where SectionName = '默认版块'"));
+        }
+
+        [Fact]
+        public void Job5_ForumSearch_IndexBuiltFromThreads_FoundByChineseAndEnglishKeywords()
+        {
+            int userID;
+            NewUser("forumfind", out userID);
+            int[] shanghai = SectionWithThread(userID, "forumfind", "上海的论坛主题", "黄浦江边的讨论 riverside");
+            int[] london = SectionWithThread(userID, "forumfind", "London forum thread", "a talk about the Thames");
+            Sql("update pribenix_ForumThreads set AuditingStatus = 20 where ThreadID = " + SectionWithThread(userID, "forumfind", "上海待审核", "上海")[1]);
+
+            ForumSearchManager manager = ForumSearchManager.Instance();
+            if (Directory.Exists(manager.PhysicalIndexDirectory))
+                Directory.Delete(manager.PhysicalIndexDirectory, true);
+            manager.InitializeIndex(manager.PhysicalIndexDirectory);
+
+            var chinese = manager.Search(new ForumPostFullTextQuery { Keyword = "上海" });
+            Assert.Equal(new[] { shanghai[1] }, chinese.Records.Select(t => t.ThreadID));
+            Assert.Contains("上海", chinese.Records[0].Subject);
+            var english = manager.Search(new ForumPostFullTextQuery { Keyword = "thames" });
+            Assert.Equal(new[] { london[1] }, english.Records.Select(t => t.ThreadID));
         }
     }
 }

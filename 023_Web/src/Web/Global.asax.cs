@@ -59,6 +59,9 @@ namespace DalroNia.Web
             routes.MapRoute("ClubDomain_Bookmark", "c/{clubDomainName}/Bookmark/{action}", new { controller = "ClubBookmark", action = "Home" });
             routes.MapRoute("ClubDomain_Bookmark_IIS6", "c/{clubDomainName}/Bookmark.aspx/{action}", new { controller = "ClubBookmark", action = "Home" });
             routes.MapRoute("Manage_Bookmark", "Manage/ManageBookmark.aspx/{action}", new { controller = "ManageBookmark", action = "ManageBookmarks" });
+
+            // Forum: 论坛频道的全文搜索（ForumSearchTypeSettings.SearchAtionUrl）
+            routes.MapRoute("Channel_Forum_Search", "Forum/Search", new { controller = "ChannelForum", action = "Search" });
         }
 
         /// <summary>

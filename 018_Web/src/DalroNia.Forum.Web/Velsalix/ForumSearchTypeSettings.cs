@@ -4,9 +4,6 @@ using Lucene.Net.Index;
 using Lucene.Net;
 using DalroNia.Web;
 using DalroNia.Utils;
-using DalroNia.Utils.Web;
-using DalroNia.Utils.Text;
-using DalroNia.Utils.IO;
 
 namespace DalroNia.LuceneSearch
 {
@@ -29,7 +26,7 @@ namespace DalroNia.LuceneSearch
         }
         public override int ApplicationID
         {
-            get { return DalroNia.Forum.ApplicationIDsExtensions.Forum(DalroNia.Common.ApplicationIDs.Instance()); }
+            get { return DalroNia.Forum.ApplicationIDsExtensions.Forum(DalroNia.Configuration.ApplicationIDs.Instance()); }
         }
         public override void InitializeIndex(string indexPath)
         {

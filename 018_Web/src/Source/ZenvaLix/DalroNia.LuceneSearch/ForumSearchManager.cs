@@ -7,7 +7,8 @@ using System.Text;
 using Lucene.Net.Analysis;
 using Lucene.Net.Analysis.Standard;
 using Lucene.Net.Documents;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
+using Lucene.Net.Analysis.Core;
 using Lucene.Net.Search;
 using Lucene.Net.Index;
 using Lucene.Net.Util;
@@ -16,6 +17,7 @@ using Lucene.Net.Store;
 using DalroNia.Common;
 using DalroNia.Utils;
 using DalroNia.Forum;
+using DalroNia.Configuration;
 
 namespace DalroNia.LuceneSearch
 {
@@ -62,11 +64,11 @@ namespace DalroNia.LuceneSearch
             {
                 Lucene.Net.Index.Term BBTerm = new Lucene.Net.Index.Term(ForumIndexFields.GroupID, query.SearchScopeGroupID.ToString());
                 Query queryBB = new TermQuery(BBTerm);
-                bqFilter.Add(queryBB, BooleanClause.Occur.MUST);
+                bqFilter.Add(queryBB, Occur.MUST);
             }
             else
             {
-                QueryParser siteQueryParser = new QueryParser(CurrentLuceneVersion, ForumIndexFields.GroupID, new WhitespaceAnalyzer());
+                QueryParser siteQueryParser = new QueryParser(CurrentLuceneVersion, ForumIndexFields.GroupID, new WhitespaceAnalyzer(CurrentLuceneVersion));
                 IList<ForumSectionGroup> siteSectionGroups = ForumSectionGroups.GetSiteGroups(false);
                 StringBuilder sbSectionGroups = new StringBuilder();
                 if (siteSectionGroups != null)
@@ -79,21 +81,21 @@ namespace DalroNia.LuceneSearch
                 }
 
                 Query queryBB = siteQueryParser.Parse(sbSectionGroups.ToString().TrimEnd(' '));
-                bqFilter.Add(queryBB, BooleanClause.Occur.MUST);
+                bqFilter.Add(queryBB, Occur.MUST);
             }
 
             if (query.UserID > 0)
             {
                 Lucene.Net.Index.Term BBTerm = new Lucene.Net.Index.Term(ForumIndexFields.UserID, query.UserID.ToString());
                 Query queryBB = new TermQuery(BBTerm);
-                bqFilter.Add(queryBB, BooleanClause.Occur.MUST);
+                bqFilter.Add(queryBB, Occur.MUST);
             }
 
             if (query.SectionID > 0)
             {
                 if (query.IncludeSectionDescendant)
                 {
-                    QueryParser boardQueryParser = new QueryParser(ForumIndexFields.SectionID, new WhitespaceAnalyzer());
+                    QueryParser boardQueryParser = new QueryParser(CurrentLuceneVersion, ForumIndexFields.SectionID, new WhitespaceAnalyzer(CurrentLuceneVersion));
                     IList<ForumSection> forumSections = ForumSections.GetAllChilds(query.SectionID, false);
                     StringBuilder sbSectionIDs = new StringBuilder();
                     sbSectionIDs.Append(query.SectionID.ToString());
@@ -107,13 +109,13 @@ namespace DalroNia.LuceneSearch
 
                     Query queryBB = boardQueryParser.Parse(sbSectionIDs.ToString());
 
-                    bq.Add(queryBB, BooleanClause.Occur.MUST);
+                    bq.Add(queryBB, Occur.MUST);
                 }
                 else
                 {
                     Lucene.Net.Index.Term BBTerm = new Lucene.Net.Index.Term(ForumIndexFields.SectionID, query.SectionID.ToString());
                     Query queryBB = new TermQuery(BBTerm);
-                    bq.Add(queryBB, BooleanClause.Occur.MUST);
+                    bq.Add(queryBB, Occur.MUST);
                 }
             }
 
@@ -127,22 +129,22 @@ namespace DalroNia.LuceneSearch
                 {
                     string[] fields = new string[4] { ForumIndexFields.Subject, ForumIndexFields.Body, ForumIndexFields.Tags, ForumIndexFields.Author };
                     MultiFieldQueryParser parser = new MultiFieldQueryParser(CurrentLuceneVersion, fields, GetChineseAnalyzerOfUnTokenized());
-                    parser.SetLowercaseExpandedTerms(true);
-                    parser.SetDefaultOperator(QueryParser.OR_OPERATOR);
+                    parser.LowercaseExpandedTerms = true;
+                    parser.DefaultOperator = QueryParser.OR_OPERATOR;
 
                     queryKeyWord = parser.Parse(segemntedQueryKeywords);
-                    bq.Add(queryKeyWord, BooleanClause.Occur.MUST);
+                    bq.Add(queryKeyWord, Occur.MUST);
                 }
             }
 
             if (query.DateScopes > 0)
             {
                 Lucene.Net.Index.Term beginDateTerm = new Lucene.Net.Index.Term(ForumIndexFields.LastUpdatedDate,
-                    DateTools.DateToString(DateTime.Now.AddDays(-query.DateScopes), DateTools.Resolution.DAY));
-                Lucene.Net.Index.Term endDateTerm = new Lucene.Net.Index.Term(ForumIndexFields.LastUpdatedDate, DateTools.DateToString(DateTime.Now, DateTools.Resolution.DAY));
+                    DateTools.DateToString(DateTime.Now.AddDays(-query.DateScopes), DateResolution.DAY));
+                Lucene.Net.Index.Term endDateTerm = new Lucene.Net.Index.Term(ForumIndexFields.LastUpdatedDate, DateTools.DateToString(DateTime.Now, DateResolution.DAY));
 
-                Query queryDateScope = new RangeQuery(beginDateTerm, endDateTerm, true);
-                bqFilter.Add(queryDateScope, BooleanClause.Occur.MUST);
+                Query queryDateScope = new TermRangeQuery(beginDateTerm.Field, beginDateTerm.Bytes, endDateTerm.Bytes, true, true);
+                bqFilter.Add(queryDateScope, Occur.MUST);
             }
 
             if (!string.IsNullOrEmpty(query.TagName))
@@ -156,10 +158,10 @@ namespace DalroNia.LuceneSearch
                     foreach (string word in TagWords)
                         tagNameQuery.Add(new Lucene.Net.Index.Term(ForumIndexFields.Tags, word));
 
-                    tagNameQuery.SetSlop(PhraseQuerySlop);
-                    tagNameQuery.SetBoost((float)Math.Pow(3, 5));
+                    tagNameQuery.Slop = PhraseQuerySlop;
+                    tagNameQuery.Boost = (float)Math.Pow(3, 5);
 
-                    bq.Add(tagNameQuery, BooleanClause.Occur.MUST);
+                    bq.Add(tagNameQuery, Occur.MUST);
                 }
             }
 
@@ -171,7 +173,7 @@ namespace DalroNia.LuceneSearch
             switch (query.SortBy)
             {
                 case FullTextQueryForumPostsSortBy.LastUpdatedDate:
-                    sortFields = new SortField[] { new SortField(ForumIndexFields.LastUpdatedDate, SortField.STRING, true) };
+                    sortFields = new SortField[] { new SortField(ForumIndexFields.LastUpdatedDate, SortFieldType.STRING, true) };
                     break;
                 default:
                     sortFields = new SortField[] { SortField.FIELD_SCORE };
@@ -180,7 +182,7 @@ namespace DalroNia.LuceneSearch
 
             //最终查询执行
             Lucene.Net.Search.Filter filter = null;
-            if (bqFilter.Clauses().Count > 0) filter = new Lucene.Net.Search.QueryWrapperFilter(bqFilter);
+            if (bqFilter.Clauses.Count > 0) filter = new Lucene.Net.Search.QueryWrapperFilter(bqFilter);
 
             SearchResultDataSet<ForumThread> resultPosts = base.Search(bq, filter, sortFields, query.PageIndex, query.PageSize);
 
@@ -283,7 +285,7 @@ namespace DalroNia.LuceneSearch
         protected override Document ConvertObjToDocument(ForumThread thread)
         {
             if (thread == null) return null;
-            if (thread.AuditingStatus == AuditingStatuses.Passed || thread.AuditingStatus == AuditingStatuses.Block) return null;
+            if (thread.AuditingStatus != AuditingStatuses.Passed || thread.AuditingStatus == AuditingStatuses.Block) return null;
 
 
             Document doc = new Document();
@@ -312,7 +314,7 @@ namespace DalroNia.LuceneSearch
 
             field = new Field(ForumIndexFields.Subject, thread.Subject.ToLower(),
                 Field.Store.YES, Field.Index.ANALYZED, Field.TermVector.YES);
-            field.SetBoost(2f);
+            field.Boost = 2f;
             doc.Add(field);
 
             field = new Field(ForumIndexFields.Body, HtmlUtils.StripAllTags(thread.Body).ToLower(),
@@ -324,17 +326,17 @@ namespace DalroNia.LuceneSearch
                 foreach (string tag in thread.Tags)
                 {
                     field = new Field(ForumIndexFields.Tags, tag.ToLower(), Field.Store.YES, Field.Index.ANALYZED);
-                    field.SetBoost(2f);
+                    field.Boost = 2f;
                     doc.Add(field);
                 }
             }
 
             field = new Field(ForumIndexFields.PostDate,
-                DateTools.DateToString(thread.PostDate, DateTools.Resolution.DAY),
+                DateTools.DateToString(thread.PostDate, DateResolution.DAY),
                 Field.Store.YES, Field.Index.NOT_ANALYZED);
             doc.Add(field);
             field = new Field(ForumIndexFields.LastUpdatedDate,
-                DateTools.DateToString(thread.LastRepliedDate, DateTools.Resolution.DAY),
+                DateTools.DateToString(thread.LastRepliedDate, DateResolution.DAY),
                 Field.Store.YES, Field.Index.NOT_ANALYZED);
             doc.Add(field);
 
