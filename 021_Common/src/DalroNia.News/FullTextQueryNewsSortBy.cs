@@ -14,5 +14,6 @@ namespace DalroNia.News
         /// 按最近更新日期排序
         /// </summary>
         LastUpdatedDate = 1,
+        ThreadLatest = 1,
     }
 }

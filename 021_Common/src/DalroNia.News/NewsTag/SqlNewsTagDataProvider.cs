@@ -215,7 +215,7 @@ namespace DalroNia.News
                         break;
                 }
 
-                if (query.SortOrder == SortOrder.Descending) sqlOrderBy.Append(" desc ");
+                if (query.SortOrder == DalroNia.Common.SortOrder.Descending) sqlOrderBy.Append(" desc ");
 
                 sqlCount.Append(tablePlusJoin.ToString());
                 sqlCount.Append(predicate.ToString());

@@ -4,6 +4,8 @@ using System.Data;
 using System.Data.SqlClient;
 
 using DalroNia.Common;
+using DalroNia.Application;
+using DalroNia.Configuration;
 
 
 namespace DalroNia.News

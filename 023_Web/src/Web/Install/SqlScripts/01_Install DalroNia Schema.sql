@@ -3421,3 +3421,198 @@ BEGIN
     INSERT INTO pribenix_ForumAttachmentDownloads (AttachmentID, UserID, UserHostAddress) VALUES (p_AttachmentID, p_UserID, p_UserHostAddress);
 END
 GO
+
+-- ===== Issue 13: News =====
+-- 新闻（没有写入新闻、栏目的界面：由数据库中录入）
+CREATE TABLE pribenix_NewsSections (
+    SectionID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    SectionName VARCHAR(256) NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_NewsTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TagName VARCHAR(64) NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    ItemCount INT NOT NULL DEFAULT 0,
+    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_NewsTags_TagName (TagName)
+)
+GO
+
+CREATE TABLE pribenix_ItemsInNewsTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_NewsAttachments (
+    AttachmentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL DEFAULT 0,
+    SectionID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    IsRemote TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_NewsAttachments_ThreadID (ThreadID)
+)
+GO
+
+CREATE PROCEDURE pribenix_NewsSections_GetAllChilds(IN p_SectionID INT)
+BEGIN
+    WITH RECURSIVE Childs AS (
+        SELECT SectionID FROM pribenix_NewsSections WHERE ParentID = p_SectionID
+        UNION ALL
+        SELECT S.SectionID FROM pribenix_NewsSections S JOIN Childs C ON S.ParentID = C.SectionID
+    )
+    SELECT SectionID FROM Childs;
+END
+GO
+
+-- 把 C# 拼出的 T-SQL（SET Transaction Isolation Level ..., dbo., select Top n ...）改写为 MariaDB 语句
+CREATE FUNCTION pribenix_News_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_Sql LONGTEXT;
+    DECLARE v_Top VARCHAR(64);
+    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)\\bdbo\\.', '');
+    SET v_Top = REGEXP_SUBSTR(v_Sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
+    IF v_Top IS NOT NULL AND v_Top <> '' THEN
+        SET v_Sql = CONCAT(REGEXP_REPLACE(v_Sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_Top, '[0-9]+'));
+    END IF;
+    RETURN v_Sql;
+END
+GO
+
+-- 新闻标签：@Action 0 创建（TagID 输出）、1 更新、2 删除
+CREATE PROCEDURE pribenix_NewsTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_TagName VARCHAR(64), IN p_UserID INT, IN p_Author VARCHAR(64))
+BEGIN
+    IF p_Action = 0 THEN
+        INSERT INTO pribenix_NewsTags (TagName, UserID, Author) VALUES (p_TagName, IFNULL(p_UserID, 0), IFNULL(p_Author, ''));
+        SET p_TagID = LAST_INSERT_ID();
+    ELSEIF p_Action = 1 THEN
+        UPDATE pribenix_NewsTags SET TagName = p_TagName, LastModified = NOW(3) WHERE TagID = p_TagID;
+    ELSE
+        DELETE FROM pribenix_ItemsInNewsTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_NewsTags WHERE TagID = p_TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsTag_GetByTagID(IN p_TagID INT)
+BEGIN
+    SELECT * FROM pribenix_NewsTags WHERE TagID = p_TagID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsTag_GetByTagName(IN p_TagName VARCHAR(64))
+BEGIN
+    SELECT * FROM pribenix_NewsTags WHERE TagName = p_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsTags_GetByItemID(IN p_ItemID INT)
+BEGIN
+    SELECT T.* FROM pribenix_NewsTags T JOIN pribenix_ItemsInNewsTags I ON I.TagID = T.TagID WHERE I.ItemID = p_ItemID ORDER BY T.TagName;
+END
+GO
+
+-- 分页：p_SqlPopulate 取排好序的 TagID（至多 Top n 个），返回第 p_PageIndex 页（从0开始）的标签；再按 p_sqlCount 返回总数
+CREATE PROCEDURE pribenix_NewsTags_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_NewsTagIDs;
+    CREATE TEMPORARY TABLE tmp_NewsTagIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagID INT NOT NULL);
+    SET @pribenix_news_sql = CONCAT('INSERT INTO tmp_NewsTagIDs (TagID) ', pribenix_News_ToMaria(p_SqlPopulate));
+    PREPARE pribenix_news_stmt FROM @pribenix_news_sql;
+    EXECUTE pribenix_news_stmt;
+    DEALLOCATE PREPARE pribenix_news_stmt;
+    SELECT T.* FROM tmp_NewsTagIDs I JOIN pribenix_NewsTags T ON T.TagID = I.TagID
+        WHERE I.RowNo > IFNULL(p_PageIndex, 0) * p_PageSize AND I.RowNo <= (IFNULL(p_PageIndex, 0) + 1) * p_PageSize
+        ORDER BY I.RowNo;
+    IF IFNULL(p_returnRecordCount, 0) = 1 THEN
+        SET @pribenix_news_sql = pribenix_News_ToMaria(p_sqlCount);
+        PREPARE pribenix_news_stmt FROM @pribenix_news_sql;
+        EXECUTE pribenix_news_stmt;
+        DEALLOCATE PREPARE pribenix_news_stmt;
+    END IF;
+    DROP TEMPORARY TABLE IF EXISTS tmp_NewsTagIDs;
+END
+GO
+
+CREATE PROCEDURE pribenix_ItemsInNewsTags_Delete(IN p_ItemID INT)
+BEGIN
+    UPDATE pribenix_NewsTags SET ItemCount = GREATEST(ItemCount - 1, 0)
+        WHERE TagID IN (SELECT TagID FROM pribenix_ItemsInNewsTags WHERE ItemID = p_ItemID);
+    DELETE FROM pribenix_ItemsInNewsTags WHERE ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ItemsInNewsTags_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_ItemsInNewsTags (ItemID, TagID) VALUES (p_ItemID, p_TagID);
+    UPDATE pribenix_NewsTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_ItemsInNewsTags WHERE TagID = p_TagID), LastModified = NOW(3)
+        WHERE TagID = p_TagID;
+END
+GO
+
+-- 新闻附件（ThreadID 为0的是临时附件）
+CREATE PROCEDURE pribenix_NewsAttachment_Create(OUT p_AttachmentID INT, IN p_ThreadID INT, IN p_SectionID INT, IN p_UserID INT, IN p_FileName VARCHAR(512),
+    IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT, IN p_IsRemote TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_NewsAttachments (ThreadID, SectionID, UserID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width, IsRemote)
+        VALUES (p_ThreadID, p_SectionID, p_UserID, IFNULL(p_FileName, ''), IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width, p_IsRemote);
+    SET p_AttachmentID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachment_Delete(IN p_AttachmentID INT)
+BEGIN
+    DELETE FROM pribenix_NewsAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachments_DeleteByThreadID(IN p_ThreadID INT)
+BEGIN
+    DELETE FROM pribenix_NewsAttachments WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachments_DeleteBySectionID(IN p_SectionID INT)
+BEGIN
+    SELECT DISTINCT ThreadID FROM pribenix_NewsAttachments WHERE SectionID = p_SectionID;
+    DELETE FROM pribenix_NewsAttachments WHERE SectionID = p_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachment_Get(IN p_AttachmentID INT)
+BEGIN
+    SELECT * FROM pribenix_NewsAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachments_GetByThreadID(IN p_ThreadID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_NewsAttachments WHERE ThreadID = p_ThreadID ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsTemporaryAttachmentIDs_GetByUserID(IN p_UserID INT, IN p_OwnerID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_NewsAttachments
+        WHERE ThreadID = 0 AND UserID = p_UserID AND (p_OwnerID IS NULL OR SectionID = p_OwnerID) ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachment_UpdateAssociateID(IN p_AttachmentID INT, IN p_AssociateID INT)
+BEGIN
+    UPDATE pribenix_NewsAttachments SET ThreadID = p_AssociateID WHERE AttachmentID = p_AttachmentID;
+END
+GO

@@ -5,7 +5,10 @@ using System.Linq;
 using System.Web;
 using Lucene.Net.Search;
 using Lucene.Net.Analysis.Standard;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
+using Lucene.Net.Analysis.Core;
+using Lucene.Net.Store;
+using Lucene.Net.Util;
 using DalroNia.News;
 using DalroNia.Common;
 using DalroNia.LuceneSearch.Analysis;
@@ -14,7 +17,7 @@ using Lucene.Net.Analysis;
 using DalroNia.Configuration;
 using DalroNia.Application;
 using Lucene.Net.Documents;
-using Lucene.Net.Highlight;
+using Lucene.Net.Search.Highlight;
 using System.IO;
 
 namespace DalroNia.LuceneSearch
@@ -33,7 +36,7 @@ namespace DalroNia.LuceneSearch
             Term appIdTerm = new Term(PostIndexFields.ApplicationID, ApplicationIDs.Instance().News().ToString());
             Lucene.Net.Search.Query appIdQuery = new TermQuery(appIdTerm);
 
-            boolQuery.Add(appIdQuery, BooleanClause.Occur.MUST);
+            boolQuery.Add(appIdQuery, Occur.MUST);
 
             //userid
             if (query.UserID > 0)
@@ -41,7 +44,7 @@ namespace DalroNia.LuceneSearch
                 Term userIDTerm = new Term(PostIndexFields.UserID, query.UserID.ToString());
                 TermQuery userIDQuery = new TermQuery(userIDTerm);
 
-                boolQuery.Add(userIDQuery, BooleanClause.Occur.MUST);
+                boolQuery.Add(userIDQuery, Occur.MUST);
             }
 
             //section id
@@ -49,8 +52,8 @@ namespace DalroNia.LuceneSearch
             {
                 if (query.IncludeSectionDescendant)
                 {
-                    var analyzer = new WhitespaceAnalyzer();
-                    QueryParser qp = new QueryParser(PostIndexFields.SectionID, analyzer);
+                    var analyzer = new WhitespaceAnalyzer(LuceneVersion.LUCENE_48);
+                    QueryParser qp = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.SectionID, analyzer);
 
                     var subSections = NewsSections.GetAllChilds(query.SectionID);
 
@@ -66,15 +69,15 @@ namespace DalroNia.LuceneSearch
                     
                     
                     Lucene.Net.Search.Query qq = qp.Parse(sub_sectionIDs.ToString());
-                    boolQuery.Add(qq, BooleanClause.Occur.MUST);
+                    boolQuery.Add(qq, Occur.MUST);
                     
                 }
                 else
                 {
-                    Term sectionTerm = new Term(PostIndexFields.SiteCategoryID, query.SectionID.ToString());
+                    Term sectionTerm = new Term(PostIndexFields.SectionID, query.SectionID.ToString());
                     var sectionQuery = new TermQuery(sectionTerm);
 
-                    boolQuery.Add(sectionQuery, BooleanClause.Occur.MUST);
+                    boolQuery.Add(sectionQuery, Occur.MUST);
                 }
             }
 
@@ -84,7 +87,7 @@ namespace DalroNia.LuceneSearch
                 Term subjectTypeTerms = new Term(PostIndexFields.SubjectPrefixID, query.PrefixID.ToString());
                 var subjectTypeQuery = new TermQuery(subjectTypeTerms);
 
-                boolQuery.Add(subjectTypeQuery, BooleanClause.Occur.MUST);
+                boolQuery.Add(subjectTypeQuery, Occur.MUST);
             }
 
             //keyword
@@ -96,17 +99,17 @@ namespace DalroNia.LuceneSearch
                 {
                     String[] fields = { PostIndexFields.Subject, PostIndexFields.Body, PostIndexFields.Tags ,PostIndexFields.Author};
 
-                    MultiFieldQueryParser parser = new MultiFieldQueryParser(fields, new ThesaurusAnalyzer());
+                    MultiFieldQueryParser parser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, fields, new ThesaurusAnalyzer());
 
-                    parser.SetLowercaseExpandedTerms(true);
-                    parser.SetDefaultOperator(QueryParser.OR_OPERATOR); //or
+                    parser.LowercaseExpandedTerms = true;
+                    parser.DefaultOperator = QueryParser.OR_OPERATOR; //or
 
                     if (StringUtilsForLucene.StartsWithLetterOrDigit(query.Keyword))
                         keywordTermsQuery = parser.Parse(query.Keyword.ToLower() + "*");
                     else
                         keywordTermsQuery = parser.Parse(query.Keyword);
 
-                    boolQuery.Add(keywordTermsQuery, BooleanClause.Occur.MUST);
+                    boolQuery.Add(keywordTermsQuery, Occur.MUST);
                 }
             }
 
@@ -120,9 +123,9 @@ namespace DalroNia.LuceneSearch
                 if (!string.IsNullOrEmpty(tagKeywords))
                 {
                     var analyzer = new ThesaurusAnalyzer();
-                    QueryParser tagQuery = new QueryParser(PostIndexFields.TagKeywords, analyzer);
+                    QueryParser tagQuery = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.TagKeywords, analyzer);
 
-                    boolQuery.Add(tagQuery.Parse(tagKeywords), BooleanClause.Occur.MUST);
+                    boolQuery.Add(tagQuery.Parse(tagKeywords), Occur.MUST);
                 }
             } 
 
@@ -132,57 +135,58 @@ namespace DalroNia.LuceneSearch
                 query.Author = StringUtilsForLucene.LuceneKeywordsScrubber(query.Author);
                 if (!string.IsNullOrEmpty(query.Author))
                 {
-                    var analyzer = new WhitespaceAnalyzer();
-                    QueryParser authorQuery = new QueryParser(PostIndexFields.Author, analyzer);
+                    var analyzer = new WhitespaceAnalyzer(LuceneVersion.LUCENE_48);
+                    QueryParser authorQuery = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.Author, analyzer);
 
-                    boolQuery.Add(authorQuery.Parse(query.Author), BooleanClause.Occur.MUST);
+                    boolQuery.Add(authorQuery.Parse(query.Author), Occur.MUST);
                 }
             }
 
-            IndexSearcher indexSearcher = new IndexSearcher(SearchConfiguration.Instance().PostIndexDirectory);
-            Hits hits;
+            IndexSearcher indexSearcher = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(new DirectoryInfo(SearchConfiguration.Instance().PostIndexDirectory))));
+            TopDocs hits;
+            int topCount = Math.Max(1, query.PageIndex * query.PageSize);
 
             if (query.SortBy != 0)
             {
-                Sort sort = new Sort(PostIndexFields.LastUpdatedDate, true);
+                Sort sort = new Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
                 if (query.SortBy == FullTextQueryNewsSortBy.ThreadLatest)
-                    sort = new Sort(PostIndexFields.LastUpdatedDate, true);
+                    sort = new Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
 
-                hits = indexSearcher.Search(boolQuery, sort);
+                hits = indexSearcher.Search(boolQuery, null, topCount, sort);
             }
             else
-                hits = indexSearcher.Search(boolQuery);
+                hits = indexSearcher.Search(boolQuery, topCount);
 
             var dataset = new SearchResultDataSet<NewsThread>();
 
             var startIndex = (query.PageIndex - 1) * query.PageSize;
             var endIndex = startIndex + query.PageSize;
-            if (endIndex > hits.Length())
-                endIndex = hits.Length();
+            if (endIndex > hits.ScoreDocs.Length)
+                endIndex = hits.ScoreDocs.Length;
 
             Highlighter hh = null;
-            var analyzer2 = new Lucene.Net.Analysis.Standard.StandardAnalyzer(); 
+            var analyzer2 = new Lucene.Net.Analysis.Standard.StandardAnalyzer(LuceneVersion.LUCENE_48); 
             if (!string.IsNullOrEmpty(query.Keyword))
             { 
                 String[] fields = { PostIndexFields.Subject, PostIndexFields.Body }; 
-                MultiFieldQueryParser parser = new MultiFieldQueryParser(fields, analyzer2);
+                MultiFieldQueryParser parser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, fields, analyzer2);
                
                 var ss = parser.Parse(query.Keyword);
 
-                QueryParser qp2 = new QueryParser(PostIndexFields.Body, new ThesaurusAnalyzer());
+                QueryParser qp2 = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.Body, new ThesaurusAnalyzer());
                 hh = new Highlighter(new SimpleHTMLFormatter("<font color=\"#c60a00\">", "</font>"), new QueryScorer(ss));
-                hh.SetTextFragmenter(new SimpleFragmenter(50));
+                hh.TextFragmenter = new SimpleFragmenter(50);
             }
                        
 
             for (int i = startIndex; i < endIndex; i++)
             {
-                var thread = ConvertDocumentToNewsThread(hits.Doc(i));
+                var thread = ConvertDocumentToNewsThread(indexSearcher.Doc(hits.ScoreDocs[i].Doc));
 
                 if (!string.IsNullOrEmpty(query.Keyword))
                 {
                     var textString = thread.Body;
-                    var tokenStream = analyzer2.TokenStream(PostIndexFields.Body, new StringReader(textString));
+                    var tokenStream = analyzer2.GetTokenStream(PostIndexFields.Body, new StringReader(textString));
 
                     string bodyFragment = hh.GetBestFragments(tokenStream, textString, MaxNumFragmentsRequired, FragmentSeparator);
 
@@ -193,7 +197,7 @@ namespace DalroNia.LuceneSearch
 
 
                     var subjectString = thread.Title;                  
-                    tokenStream = analyzer2.TokenStream(PostIndexFields.Subject, new StringReader(subjectString));
+                    tokenStream = analyzer2.GetTokenStream(PostIndexFields.Subject, new StringReader(subjectString));
                     var subjectFragment = hh.GetBestFragments(tokenStream, subjectString, MaxNumFragmentsRequired, FragmentSeparator);
 
                     if (!string.IsNullOrEmpty(subjectFragment))
@@ -203,9 +207,9 @@ namespace DalroNia.LuceneSearch
                 dataset.Records.Add(thread);
             }
 
-            indexSearcher.Close();
+            indexSearcher.IndexReader.Dispose();
 
-            dataset.TotalRecords = hits.Length();
+            dataset.TotalRecords = hits.TotalHits;
             var endTime = DateTime.Now;
             dataset.SearchDuration = (endTime.Ticks - beginTime.Ticks) / 10000000f;
 
