@@ -152,6 +152,12 @@ namespace DalroNia.Tests
             Assert.Equal(HttpStatusCode.OK, Http(buyer).GetAsync(priced + "&paid=1").Result.StatusCode);
 
             Assert.Equal(HttpStatusCode.NotFound, Http(buyer).GetAsync("Services/Forum/Attachment.ashx?AttachmentID=999999").Result.StatusCode);
+
+            // the download counter's queue is written by the task runner's CountersTask
+            int counted = Scalar("select DownloadCount from pribenix_ForumAttachments where AttachmentID = " + attachmentID);
+            CounterFactory.IncreaseCount<ForumAttachmentCounter>(IncreasableCountTypes.AttachmentDownloadCount, attachmentID);
+            new DalroNia.Tasks.CountersTask().Execute(null);
+            Assert.Equal(counted + 1, Scalar("select DownloadCount from pribenix_ForumAttachments where AttachmentID = " + attachmentID));
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Web.Mvc;
 
 using DalroNia.Utils;
 using DalroNia.Forum;
-using DalroNia.Service;
 using DalroNia.Common;
 
 namespace DalroNia.Forum.Controllers
