@@ -29,6 +29,12 @@ namespace DalroNia.Tests
 
         public HttpStatusCode Status { get; private set; }
 
+        /// <summary>Sends this Referer header with the requests that follow (pages that redirect back to the referrer).</summary>
+        public string Referer
+        {
+            set { client.DefaultRequestHeaders.Referrer = new Uri(client.BaseAddress, value); }
+        }
+
         public string Get(string url)
         {
             return Receive(client.GetAsync(url).Result);

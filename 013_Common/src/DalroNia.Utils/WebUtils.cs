@@ -60,7 +60,7 @@ namespace DalroNia.Utils
             if (string.IsNullOrEmpty(filePath) || Path.IsPathRooted(filePath) && !filePath.StartsWith("/"))
                 return filePath;
             if (filePath.StartsWith("~") || filePath.StartsWith("/"))
-                return HostingEnvironment.MapPath(filePath);
+                return HostingEnvironment.MapPath(filePath) ?? Path.Combine(HttpRuntime.AppDomainAppPath, filePath.TrimStart('~', '/'));
             return filePath;
         }
 
