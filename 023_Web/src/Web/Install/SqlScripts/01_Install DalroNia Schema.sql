@@ -888,6 +888,22 @@ BEGIN
 END
 GO
 
+-- How a user wants each notice item sent (no row: by private message, not by email)
+CREATE TABLE pribenix_UserNoticeSettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    UseEmail TINYINT(1) NOT NULL DEFAULT 0,
+    UsePrivateMessage TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserNoticeSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, UseEmail, UsePrivateMessage FROM pribenix_UserNoticeSettings WHERE UserID = p_UserID;
+END
+GO
+
 -- Activities: activity items (ActivityItemKeys), user activities, friend activities, items a user does not send to friends
 CREATE TABLE pribenix_ActivityItems (
     ItemID INT NOT NULL PRIMARY KEY,
@@ -1032,10 +1048,10 @@ BEGIN
 END
 GO
 
--- Roles of an application; person users by role and rank (mass messages)
+-- Roles of an application (-1: all roles); person users by role and rank (mass messages)
 CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
 BEGIN
-    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE ApplicationID = p_ApplicationID ORDER BY RoleID;
+    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE p_ApplicationID = -1 OR ApplicationID = p_ApplicationID ORDER BY RoleID;
 END
 GO
 
@@ -1205,6 +1221,11 @@ CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsC
 BEGIN
     UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
 END
+GO
+
+-- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
+CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
+    RETURN LAST_INSERT_ID()
 GO
 
 -- Email queue (Emails.EnqueuEmail)
