@@ -37,6 +37,9 @@ namespace DalroNia.Web
 
             routes.MapRoute("Manage_Home", "Manage/Default.aspx", new { controller = "Manage", action = "Home" });
             routes.MapRoute("Manage", "Manage/Manage.aspx/{action}", new { controller = "Manage", action = "Home" });
+
+            routes.MapRoute("ClubDomain_Home_IIS6", "c/{clubDomainName}.aspx", new { controller = "ClubDomain", action = "Home" });
+            routes.MapRoute("ClubDomain_Home", "c/{clubDomainName}", new { controller = "ClubDomain", action = "Home" });
             routes.MapRoute("ManageMessage", "Manage/ManageMessage.aspx/{action}", new { controller = "ManageMessage", action = "MessageInBox" });
 
             // Bookmark: 用户网摘 ~/u/{userDomainName}/Bookmark/..., 网摘频道 ~/Bookmark/...（书签 ~/Bookmark/B-{bookmarkID}）, 群组网摘 ~/c/{clubDomainName}/Bookmark/..., 网摘后台管理

@@ -805,7 +805,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 8: full-text search index queue =====
+-- ===== Issue 8: full-text search index queue, friends =====
 -- Items waiting for the index tasks: SearchTypeCode is a search type settings CODE or a FullTextSearchTypes value
 CREATE TABLE pribenix_ItemsForIndex (
     ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -833,6 +833,33 @@ GO
 CREATE PROCEDURE pribenix_ItemsForIndex_Get(IN p_SearchTypeCode VARCHAR(32), IN p_Count INT)
 BEGIN
     SELECT ItemID, SearchTypeCode, DataAction FROM pribenix_ItemsForIndex WHERE SearchTypeCode = p_SearchTypeCode ORDER BY ID LIMIT p_Count;
+END
+GO
+
+-- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
+CREATE TABLE pribenix_Friends (
+    UserID INT NOT NULL,
+    FriendUserID INT NOT NULL,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (UserID, FriendUserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Friends_GetFriendUserIDs(IN p_UserID INT)
+BEGIN
+    SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID ORDER BY DateCreated;
+END
+GO
+
+-- Users reached from p_UserID through at most p_MaxDepth friendships, nearest first
+CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth INT)
+BEGIN
+    WITH RECURSIVE Paths (ToUserID, Depth) AS (
+        SELECT FriendUserID, 1 FROM pribenix_Friends WHERE UserID = p_UserID
+        UNION
+        SELECT F.FriendUserID, P.Depth + 1 FROM Paths P INNER JOIN pribenix_Friends F ON F.UserID = P.ToUserID WHERE P.Depth < p_MaxDepth
+    )
+    SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
 END
 GO
 
@@ -1532,5 +1559,46 @@ BEGIN
         ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
     SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
         WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
+
+-- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
+CREATE TABLE pribenix_UserPrivacySettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PrivacyLevel INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPrivacySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, PrivacyLevel FROM pribenix_UserPrivacySettings WHERE UserID = p_UserID;
+END
+GO
+
+-- Forum section groups, as far as the club space needs them (ClubDomainViewPage sends a club without a group of the
+-- club domain, PresentAreaID 3, to its channel group): owner to group, and one group.
+CREATE TABLE pribenix_ForumSectionGroups (
+    GroupID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerID INT NOT NULL DEFAULT 0,
+    GroupName VARCHAR(128) NOT NULL DEFAULT '',
+    PresentAreaID INT NOT NULL,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_ForumSectionGroups_Owner (PresentAreaID, OwnerID)
+)
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroups_GetOwnerIDs(IN p_PresentAreaID INT)
+BEGIN
+    SELECT OwnerID, GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
 END
 GO
