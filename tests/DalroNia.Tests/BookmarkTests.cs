@@ -165,6 +165,7 @@ namespace DalroNia.Tests
             Shows("你已经成功添加评论", hal.Html);
             Shows("写得好", hal.Get("Bookmark/B-" + id));
             Assert.Equal(1L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_UserActivities where ActivityItemID = 114002 and LeadingActor = 'bm_hal'")));
+            Assert.Equal(1L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_PrivateMessageInbox I join pribenix_Users U on U.UserID = I.UserID where U.UserName = 'bm_gus'")));
             hal.Post("Bookmark/CreateBookmarkComment?bookmarkID=" + id + "&pageIndex=1", new Dictionary<string, string> { { "textComment", "" } });
             Assert.Equal(1, (int)Scalar("select CommentCount from pribenix_Bookmarks where BookmarkID = " + id));
 
@@ -188,11 +189,12 @@ namespace DalroNia.Tests
             ivy.Post("u/bm_ivy/Bookmark/CreateUpdateBookmark", Form("http://example.com/i1", "全文检索入门 Python", ""));
             NewUser("bm_jay").Post("u/bm_jay/Bookmark/CreateUpdateBookmark", Form("http://example.com/j1", "Python Guide", ""));
             var visitor = new WebClient(InstalledSite.BaseUrl);
-            for (int i = 0; i < 40 && !visitor.Get("Bookmark/Search?Keyword=python").Contains("Guide"); i++)
+            for (int i = 0; i < 40 && !(visitor.Get("Bookmark/Search?Keyword=python").Contains("Guide") && visitor.Html.Contains("入门")); i++)
                 System.Threading.Thread.Sleep(1000);
             Shows("Guide", visitor.Html);
             Shows("入门", visitor.Get("Bookmark/Search?Keyword=" + System.Uri.EscapeDataString("检索")));
-            ivy.Post("u/bm_ivy/Bookmark/Search", new Dictionary<string, string> { { "Keyword", "python" } });
+            for (int i = 0; i < 20 && !ivy.Post("u/bm_ivy/Bookmark/Search", new Dictionary<string, string> { { "Keyword", "python" } }).Contains("入门"); i++)
+                System.Threading.Thread.Sleep(1000);
             Shows("入门", ivy.Html);
             Assert.DoesNotContain("Guide", ivy.Html);
         }
@@ -238,6 +240,26 @@ namespace DalroNia.Tests
             admin.Get(Path + "DeleteBookmark?bookmarkID=" + two);
             admin.Post(Path + "DeleteBookmarks", new Dictionary<string, string> { { "bookmarkCheckBoxGroup", one } });
             Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_Bookmarks where BookmarkID in (" + one + "," + two + ")")) + System.Convert.ToInt64(Scalar("select count(*) from pribenix_BookmarkComments where CommentID = " + comment)));
+
+            // merging two site categories moves their bookmarks (UpdateBookmarkSiteCategoryForMerge on BeforeSiteCategoryMerge)
+            var form = Form("http://example.com/l3", "合并", "");
+            form["bookmarkSiteCategoryDDL"] = "11403";
+            lee.Post("Bookmark/CreateBookmarkByRightClick", form);
+            InProcessSite.Enter();
+            DalroNia.Application.SiteCategories.Instance(114).Merge(11403, 11401);
+            Assert.Equal(11401, (int)Scalar("select SiteCategoryID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/l3'"));
+        }
+
+        [Fact]
+        public void DeletingAUser_DeletesOrReassignsTheirBookmarks_ThroughTheRegisteredModule()
+        {
+            NewUser("bm_mia").Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/m1", "转给别人", ""));
+            NewUser("bm_ned").Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/n1", "删掉的", ""));
+            InProcessSite.Enter();
+            DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser("bm_mia"), "bm_ned");
+            Assert.Equal("bm_ned", Scalar("select Author from pribenix_UserBookmarks where Title = '转给别人'"));
+            DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser("bm_ned"), null);
+            Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_Bookmarks where BookmarkUrl in ('http://example.com/m1', 'http://example.com/n1')")));
         }
     }
 }

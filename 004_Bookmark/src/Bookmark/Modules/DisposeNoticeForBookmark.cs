@@ -51,7 +51,7 @@ namespace DalroNia.Bookmark.Modules
                         User toUser = Users.GetUser(id);
 
                         EmailTemplate template = EmailTemplates.GetTemplate(EmailType.NewBookmarkCommentNotification, toUser);
-                        if (template == null) { return; }
+                        if (template == null) { continue; }
                         template.AddTo(toUser.PrivateEmail);
 
                         List<EmailTextToken> tokens = GetNewBookmarkCommentEmailTextTokens(bookmarkComment, bookmark, toUser);
