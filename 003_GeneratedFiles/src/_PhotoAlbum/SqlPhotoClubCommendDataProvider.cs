@@ -6,7 +6,6 @@ using System.Text;
 
 
 using DalroNia;
-using DalroNia.Businesses;
 
 using DalroNia.Configuration;
 using DalroNia.Common;
@@ -264,7 +263,7 @@ namespace DalroNia.Gallery
                             break;
                     }
 
-                    if (query.SortOrder == SortOrder.Descending)
+                    if (query.SortOrder == DalroNia.Common.SortOrder.Descending)
                     {
                         sqlOrder.Append(" desc ");
                     }

@@ -8,16 +8,15 @@ using System.Web.Routing;
 using System.Collections;
 using System.Text;
 using System.Web.Security;
-using TunyNet.ImageMetadata;
+using MiroVel.ImageMetadata;
  
 using DalroNia.ApplicationSupport;
 using DalroNia.Club;
 using DalroNia.Common;
 using DalroNia.Common.Controllers;
-using DalroNia.Common.Utility;
+using DalroNia.Utils;
 using DalroNia.Configuration;
 using DalroNia.Utils;
-using DalroNia.Utils.Internal.Drawing;
 using DalroNia.Web;
 
 using HtmlUtils = DalroNia.Utils.HtmlUtils;
@@ -609,7 +608,7 @@ namespace DalroNia.Gallery.Controllers
             ViewData["uploadPhotoTypes"] = s.ToString();
             ViewData["photoAttachmentSettings"] = setting;
 
-            return View("pages/Photos/UploadPhotos.aspx", string.Empty, user);
+            return View("Pages/Photos/UploadPhotos.aspx", string.Empty, user);
         }
 
         [AcceptVerbs(HttpVerbs.Get), UserDomainAuthorize(RequireOwnerOrAdministrator = true)]
@@ -1389,7 +1388,7 @@ namespace DalroNia.Gallery.Controllers
             base.ViewData["pageIndex"] = pageIndex;
             base.ViewData["approvalStatus"] = approvalStatus;
 
-            return View("pages/Photos/ManagePhotoComments.aspx");
+            return View("Pages/Photos/ManagePhotoComments.aspx");
         }
 
         [AcceptVerbs(HttpVerbs.Post)]
