@@ -9,12 +9,14 @@ namespace DalroNia.Tests
     {
         private static bool categoriesMade;
 
-        /// <summary>Bookmark's site categories are input made in the database (issue 7's screens make none); made before any page caches them.</summary>
+        /// <summary>Bookmark's site categories and the site's recommendations are input made in the database (no screen makes them); made before any page caches them.</summary>
         public BookmarkTests(InstalledSite site)
         {
             if (categoriesMade)
                 return;
             Scalar("insert into pribenix_SiteCategories (CategoryID, ParentID, ApplicationID, CategoryName) values (11401, 0, 114, '技术'), (11402, 11401, 114, '编程'), (11403, 0, 114, '生活')");
+            NewUser("bm_rec").Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/rec", "频道推荐", ""));
+            Scalar("insert into pribenix_RecommendedItems (ApplicationID, CommendTypeID, ItemID, ItemName) select 114, 114001, BookmarkID, '编辑推荐的网摘' from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/rec'");
             categoriesMade = true;
         }
 
@@ -61,7 +63,7 @@ namespace DalroNia.Tests
 
             alice.Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/a2", "示例二", "频道"));
             Shows("添加网摘成功", alice.Html);
-            Shows("示例二", alice.Get("Bookmark"));
+            Shows("示例二", alice.Get("Bookmark?sortBy=CreateDate"));
 
             string bookmarkID = Scalar("select BookmarkID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/a2'").ToString();
             var bob = NewUser("bm_bob");
@@ -117,7 +119,6 @@ namespace DalroNia.Tests
             form["bookmarkSiteCategoryDDL"] = "11402";
             erin.Post("Bookmark/CreateBookmarkByRightClick", form);
             string id = Scalar("select BookmarkID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/e1'").ToString();
-            Scalar("insert into pribenix_RecommendedItems (ApplicationID, CommendTypeID, ItemID, ItemName) values (114, 114001, " + id + ", '编辑推荐的网摘')");
 
             var visitor = new WebClient(InstalledSite.BaseUrl);
             string home = visitor.Get("Bookmark");
@@ -127,7 +128,7 @@ namespace DalroNia.Tests
             Shows("浏览标签", visitor.Get("Bookmark/BookmarkTagMap"));
             Shows("频道浏览", visitor.Get("Bookmark/ListBookmarksByTag?tagName=" + System.Uri.EscapeDataString("浏览标签")));
             Shows("频道浏览", visitor.Get("Bookmark/ListBookmarksByCategory?categoryID=11402"));
-            Shows("频道浏览", visitor.Get("Bookmark/ListCommendBookmarks"));
+            Shows("频道推荐", visitor.Get("Bookmark/ListCommendBookmarks"));
             string show = visitor.Get("Bookmark/B-" + id);
             Shows("bm_erin", show);
             Shows("评论", show);
