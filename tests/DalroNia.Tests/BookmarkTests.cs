@@ -262,5 +262,30 @@ namespace DalroNia.Tests
             DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser("bm_ned"), null);
             Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_Bookmarks where BookmarkUrl in ('http://example.com/m1', 'http://example.com/n1')")));
         }
+
+        [Fact]
+        public void User_RecommendsABookmarkToTheirClub_TheClubListsIt_TheManagerRemovesIt()
+        {
+            var oli = NewUser("bm_oli");
+            ClubDomainTests.Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, OwnerUserID) select 'Bookmark Club', 'bmclub', UserID from pribenix_Users where UserName = 'admin'");
+            ClubDomainTests.Sql("insert into pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID) select ClubID, 'Bookmark Club', 3 from pribenix_Clubs where DomainName = 'bmclub'");
+            ClubDomainTests.Sql("insert into pribenix_ClubMembers (ClubID, UserID, MemberRole) select c.ClubID, u.UserID, 1 from pribenix_Clubs c, pribenix_Users u where c.DomainName = 'bmclub' and u.UserName = 'bm_oli'");
+            string clubID = Scalar("select ClubID from pribenix_Clubs where DomainName = 'bmclub'").ToString();
+            oli.Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/o1", "推荐给群组", ""));
+            string id = Scalar("select BookmarkID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/o1'").ToString();
+
+            Shows("Bookmark Club", oli.Get("Bookmark/Control_RecommendToMyClub?bookmarkID=" + id));
+            oli.Post("Bookmark/RecommendBookmarkToMyClub?bookmarkID=" + id, new Dictionary<string, string> { { "clubCommendCheckBox", clubID } });
+            Shows("推荐给群组", new WebClient(InstalledSite.BaseUrl).Get("c/bmclub/Bookmark"));
+            Shows("推荐给群组", oli.Get("c/bmclub/Bookmark/MyRecommendedBookmarks"));
+
+            var admin = new WebClient(InstalledSite.BaseUrl);
+            admin.SignIn("User/login.aspx", InstalledSite.AdminName, InstalledSite.AdminPassword);
+            string commendID = Scalar("select CommendID from pribenix_ClubCommendBookmarks where ThreadID = " + id).ToString();
+            Shows("推荐给群组", admin.Get("c/bmclub/Bookmark/ManageCommendedBookmarks"));
+            admin.Post("c/bmclub/Bookmark/DeleteCommendBookmarkItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID } });
+            Assert.DoesNotContain("推荐给群组", admin.Html);
+            Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_ClubCommendBookmarks where ThreadID = " + id)));
+        }
     }
 }

@@ -11,6 +11,7 @@ namespace DalroNia.Bookmark.Controllers
     using DalroNia.Common.Controllers;
     using DalroNia.Club;
     using DalroNia.Web;
+    using DalroNia.Utils;
 
 
     public class ClubBookmarkController : ClubDomainControllerBase
@@ -231,7 +232,7 @@ namespace DalroNia.Bookmark.Controllers
         {
             Club club = this.GetCurrentClub(clubDomainName);
 
-            string commendItems = Request.Form.Get<string>("commendItemsCheckBoxGroup", string.Empty);
+            string commendItems = Request.Form.GetString("commendItemsCheckBoxGroup", string.Empty);
             if (!string.IsNullOrEmpty(commendItems))
             {
                 string[] threads = commendItems.Split(',');

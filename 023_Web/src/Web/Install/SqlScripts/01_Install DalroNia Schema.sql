@@ -2193,6 +2193,47 @@ BEGIN
 END
 GO
 
+-- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
+CREATE TABLE pribenix_UserPrivacySettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PrivacyLevel INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPrivacySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, PrivacyLevel FROM pribenix_UserPrivacySettings WHERE UserID = p_UserID;
+END
+GO
+
+-- Forum section groups, as far as the club space needs them (ClubDomainViewPage sends a club without a group of the
+-- club domain, PresentAreaID 3, to its channel group): owner to group, and one group.
+CREATE TABLE pribenix_ForumSectionGroups (
+    GroupID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerID INT NOT NULL DEFAULT 0,
+    GroupName VARCHAR(128) NOT NULL DEFAULT '',
+    PresentAreaID INT NOT NULL,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_ForumSectionGroups_Owner (PresentAreaID, OwnerID)
+)
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroups_GetOwnerIDs(IN p_PresentAreaID INT)
+BEGIN
+    SELECT OwnerID, GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
+END
+GO
+
 -- ===== Issue 10: Gallery (the applications, user application settings and recommended items it reads) =====
 -- 站点的应用: 停用的应用(IsEnabled = 0); 没有记录的应用是启用的
 CREATE TABLE pribenix_Applications (
@@ -2244,5 +2285,275 @@ BEGIN
         LIMIT v_Offset, p_PageSize;
     SELECT COUNT(*) FROM pribenix_RecommendedItems
         WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
+
+-- ===== Issue 7: guestbooks (user and club) =====
+
+CREATE TABLE pribenix_UserGuestbooks (
+    GuestbookID INT NOT NULL PRIMARY KEY,
+    IsActive TINYINT(1) NOT NULL DEFAULT 0,
+    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 1,
+    PostCount INT NOT NULL DEFAULT 0,
+    MostRecentPostDate DATETIME(3) NULL,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL
+)
+GO
+
+CREATE TABLE pribenix_UserGuestbookPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ParentIDList VARCHAR(512) NULL,
+    GuestbookID INT NOT NULL,
+    UserID INT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NULL,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_UserGuestbookPosts_GuestbookID (GuestbookID)
+)
+GO
+
+-- The guestbook of an owner (a user, UserID): GuestbookID is the owner's ID. Action: 1 create, 2 update, 4 delete.
+CREATE PROCEDURE pribenix_UserGuestbook_CreateUpdateDelete(IN p_GuestbookID INT, IN p_Action INT, IN p_IsActive TINYINT(1),
+    IN p_MostRecentPostDate DATETIME(3), IN p_EnableAnonymousPosting TINYINT(1), IN p_PostCount INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_UserGuestbooks (GuestbookID, IsActive, EnableAnonymousPosting, PostCount, MostRecentPostDate, PropertyNames, PropertyValues)
+            VALUES (p_GuestbookID, IFNULL(p_IsActive, 0), IFNULL(p_EnableAnonymousPosting, 1), IFNULL(p_PostCount, 0),
+                NULLIF(p_MostRecentPostDate, '1753-01-01'), p_PropertyNames, p_PropertyValues);
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_UserGuestbooks SET IsActive = IFNULL(p_IsActive, 0), EnableAnonymousPosting = IFNULL(p_EnableAnonymousPosting, 1),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE GuestbookID = p_GuestbookID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_UserGuestbookPosts WHERE GuestbookID = p_GuestbookID;
+        DELETE FROM pribenix_UserGuestbooks WHERE GuestbookID = p_GuestbookID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbook_Get(IN p_GuestbookID INT)
+BEGIN
+    SELECT * FROM pribenix_UserGuestbooks WHERE GuestbookID = p_GuestbookID;
+END
+GO
+
+-- A post: created with its guestbook's post count and last post date and its parent's reply count; deleted likewise.
+CREATE PROCEDURE pribenix_UserGuestbookPost_CreateUpdateDelete(IN p_Action INT, INOUT p_PostID INT, IN p_ParentID INT, IN p_Depth INT,
+    IN p_ParentIDList VARCHAR(512), IN p_GuestbookID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsApproved TINYINT(1), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_GuestbookID INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_UserGuestbookPosts (ParentID, Depth, ParentIDList, GuestbookID, UserID, Author, Subject, Body, IsApproved,
+            AuditingStatus, UserHostAddress, PropertyNames, PropertyValues)
+            VALUES (IFNULL(p_ParentID, 0), IFNULL(p_Depth, 0), p_ParentIDList, p_GuestbookID, p_UserID, IFNULL(p_Author, ''),
+                IFNULL(p_Subject, ''), p_Body, IFNULL(p_IsApproved, 1), p_AuditingStatus, IFNULL(p_UserHostAddress, ''),
+                p_PropertyNames, p_PropertyValues);
+        SET p_PostID = LAST_INSERT_ID();
+        UPDATE pribenix_UserGuestbookPosts SET ChildCount = ChildCount + 1 WHERE PostID = IFNULL(p_ParentID, 0);
+        INSERT INTO pribenix_UserGuestbooks (GuestbookID, PostCount, MostRecentPostDate) VALUES (p_GuestbookID, 1, NOW(3))
+            ON DUPLICATE KEY UPDATE PostCount = PostCount + 1, MostRecentPostDate = NOW(3);
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID, GuestbookID INTO v_ParentID, v_GuestbookID FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+        DELETE FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+        IF ROW_COUNT() > 0 THEN
+            UPDATE pribenix_UserGuestbookPosts SET ChildCount = ChildCount - 1 WHERE PostID = v_ParentID AND ChildCount > 0;
+            UPDATE pribenix_UserGuestbooks SET PostCount = PostCount - 1 WHERE GuestbookID = v_GuestbookID AND PostCount > 0;
+        END IF;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbookPost_UpdateApprovalStatus(IN p_PostID INT, IN p_IsApproved TINYINT(1))
+BEGIN
+    UPDATE pribenix_UserGuestbookPosts SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbookPost_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_UserGuestbookPosts SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+-- Posts older than the given days go; the count of deleted posts is the result.
+CREATE PROCEDURE pribenix_UserGuestbookPosts_BatchDelete(IN p_beforeDays INT)
+BEGIN
+    DELETE FROM pribenix_UserGuestbookPosts WHERE PostDate < NOW(3) - INTERVAL p_beforeDays DAY;
+    SELECT ROW_COUNT();
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbookPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+END
+GO
+
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
+CREATE PROCEDURE pribenix_UserGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
+    CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE guestbook_stmt FROM @guestbook_sql;
+    EXECUTE guestbook_stmt;
+    DEALLOCATE PREPARE guestbook_stmt;
+    SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_UserGuestbookPosts P ON P.PostID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
+        PREPARE guestbook_stmt FROM @guestbook_sql;
+        EXECUTE guestbook_stmt;
+        DEALLOCATE PREPARE guestbook_stmt;
+    END IF;
+END
+GO
+
+CREATE TABLE pribenix_ClubGuestbooks (
+    GuestbookID INT NOT NULL PRIMARY KEY,
+    IsActive TINYINT(1) NOT NULL DEFAULT 0,
+    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 1,
+    PostCount INT NOT NULL DEFAULT 0,
+    MostRecentPostDate DATETIME(3) NULL,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL
+)
+GO
+
+CREATE TABLE pribenix_ClubGuestbookPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ParentIDList VARCHAR(512) NULL,
+    GuestbookID INT NOT NULL,
+    UserID INT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NULL,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_ClubGuestbookPosts_GuestbookID (GuestbookID)
+)
+GO
+
+-- The guestbook of an owner (a club, ClubID): GuestbookID is the owner's ID. Action: 1 create, 2 update, 4 delete.
+CREATE PROCEDURE pribenix_ClubGuestbook_CreateUpdateDelete(IN p_GuestbookID INT, IN p_Action INT, IN p_IsActive TINYINT(1),
+    IN p_MostRecentPostDate DATETIME(3), IN p_EnableAnonymousPosting TINYINT(1), IN p_PostCount INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_ClubGuestbooks (GuestbookID, IsActive, EnableAnonymousPosting, PostCount, MostRecentPostDate, PropertyNames, PropertyValues)
+            VALUES (p_GuestbookID, IFNULL(p_IsActive, 0), IFNULL(p_EnableAnonymousPosting, 1), IFNULL(p_PostCount, 0),
+                NULLIF(p_MostRecentPostDate, '1753-01-01'), p_PropertyNames, p_PropertyValues);
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubGuestbooks SET IsActive = IFNULL(p_IsActive, 0), EnableAnonymousPosting = IFNULL(p_EnableAnonymousPosting, 1),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE GuestbookID = p_GuestbookID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_ClubGuestbookPosts WHERE GuestbookID = p_GuestbookID;
+        DELETE FROM pribenix_ClubGuestbooks WHERE GuestbookID = p_GuestbookID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbook_Get(IN p_GuestbookID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubGuestbooks WHERE GuestbookID = p_GuestbookID;
+END
+GO
+
+-- A post: created with its guestbook's post count and last post date and its parent's reply count; deleted likewise.
+CREATE PROCEDURE pribenix_ClubGuestbookPost_CreateUpdateDelete(IN p_Action INT, INOUT p_PostID INT, IN p_ParentID INT, IN p_Depth INT,
+    IN p_ParentIDList VARCHAR(512), IN p_GuestbookID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsApproved TINYINT(1), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_GuestbookID INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubGuestbookPosts (ParentID, Depth, ParentIDList, GuestbookID, UserID, Author, Subject, Body, IsApproved,
+            AuditingStatus, UserHostAddress, PropertyNames, PropertyValues)
+            VALUES (IFNULL(p_ParentID, 0), IFNULL(p_Depth, 0), p_ParentIDList, p_GuestbookID, p_UserID, IFNULL(p_Author, ''),
+                IFNULL(p_Subject, ''), p_Body, IFNULL(p_IsApproved, 1), p_AuditingStatus, IFNULL(p_UserHostAddress, ''),
+                p_PropertyNames, p_PropertyValues);
+        SET p_PostID = LAST_INSERT_ID();
+        UPDATE pribenix_ClubGuestbookPosts SET ChildCount = ChildCount + 1 WHERE PostID = IFNULL(p_ParentID, 0);
+        INSERT INTO pribenix_ClubGuestbooks (GuestbookID, PostCount, MostRecentPostDate) VALUES (p_GuestbookID, 1, NOW(3))
+            ON DUPLICATE KEY UPDATE PostCount = PostCount + 1, MostRecentPostDate = NOW(3);
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID, GuestbookID INTO v_ParentID, v_GuestbookID FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+        DELETE FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+        IF ROW_COUNT() > 0 THEN
+            UPDATE pribenix_ClubGuestbookPosts SET ChildCount = ChildCount - 1 WHERE PostID = v_ParentID AND ChildCount > 0;
+            UPDATE pribenix_ClubGuestbooks SET PostCount = PostCount - 1 WHERE GuestbookID = v_GuestbookID AND PostCount > 0;
+        END IF;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_UpdateApprovalStatus(IN p_PostID INT, IN p_IsApproved TINYINT(1))
+BEGIN
+    UPDATE pribenix_ClubGuestbookPosts SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_ClubGuestbookPosts SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+-- Posts older than the given days go; the count of deleted posts is the result.
+CREATE PROCEDURE pribenix_ClubGuestbookPosts_BatchDelete(IN p_beforeDays INT)
+BEGIN
+    DELETE FROM pribenix_ClubGuestbookPosts WHERE PostDate < NOW(3) - INTERVAL p_beforeDays DAY;
+    SELECT ROW_COUNT();
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+END
+GO
+
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
+CREATE PROCEDURE pribenix_ClubGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
+    CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE guestbook_stmt FROM @guestbook_sql;
+    EXECUTE guestbook_stmt;
+    DEALLOCATE PREPARE guestbook_stmt;
+    SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_ClubGuestbookPosts P ON P.PostID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
+        PREPARE guestbook_stmt FROM @guestbook_sql;
+        EXECUTE guestbook_stmt;
+        DEALLOCATE PREPARE guestbook_stmt;
+    END IF;
 END
 GO
