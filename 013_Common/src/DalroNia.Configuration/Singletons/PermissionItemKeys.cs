@@ -15,5 +15,21 @@ namespace DalroNia.Configuration
         {
             return _instance;
         }
+
+        /// <summary>
+        /// 浏览群组
+        /// </summary>
+        public string ViewClub()
+        {
+            return "ViewClub";
+        }
+
+        /// <summary>
+        /// 管理推荐到群组的内容
+        /// </summary>
+        public string ManageCommendedItemOfClub()
+        {
+            return "ManageCommendedItemOfClub";
+        }
     }
 }
