@@ -2263,6 +2263,31 @@ BEGIN
 END
 GO
 
+-- 站点推荐的内容(由数据库输入)
+CREATE TABLE pribenix_RecommendedItems (
+    RecommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    CommendTypeID INT NOT NULL DEFAULT 0,
+    ItemID INT NOT NULL,
+    ItemName VARCHAR(512) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_SortDescending TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset INT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT * FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY CASE WHEN p_SortDescending = 1 THEN DateCreated END DESC, CASE WHEN p_SortDescending = 0 THEN DateCreated END ASC, RecommendID
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
+
 -- ===== Issue 7: guestbooks (user and club) =====
 
 CREATE TABLE pribenix_UserGuestbooks (
