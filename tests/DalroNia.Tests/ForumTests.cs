@@ -203,6 +203,12 @@ namespace DalroNia.Tests
             Assert.True(reply.PostID > 0);
             Assert.Equal(reply.PostID, Scalar("select PostID from pribenix_ForumAttachments where FriendlyFileName = 'later.txt' and UserID = " + userID));
 
+            // a reply by another user notifies the author of the post it answers
+            int replierID;
+            NewUser("forumreply", out replierID);
+            ForumPosts.CreatePost(new ForumPost { ParentID = ids[2], ThreadID = ids[1], SectionID = ids[0], UserID = replierID, Author = "forumreply", Subject = "再回复", Body = "另一人的回复" });
+            Assert.Equal(1, Scalar("select count(*) from pribenix_NoticeRecords where NoticeItemKey = 'NewForumPost' and UserID = " + userID + " and LeadingActorUserID = " + replierID + " and RelativeItemID = " + ids[1]));
+
             // the global event manager raises a user's deletion: content reassigned, or deleted
             GlobalEventManager.Instance().ExecuteUserDelete(Users.GetUser(userID, false), "forumheir");
             Assert.Equal(2, Scalar("select count(*) from pribenix_ForumPosts where UserID = " + otherID));

@@ -80,3 +80,9 @@ INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportP
     ('VoteBookmark', '网摘被支持', 1, 0, 1, 0),
     ('RecommendedBookmark', '网摘被推荐', 5, 2, 2, 0)
 GO
+
+-- ===== Issue 13: Forum =====
+-- Forum (ApplicationID 113): the notice a reply sends to the author of the post it answers
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (113001, 'NewForumPost', 113, '论坛贴子被回复')
+GO
