@@ -244,5 +244,24 @@ namespace DalroNia.Tests
             var english = manager.Search(new ForumPostFullTextQuery { Keyword = "thames" });
             Assert.Equal(new[] { london[1] }, english.Records.Select(t => t.ThreadID));
         }
+
+        [Fact]
+        public void ForumPermission_AdministratorsAll_ModeratorsEditPosts_SignedInUsersDownload_AnonymousNothing()
+        {
+            int moderatorID, memberID;
+            NewUser("forummoder", out moderatorID);
+            NewUser("forummember", out memberID);
+            int sectionID = SectionWithThread(memberID, "forummember", "权限", "正文")[0];
+            Sql("insert into pribenix_ForumModerators (SectionID, UserID) values (" + sectionID + ", " + moderatorID + ")");
+            ForumSection section = ForumSections.GetSection(sectionID, true);
+            User admin = Users.GetUser(InstalledSite.AdminName), moderator = Users.GetUser(moderatorID, false), member = Users.GetUser(memberID, false);
+            string edit = Configuration.PermissionItemKeys.Instance().EditForumPost(), download = Configuration.PermissionItemKeys.Instance().DownloadForumAttachment();
+
+            Assert.True(ForumPermission.Validate(section, admin, edit));
+            Assert.True(ForumPermission.Validate(section, moderator, edit));
+            Assert.False(ForumPermission.Validate(section, member, edit));
+            Assert.True(ForumPermission.Validate(section, member, download));
+            Assert.False(ForumPermission.Validate(section, null, download));
+        }
     }
 }
