@@ -1,7 +1,7 @@
 namespace DalroNia.Configuration
 {
     /// <summary>
-    /// 权限项目标识（各应用可添加自己的项）
+    /// 权限项目标识（各应用通过扩展方法添加）
     /// </summary>
     public class PermissionItemKeys
     {

@@ -2557,3 +2557,1330 @@ BEGIN
     END IF;
 END
 GO
+
+-- ===== Issue 11: Blog =====
+-- 博客(Blog, ApplicationID 111): 用户博客、日志、评论、日志标签、评分、足迹、日志类型
+
+-- 把 C# 拼出的 T-SQL 片段(dbo.、with (nolock)、[x])改写为 MariaDB 语句
+CREATE FUNCTION pribenix_Blog_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_Sql LONGTEXT;
+    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)with\\s*\\(\\s*nolock\\s*\\)', ' ');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '\\[([A-Za-z0-9_]+)\\]', '`\\1`');
+    RETURN v_Sql;
+END
+GO
+
+-- 通用分页: 取第 p_PageIndex(从0开始)页的 p_SelectFields 列, 至多 p_MaxRecords 条; 总数在 p_TotalRecords
+CREATE PROCEDURE pribenix_Common_GetPagingRecords(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
+    IN p_WhereClause VARCHAR(4000), IN p_SortField VARCHAR(256), IN p_SortFieldIsDesc TINYINT(1), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
+    OUT p_TotalRecords INT, OUT p_ReverseOrder TINYINT(1))
+BEGIN
+    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
+        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
+    DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
+    DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SET p_ReverseOrder = 0;
+    SET p_TotalRecords = 0;
+    IF IFNULL(p_ReturnRecordCount, 0) = 1 THEN
+        SET @pribenix_blog_sql = CONCAT('SELECT COUNT(*) INTO @pribenix_blog_count', v_From);
+        PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+        EXECUTE pribenix_blog_stmt;
+        DEALLOCATE PREPARE pribenix_blog_stmt;
+        SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
+    END IF;
+    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From, ' ORDER BY ', pribenix_Blog_ToMaria(p_SortField), IF(p_SortFieldIsDesc = 1, ' DESC', ''),
+        ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
+    PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+    EXECUTE pribenix_blog_stmt;
+    DEALLOCATE PREPARE pribenix_blog_stmt;
+END
+GO
+
+-- 通用分页(排序子句与唯一字段): 取第 p_PageIndex(从0开始)页
+CREATE PROCEDURE pribenix_common_GetPagingRecordsWithNotIn(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
+    IN p_WhereClause VARCHAR(4000), IN p_OrderByClause VARCHAR(256), IN p_UniqueField VARCHAR(512), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
+    OUT p_TotalRecords INT)
+BEGIN
+    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
+        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
+    DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
+    DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SET p_TotalRecords = 0;
+    IF IFNULL(p_ReturnRecordCount, 0) = 1 THEN
+        SET @pribenix_blog_sql = CONCAT('SELECT COUNT(*) INTO @pribenix_blog_count', v_From);
+        PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+        EXECUTE pribenix_blog_stmt;
+        DEALLOCATE PREPARE pribenix_blog_stmt;
+        SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
+    END IF;
+    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From,
+        IF(IFNULL(TRIM(p_OrderByClause), '') = '', '', CONCAT(' ORDER BY ', pribenix_Blog_ToMaria(p_OrderByClause))),
+        ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
+    PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+    EXECUTE pribenix_blog_stmt;
+    DEALLOCATE PREPARE pribenix_blog_stmt;
+END
+GO
+
+CREATE TABLE pribenix_BlogSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    SectionName VARCHAR(512) NOT NULL DEFAULT '',
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    MostRecentPostDate DATETIME(3) NULL,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    StageHitTimes INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_BlogThreads (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    Excerpt VARCHAR(500) NOT NULL DEFAULT '',
+    BlogThreadTypeID INT NOT NULL DEFAULT 0,
+    PrivacyStatus INT NOT NULL DEFAULT 30,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    CommentCount INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    RssHitTimes INT NOT NULL DEFAULT 0,
+    TotalRatings INT NOT NULL DEFAULT 0,
+    RatingCount INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_BlogThreads_Owner (OwnerUserID)
+)
+GO
+
+CREATE TABLE pribenix_BlogComments (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ParentID INT NOT NULL DEFAULT 0,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    TitleUrl VARCHAR(256) NOT NULL DEFAULT '',
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_BlogComments_Thread (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_BlogUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_BlogUserTags_UserTag (UserID, TagName)
+)
+GO
+
+CREATE TABLE pribenix_BlogThreadsInUserTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_BlogRatings (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Rate INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_BlogSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512), IN p_Description VARCHAR(2000),
+    IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
+            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
+                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BlogSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''), IsActive = p_IsActive,
+            EnableSearch = p_EnableSearch, PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE OwnerUserID = p_OwnerUserID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogSection_Get(IN p_OwnerUserID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+-- 重新统计用户博客的日志数、评论数及最近发表时间
+CREATE PROCEDURE pribenix_BlogSection_ResetStatistics(IN p_OwnerUserID INT)
+BEGIN
+    UPDATE pribenix_BlogSections SET
+        ThreadCount = (SELECT COUNT(*) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_BlogComments WHERE OwnerUserID = p_OwnerUserID),
+        MostRecentPostDate = (SELECT MAX(PostDate) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID)
+        WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_CreateUpdate(IN p_Action INT, INOUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT, IN p_Excerpt VARCHAR(500), IN p_BlogThreadTypeID INT, IN p_PrivacyStatus INT,
+    IN p_SiteCategoryID INT, IN p_UserCategoryID INT, IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_StickyDate DATETIME(3), IN p_AuditingStatus INT,
+    IN p_UserHostAddress VARCHAR(64))
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BlogThreads (OwnerUserID, Author, Subject, Body, PropertyNames, PropertyValues, Excerpt, BlogThreadTypeID, PrivacyStatus,
+            SiteCategoryID, UserCategoryID, IsEssential, SpecialOrder, StickyDate, AuditingStatus, UserHostAddress)
+            VALUES (p_OwnerUserID, IFNULL(p_Author, ''), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''),
+                IFNULL(p_Excerpt, ''), IFNULL(p_BlogThreadTypeID, 0), IFNULL(p_PrivacyStatus, 30), IFNULL(p_SiteCategoryID, 0), IFNULL(p_UserCategoryID, 0),
+                IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_StickyDate, NOW(3)), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
+        SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_BlogThreads SET Author = IFNULL(p_Author, ''), Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, Body),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, ''), Excerpt = IFNULL(p_Excerpt, ''),
+            BlogThreadTypeID = IFNULL(p_BlogThreadTypeID, 0), PrivacyStatus = IFNULL(p_PrivacyStatus, 30), SiteCategoryID = IFNULL(p_SiteCategoryID, 0),
+            UserCategoryID = IFNULL(p_UserCategoryID, 0), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            StickyDate = IFNULL(p_StickyDate, StickyDate), AuditingStatus = IFNULL(p_AuditingStatus, 40)
+            WHERE ThreadID = p_ThreadID;
+    END IF;
+    CALL pribenix_BlogSection_ResetStatistics(p_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_Delete(IN p_ThreadID INT)
+BEGIN
+    DECLARE v_OwnerUserID INT;
+    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID;
+    DELETE FROM pribenix_BlogComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
+    CALL pribenix_BlogSection_ResetStatistics(v_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_Get(IN p_threadID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogThreads WHERE ThreadID = p_threadID;
+END
+GO
+
+-- 删除用户的博客内容; p_ReassignUserName 是现有用户时把内容转给他
+CREATE PROCEDURE pribenix_Blog_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT NULL;
+    IF IFNULL(p_ReassignUserName, '') <> '' THEN
+        SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName AND UserID <> p_UserID;
+    END IF;
+    IF v_ReassignUserID IS NULL THEN
+        DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogComments WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogRatings WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID;
+        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
+        DELETE FROM pribenix_BlogComments WHERE UserID = p_UserID;
+    ELSE
+        IF NOT EXISTS (SELECT 1 FROM pribenix_BlogSections WHERE OwnerUserID = v_ReassignUserID) THEN
+            INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
+        END IF;
+        UPDATE pribenix_BlogThreads SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_BlogComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_BlogComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+        UPDATE pribenix_BlogUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
+            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_BlogUserTags WHERE UserID = v_ReassignUserID) X);
+        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
+        CALL pribenix_BlogSection_ResetStatistics(v_ReassignUserID);
+    END IF;
+    DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
+BEGIN
+    INSERT INTO pribenix_BlogRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, IFNULL(p_Author, ''), p_Rate)
+        ON DUPLICATE KEY UPDATE Rate = p_Rate;
+    UPDATE pribenix_BlogThreads SET TotalRatings = (SELECT IFNULL(SUM(Rate), 0) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID),
+        RatingCount = (SELECT COUNT(*) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 日志的用户标签: 创建(同名已有时返回已有的)、改名、删除
+CREATE PROCEDURE pribenix_BlogUserTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64))
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_BlogUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SELECT TagID INTO p_TagID FROM pribenix_BlogUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BlogUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+        UPDATE pribenix_BlogThreadsInUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogUserTags_GetByUserID(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogUserTags WHERE UserID = p_UserID ORDER BY TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogUserTags_GetByThreadID(IN p_ItemID INT)
+BEGIN
+    SELECT Tag.*, Item.ItemID FROM pribenix_BlogThreadsInUserTags Item JOIN pribenix_BlogUserTags Tag ON Tag.TagID = Item.TagID
+        WHERE Item.ItemID = p_ItemID ORDER BY Tag.TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_BlogThreadsInUserTags (ItemID, TagID, TagName)
+        SELECT p_ItemID, TagID, TagName FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
+    UPDATE pribenix_BlogUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Delete(IN p_ItemID INT)
+BEGIN
+    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID;
+END
+GO
+
+-- 站点标签(各用户同名标签的汇总)
+CREATE PROCEDURE pribenix_BlogSiteTags_Get(IN p_TagNameFilter VARCHAR(64), IN p_SortByUserCount TINYINT(1))
+BEGIN
+    SELECT U.TagName, CAST(SUM(U.ItemCount) AS INT) AS ItemCount, CAST(COUNT(*) AS INT) AS UserCount, MAX(U.DateCreated) AS LastModified
+        FROM pribenix_BlogUserTags U
+        WHERE IFNULL(p_TagNameFilter, '') = '' OR U.TagName LIKE CONCAT('%', p_TagNameFilter, '%')
+        GROUP BY U.TagName
+        ORDER BY IF(p_SortByUserCount = 1, COUNT(*), SUM(U.ItemCount)) DESC, U.TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogSiteTag_Delete(IN p_TagName VARCHAR(64))
+BEGIN
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagName = p_TagName;
+    DELETE FROM pribenix_BlogUserTags WHERE TagName = p_TagName;
+END
+GO
+
+-- ===== Issue 13: Forum =====
+-- 论坛分区表 pribenix_ForumSectionGroups 及 pribenix_ForumSectionGroup_Get 在 Issue 7 一节中
+CREATE TABLE pribenix_ForumSections (
+    SectionID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    GroupID INT NOT NULL DEFAULT 0,
+    ParentIDList VARCHAR(512) NOT NULL DEFAULT '',
+    ChildCount INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    SectionName VARCHAR(256) NOT NULL DEFAULT '',
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    ForumType INT NOT NULL DEFAULT 0,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnaleSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    TodayPostCount INT NOT NULL DEFAULT 0,
+    ThreadCategoryStatus INT NOT NULL DEFAULT 0,
+    LogoUrl VARCHAR(512) NOT NULL DEFAULT '',
+    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 0,
+    InheriteModerator TINYINT(1) NOT NULL DEFAULT 1,
+    EnableRSS TINYINT(1) NOT NULL DEFAULT 1,
+    MostRecentPostAuthor VARCHAR(256) NULL,
+    MostRecentPostAuthorID INT NULL,
+    MostRecentPostDate DATETIME(3) NULL,
+    MostRecentPostID INT NULL,
+    MostRecentPostSubject VARCHAR(256) NULL,
+    MostRecentThreadID INT NULL,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_ForumSections_GroupID (GroupID)
+)
+GO
+
+CREATE TABLE pribenix_ForumModerators (
+    SectionID INT NOT NULL,
+    UserID INT NOT NULL,
+    Inherited TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (SectionID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumThreads (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PostID INT NOT NULL DEFAULT 0,
+    SectionID INT NOT NULL,
+    GroupID INT NOT NULL DEFAULT 0,
+    CategoryID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    Price INT NOT NULL DEFAULT 0,
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    MostRecentPostAuthor VARCHAR(256) NULL,
+    MostRecentPostAuthorID INT NULL,
+    MostRecentPostID INT NULL,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    IsSticky TINYINT(1) NOT NULL DEFAULT 0,
+    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    ThreadStatus INT NOT NULL DEFAULT 0,
+    EmoticonID INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    ReplyCount INT NOT NULL DEFAULT 0,
+    RssViewTimes INT NOT NULL DEFAULT 0,
+    RatingSum INT NOT NULL DEFAULT 0,
+    TotalRatings INT NOT NULL DEFAULT 0,
+    IsHidden TINYINT(1) NOT NULL DEFAULT 0,
+    HighlightDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    StageHitTimes INT NOT NULL DEFAULT 0,
+    StampID INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_ForumThreads_SectionID (SectionID),
+    KEY IX_pribenix_ForumThreads_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ThreadID INT NOT NULL,
+    SectionID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    HighlightStyle VARCHAR(256) NOT NULL DEFAULT '',
+    AttachmentFilename VARCHAR(512) NOT NULL DEFAULT '',
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_ForumPosts_ThreadID (ThreadID),
+    KEY IX_pribenix_ForumPosts_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumThreadCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SectionID INT NOT NULL,
+    CategoryName VARCHAR(256) NOT NULL DEFAULT '',
+    CategoryDescription VARCHAR(1024) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE pribenix_ForumUserData (
+    UserID INT NOT NULL PRIMARY KEY,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    ExperiencePoints INT NOT NULL DEFAULT 0,
+    Signature VARCHAR(2000) NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_ForumThreadRatings (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Rate INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumThreadExchanges (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    UserName VARCHAR(256) NOT NULL DEFAULT '',
+    Price INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumAttachments (
+    AttachmentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PostID INT NOT NULL DEFAULT 0,
+    SectionID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    IsRemote TINYINT(1) NOT NULL DEFAULT 0,
+    IsHidden TINYINT(1) NOT NULL DEFAULT 0,
+    Price INT NOT NULL DEFAULT 0,
+    DownloadCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_ForumAttachments_PostID (PostID)
+)
+GO
+
+-- 购买出售附件的记录（没有写入它的界面：付款记录由数据库中录入）
+CREATE TABLE pribenix_ForumAttachmentPayRecords (
+    AttachmentID INT NOT NULL,
+    UserID INT NOT NULL,
+    Price INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (AttachmentID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ForumAttachmentDownloads (
+    RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    AttachmentID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    DownloadDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_ForumAttachmentDownloads_AttachmentID (AttachmentID)
+)
+GO
+
+-- 版块
+CREATE PROCEDURE pribenix_ForumSection_Create(OUT p_SectionID INT, IN p_ParentID INT, IN p_GroupID INT, IN p_ParentIDList VARCHAR(512), IN p_Depth INT,
+    IN p_SectionName VARCHAR(256), IN p_Description VARCHAR(2000), IN p_ForumType INT, IN p_DisplayOrder INT, IN p_IsActive TINYINT(1), IN p_EnaleSearch TINYINT(1),
+    IN p_ThreadCategoryStatus INT, IN p_LogoUrl VARCHAR(512), IN p_EnableAnonymousPosting TINYINT(1), IN p_InheriteModerator TINYINT(1), IN p_EnableRSS TINYINT(1),
+    IN p_ClubID INT, IN p_ClubPresentAreaID INT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    DECLARE v_GroupID INT DEFAULT IFNULL(p_GroupID, 0);
+    -- 圈子的版块：没有版块组时先建圈子的版块组
+    IF v_GroupID <= 0 AND IFNULL(p_ClubID, 0) > 0 THEN
+        SELECT IFNULL(MAX(GroupID), 0) INTO v_GroupID FROM pribenix_ForumSectionGroups WHERE OwnerID = p_ClubID AND PresentAreaID = p_ClubPresentAreaID;
+        IF v_GroupID <= 0 THEN
+            INSERT INTO pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID)
+                SELECT p_ClubID, IFNULL((SELECT ClubName FROM pribenix_Clubs WHERE ClubID = p_ClubID), ''), p_ClubPresentAreaID;
+            SET v_GroupID = LAST_INSERT_ID();
+        END IF;
+    END IF;
+    INSERT INTO pribenix_ForumSections (ParentID, GroupID, ParentIDList, Depth, SectionName, Description, ForumType, DisplayOrder, IsActive, EnaleSearch,
+        ThreadCategoryStatus, LogoUrl, EnableAnonymousPosting, InheriteModerator, EnableRSS, PropertyNames, PropertyValues)
+    VALUES (p_ParentID, v_GroupID, p_ParentIDList, p_Depth, p_SectionName, p_Description, p_ForumType, p_DisplayOrder, p_IsActive, p_EnaleSearch,
+        p_ThreadCategoryStatus, p_LogoUrl, p_EnableAnonymousPosting, p_InheriteModerator, p_EnableRSS, p_PropertyNames, p_PropertyValues);
+    SET p_SectionID = LAST_INSERT_ID();
+    IF p_ParentID > 0 THEN
+        UPDATE pribenix_ForumSections SET ChildCount = ChildCount + 1 WHERE SectionID = p_ParentID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSection_Update(IN p_SectionID INT, IN p_ParentID INT, IN p_GroupID INT, IN p_ParentIDList VARCHAR(512), IN p_Depth INT,
+    IN p_SectionName VARCHAR(256), IN p_Description VARCHAR(2000), IN p_ForumType INT, IN p_DisplayOrder INT, IN p_IsActive TINYINT(1), IN p_EnaleSearch TINYINT(1),
+    IN p_ThreadCategoryStatus INT, IN p_LogoUrl VARCHAR(512), IN p_EnableAnonymousPosting TINYINT(1), IN p_InheriteModerator TINYINT(1), IN p_EnableRSS TINYINT(1),
+    IN p_ClubID INT, IN p_ClubPresentAreaID INT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    UPDATE pribenix_ForumSections SET ParentID = p_ParentID, GroupID = p_GroupID, ParentIDList = p_ParentIDList, Depth = p_Depth, SectionName = p_SectionName,
+        Description = p_Description, ForumType = p_ForumType, DisplayOrder = p_DisplayOrder, IsActive = p_IsActive, EnaleSearch = p_EnaleSearch,
+        ThreadCategoryStatus = p_ThreadCategoryStatus, LogoUrl = p_LogoUrl, EnableAnonymousPosting = p_EnableAnonymousPosting,
+        InheriteModerator = p_InheriteModerator, EnableRSS = p_EnableRSS, PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+    WHERE SectionID = p_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSection_Delete(IN p_SectionID INT)
+BEGIN
+    UPDATE pribenix_ForumSections SET ChildCount = ChildCount - 1
+        WHERE SectionID = (SELECT ParentID FROM (SELECT ParentID FROM pribenix_ForumSections WHERE SectionID = p_SectionID) S);
+    DELETE FROM pribenix_ForumModerators WHERE SectionID = p_SectionID;
+    DELETE FROM pribenix_ForumThreadCategories WHERE SectionID = p_SectionID;
+    DELETE FROM pribenix_ForumSections WHERE SectionID = p_SectionID;
+END
+GO
+
+-- 合并版块：主题、贴子、子版块并入目标版块，然后删除来源版块
+CREATE PROCEDURE pribenix_ForumSection_Merge(IN p_FromSectionID INT, IN p_ToSectionID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
+    UPDATE pribenix_ForumPosts SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
+    UPDATE pribenix_ForumAttachments SET SectionID = p_ToSectionID WHERE SectionID = p_FromSectionID;
+    UPDATE pribenix_ForumSections SET ParentID = p_ToSectionID WHERE ParentID = p_FromSectionID;
+    CALL pribenix_ForumSection_Delete(p_FromSectionID);
+    CALL pribenix_ForumSections_ResetStatistics(CONCAT(p_ToSectionID));
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSection_Move(IN p_FromSectionID INT, IN p_ToSectionID INT)
+BEGIN
+    UPDATE pribenix_ForumSections SET ChildCount = ChildCount - 1
+        WHERE SectionID = (SELECT ParentID FROM (SELECT ParentID FROM pribenix_ForumSections WHERE SectionID = p_FromSectionID) S);
+    UPDATE pribenix_ForumSections SET ParentID = p_ToSectionID WHERE SectionID = p_FromSectionID;
+    UPDATE pribenix_ForumSections SET ChildCount = ChildCount + 1 WHERE SectionID = p_ToSectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSection_GetGroupID(IN p_SectionID INT)
+BEGIN
+    SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSections_GetOfGroup(IN p_GroupID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumSections WHERE GroupID = p_GroupID ORDER BY Depth, DisplayOrder, SectionID;
+    SELECT M.SectionID, M.UserID, M.Inherited, U.UserName, '' AS CommonName, U.DisplayName AS NickName
+        FROM pribenix_ForumModerators M
+        JOIN pribenix_ForumSections S ON S.SectionID = M.SectionID
+        JOIN pribenix_Users U ON U.UserID = M.UserID
+        WHERE S.GroupID = p_GroupID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSections_ResetStatistics(IN p_SectionIDs VARCHAR(4000))
+BEGIN
+    UPDATE pribenix_ForumSections S SET
+        ThreadCount = (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.SectionID = S.SectionID),
+        PostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P WHERE P.SectionID = S.SectionID),
+        TodayPostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P WHERE P.SectionID = S.SectionID AND P.PostDate >= CURDATE())
+    WHERE FIND_IN_SET(S.SectionID, p_SectionIDs) > 0;
+END
+GO
+
+-- 版块组
+CREATE PROCEDURE pribenix_ForumSectionGroup_CreateUpdateDelete(IN p_Action INT, INOUT p_GroupID INT, IN p_OwnerID INT, IN p_GroupName VARCHAR(256),
+    IN p_PresentAreaID INT, IN p_DisplayOrder INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID, DisplayOrder) VALUES (p_OwnerID, p_GroupName, p_PresentAreaID, p_DisplayOrder);
+        SET p_GroupID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ForumSectionGroups SET OwnerID = p_OwnerID, GroupName = p_GroupName, PresentAreaID = p_PresentAreaID, DisplayOrder = p_DisplayOrder
+            WHERE GroupID = p_GroupID;
+    ELSE
+        DELETE FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroup_GetIDByOwnerID(IN p_OwnerID INT)
+BEGIN
+    SELECT GroupID FROM pribenix_ForumSectionGroups WHERE OwnerID = p_OwnerID ORDER BY GroupID LIMIT 1;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroups_GetSiteGroupIDs(IN p_PresentAreaID INT)
+BEGIN
+    SELECT GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID ORDER BY DisplayOrder, GroupID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroups_ResetStatistics(IN p_GroupIDs VARCHAR(4000))
+BEGIN
+    UPDATE pribenix_ForumSectionGroups G SET
+        ThreadCount = (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.GroupID = G.GroupID),
+        PostCount = (SELECT COUNT(*) FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID WHERE T.GroupID = G.GroupID)
+    WHERE FIND_IN_SET(G.GroupID, p_GroupIDs) > 0;
+END
+GO
+
+-- 主题：主题行及其主题贴（ParentID 为0的贴子）
+CREATE PROCEDURE pribenix_ForumThread_Create(OUT p_ThreadID INT, OUT p_PostID INT, IN p_SectionID INT, IN p_CategoryID INT, IN p_UserID INT,
+    IN p_Author VARCHAR(256), IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_Price INT,
+    IN p_IsHidden TINYINT(1), IN p_IsSticky TINYINT(1), IN p_IsEssential TINYINT(1), IN p_IsLocked TINYINT(1), IN p_ThreadStatus INT, IN p_EmoticonID INT,
+    IN p_HighlightStyle VARCHAR(256), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    INSERT INTO pribenix_ForumThreads (SectionID, GroupID, CategoryID, UserID, Author, Subject, AuditingStatus, Price, IsHidden, IsSticky, IsEssential, IsLocked,
+        ThreadStatus, EmoticonID)
+    SELECT p_SectionID, IFNULL((SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID), 0), p_CategoryID, p_UserID, p_Author, p_Subject,
+        p_AuditingStatus, p_Price, p_IsHidden, p_IsSticky, p_IsEssential, p_IsLocked, p_ThreadStatus, p_EmoticonID;
+    SET p_ThreadID = LAST_INSERT_ID();
+    INSERT INTO pribenix_ForumPosts (ParentID, ThreadID, SectionID, UserID, Author, Subject, Body, AuditingStatus, UserHostAddress, HighlightStyle, PropertyNames, PropertyValues)
+        VALUES (0, p_ThreadID, p_SectionID, p_UserID, p_Author, p_Subject, p_Body, p_AuditingStatus, p_UserHostAddress, p_HighlightStyle, p_PropertyNames, p_PropertyValues);
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_ForumThreads SET PostID = p_PostID WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumSections SET ThreadCount = ThreadCount + 1, PostCount = PostCount + 1, TodayPostCount = TodayPostCount + 1,
+        MostRecentPostAuthor = p_Author, MostRecentPostAuthorID = p_UserID, MostRecentPostDate = NOW(3), MostRecentPostID = p_PostID,
+        MostRecentPostSubject = p_Subject, MostRecentThreadID = p_ThreadID
+        WHERE SectionID = p_SectionID;
+    INSERT INTO pribenix_ForumUserData (UserID, ThreadCount, PostCount) VALUES (p_UserID, 1, 1)
+        ON DUPLICATE KEY UPDATE ThreadCount = ThreadCount + 1, PostCount = PostCount + 1;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_Update(IN p_ThreadID INT, IN p_PostID INT, IN p_SectionID INT, IN p_CategoryID INT, IN p_UserID INT,
+    IN p_Author VARCHAR(256), IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_Price INT,
+    IN p_IsHidden TINYINT(1), IN p_IsSticky TINYINT(1), IN p_IsEssential TINYINT(1), IN p_IsLocked TINYINT(1), IN p_ThreadStatus INT, IN p_EmoticonID INT,
+    IN p_HighlightStyle VARCHAR(256), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET CategoryID = p_CategoryID, Subject = p_Subject, AuditingStatus = p_AuditingStatus, Price = p_Price, IsHidden = p_IsHidden,
+        IsSticky = p_IsSticky, IsEssential = p_IsEssential, IsLocked = p_IsLocked, ThreadStatus = p_ThreadStatus, EmoticonID = p_EmoticonID
+        WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumPosts SET Subject = p_Subject, Body = p_Body, AuditingStatus = p_AuditingStatus, HighlightStyle = p_HighlightStyle,
+        PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+        WHERE PostID = (SELECT PostID FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID);
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_Delete(IN p_ThreadID INT)
+BEGIN
+    DECLARE v_SectionID INT DEFAULT 0;
+    DECLARE v_PostCount INT DEFAULT 0;
+    SELECT SectionID INTO v_SectionID FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID;
+    SELECT COUNT(*) INTO v_PostCount FROM pribenix_ForumPosts WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ForumPosts WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ForumThreadRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ForumThreads WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumSections SET ThreadCount = GREATEST(ThreadCount - 1, 0), PostCount = GREATEST(PostCount - v_PostCount, 0) WHERE SectionID = v_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_Move(IN p_ThreadID INT, IN p_SectionID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET SectionID = p_SectionID, GroupID = IFNULL((SELECT GroupID FROM pribenix_ForumSections WHERE SectionID = p_SectionID), GroupID)
+        WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumPosts SET SectionID = p_SectionID WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreads_Merge(IN p_SectionIDs VARCHAR(4000), IN p_GroupID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET GroupID = p_GroupID WHERE FIND_IN_SET(SectionID, p_SectionIDs) > 0;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
+BEGIN
+    UPDATE pribenix_ForumThreads SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_SetLock(IN p_ThreadID INT, IN p_IsLocked TINYINT(1))
+BEGIN
+    UPDATE pribenix_ForumThreads SET IsLocked = p_IsLocked WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_SetStamp(IN p_ThreadID INT, IN p_StampID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET StampID = p_StampID WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT T.*, P.ParentID, P.Body, P.UserHostAddress, P.HighlightStyle, P.AttachmentFilename, P.PropertyNames, P.PropertyValues,
+        IFNULL((SELECT MAX(X.ThreadID) FROM pribenix_ForumThreads X WHERE X.SectionID = T.SectionID AND X.ThreadID < T.ThreadID), 0) AS PrevThreadID,
+        IFNULL((SELECT MIN(X.ThreadID) FROM pribenix_ForumThreads X WHERE X.SectionID = T.SectionID AND X.ThreadID > T.ThreadID), 0) AS NextThreadID
+    FROM pribenix_ForumThreads T JOIN pribenix_ForumPosts P ON P.PostID = T.PostID
+    WHERE T.ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThread_IncreaseViewCounts(IN p_ThreadID INT, IN p_RssViews INT, IN p_WebViews INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET RssViewTimes = RssViewTimes + p_RssViews, HitTimes = HitTimes + p_WebViews, StageHitTimes = StageHitTimes + p_WebViews
+        WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 取主题ID：审核状态参数为 AuditingStatusesForDisplay（NULL 或0为全部，个位为9时取大于它的状态，否则取等于它的状态）
+CREATE PROCEDURE pribenix_ForumThreads_GetUserThreadIDs(IN p_UserID INT, IN p_GroupID INT, IN p_IsFriend TINYINT(1), IN p_PresentAreaID INT,
+    IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT T.ThreadID FROM pribenix_ForumThreads T LEFT JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
+    WHERE (IFNULL(p_IsFriend, 0) = 0 AND T.UserID = p_UserID
+           OR p_IsFriend = 1 AND T.UserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID))
+      AND (p_GroupID IS NULL OR T.GroupID = p_GroupID)
+      AND (p_PresentAreaID IS NULL OR G.PresentAreaID = p_PresentAreaID)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
+    ORDER BY T.ThreadID DESC LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreads_GetIDsSortBy(IN p_SortBy INT, IN p_GroupID INT, IN p_PresentAreaID INT, IN p_IsEssential TINYINT(1), IN p_MaxRecords INT,
+    IN p_AuditingStatus INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT T.ThreadID FROM pribenix_ForumThreads T JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
+    WHERE (p_GroupID IS NULL OR T.GroupID = p_GroupID)
+      AND G.PresentAreaID = p_PresentAreaID
+      AND (p_IsEssential IS NULL OR T.IsEssential = p_IsEssential)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
+    ORDER BY CASE p_SortBy WHEN 2 THEN T.HitTimes WHEN 3 THEN T.ReplyCount ELSE 0 END DESC,
+        CASE p_SortBy WHEN 1 THEN T.LastRepliedDate WHEN 4 THEN T.StickyDate ELSE T.PostDate END DESC, T.ThreadID DESC
+    LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreads_GetIDsOfSection(IN p_SectionID INT, IN p_CategoryID INT, IN p_IsSticky TINYINT(1), IN p_DateScope INT, IN p_SortBy INT,
+    IN p_IsEssential TINYINT(1), IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT T.ThreadID FROM pribenix_ForumThreads T
+    WHERE T.SectionID = p_SectionID
+      AND (p_CategoryID IS NULL OR T.CategoryID = p_CategoryID)
+      AND (p_IsSticky IS NULL OR T.IsSticky = p_IsSticky)
+      AND (p_DateScope IS NULL OR T.PostDate >= DATE_SUB(NOW(3), INTERVAL p_DateScope DAY))
+      AND (p_IsEssential IS NULL OR T.IsEssential = p_IsEssential)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
+    ORDER BY CASE p_SortBy WHEN 2 THEN T.HitTimes WHEN 3 THEN T.ReplyCount ELSE 0 END DESC,
+        CASE p_SortBy WHEN 1 THEN T.LastRepliedDate WHEN 4 THEN T.StickyDate ELSE T.PostDate END DESC, T.ThreadID DESC
+    LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreads_GetIDsForManage(IN p_SubjectKeyword VARCHAR(4000), IN p_GroupID INT, IN p_SectionID INT, IN p_UserID INT,
+    IN p_PresentAreaID INT, IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT T.ThreadID FROM pribenix_ForumThreads T LEFT JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
+    WHERE (IFNULL(p_SubjectKeyword, '') = '' OR T.Subject LIKE CONCAT('%', p_SubjectKeyword, '%'))
+      AND (p_GroupID IS NULL OR T.GroupID = p_GroupID)
+      AND (p_SectionID IS NULL OR T.SectionID = p_SectionID)
+      AND (p_UserID IS NULL OR T.UserID = p_UserID)
+      AND (p_PresentAreaID IS NULL OR G.PresentAreaID = p_PresentAreaID)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND T.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND T.AuditingStatus = p_AuditingStatus))
+    ORDER BY T.ThreadID DESC LIMIT v_Max;
+END
+GO
+
+-- 主题分类
+CREATE PROCEDURE pribenix_ForumThreadCategories_GetOfSection(IN p_SectionID INT)
+BEGIN
+    SELECT C.*, (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.CategoryID = C.CategoryID) AS ThreadCount
+        FROM pribenix_ForumThreadCategories C WHERE C.SectionID = p_SectionID ORDER BY C.DisplayOrder, C.CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadCategory_Get(IN p_CategoryID INT)
+BEGIN
+    SELECT C.*, (SELECT COUNT(*) FROM pribenix_ForumThreads T WHERE T.CategoryID = C.CategoryID) AS ThreadCount
+        FROM pribenix_ForumThreadCategories C WHERE C.CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadCategory_Delete(IN p_CategoryID INT)
+BEGIN
+    UPDATE pribenix_ForumThreads SET CategoryID = 0 WHERE CategoryID = p_CategoryID;
+    DELETE FROM pribenix_ForumThreadCategories WHERE CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadCategory_CreateUpdate(INOUT p_CategoryID INT, IN p_SectionID INT, IN p_CategoryName VARCHAR(256),
+    IN p_CategoryDescription VARCHAR(1024), IN p_DisplayOrder INT)
+BEGIN
+    IF IFNULL(p_CategoryID, 0) <= 0 THEN
+        INSERT INTO pribenix_ForumThreadCategories (SectionID, CategoryName, CategoryDescription, DisplayOrder)
+            VALUES (p_SectionID, p_CategoryName, p_CategoryDescription, p_DisplayOrder);
+        SET p_CategoryID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_ForumThreadCategories SET SectionID = p_SectionID, CategoryName = p_CategoryName, CategoryDescription = p_CategoryDescription,
+            DisplayOrder = p_DisplayOrder WHERE CategoryID = p_CategoryID;
+    END IF;
+END
+GO
+
+-- 贴子
+CREATE PROCEDURE pribenix_ForumPost_Create(OUT p_PostID INT, IN p_ParentID INT, IN p_ThreadID INT, IN p_SectionID INT, IN p_UserID INT, IN p_Author VARCHAR(256),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_HighlightStyle VARCHAR(256),
+    IN p_AttachmentFilename VARCHAR(512), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    INSERT INTO pribenix_ForumPosts (ParentID, ThreadID, SectionID, UserID, Author, Subject, Body, AuditingStatus, UserHostAddress, HighlightStyle,
+        AttachmentFilename, PropertyNames, PropertyValues)
+    VALUES (p_ParentID, p_ThreadID, p_SectionID, p_UserID, p_Author, p_Subject, p_Body, p_AuditingStatus, p_UserHostAddress, p_HighlightStyle,
+        p_AttachmentFilename, p_PropertyNames, p_PropertyValues);
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_ForumThreads SET ReplyCount = ReplyCount + 1, LastRepliedDate = NOW(3), MostRecentPostAuthor = p_Author,
+        MostRecentPostAuthorID = p_UserID, MostRecentPostID = p_PostID
+        WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_ForumSections SET PostCount = PostCount + 1, TodayPostCount = TodayPostCount + 1, MostRecentPostAuthor = p_Author,
+        MostRecentPostAuthorID = p_UserID, MostRecentPostDate = NOW(3), MostRecentPostID = p_PostID, MostRecentPostSubject = p_Subject,
+        MostRecentThreadID = p_ThreadID
+        WHERE SectionID = p_SectionID;
+    INSERT INTO pribenix_ForumUserData (UserID, PostCount) VALUES (p_UserID, 1) ON DUPLICATE KEY UPDATE PostCount = PostCount + 1;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPost_Update(IN p_PostID INT, IN p_ParentID INT, IN p_ThreadID INT, IN p_SectionID INT, IN p_UserID INT, IN p_Author VARCHAR(256),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_HighlightStyle VARCHAR(256),
+    IN p_AttachmentFilename VARCHAR(512), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    UPDATE pribenix_ForumPosts SET Subject = p_Subject, Body = p_Body, AuditingStatus = p_AuditingStatus, HighlightStyle = p_HighlightStyle,
+        AttachmentFilename = p_AttachmentFilename, PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+        WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPost_Delete(IN p_PostID INT)
+BEGIN
+    DECLARE v_ThreadID INT DEFAULT 0;
+    DECLARE v_SectionID INT DEFAULT 0;
+    SELECT ThreadID, SectionID INTO v_ThreadID, v_SectionID FROM pribenix_ForumPosts WHERE PostID = p_PostID;
+    DELETE FROM pribenix_ForumPosts WHERE PostID = p_PostID;
+    UPDATE pribenix_ForumThreads SET ReplyCount = GREATEST(ReplyCount - 1, 0) WHERE ThreadID = v_ThreadID;
+    UPDATE pribenix_ForumSections SET PostCount = GREATEST(PostCount - 1, 0) WHERE SectionID = v_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_UpdateAuditingStatus(IN p_PostIDs VARCHAR(4000), IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_ForumPosts SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs) > 0;
+    UPDATE pribenix_ForumThreads SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs) > 0;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumPosts WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetIDsForManage(IN p_BodyKeyword VARCHAR(4000), IN p_GroupID INT, IN p_ThreadID INT, IN p_UserID INT,
+    IN p_SectionIDs VARCHAR(4000), IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
+    WHERE (IFNULL(p_BodyKeyword, '') = '' OR P.Body LIKE CONCAT('%', p_BodyKeyword, '%'))
+      AND (p_GroupID IS NULL OR T.GroupID = p_GroupID)
+      AND (p_ThreadID IS NULL OR P.ThreadID = p_ThreadID)
+      AND (IFNULL(p_SectionIDs, '') = '' AND (p_UserID IS NULL OR P.UserID = p_UserID)
+           OR IFNULL(p_SectionIDs, '') <> '' AND (FIND_IN_SET(P.SectionID, p_SectionIDs) > 0 OR P.UserID = p_UserID))
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND P.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND P.AuditingStatus = p_AuditingStatus))
+    ORDER BY P.PostID DESC LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetIDsOfThread(IN p_ThreadID INT, IN p_UserID INT, IN p_IsDesc TINYINT(1), IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT PostID FROM pribenix_ForumPosts
+    WHERE ThreadID = p_ThreadID AND (p_UserID IS NULL OR UserID = p_UserID)
+    ORDER BY CASE WHEN p_IsDesc = 1 THEN -PostID ELSE PostID END LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetUserPostIDs(IN p_UserID INT, IN p_IsFriend TINYINT(1), IN p_PresentAreaID INT, IN p_AuditingStatus INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
+        LEFT JOIN pribenix_ForumSectionGroups G ON G.GroupID = T.GroupID
+    WHERE (IFNULL(p_IsFriend, 0) = 0 AND P.UserID = p_UserID
+           OR p_IsFriend = 1 AND P.UserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID))
+      AND (p_PresentAreaID IS NULL OR G.PresentAreaID = p_PresentAreaID)
+      AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND P.AuditingStatus > p_AuditingStatus) OR (p_AuditingStatus % 10 <> 9 AND P.AuditingStatus = p_AuditingStatus))
+    ORDER BY P.PostID DESC LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetReplyUserIDs(IN p_ThreadID INT)
+BEGIN
+    SELECT UserID FROM pribenix_ForumPosts WHERE ThreadID = p_ThreadID AND ParentID > 0 GROUP BY UserID ORDER BY MIN(PostDate);
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumPosts_GetIDsOfGroup(IN p_GroupID INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT P.PostID FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID
+    WHERE T.GroupID = p_GroupID ORDER BY P.PostID DESC LIMIT v_Max;
+END
+GO
+
+-- 用户的论坛数据
+CREATE PROCEDURE pribenix_ForumUserData_ChangeExperiencePoints(IN p_UserID INT, IN p_ChangedPoints INT)
+BEGIN
+    INSERT INTO pribenix_ForumUserData (UserID, ExperiencePoints) VALUES (p_UserID, p_ChangedPoints)
+        ON DUPLICATE KEY UPDATE ExperiencePoints = ExperiencePoints + p_ChangedPoints;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumUserData_Update(IN p_UserID INT, IN p_Signature VARCHAR(2000))
+BEGIN
+    INSERT INTO pribenix_ForumUserData (UserID, Signature) VALUES (p_UserID, p_Signature) ON DUPLICATE KEY UPDATE Signature = p_Signature;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumUserData_Get(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumUserData WHERE UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumUserDatas_GetSortBy(IN p_SortBy INT, IN p_MaxRecords INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_MaxRecords, 0) <= 0, 2147483647, p_MaxRecords);
+    SELECT UserID FROM pribenix_ForumUserData
+    ORDER BY CASE p_SortBy WHEN 1 THEN PostCount WHEN 2 THEN ExperiencePoints ELSE ThreadCount END DESC, UserID LIMIT v_Max;
+END
+GO
+
+-- 评分、交易
+CREATE PROCEDURE pribenix_ForumThreadRating_Create(IN p_ThreadID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Rate INT)
+BEGIN
+    INSERT INTO pribenix_ForumThreadRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, p_Author, p_Rate);
+    UPDATE pribenix_ForumThreads SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadRatings_Get(IN p_ThreadID INT, IN p_TopNumber INT)
+BEGIN
+    DECLARE v_Max BIGINT DEFAULT IF(IFNULL(p_TopNumber, 0) <= 0, 2147483647, p_TopNumber);
+    SELECT * FROM pribenix_ForumThreadRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC LIMIT v_Max;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadExchange_Create(IN p_ThreadID INT, IN p_UserID INT, IN p_UserName VARCHAR(256), IN p_Price INT)
+BEGIN
+    INSERT INTO pribenix_ForumThreadExchanges (ThreadID, UserID, UserName, Price) VALUES (p_ThreadID, p_UserID, p_UserName, p_Price);
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadExchanges_Delete(IN p_ThreadID INT)
+BEGIN
+    DELETE FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumThreadExchanges_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumThreadExchanges WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
+END
+GO
+
+-- 删除用户：删除其主题（连同回复）及贴子，或把它们转给另一用户
+CREATE PROCEDURE pribenix_Forum_DeleteUser(IN p_UserID INT)
+BEGIN
+    DELETE P FROM pribenix_ForumPosts P JOIN pribenix_ForumThreads T ON T.ThreadID = P.ThreadID WHERE T.UserID = p_UserID;
+    DELETE FROM pribenix_ForumThreads WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumPosts WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumUserData WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
+    UPDATE pribenix_ForumThreads T SET ReplyCount = (SELECT COUNT(*) - 1 FROM pribenix_ForumPosts P WHERE P.ThreadID = T.ThreadID);
+END
+GO
+
+CREATE PROCEDURE pribenix_Forum_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(256))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT 0;
+    SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
+    UPDATE pribenix_ForumThreads SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+    UPDATE pribenix_ForumPosts SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumUserData WHERE UserID = p_UserID;
+    DELETE FROM pribenix_ForumModerators WHERE UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Forum_GetManageableCounts()
+BEGIN
+    SELECT 0, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumThreads WHERE AuditingStatus = 20
+    UNION ALL
+    SELECT 1, CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumPosts WHERE AuditingStatus = 20 AND ParentID > 0;
+END
+GO
+
+-- 附件
+CREATE PROCEDURE pribenix_ForumAttachment_Create(OUT p_AttachmentID INT, IN p_PostID INT, IN p_SectionID INT, IN p_UserID INT, IN p_FileName VARCHAR(512),
+    IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT, IN p_IsRemote TINYINT(1),
+    IN p_IsHidden TINYINT(1), IN p_Price INT)
+BEGIN
+    INSERT INTO pribenix_ForumAttachments (PostID, SectionID, UserID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width, IsRemote, IsHidden, Price)
+        VALUES (p_PostID, p_SectionID, p_UserID, p_FileName, p_FriendlyFileName, p_ContentType, p_ContentSize, p_Height, p_Width, p_IsRemote, p_IsHidden, p_Price);
+    SET p_AttachmentID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachment_Delete(IN p_AttachmentID INT)
+BEGIN
+    DELETE FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachments_DeleteByPostID(IN p_PostID INT)
+BEGIN
+    DELETE FROM pribenix_ForumAttachments WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachments_DeleteBySectionID(IN p_SectionID INT)
+BEGIN
+    SELECT DISTINCT PostID FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
+    DELETE FROM pribenix_ForumAttachments WHERE SectionID = p_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachment_Get(IN p_AttachmentID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachments_GetByPostID(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumAttachments WHERE PostID = p_PostID ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumTemporaryAttachmentIDs_GetByUserID(IN p_UserID INT, IN p_SectionID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_ForumAttachments
+        WHERE PostID = 0 AND UserID = p_UserID AND (p_SectionID IS NULL OR SectionID = p_SectionID) ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachment_UpdatePostID(IN p_AttachmentID INT, IN p_PostID INT)
+BEGIN
+    UPDATE pribenix_ForumAttachments SET PostID = p_PostID WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachment_IncreaseDownloadCount(IN p_AttachmentID INT, IN p_Count INT)
+BEGIN
+    UPDATE pribenix_ForumAttachments SET DownloadCount = DownloadCount + p_Count WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachmentPayRecord_Get(IN p_AttachmentID INT, IN p_UserID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_ForumAttachmentPayRecords WHERE AttachmentID = p_AttachmentID AND UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachmentDownloads_CountOfIP(IN p_AttachmentID INT, IN p_UserHostAddress VARCHAR(64), IN p_Seconds INT)
+BEGIN
+    SELECT CAST(COUNT(*) AS SIGNED) FROM pribenix_ForumAttachmentDownloads
+        WHERE AttachmentID = p_AttachmentID AND UserHostAddress = p_UserHostAddress AND DownloadDate >= DATE_SUB(NOW(3), INTERVAL p_Seconds SECOND);
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumAttachmentDownload_Create(IN p_AttachmentID INT, IN p_UserID INT, IN p_UserHostAddress VARCHAR(64))
+BEGIN
+    INSERT INTO pribenix_ForumAttachmentDownloads (AttachmentID, UserID, UserHostAddress) VALUES (p_AttachmentID, p_UserID, p_UserHostAddress);
+END
+GO
+
+-- ===== Issue 13: News =====
+-- 新闻（没有写入新闻、栏目的界面：由数据库中录入）
+CREATE TABLE pribenix_NewsSections (
+    SectionID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    SectionName VARCHAR(256) NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_NewsTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    TagName VARCHAR(64) NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    ItemCount INT NOT NULL DEFAULT 0,
+    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_NewsTags_TagName (TagName)
+)
+GO
+
+CREATE TABLE pribenix_ItemsInNewsTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_NewsAttachments (
+    AttachmentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL DEFAULT 0,
+    SectionID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    IsRemote TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_NewsAttachments_ThreadID (ThreadID)
+)
+GO
+
+CREATE PROCEDURE pribenix_NewsSections_GetAllChilds(IN p_SectionID INT)
+BEGIN
+    WITH RECURSIVE Childs AS (
+        SELECT SectionID FROM pribenix_NewsSections WHERE ParentID = p_SectionID
+        UNION ALL
+        SELECT S.SectionID FROM pribenix_NewsSections S JOIN Childs C ON S.ParentID = C.SectionID
+    )
+    SELECT SectionID FROM Childs;
+END
+GO
+
+-- 把 C# 拼出的 T-SQL（SET Transaction Isolation Level ..., dbo., select Top n ...）改写为 MariaDB 语句
+CREATE FUNCTION pribenix_News_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_Sql LONGTEXT;
+    DECLARE v_Top VARCHAR(64);
+    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)\\bdbo\\.', '');
+    SET v_Top = REGEXP_SUBSTR(v_Sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
+    IF v_Top IS NOT NULL AND v_Top <> '' THEN
+        SET v_Sql = CONCAT(REGEXP_REPLACE(v_Sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_Top, '[0-9]+'));
+    END IF;
+    RETURN v_Sql;
+END
+GO
+
+-- 新闻标签：@Action 0 创建（TagID 输出）、1 更新、2 删除
+CREATE PROCEDURE pribenix_NewsTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_TagName VARCHAR(64), IN p_UserID INT, IN p_Author VARCHAR(64))
+BEGIN
+    IF p_Action = 0 THEN
+        INSERT INTO pribenix_NewsTags (TagName, UserID, Author) VALUES (p_TagName, IFNULL(p_UserID, 0), IFNULL(p_Author, ''));
+        SET p_TagID = LAST_INSERT_ID();
+    ELSEIF p_Action = 1 THEN
+        UPDATE pribenix_NewsTags SET TagName = p_TagName, LastModified = NOW(3) WHERE TagID = p_TagID;
+    ELSE
+        DELETE FROM pribenix_ItemsInNewsTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_NewsTags WHERE TagID = p_TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsTag_GetByTagID(IN p_TagID INT)
+BEGIN
+    SELECT * FROM pribenix_NewsTags WHERE TagID = p_TagID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsTag_GetByTagName(IN p_TagName VARCHAR(64))
+BEGIN
+    SELECT * FROM pribenix_NewsTags WHERE TagName = p_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsTags_GetByItemID(IN p_ItemID INT)
+BEGIN
+    SELECT T.* FROM pribenix_NewsTags T JOIN pribenix_ItemsInNewsTags I ON I.TagID = T.TagID WHERE I.ItemID = p_ItemID ORDER BY T.TagName;
+END
+GO
+
+-- 分页：p_SqlPopulate 取排好序的 TagID（至多 Top n 个），返回第 p_PageIndex 页（从0开始）的标签；再按 p_sqlCount 返回总数
+CREATE PROCEDURE pribenix_NewsTags_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_NewsTagIDs;
+    CREATE TEMPORARY TABLE tmp_NewsTagIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagID INT NOT NULL);
+    SET @pribenix_news_sql = CONCAT('INSERT INTO tmp_NewsTagIDs (TagID) ', pribenix_News_ToMaria(p_SqlPopulate));
+    PREPARE pribenix_news_stmt FROM @pribenix_news_sql;
+    EXECUTE pribenix_news_stmt;
+    DEALLOCATE PREPARE pribenix_news_stmt;
+    SELECT T.* FROM tmp_NewsTagIDs I JOIN pribenix_NewsTags T ON T.TagID = I.TagID
+        WHERE I.RowNo > IFNULL(p_PageIndex, 0) * p_PageSize AND I.RowNo <= (IFNULL(p_PageIndex, 0) + 1) * p_PageSize
+        ORDER BY I.RowNo;
+    IF IFNULL(p_returnRecordCount, 0) = 1 THEN
+        SET @pribenix_news_sql = pribenix_News_ToMaria(p_sqlCount);
+        PREPARE pribenix_news_stmt FROM @pribenix_news_sql;
+        EXECUTE pribenix_news_stmt;
+        DEALLOCATE PREPARE pribenix_news_stmt;
+    END IF;
+    DROP TEMPORARY TABLE IF EXISTS tmp_NewsTagIDs;
+END
+GO
+
+CREATE PROCEDURE pribenix_ItemsInNewsTags_Delete(IN p_ItemID INT)
+BEGIN
+    UPDATE pribenix_NewsTags SET ItemCount = GREATEST(ItemCount - 1, 0)
+        WHERE TagID IN (SELECT TagID FROM pribenix_ItemsInNewsTags WHERE ItemID = p_ItemID);
+    DELETE FROM pribenix_ItemsInNewsTags WHERE ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ItemsInNewsTags_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_ItemsInNewsTags (ItemID, TagID) VALUES (p_ItemID, p_TagID);
+    UPDATE pribenix_NewsTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_ItemsInNewsTags WHERE TagID = p_TagID), LastModified = NOW(3)
+        WHERE TagID = p_TagID;
+END
+GO
+
+-- 新闻附件（ThreadID 为0的是临时附件）
+CREATE PROCEDURE pribenix_NewsAttachment_Create(OUT p_AttachmentID INT, IN p_ThreadID INT, IN p_SectionID INT, IN p_UserID INT, IN p_FileName VARCHAR(512),
+    IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT, IN p_IsRemote TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_NewsAttachments (ThreadID, SectionID, UserID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width, IsRemote)
+        VALUES (p_ThreadID, p_SectionID, p_UserID, IFNULL(p_FileName, ''), IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width, p_IsRemote);
+    SET p_AttachmentID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachment_Delete(IN p_AttachmentID INT)
+BEGIN
+    DELETE FROM pribenix_NewsAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachments_DeleteByThreadID(IN p_ThreadID INT)
+BEGIN
+    DELETE FROM pribenix_NewsAttachments WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachments_DeleteBySectionID(IN p_SectionID INT)
+BEGIN
+    SELECT DISTINCT ThreadID FROM pribenix_NewsAttachments WHERE SectionID = p_SectionID;
+    DELETE FROM pribenix_NewsAttachments WHERE SectionID = p_SectionID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachment_Get(IN p_AttachmentID INT)
+BEGIN
+    SELECT * FROM pribenix_NewsAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachments_GetByThreadID(IN p_ThreadID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_NewsAttachments WHERE ThreadID = p_ThreadID ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsTemporaryAttachmentIDs_GetByUserID(IN p_UserID INT, IN p_OwnerID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_NewsAttachments
+        WHERE ThreadID = 0 AND UserID = p_UserID AND (p_OwnerID IS NULL OR SectionID = p_OwnerID) ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NewsAttachment_UpdateAssociateID(IN p_AttachmentID INT, IN p_AssociateID INT)
+BEGIN
+    UPDATE pribenix_NewsAttachments SET ThreadID = p_AssociateID WHERE AttachmentID = p_AttachmentID;
+END
+GO
