@@ -173,6 +173,8 @@ namespace DalroNia.Tests
             var visitor = new WebClient(InstalledSite.BaseUrl);
             visitor.Post("Bookmark/CreateBookmarkComment?bookmarkID=" + id + "&pageIndex=1", new Dictionary<string, string> { { "textComment", "匿名" }, { "verifyCode", "1234" } });
             Shows("验证码填写不正确", visitor.Html);
+            visitor.Get("Services/VerifyCodeImage.ashx?codeLength=4&fontSize=12&enableChaos=false");
+            Assert.Equal("image/png", visitor.ContentType);
 
             string commentID = Scalar("select CommentID from pribenix_BookmarkComments where Body = '写得好'").ToString();
             Scalar("update pribenix_BookmarkComments set AuditingStatus = 20 where CommentID = " + commentID);
