@@ -188,15 +188,21 @@ namespace DalroNia.Tests
         [Fact]
         public void FullTextSearch_InTheChannel_AndInOneUsersBookmarks()
         {
+            // a word of this run only (the index folder outlives the test database); consonants, so no stemming
+            var random = new System.Random();
+            string word = "qz";
+            for (int i = 0; i < 8; i++)
+                word += "bcdfghjklmnpqrtvwz"[random.Next(18)];
+            word += "x";
             var ivy = NewUser("bm_ivy");
-            ivy.Post("u/bm_ivy/Bookmark/CreateUpdateBookmark", Form("http://example.com/i1", "全文检索入门 Python", ""));
-            NewUser("bm_jay").Post("u/bm_jay/Bookmark/CreateUpdateBookmark", Form("http://example.com/j1", "Python Guide", ""));
+            ivy.Post("u/bm_ivy/Bookmark/CreateUpdateBookmark", Form("http://example.com/i1", "全文检索入门 " + word, ""));
+            NewUser("bm_jay").Post("u/bm_jay/Bookmark/CreateUpdateBookmark", Form("http://example.com/j1", word + " Guide", ""));
             var visitor = new WebClient(InstalledSite.BaseUrl);
-            for (int i = 0; i < 40 && !(visitor.Get("Bookmark/Search?Keyword=python").Contains("Guide") && visitor.Html.Contains("入门")); i++)
+            for (int i = 0; i < 40 && !(visitor.Get("Bookmark/Search?Keyword=" + word).Contains("Guide") && visitor.Html.Contains("入门")); i++)
                 System.Threading.Thread.Sleep(1000);
             Shows("Guide", visitor.Html);
             Shows("入门", visitor.Get("Bookmark/Search?Keyword=" + System.Uri.EscapeDataString("检索")));
-            for (int i = 0; i < 20 && !ivy.Post("u/bm_ivy/Bookmark/Search", new Dictionary<string, string> { { "Keyword", "python" } }).Contains("入门"); i++)
+            for (int i = 0; i < 20 && !ivy.Post("u/bm_ivy/Bookmark/Search", new Dictionary<string, string> { { "Keyword", word } }).Contains("入门"); i++)
                 System.Threading.Thread.Sleep(1000);
             Shows("入门", ivy.Html);
             Assert.DoesNotContain("Guide", ivy.Html);
