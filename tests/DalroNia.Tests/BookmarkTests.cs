@@ -295,5 +295,27 @@ namespace DalroNia.Tests
             Assert.DoesNotContain("推荐给群组", admin.Html);
             Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_ClubCommendBookmarks where ThreadID = " + id)));
         }
+
+        [Fact]
+        public void Points_AreRecordedThroughTheModule_WhenTheSiteEnablesThem()
+        {
+            NewUser("bm_pat").Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/p1", "积分", ""));
+            int id = (int)Scalar("select BookmarkID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/p1'");
+            int patID = (int)Scalar("select UserID from pribenix_Users where UserName = 'bm_pat'");
+            InProcessSite.Enter();
+            DalroNia.Common.SiteSettings settings = DalroNia.Common.SiteSettingsManager.GetSiteSettingsForAdmin();
+            settings.EnablePoints = true;
+            DalroNia.Common.SiteSettingsManager.Save(settings);
+            try
+            {
+                DalroNia.Bookmark.Bookmarks.CreateComment(new DalroNia.Bookmark.BookmarkComment { BookmarkID = id, UserID = patID, Author = "bm_pat", Comment = "加分" });
+            }
+            finally
+            {
+                settings.EnablePoints = false;
+                DalroNia.Common.SiteSettingsManager.Save(settings);
+            }
+            Assert.NotEqual(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_UserPointRecords where PointItemName = '评论网摘' and UserID = " + patID)));
+        }
     }
 }
