@@ -173,6 +173,8 @@ namespace DalroNia.Tests
             var visitor = new WebClient(InstalledSite.BaseUrl);
             visitor.Post("Bookmark/CreateBookmarkComment?bookmarkID=" + id + "&pageIndex=1", new Dictionary<string, string> { { "textComment", "匿名" }, { "verifyCode", "1234" } });
             Shows("验证码填写不正确", visitor.Html);
+            visitor.Get("Services/VerifyCodeImage.ashx?codeLength=4&fontSize=12&enableChaos=false");
+            Assert.Equal("image/png", visitor.ContentType);
 
             string commentID = Scalar("select CommentID from pribenix_BookmarkComments where Body = '写得好'").ToString();
             Scalar("update pribenix_BookmarkComments set AuditingStatus = 20 where CommentID = " + commentID);
@@ -186,15 +188,21 @@ namespace DalroNia.Tests
         [Fact]
         public void FullTextSearch_InTheChannel_AndInOneUsersBookmarks()
         {
+            // a word of this run only (the index folder outlives the test database); consonants, so no stemming
+            var random = new System.Random();
+            string word = "qz";
+            for (int i = 0; i < 8; i++)
+                word += "bcdfghjklmnpqrtvwz"[random.Next(18)];
+            word += "x";
             var ivy = NewUser("bm_ivy");
-            ivy.Post("u/bm_ivy/Bookmark/CreateUpdateBookmark", Form("http://example.com/i1", "全文检索入门 Python", ""));
-            NewUser("bm_jay").Post("u/bm_jay/Bookmark/CreateUpdateBookmark", Form("http://example.com/j1", "Python Guide", ""));
+            ivy.Post("u/bm_ivy/Bookmark/CreateUpdateBookmark", Form("http://example.com/i1", "全文检索入门 " + word, ""));
+            NewUser("bm_jay").Post("u/bm_jay/Bookmark/CreateUpdateBookmark", Form("http://example.com/j1", word + " Guide", ""));
             var visitor = new WebClient(InstalledSite.BaseUrl);
-            for (int i = 0; i < 40 && !(visitor.Get("Bookmark/Search?Keyword=python").Contains("Guide") && visitor.Html.Contains("入门")); i++)
+            for (int i = 0; i < 40 && !(visitor.Get("Bookmark/Search?Keyword=" + word).Contains("Guide") && visitor.Html.Contains("入门")); i++)
                 System.Threading.Thread.Sleep(1000);
             Shows("Guide", visitor.Html);
             Shows("入门", visitor.Get("Bookmark/Search?Keyword=" + System.Uri.EscapeDataString("检索")));
-            for (int i = 0; i < 20 && !ivy.Post("u/bm_ivy/Bookmark/Search", new Dictionary<string, string> { { "Keyword", "python" } }).Contains("入门"); i++)
+            for (int i = 0; i < 20 && !ivy.Post("u/bm_ivy/Bookmark/Search", new Dictionary<string, string> { { "Keyword", word } }).Contains("入门"); i++)
                 System.Threading.Thread.Sleep(1000);
             Shows("入门", ivy.Html);
             Assert.DoesNotContain("Guide", ivy.Html);
@@ -286,6 +294,28 @@ namespace DalroNia.Tests
             admin.Post("c/bmclub/Bookmark/DeleteCommendBookmarkItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID } });
             Assert.DoesNotContain("推荐给群组", admin.Html);
             Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_ClubCommendBookmarks where ThreadID = " + id)));
+        }
+
+        [Fact]
+        public void Points_AreRecordedThroughTheModule_WhenTheSiteEnablesThem()
+        {
+            NewUser("bm_pat").Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/p1", "积分", ""));
+            int id = (int)Scalar("select BookmarkID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/p1'");
+            int patID = (int)Scalar("select UserID from pribenix_Users where UserName = 'bm_pat'");
+            InProcessSite.Enter();
+            DalroNia.Common.SiteSettings settings = DalroNia.Common.SiteSettingsManager.GetSiteSettingsForAdmin();
+            settings.EnablePoints = true;
+            DalroNia.Common.SiteSettingsManager.Save(settings);
+            try
+            {
+                DalroNia.Bookmark.Bookmarks.CreateComment(new DalroNia.Bookmark.BookmarkComment { BookmarkID = id, UserID = patID, Author = "bm_pat", Comment = "加分" });
+            }
+            finally
+            {
+                settings.EnablePoints = false;
+                DalroNia.Common.SiteSettingsManager.Save(settings);
+            }
+            Assert.NotEqual(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_UserPointRecords where PointItemName = '评论网摘' and UserID = " + patID)));
         }
     }
 }
