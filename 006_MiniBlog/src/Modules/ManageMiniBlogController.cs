@@ -5,6 +5,7 @@ using System.Web.Mvc;
 using DalroNia.Common.Controllers;
 using DalroNia.Common;
 using DalroNia.Web;
+using DalroNia.Utils;
 
 namespace DalroNia.MiniBlog.Controllers
 {

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Xml.Linq;
 using DalroNia.Common;
 using DalroNia.Framework;
+using DalroNia.Configuration;
 
 namespace DalroNia.MiniBlog
 {
@@ -59,7 +60,7 @@ namespace DalroNia.MiniBlog
                                                 var module = Activator.CreateInstance(moduleType) as IMiniBlogModule;
                                                 if (module == null) throw new Exception(type + " does not implement IMiniBlogModule or is not configured correctly");
 
-                                                module.Init(_self, el);
+                                                module.Init(_self, new System.Xml.XmlDocument().ReadNode(el.CreateReader()));
                                                 _self.modules[name] = module;
                                             }
                                             else

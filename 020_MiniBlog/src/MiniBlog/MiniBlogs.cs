@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 
 using DalroNia.Configuration;
-using DalroNia.Storage;
 using DalroNia.Common;
-using DalroNia.Profile;
 using DalroNia.Caching;
 using DalroNia.Utils;
 

@@ -56,6 +56,11 @@ namespace DalroNia.Web
             routes.MapRoute("ClubDomain_Bookmark", "c/{clubDomainName}/Bookmark/{action}", new { controller = "ClubBookmark", action = "Home" });
             routes.MapRoute("ClubDomain_Bookmark_IIS6", "c/{clubDomainName}/Bookmark.aspx/{action}", new { controller = "ClubBookmark", action = "Home" });
             routes.MapRoute("Manage_Bookmark", "Manage/ManageBookmark.aspx/{action}", new { controller = "ManageBookmark", action = "ManageBookmarks" });
+
+            // MiniBlog: 用户的迷你博客 ~/u/{userDomainName}/MiniBlog/..., 迷你博客后台管理
+            routes.MapRoute("UserDomain_MiniBlog", "u/{userDomainName}/MiniBlog/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
+            routes.MapRoute("UserDomain_MiniBlog_IIS6", "u/{userDomainName}/MiniBlog.aspx/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
+            routes.MapRoute("Manage_MiniBlog", "Manage/ManageMiniBlog.aspx/{action}", new { controller = "ManageMiniBlog", action = "MiniBlogThreads" });
         }
 
         /// <summary>

@@ -2526,3 +2526,161 @@ BEGIN
     DELETE FROM pribenix_BlogUserTags WHERE TagName = p_TagName;
 END
 GO
+
+-- ===== Issue 11: MiniBlog =====
+-- 迷你博客(MiniBlog, ApplicationID 120): 迷你博客、评论; 用户的迷你博客统计由两表算出
+CREATE TABLE pribenix_MiniBlogSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE TABLE pribenix_MiniBlogThreads (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body VARCHAR(4000) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PostMode INT NOT NULL DEFAULT 0,
+    PostSource VARCHAR(64) NOT NULL DEFAULT '',
+    ReplyCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_MiniBlogThreads_Owner (OwnerUserID)
+)
+GO
+
+CREATE TABLE pribenix_MiniBlogComments (
+    CommentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body VARCHAR(1024) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PostMode INT NOT NULL DEFAULT 0,
+    PostSource VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_MiniBlogComments_Thread (ThreadID)
+)
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogThread_Create(OUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body VARCHAR(4000),
+    IN p_AuditingStatus INT, IN p_PostMode INT, IN p_PostSource VARCHAR(64))
+BEGIN
+    INSERT IGNORE INTO pribenix_MiniBlogSections (OwnerUserID) VALUES (p_OwnerUserID);
+    INSERT INTO pribenix_MiniBlogThreads (OwnerUserID, UserID, Author, Body, AuditingStatus, PostMode, PostSource)
+        VALUES (p_OwnerUserID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_PostMode, 0), IFNULL(p_PostSource, ''));
+    SET p_ThreadID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogThread_Delete(IN p_ThreadID INT)
+BEGIN
+    DELETE FROM pribenix_MiniBlogComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_MiniBlogThreads WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogThread_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_MiniBlogThreads SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogThread_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT * FROM pribenix_MiniBlogThreads WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 一页迷你博客(新的在前)及总数: 某用户的(p_OwnerUserID > 0)、某用户的好友的(p_UserIDForSearchFriend > 0); 审核状态等于或大于给定值
+CREATE PROCEDURE pribenix_MiniBlogThreads_Get(IN p_OwnerUserID INT, IN p_UserIDForSearchFriend INT, IN p_AuditingStatus INT, IN p_AuditingStatusAbove INT,
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SELECT T.* FROM pribenix_MiniBlogThreads T
+        WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR T.OwnerUserID = p_OwnerUserID)
+          AND (IFNULL(p_UserIDForSearchFriend, -1) <= 0 OR T.OwnerUserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserIDForSearchFriend))
+          AND (p_AuditingStatus IS NULL OR T.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR T.AuditingStatus > p_AuditingStatusAbove)
+        ORDER BY T.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogThreads T
+        WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR T.OwnerUserID = p_OwnerUserID)
+          AND (IFNULL(p_UserIDForSearchFriend, -1) <= 0 OR T.OwnerUserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserIDForSearchFriend))
+          AND (p_AuditingStatus IS NULL OR T.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR T.AuditingStatus > p_AuditingStatusAbove);
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogComment_Create(OUT p_CommentID INT, IN p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
+    IN p_Body VARCHAR(1024), IN p_AuditingStatus INT, IN p_PostMode INT, IN p_PostSource VARCHAR(64))
+BEGIN
+    INSERT INTO pribenix_MiniBlogComments (ThreadID, OwnerUserID, UserID, Author, Body, AuditingStatus, PostMode, PostSource)
+        VALUES (p_ThreadID, p_OwnerUserID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_PostMode, 0), IFNULL(p_PostSource, ''));
+    SET p_CommentID = LAST_INSERT_ID();
+    UPDATE pribenix_MiniBlogThreads SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogComment_Delete(IN p_CommentID INT)
+BEGIN
+    DECLARE v_ThreadID INT;
+    SELECT ThreadID INTO v_ThreadID FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
+    DELETE FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
+    UPDATE pribenix_MiniBlogThreads SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogComment_UpdateAuditingStatus(IN p_CommentID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_MiniBlogComments SET AuditingStatus = p_AuditingStatus WHERE CommentID = p_CommentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogComment_Get(IN p_CommentID INT)
+BEGIN
+    SELECT * FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
+END
+GO
+
+-- 一页评论(先发的在前)及总数, 按迷你博客、其所有者、评论人筛选
+CREATE PROCEDURE pribenix_MiniBlogComments_Get(IN p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_AuditingStatus INT, IN p_AuditingStatusAbove INT,
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SELECT C.* FROM pribenix_MiniBlogComments C
+        WHERE (IFNULL(p_ThreadID, -1) <= 0 OR C.ThreadID = p_ThreadID) AND (IFNULL(p_OwnerUserID, -1) <= 0 OR C.OwnerUserID = p_OwnerUserID)
+          AND (IFNULL(p_UserID, -1) <= 0 OR C.UserID = p_UserID)
+          AND (p_AuditingStatus IS NULL OR C.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR C.AuditingStatus > p_AuditingStatusAbove)
+        ORDER BY C.CommentID LIMIT v_Offset, p_PageSize;
+    SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogComments C
+        WHERE (IFNULL(p_ThreadID, -1) <= 0 OR C.ThreadID = p_ThreadID) AND (IFNULL(p_OwnerUserID, -1) <= 0 OR C.OwnerUserID = p_OwnerUserID)
+          AND (IFNULL(p_UserID, -1) <= 0 OR C.UserID = p_UserID)
+          AND (p_AuditingStatus IS NULL OR C.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR C.AuditingStatus > p_AuditingStatusAbove);
+END
+GO
+
+-- 用户的迷你博客: 日志数、评论数、最新一条; p_AutoCreate 时没有就创建
+CREATE PROCEDURE pribenix_MiniBlogSection_Get(IN p_OwnerUserID INT, IN p_AutoCreate TINYINT(1))
+BEGIN
+    IF p_AutoCreate = 1 THEN
+        INSERT IGNORE INTO pribenix_MiniBlogSections (OwnerUserID) VALUES (p_OwnerUserID);
+    END IF;
+    SELECT S.OwnerUserID, S.IsActive,
+        (SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID) AS ThreadCount,
+        (SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogComments WHERE OwnerUserID = S.OwnerUserID) AS CommentCount,
+        IFNULL((SELECT MAX(ThreadID) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID), 0) AS MostRecentThreadID,
+        IFNULL((SELECT Body FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID ORDER BY ThreadID DESC LIMIT 1), '') AS MostRecentThreadBody,
+        (SELECT MAX(DateCreated) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID) AS MostRecentThreadDate
+        FROM pribenix_MiniBlogSections S WHERE S.OwnerUserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlog_DeleteUser(IN p_UserID INT)
+BEGIN
+    DELETE FROM pribenix_MiniBlogComments WHERE UserID = p_UserID OR OwnerUserID = p_UserID;
+    DELETE FROM pribenix_MiniBlogThreads WHERE OwnerUserID = p_UserID OR UserID = p_UserID;
+    UPDATE pribenix_MiniBlogThreads T SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments C WHERE C.ThreadID = T.ThreadID);
+    DELETE FROM pribenix_MiniBlogSections WHERE OwnerUserID = p_UserID;
+END
+GO

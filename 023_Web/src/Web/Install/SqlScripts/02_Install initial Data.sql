@@ -59,3 +59,22 @@ INSERT INTO pribenix_Areas (AreaID, ParentID, Name, DisplayOrder) VALUES
     (330100, 330000, '杭州市', 1), (330200, 330000, '宁波市', 2), (330300, 330000, '温州市', 3),
     (320100, 320000, '南京市', 1), (320500, 320000, '苏州市', 2), (320200, 320000, '无锡市', 3)
 GO
+
+-- ===== Issue 11: MiniBlog =====
+-- NoticeItemKeys: NewMiniBlogComment; ActivityItemKeys: NewMiniBlogThread, NewMiniBlogComment (ApplicationID MiniBlog 120)
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (1201, 'NewMiniBlogComment', 120, '迷你博客的新评论')
+GO
+
+INSERT INTO pribenix_ActivityItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (1201, 'NewMiniBlogThread', 120, '发表迷你博客'),
+    (1202, 'NewMiniBlogComment', 120, '评论迷你博客')
+GO
+
+-- UserPointItemKeys of the mini-blog
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('CreateMiniBlogThread', '发表迷你博客', 2, 1, 0, 0),
+    ('DeleteMiniBlogThread', '删除迷你博客', -2, -1, 0, 0),
+    ('CreateMiniBlogComment', '评论迷你博客', 1, 0, 0, 0),
+    ('DeleteMiniBlogComment', '删除迷你博客评论', -1, 0, 0, 0)
+GO
