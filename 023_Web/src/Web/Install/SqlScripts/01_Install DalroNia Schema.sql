@@ -307,6 +307,7 @@ CREATE TABLE pribenix_PhotoUserTags (
 GO
 
 CREATE TABLE pribenix_PhotosInUserTags (
+-- ===== Issue 8: full-text search index queue, friends =====
     ItemID INT NOT NULL,
     TagID INT NOT NULL,
     PRIMARY KEY (ItemID, TagID)
@@ -1975,6 +1976,24 @@ BEGIN
     END IF;
 END
 GO
+-- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
+CREATE TABLE pribenix_Friends (
+    UserID INT NOT NULL,
+    FriendUserID INT NOT NULL,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (UserID, FriendUserID)
+)
+
+CREATE PROCEDURE pribenix_Friends_GetFriendUserIDs(IN p_UserID INT)
+    SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID ORDER BY DateCreated;
+-- Users reached from p_UserID through at most p_MaxDepth friendships, nearest first
+CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth INT)
+    WITH RECURSIVE Paths (ToUserID, Depth) AS (
+        SELECT FriendUserID, 1 FROM pribenix_Friends WHERE UserID = p_UserID
+        UNION
+        SELECT F.FriendUserID, P.Depth + 1 FROM Paths P INNER JOIN pribenix_Friends F ON F.UserID = P.ToUserID WHERE P.Depth < p_MaxDepth
+    )
+    SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
 
 CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
 BEGIN
