@@ -1900,80 +1900,54 @@ BEGIN
     INSERT INTO pribenix_EmailQueue (MailFrom, MailTo, Subject, Body, IsBodyHtml) VALUES (p_MailFrom, p_MailTo, p_Subject, p_Body, p_IsBodyHtml);
 END
 GO
--- ===== Issue 7: ApplicationSupport and Club =====
 
--- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
-CREATE TABLE pribenix_SiteCategories (
-    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    ApplicationID INT NOT NULL,
-    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
-    Description VARCHAR(512) NOT NULL DEFAULT '',
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    Depth INT NOT NULL DEFAULT 0,
-    ChildCount INT NOT NULL DEFAULT 0,
-    ItemCount INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
+-- Notices: notice items (NoticeItemKeys) and the notices sent to users (NoticeProcessorFactory)
+CREATE TABLE pribenix_NoticeItems (
+    ItemID INT NOT NULL PRIMARY KEY,
+    ItemKey VARCHAR(64) NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    UNIQUE KEY IX_pribenix_NoticeItems_ItemKey (ItemKey)
 )
 GO
 
-CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
-    IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+CREATE TABLE pribenix_NoticeRecords (
+    NoticeRecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    NoticeItemID INT NOT NULL,
+    NoticeItemKey VARCHAR(64) NOT NULL DEFAULT '',
+    UserID INT NOT NULL,
+    Receiver VARCHAR(64) NOT NULL DEFAULT '',
+    LeadingActorUserID INT NOT NULL DEFAULT 0,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    LeadingActorUrl VARCHAR(512) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    RelativeItemUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    ProcessUrl VARCHAR(512) NOT NULL DEFAULT '',
+    IsRead TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_NoticeRecords_UserID (UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_NoticeItems_Get()
 BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_Depth INT DEFAULT 0;
-    IF p_Action = 1 THEN
-        SET v_ParentID = IFNULL(p_ParentID, 0);
-        IF v_ParentID > 0 THEN
-            SELECT Depth + 1 INTO v_Depth FROM pribenix_SiteCategories WHERE CategoryID = v_ParentID;
-        END IF;
-        INSERT INTO pribenix_SiteCategories (ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, PropertyNames, PropertyValues)
-            VALUES (v_ParentID, p_ApplicationID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), v_Depth, p_PropertyNames, p_PropertyValues);
-        SET p_CategoryID = LAST_INSERT_ID();
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = v_ParentID;
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_SiteCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
-            DisplayOrder = IFNULL(p_DisplayOrder, 0), ItemCount = IFNULL(p_ItemCount, ItemCount),
-            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
-            WHERE CategoryID = p_CategoryID;
-    ELSEIF p_Action = 4 THEN
-        SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
-        DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-    END IF;
+    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_NoticeItems ORDER BY ItemID;
 END
 GO
 
--- Merge: the children and item count of the first category go to the second, then the first is deleted
--- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
-CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
+CREATE PROCEDURE pribenix_NoticeRecord_Create(IN p_ApplicationID INT, IN p_NoticeItemID INT, IN p_NoticeItemKey VARCHAR(64),
+    IN p_UserID INT, IN p_Receiver VARCHAR(64), IN p_LeadingActorUserID INT, IN p_LeadingActor VARCHAR(64), IN p_LeadingActorUrl VARCHAR(512),
+    IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_RelativeItemUrl VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_ProcessUrl VARCHAR(512))
 BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_ChildCount INT DEFAULT 0;
-    DECLARE v_ItemCount INT DEFAULT 0;
-    SELECT ParentID, ChildCount, ItemCount INTO v_ParentID, v_ChildCount, v_ItemCount
-        FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE ParentID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + v_ChildCount, ItemCount = ItemCount + v_ItemCount
-        WHERE CategoryID = p_toCategoryID;
-    DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-END
-GO
-
--- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
-CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
-BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    IF v_ParentID <> p_toCategoryID THEN
-        UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE CategoryID = p_fromCategoryID;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = p_toCategoryID;
-    END IF;
+    INSERT INTO pribenix_NoticeRecords (ApplicationID, NoticeItemID, NoticeItemKey, UserID, Receiver, LeadingActorUserID, LeadingActor,
+        LeadingActorUrl, RelativeItemID, RelativeItemName, RelativeItemUrl, Subject, Body, ProcessUrl)
+    VALUES (p_ApplicationID, p_NoticeItemID, p_NoticeItemKey, p_UserID, p_Receiver, p_LeadingActorUserID, p_LeadingActor,
+        p_LeadingActorUrl, p_RelativeItemID, p_RelativeItemName, p_RelativeItemUrl, p_Subject, p_Body, p_ProcessUrl);
 END
 GO
 -- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
@@ -1995,188 +1969,200 @@ CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth
     )
     SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
 
-CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
-BEGIN
-    UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
-END
-GO
-
-CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
-BEGIN
-    SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
-        FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
-    SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
-END
-GO
-
--- Temporary attachments (uploaded before the item they belong to is saved)
-CREATE TABLE pribenix_TemporaryAttachments (
-    AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
+-- How a user wants each notice item sent (no row: by private message, not by email)
+CREATE TABLE pribenix_UserNoticeSettings (
     UserID INT NOT NULL,
-    ApplicationID INT NOT NULL,
-    SectionID INT NOT NULL DEFAULT 0,
-    FileName VARCHAR(512) NOT NULL,
-    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
-    ContentType VARCHAR(64) NOT NULL DEFAULT '',
-    ContentSize INT NOT NULL DEFAULT 0,
-    Height INT NOT NULL DEFAULT 0,
-    Width INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
+    ItemKey VARCHAR(64) NOT NULL,
+    UseEmail TINYINT(1) NOT NULL DEFAULT 0,
+    UsePrivateMessage TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ItemKey)
 )
 GO
 
-CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
-    IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
+CREATE PROCEDURE pribenix_UserNoticeSettings_Get(IN p_UserID INT)
 BEGIN
-    INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
-        VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
+    SELECT ItemKey, UseEmail, UsePrivateMessage FROM pribenix_UserNoticeSettings WHERE UserID = p_UserID;
 END
 GO
 
-CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
-BEGIN
-    DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
-END
+-- Activities: activity items (ActivityItemKeys), user activities, friend activities, items a user does not send to friends
+CREATE TABLE pribenix_ActivityItems (
+    ItemID INT NOT NULL PRIMARY KEY,
+    ItemKey VARCHAR(64) NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    UNIQUE KEY IX_pribenix_ActivityItems_ItemKey (ItemKey)
+)
 GO
 
-CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
-        ORDER BY DateCreated;
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
-END
-GO
-
--- Clubs (made in the database: no screen creates one), their members and visits.
--- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
-CREATE TABLE pribenix_Clubs (
-    ClubID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ClubName VARCHAR(128) NOT NULL,
-    DomainName VARCHAR(64) NOT NULL,
-    OwnerUserID INT NOT NULL DEFAULT 0,
+CREATE TABLE pribenix_UserActivities (
+    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ActivityItemID INT NOT NULL,
+    LeadingActorUserID INT NOT NULL,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
     IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    IsEnabled TINYINT(1) NOT NULL DEFAULT 1,
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    ForumGroupOption INT NOT NULL DEFAULT 0,
-    Points INT NOT NULL DEFAULT 0,
-    HitTimes INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    UNIQUE KEY IX_pribenix_Clubs_DomainName (DomainName)
+    KEY IX_pribenix_UserActivities_LeadingActorUserID (LeadingActorUserID)
 )
 GO
 
-CREATE TABLE pribenix_ClubMembers (
-    ClubID INT NOT NULL,
+CREATE TABLE pribenix_FriendActivities (
+    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     UserID INT NOT NULL,
-    MemberRole INT NOT NULL DEFAULT 1,
-    Status INT NOT NULL DEFAULT 1,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ActivityItemID INT NOT NULL,
+    LeadingActorUserID INT NOT NULL,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastVisitTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (ClubID, UserID)
+    KEY IX_pribenix_FriendActivities_UserID (UserID)
 )
 GO
 
-CREATE TABLE pribenix_ClubApplicationSettings (
-    ClubID INT NOT NULL,
-    ApplicationID INT NOT NULL,
-    DisplayInClubDomain TINYINT(1) NOT NULL DEFAULT 1,
-    DisplayNameInClubDomain VARCHAR(64) NOT NULL DEFAULT '',
-    ItemCount INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (ClubID, ApplicationID)
+CREATE TABLE pribenix_UserActivityItemsOfNotSending (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PRIMARY KEY (UserID, ItemKey)
 )
 GO
 
-CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
+CREATE PROCEDURE pribenix_ActivityItems_Get()
 BEGIN
-    IF p_ClubID > 0 THEN
-        SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
+    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_ActivityItems ORDER BY ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserActivity_Create(IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
+    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_UserActivities (ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
+    VALUES (p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
+END
+GO
+
+CREATE PROCEDURE pribenix_FriendActivity_Create(IN p_UserID INT, IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
+    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_FriendActivities (UserID, ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
+    VALUES (p_UserID, p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserActivitySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey FROM pribenix_UserActivityItemsOfNotSending WHERE UserID = p_UserID;
+END
+GO
+
+-- The friends of a user (table pribenix_Friends (UserID, FriendUserID) comes with the friends' issue; no friends until it exists)
+CREATE PROCEDURE pribenix_Activity_GetFriendUserIDs(IN p_UserID INT)
+BEGIN
+    IF EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'pribenix_Friends') THEN
+        SELECT FriendUserID AS UserID FROM pribenix_Friends WHERE UserID = p_UserID;
     ELSE
-        SELECT * FROM pribenix_Clubs WHERE DomainName = p_DomainName;
+        SELECT UserID FROM pribenix_Users WHERE 1 = 0;
     END IF;
 END
 GO
 
--- Clubs of a query (owner, member, public, auditing status for display, name), by points; then the count.
--- An auditing status for display ending in 9 (19, 29) means "greater than", the others "equal to"; 0 means all.
-CREATE PROCEDURE pribenix_Clubs_Get(IN p_ClubOwnerUserID INT, IN p_ActorUserID INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatus INT,
-    IN p_ClubNameFilter VARCHAR(64), IN p_PageIndex INT, IN p_PageSize INT)
+-- Points: point item rules (UserPointItemKeys) and users' point records
+CREATE TABLE pribenix_UserPointItemRoles (
+    ItemKey VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    BasicPoints INT NOT NULL DEFAULT 0,
+    ReportPoints INT NOT NULL DEFAULT 0,
+    CreditPoints INT NOT NULL DEFAULT 0,
+    TradePoints INT NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE pribenix_UserPointRecords (
+    RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    PointItemName VARCHAR(128) NOT NULL DEFAULT '',
+    PointCategory INT NOT NULL,
+    Points INT NOT NULL,
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserPointRecords_UserID (UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPointItemRoles_Get()
 BEGIN
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
-    SELECT C.* FROM pribenix_Clubs C
-        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
-          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
-          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
-          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
-               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
-          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'))
-        ORDER BY C.Points DESC, C.ClubID DESC
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_Clubs C
-        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
-          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
-          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
-          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
-               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
-          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'));
+    SELECT ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints FROM pribenix_UserPointItemRoles;
 END
 GO
 
--- A visit to a club's space: its hit count goes up, and a visiting member's last visit time is set.
-CREATE PROCEDURE pribenix_ClubVisit_Create(IN p_ClubID INT, IN p_VisitorUserID INT)
+CREATE PROCEDURE pribenix_UserPointRecord_Create(IN p_UserID INT, IN p_PointItemName VARCHAR(128), IN p_PointCategory INT,
+    IN p_Points INT, IN p_Description VARCHAR(512))
 BEGIN
-    UPDATE pribenix_Clubs SET HitTimes = HitTimes + 1 WHERE ClubID = p_ClubID;
-    IF p_VisitorUserID > 0 THEN
-        UPDATE pribenix_ClubMembers SET LastVisitTime = NOW(3) WHERE ClubID = p_ClubID AND UserID = p_VisitorUserID;
-    END IF;
+    INSERT INTO pribenix_UserPointRecords (UserID, PointItemName, PointCategory, Points, Description)
+    VALUES (p_UserID, p_PointItemName, p_PointCategory, p_Points, p_Description);
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
+-- Areas: regions for the region drop-downs (AreaServices)
+CREATE TABLE pribenix_Areas (
+    AreaID INT NOT NULL PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Name VARCHAR(64) NOT NULL,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_Areas_ParentID (ParentID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Areas_Get()
 BEGIN
-    SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
+    SELECT AreaID, ParentID, Name FROM pribenix_Areas ORDER BY ParentID, DisplayOrder, AreaID;
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
+-- Roles of an application (-1: all roles); person users by role and rank (mass messages)
+CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
 BEGIN
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
-    SELECT * FROM pribenix_ClubMembers
-        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
-        ORDER BY LastVisitTime DESC
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_ClubMembers
-        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole);
+    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE p_ApplicationID = -1 OR ApplicationID = p_ApplicationID ORDER BY RoleID;
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
+CREATE PROCEDURE pribenix_PersonUsers_Get(IN p_RoleID INT, IN p_Rank INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
-    SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
+    DECLARE v_Offset BIGINT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT u.UserID FROM pribenix_Users u
+        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
+          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID))
+        ORDER BY u.UserID LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_Users u
+        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
+          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID));
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
-    IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
-BEGIN
-    INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
-        VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
-        ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
-            ItemCount = IFNULL(p_ItemCount, 0);
-END
+-- Private messages: one thread per message, its posts, and each user's inbox and outbox
+CREATE TABLE pribenix_PrivateMessages (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SenderUserID INT NOT NULL,
+    Sender VARCHAR(64) NOT NULL DEFAULT '',
+    ReceiverUserID INT NOT NULL,
+    Receiver VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    MessageType INT NOT NULL DEFAULT 1,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    CreateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
 GO
 -- ===== Issue 9: Bookmark (site recommendations) =====
 -- Site recommendations (RecommendedItems): items of the applications recommended by the site
@@ -2187,13 +2173,44 @@ CREATE TABLE pribenix_RecommendedItems (
     ItemID INT NOT NULL,
     ItemName VARCHAR(256) NOT NULL DEFAULT '',
     AuthorUserID INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     KEY IX_pribenix_RecommendedItems_App (ApplicationID, CommendTypeID)
+CREATE TABLE pribenix_PrivateMessagePosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ParentPostID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_PrivateMessagePosts_ThreadID (ThreadID)
+CREATE TABLE pribenix_PrivateMessageInbox (
+    PRIMARY KEY (UserID, ThreadID)
 )
 GO
 
 -- RS1 one page of the recommendations (newest first, p_ApplicationID/p_CommendTypeID 0 = all); RS2 their count
 CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_PageIndex INT, IN p_PageSize INT)
+CREATE TABLE pribenix_PrivateMessageOutbox (
+    UserID INT NOT NULL,
+    ThreadID INT NOT NULL,
+    PRIMARY KEY (UserID, ThreadID)
+)
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_Create(IN p_SenderUserID INT, IN p_Sender VARCHAR(64), IN p_ReceiverUserID INT, IN p_Receiver VARCHAR(64),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_MessageType INT, IN p_IsLocked TINYINT(1), OUT p_ThreadID INT, OUT p_PostID INT)
+BEGIN
+    INSERT INTO pribenix_PrivateMessages (SenderUserID, Sender, ReceiverUserID, Receiver, Subject, Body, MessageType, IsLocked)
+        VALUES (p_SenderUserID, p_Sender, p_ReceiverUserID, p_Receiver, p_Subject, p_Body, p_MessageType, IFNULL(p_IsLocked, 0));
+    SET p_ThreadID = LAST_INSERT_ID();
+    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
+        VALUES (p_ThreadID, 0, p_SenderUserID, p_Sender, p_Subject, p_Body);
+    SET p_PostID = LAST_INSERT_ID();
+    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0);
+    INSERT INTO pribenix_PrivateMessageOutbox (UserID, ThreadID) VALUES (p_SenderUserID, p_ThreadID);
+END
+CREATE PROCEDURE pribenix_PrivateMessagePost_Create(IN p_ThreadID INT, IN p_ParentPostID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_ReceiverUserID INT, OUT p_PostID INT)
 BEGIN
     DECLARE v_Offset INT DEFAULT IFNULL(p_PageIndex, 0) * IFNULL(p_PageSize, 20);
     DECLARE v_Size INT DEFAULT IFNULL(p_PageSize, 20);
@@ -2202,6 +2219,12 @@ BEGIN
         ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
     SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
         WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
+    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
+        VALUES (p_ThreadID, p_ParentPostID, p_UserID, p_Author, p_Subject, p_Body);
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_PrivateMessages SET LastModified = CURRENT_TIMESTAMP(3) WHERE ThreadID = p_ThreadID;
+    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0)
+        ON DUPLICATE KEY UPDATE IsRead = 0;
 END
 GO
 
@@ -2210,12 +2233,15 @@ GO
 
 -- 把 C# 拼出的 T-SQL 片段(dbo.、with (nolock)、[x])改写为 MariaDB 语句
 CREATE FUNCTION pribenix_Blog_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+CREATE PROCEDURE pribenix_PrivateMessage_Get(IN p_ThreadID INT)
 BEGIN
     DECLARE v_Sql LONGTEXT;
     SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)with\\s*\\(\\s*nolock\\s*\\)', ' ');
     SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
     SET v_Sql = REGEXP_REPLACE(v_Sql, '\\[([A-Za-z0-9_]+)\\]', '`\\1`');
     RETURN v_Sql;
+    SELECT * FROM pribenix_PrivateMessages WHERE ThreadID = p_ThreadID;
+    SELECT * FROM pribenix_PrivateMessagePosts WHERE ThreadID = p_ThreadID ORDER BY PostID;
 END
 GO
 
@@ -2243,12 +2269,19 @@ BEGIN
     EXECUTE pribenix_blog_stmt;
     DEALLOCATE PREPARE pribenix_blog_stmt;
 END
+CREATE PROCEDURE pribenix_PrivateMessages_GetInbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT m.ThreadID, m.SenderUserID, m.Sender, m.Subject, b.IsRead, m.LastModified
+        FROM pribenix_PrivateMessageInbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
+        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID;
 GO
 
 -- 通用分页(排序子句与唯一字段): 取第 p_PageIndex(从0开始)页
 CREATE PROCEDURE pribenix_common_GetPagingRecordsWithNotIn(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
     IN p_WhereClause VARCHAR(4000), IN p_OrderByClause VARCHAR(256), IN p_UniqueField VARCHAR(512), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
     OUT p_TotalRecords INT)
+CREATE PROCEDURE pribenix_PrivateMessages_GetOutbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
         IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
@@ -2268,6 +2301,11 @@ BEGIN
     PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
     EXECUTE pribenix_blog_stmt;
     DEALLOCATE PREPARE pribenix_blog_stmt;
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT m.ThreadID, m.ReceiverUserID, m.Receiver, m.Subject, m.LastModified
+        FROM pribenix_PrivateMessageOutbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
+        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID;
 END
 GO
 
@@ -2286,7 +2324,6 @@ CREATE TABLE pribenix_BlogSections (
     StageHitTimes INT NOT NULL DEFAULT 0,
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT ''
-)
 GO
 
 CREATE TABLE pribenix_BlogThreads (
@@ -2316,6 +2353,10 @@ CREATE TABLE pribenix_BlogThreads (
     PropertyValues LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_BlogThreads_Owner (OwnerUserID)
 )
+CREATE PROCEDURE pribenix_PrivateMessages_GetNoReadCount(IN p_UserID INT, OUT p_NoReadCount INT)
+BEGIN
+    SELECT COUNT(*) INTO p_NoReadCount FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND IsRead = 0;
+END
 GO
 
 CREATE TABLE pribenix_BlogComments (
@@ -2326,7 +2367,6 @@ CREATE TABLE pribenix_BlogComments (
     UserID INT NOT NULL DEFAULT 0,
     Author VARCHAR(256) NOT NULL DEFAULT '',
     Subject VARCHAR(256) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
     IsApproved TINYINT(1) NOT NULL DEFAULT 1,
     AuditingStatus INT NOT NULL DEFAULT 40,
     TitleUrl VARCHAR(256) NOT NULL DEFAULT '',
@@ -2335,17 +2375,25 @@ CREATE TABLE pribenix_BlogComments (
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_BlogComments_Thread (ThreadID)
-)
+CREATE PROCEDURE pribenix_PrivateMessage_SetReadFlag(IN p_UserID INT, IN p_ThreadID INT, IN p_IsRead TINYINT(1))
+BEGIN
+    UPDATE pribenix_PrivateMessageInbox SET IsRead = p_IsRead WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+END
 GO
 
 CREATE TABLE pribenix_BlogUserTags (
     TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserID INT NOT NULL,
     TagName VARCHAR(64) NOT NULL,
     ItemCount INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     UNIQUE KEY IX_pribenix_BlogUserTags_UserTag (UserID, TagName)
-)
+CREATE PROCEDURE pribenix_PrivateMessage_DeleteFromBox(IN p_UserID INT, IN p_ThreadID INT, IN p_IsInbox TINYINT(1))
+BEGIN
+    IF p_IsInbox THEN
+        DELETE FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+    ELSE
+        DELETE FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+    END IF;
+END
 GO
 
 CREATE TABLE pribenix_BlogThreadsInUserTags (
@@ -2358,16 +2406,26 @@ GO
 
 CREATE TABLE pribenix_BlogRatings (
     ThreadID INT NOT NULL,
-    UserID INT NOT NULL,
     Author VARCHAR(64) NOT NULL DEFAULT '',
     Rate INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     PRIMARY KEY (ThreadID, UserID)
+-- Impeach (abuse) reports
+CREATE TABLE pribenix_ImpeachReports (
+    ReportID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ReporterUserID INT NOT NULL DEFAULT 0,
+    Reporter VARCHAR(64) NOT NULL DEFAULT '',
+    OriginalUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Remark VARCHAR(1024) NOT NULL DEFAULT '',
+    IsCompleted TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
 )
 GO
 
 CREATE PROCEDURE pribenix_BlogSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512), IN p_Description VARCHAR(2000),
     IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+-- p_CompletedFirst: -1 newest first; 1 completed reports first; 0 uncompleted reports first
+CREATE PROCEDURE pribenix_ImpeachReports_Get(IN p_CompletedFirst INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     IF p_Action = 1 THEN
         INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
@@ -2380,23 +2438,33 @@ BEGIN
     ELSEIF p_Action = 4 THEN
         DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
     END IF;
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT * FROM pribenix_ImpeachReports
+        ORDER BY CASE WHEN p_CompletedFirst = 1 THEN -IsCompleted WHEN p_CompletedFirst = 0 THEN IsCompleted ELSE 0 END,
+            DateCreated DESC, ReportID DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_ImpeachReports;
 END
 GO
 
 CREATE PROCEDURE pribenix_BlogSection_Get(IN p_OwnerUserID INT)
+CREATE PROCEDURE pribenix_ImpeachReport_Delete(IN p_ReportID INT)
 BEGIN
     SELECT * FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
+    DELETE FROM pribenix_ImpeachReports WHERE ReportID = p_ReportID;
 END
 GO
 
 -- 重新统计用户博客的日志数、评论数及最近发表时间
 CREATE PROCEDURE pribenix_BlogSection_ResetStatistics(IN p_OwnerUserID INT)
+CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsCompleted TINYINT(1))
 BEGIN
     UPDATE pribenix_BlogSections SET
         ThreadCount = (SELECT COUNT(*) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID),
         CommentCount = (SELECT COUNT(*) FROM pribenix_BlogComments WHERE OwnerUserID = p_OwnerUserID),
         MostRecentPostDate = (SELECT MAX(PostDate) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID)
         WHERE OwnerUserID = p_OwnerUserID;
+    UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
 END
 GO
 
@@ -2404,7 +2472,6 @@ CREATE PROCEDURE pribenix_BlogThread_CreateUpdate(IN p_Action INT, INOUT p_Threa
     IN p_Body LONGTEXT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT, IN p_Excerpt VARCHAR(500), IN p_BlogThreadTypeID INT, IN p_PrivacyStatus INT,
     IN p_SiteCategoryID INT, IN p_UserCategoryID INT, IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_StickyDate DATETIME(3), IN p_AuditingStatus INT,
     IN p_UserHostAddress VARCHAR(64))
-BEGIN
     IF p_Action = 1 THEN
         INSERT INTO pribenix_BlogThreads (OwnerUserID, Author, Subject, Body, PropertyNames, PropertyValues, Excerpt, BlogThreadTypeID, PrivacyStatus,
             SiteCategoryID, UserCategoryID, IsEssential, SpecialOrder, StickyDate, AuditingStatus, UserHostAddress)
@@ -2421,10 +2488,26 @@ BEGIN
             WHERE ThreadID = p_ThreadID;
     END IF;
     CALL pribenix_BlogSection_ResetStatistics(p_OwnerUserID);
-END
+-- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
+CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
+    RETURN LAST_INSERT_ID()
 GO
 
 CREATE PROCEDURE pribenix_BlogThread_Delete(IN p_ThreadID INT)
+-- Email queue (Emails.EnqueuEmail)
+CREATE TABLE pribenix_EmailQueue (
+    EmailID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    MailFrom VARCHAR(512) NOT NULL DEFAULT '',
+    MailTo LONGTEXT NOT NULL,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsBodyHtml TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE PROCEDURE pribenix_EmailQueue_Enqueue(IN p_MailFrom VARCHAR(512), IN p_MailTo LONGTEXT, IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsBodyHtml TINYINT(1))
 BEGIN
     DECLARE v_OwnerUserID INT;
     SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
@@ -2450,7 +2533,6 @@ BEGIN
     DECLARE v_ReassignUserID INT DEFAULT NULL;
     IF IFNULL(p_ReassignUserName, '') <> '' THEN
         SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName AND UserID <> p_UserID;
-    END IF;
     IF v_ReassignUserID IS NULL THEN
         DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
         DELETE FROM pribenix_BlogComments WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
@@ -2458,7 +2540,6 @@ BEGIN
         DELETE FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID;
         DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
         DELETE FROM pribenix_BlogComments WHERE UserID = p_UserID;
-    ELSE
         IF NOT EXISTS (SELECT 1 FROM pribenix_BlogSections WHERE OwnerUserID = v_ReassignUserID) THEN
             INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
         END IF;
@@ -2471,6 +2552,7 @@ BEGIN
         CALL pribenix_BlogSection_ResetStatistics(v_ReassignUserID);
     END IF;
     DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_UserID;
+    INSERT INTO pribenix_EmailQueue (MailFrom, MailTo, Subject, Body, IsBodyHtml) VALUES (p_MailFrom, p_MailTo, p_Subject, p_Body, p_IsBodyHtml);
 END
 GO
 
@@ -2481,7 +2563,7 @@ BEGIN
     UPDATE pribenix_BlogThreads SET TotalRatings = (SELECT IFNULL(SUM(Rate), 0) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID),
         RatingCount = (SELECT COUNT(*) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
 END
-GO
+-- ===== Issue 7: ApplicationSupport and Club =====
 
 -- 日志的用户标签: 创建(同名已有时返回已有的)、改名、删除
 CREATE PROCEDURE pribenix_BlogUserTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64))
@@ -2497,18 +2579,68 @@ BEGIN
         DELETE FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
     END IF;
 END
+-- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
+CREATE TABLE pribenix_SiteCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ApplicationID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ItemCount INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
 GO
 
 CREATE PROCEDURE pribenix_BlogUserTags_GetByUserID(IN p_UserID INT)
+CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
+    IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
     SELECT * FROM pribenix_BlogUserTags WHERE UserID = p_UserID ORDER BY TagName;
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_Depth INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        SET v_ParentID = IFNULL(p_ParentID, 0);
+        IF v_ParentID > 0 THEN
+            SELECT Depth + 1 INTO v_Depth FROM pribenix_SiteCategories WHERE CategoryID = v_ParentID;
+        END IF;
+        INSERT INTO pribenix_SiteCategories (ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, PropertyNames, PropertyValues)
+            VALUES (v_ParentID, p_ApplicationID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), v_Depth, p_PropertyNames, p_PropertyValues);
+        SET p_CategoryID = LAST_INSERT_ID();
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = v_ParentID;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_SiteCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0), ItemCount = IFNULL(p_ItemCount, ItemCount),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
+        DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+    END IF;
 END
 GO
 
 CREATE PROCEDURE pribenix_BlogUserTags_GetByThreadID(IN p_ItemID INT)
+-- Merge: the children and item count of the first category go to the second, then the first is deleted
+-- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
+CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
 BEGIN
     SELECT Tag.*, Item.ItemID FROM pribenix_BlogThreadsInUserTags Item JOIN pribenix_BlogUserTags Tag ON Tag.TagID = Item.TagID
         WHERE Item.ItemID = p_ItemID ORDER BY Tag.TagName;
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_ChildCount INT DEFAULT 0;
+    DECLARE v_ItemCount INT DEFAULT 0;
+    SELECT ParentID, ChildCount, ItemCount INTO v_ParentID, v_ChildCount, v_ItemCount
+        FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE ParentID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + v_ChildCount, ItemCount = ItemCount + v_ItemCount
+        WHERE CategoryID = p_toCategoryID;
+    DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
 END
 GO
 
@@ -2518,31 +2650,44 @@ BEGIN
         SELECT p_ItemID, TagID, TagName FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
     UPDATE pribenix_BlogUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
 END
-GO
-
 CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Delete(IN p_ItemID INT)
+-- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
+CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
 BEGIN
     UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
         WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
     DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID;
+    DECLARE v_ParentID INT DEFAULT 0;
+    SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    IF v_ParentID <> p_toCategoryID THEN
+        UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE CategoryID = p_fromCategoryID;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = p_toCategoryID;
+    END IF;
 END
 GO
 
 -- 站点标签(各用户同名标签的汇总)
 CREATE PROCEDURE pribenix_BlogSiteTags_Get(IN p_TagNameFilter VARCHAR(64), IN p_SortByUserCount TINYINT(1))
+CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
 BEGIN
     SELECT U.TagName, CAST(SUM(U.ItemCount) AS INT) AS ItemCount, CAST(COUNT(*) AS INT) AS UserCount, MAX(U.DateCreated) AS LastModified
         FROM pribenix_BlogUserTags U
         WHERE IFNULL(p_TagNameFilter, '') = '' OR U.TagName LIKE CONCAT('%', p_TagNameFilter, '%')
         GROUP BY U.TagName
         ORDER BY IF(p_SortByUserCount = 1, COUNT(*), SUM(U.ItemCount)) DESC, U.TagName;
+    UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
 END
 GO
 
 CREATE PROCEDURE pribenix_BlogSiteTag_Delete(IN p_TagName VARCHAR(64))
+CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
 BEGIN
     DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagName = p_TagName;
     DELETE FROM pribenix_BlogUserTags WHERE TagName = p_TagName;
+    SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
+        FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
+    SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
 END
 GO
 
@@ -2552,14 +2697,8 @@ CREATE TABLE pribenix_MiniBlogSections (
     OwnerUserID INT NOT NULL PRIMARY KEY,
     IsActive TINYINT(1) NOT NULL DEFAULT 1,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
-GO
-
 CREATE TABLE pribenix_MiniBlogThreads (
-    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     OwnerUserID INT NOT NULL,
-    UserID INT NOT NULL,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
     Body VARCHAR(4000) NOT NULL DEFAULT '',
     AuditingStatus INT NOT NULL DEFAULT 40,
     PostMode INT NOT NULL DEFAULT 0,
@@ -2567,13 +2706,12 @@ CREATE TABLE pribenix_MiniBlogThreads (
     ReplyCount INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     KEY IX_pribenix_MiniBlogThreads_Owner (OwnerUserID)
-)
-GO
-
 CREATE TABLE pribenix_MiniBlogComments (
     CommentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ThreadID INT NOT NULL,
     OwnerUserID INT NOT NULL,
+-- Temporary attachments (uploaded before the item they belong to is saved)
+CREATE TABLE pribenix_TemporaryAttachments (
+    AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
     UserID INT NOT NULL,
     Author VARCHAR(64) NOT NULL DEFAULT '',
     Body VARCHAR(1024) NOT NULL DEFAULT '',
@@ -2582,41 +2720,61 @@ CREATE TABLE pribenix_MiniBlogComments (
     PostSource VARCHAR(64) NOT NULL DEFAULT '',
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     KEY IX_pribenix_MiniBlogComments_Thread (ThreadID)
+    ApplicationID INT NOT NULL,
+    SectionID INT NOT NULL DEFAULT 0,
+    FileName VARCHAR(512) NOT NULL,
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
 )
 GO
 
 CREATE PROCEDURE pribenix_MiniBlogThread_Create(OUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body VARCHAR(4000),
     IN p_AuditingStatus INT, IN p_PostMode INT, IN p_PostSource VARCHAR(64))
+CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
+    IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
 BEGIN
     INSERT IGNORE INTO pribenix_MiniBlogSections (OwnerUserID) VALUES (p_OwnerUserID);
     INSERT INTO pribenix_MiniBlogThreads (OwnerUserID, UserID, Author, Body, AuditingStatus, PostMode, PostSource)
         VALUES (p_OwnerUserID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_PostMode, 0), IFNULL(p_PostSource, ''));
-    SET p_ThreadID = LAST_INSERT_ID();
+    INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
+        VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
 END
 GO
 
 CREATE PROCEDURE pribenix_MiniBlogThread_Delete(IN p_ThreadID INT)
+CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
 BEGIN
     DELETE FROM pribenix_MiniBlogComments WHERE ThreadID = p_ThreadID;
     DELETE FROM pribenix_MiniBlogThreads WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
 END
 GO
 
 CREATE PROCEDURE pribenix_MiniBlogThread_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
+CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
 BEGIN
     UPDATE pribenix_MiniBlogThreads SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
+    SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
 END
 GO
 
 CREATE PROCEDURE pribenix_MiniBlogThread_Get(IN p_ThreadID INT)
+CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
 BEGIN
     SELECT * FROM pribenix_MiniBlogThreads WHERE ThreadID = p_ThreadID;
+    SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
+        ORDER BY DateCreated;
 END
 GO
 
 -- 一页迷你博客(新的在前)及总数: 某用户的(p_OwnerUserID > 0)、某用户的好友的(p_UserIDForSearchFriend > 0); 审核状态等于或大于给定值
 CREATE PROCEDURE pribenix_MiniBlogThreads_Get(IN p_OwnerUserID INT, IN p_UserIDForSearchFriend INT, IN p_AuditingStatus INT, IN p_AuditingStatusAbove INT,
     IN p_PageIndex INT, IN p_PageSize INT)
+CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
 BEGIN
     DECLARE v_Offset BIGINT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
     SELECT T.* FROM pribenix_MiniBlogThreads T
@@ -2628,43 +2786,106 @@ BEGIN
         WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR T.OwnerUserID = p_OwnerUserID)
           AND (IFNULL(p_UserIDForSearchFriend, -1) <= 0 OR T.OwnerUserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserIDForSearchFriend))
           AND (p_AuditingStatus IS NULL OR T.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR T.AuditingStatus > p_AuditingStatusAbove);
+    SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
 END
 GO
 
 CREATE PROCEDURE pribenix_MiniBlogComment_Create(OUT p_CommentID INT, IN p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
     IN p_Body VARCHAR(1024), IN p_AuditingStatus INT, IN p_PostMode INT, IN p_PostSource VARCHAR(64))
-BEGIN
     INSERT INTO pribenix_MiniBlogComments (ThreadID, OwnerUserID, UserID, Author, Body, AuditingStatus, PostMode, PostSource)
         VALUES (p_ThreadID, p_OwnerUserID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_PostMode, 0), IFNULL(p_PostSource, ''));
     SET p_CommentID = LAST_INSERT_ID();
     UPDATE pribenix_MiniBlogThreads SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
-END
+-- Clubs (made in the database: no screen creates one), their members and visits.
+-- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
+CREATE TABLE pribenix_Clubs (
+    ClubID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ClubName VARCHAR(128) NOT NULL,
+    DomainName VARCHAR(64) NOT NULL,
+    OwnerUserID INT NOT NULL DEFAULT 0,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    IsEnabled TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    ForumGroupOption INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    UNIQUE KEY IX_pribenix_Clubs_DomainName (DomainName)
+)
 GO
 
 CREATE PROCEDURE pribenix_MiniBlogComment_Delete(IN p_CommentID INT)
-BEGIN
     DECLARE v_ThreadID INT;
     SELECT ThreadID INTO v_ThreadID FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
     DELETE FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
     UPDATE pribenix_MiniBlogThreads SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
-END
+CREATE TABLE pribenix_ClubMembers (
+    ClubID INT NOT NULL,
+    UserID INT NOT NULL,
+    MemberRole INT NOT NULL DEFAULT 1,
+    Status INT NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastVisitTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ClubID, UserID)
+)
 GO
 
 CREATE PROCEDURE pribenix_MiniBlogComment_UpdateAuditingStatus(IN p_CommentID INT, IN p_AuditingStatus INT)
+CREATE TABLE pribenix_ClubApplicationSettings (
+    ClubID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    DisplayInClubDomain TINYINT(1) NOT NULL DEFAULT 1,
+    DisplayNameInClubDomain VARCHAR(64) NOT NULL DEFAULT '',
+    ItemCount INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ClubID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
 BEGIN
     UPDATE pribenix_MiniBlogComments SET AuditingStatus = p_AuditingStatus WHERE CommentID = p_CommentID;
+    IF p_ClubID > 0 THEN
+        SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
+        SELECT * FROM pribenix_Clubs WHERE DomainName = p_DomainName;
 END
 GO
 
 CREATE PROCEDURE pribenix_MiniBlogComment_Get(IN p_CommentID INT)
+-- Clubs of a query (owner, member, public, auditing status for display, name), by points; then the count.
+-- An auditing status for display ending in 9 (19, 29) means "greater than", the others "equal to"; 0 means all.
+CREATE PROCEDURE pribenix_Clubs_Get(IN p_ClubOwnerUserID INT, IN p_ActorUserID INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatus INT,
+    IN p_ClubNameFilter VARCHAR(64), IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT C.* FROM pribenix_Clubs C
+        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
+          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
+          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
+          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
+               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
+          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'))
+        ORDER BY C.Points DESC, C.ClubID DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_Clubs C
+          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'));
+END
+-- A visit to a club's space: its hit count goes up, and a visiting member's last visit time is set.
+CREATE PROCEDURE pribenix_ClubVisit_Create(IN p_ClubID INT, IN p_VisitorUserID INT)
 BEGIN
     SELECT * FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
+    UPDATE pribenix_Clubs SET HitTimes = HitTimes + 1 WHERE ClubID = p_ClubID;
+    IF p_VisitorUserID > 0 THEN
+        UPDATE pribenix_ClubMembers SET LastVisitTime = NOW(3) WHERE ClubID = p_ClubID AND UserID = p_VisitorUserID;
+    END IF;
 END
 GO
 
 -- 一页评论(先发的在前)及总数, 按迷你博客、其所有者、评论人筛选
 CREATE PROCEDURE pribenix_MiniBlogComments_Get(IN p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_AuditingStatus INT, IN p_AuditingStatusAbove INT,
     IN p_PageIndex INT, IN p_PageSize INT)
+CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
 BEGIN
     DECLARE v_Offset BIGINT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
     SELECT C.* FROM pribenix_MiniBlogComments C
@@ -2676,11 +2897,13 @@ BEGIN
         WHERE (IFNULL(p_ThreadID, -1) <= 0 OR C.ThreadID = p_ThreadID) AND (IFNULL(p_OwnerUserID, -1) <= 0 OR C.OwnerUserID = p_OwnerUserID)
           AND (IFNULL(p_UserID, -1) <= 0 OR C.UserID = p_UserID)
           AND (p_AuditingStatus IS NULL OR C.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR C.AuditingStatus > p_AuditingStatusAbove);
+    SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
 END
 GO
 
 -- 用户的迷你博客: 日志数、评论数、最新一条; p_AutoCreate 时没有就创建
 CREATE PROCEDURE pribenix_MiniBlogSection_Get(IN p_OwnerUserID INT, IN p_AutoCreate TINYINT(1))
+CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     IF p_AutoCreate = 1 THEN
         INSERT IGNORE INTO pribenix_MiniBlogSections (OwnerUserID) VALUES (p_OwnerUserID);
@@ -2692,14 +2915,31 @@ BEGIN
         IFNULL((SELECT Body FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID ORDER BY ThreadID DESC LIMIT 1), '') AS MostRecentThreadBody,
         (SELECT MAX(DateCreated) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID) AS MostRecentThreadDate
         FROM pribenix_MiniBlogSections S WHERE S.OwnerUserID = p_OwnerUserID;
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT * FROM pribenix_ClubMembers
+        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
+        ORDER BY LastVisitTime DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_ClubMembers
+        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole);
 END
 GO
 
 CREATE PROCEDURE pribenix_MiniBlog_DeleteUser(IN p_UserID INT)
+CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
+END
+CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
+    IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
 BEGIN
     DELETE FROM pribenix_MiniBlogComments WHERE UserID = p_UserID OR OwnerUserID = p_UserID;
     DELETE FROM pribenix_MiniBlogThreads WHERE OwnerUserID = p_UserID OR UserID = p_UserID;
     UPDATE pribenix_MiniBlogThreads T SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments C WHERE C.ThreadID = T.ThreadID);
     DELETE FROM pribenix_MiniBlogSections WHERE OwnerUserID = p_UserID;
+    INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
+        VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
+        ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
+            ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
