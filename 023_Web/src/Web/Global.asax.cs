@@ -44,6 +44,9 @@ namespace DalroNia.Web
             routes.MapRoute("Channel_Photo", "Photo/{action}", new { controller = "ChannelPhoto", action = "Home" });
             routes.MapRoute("Channel_Photo_IIS6", "Photo.aspx/{action}", new { controller = "ChannelPhoto", action = "Home" });
             routes.MapRoute("Manage_Gallery", "Manage/Gallery.aspx/{action}", new { controller = "ManageGallery", action = "ListGalleries" });
+
+            routes.MapRoute("ClubDomain_Home_IIS6", "c/{clubDomainName}.aspx", new { controller = "ClubDomain", action = "Home" });
+            routes.MapRoute("ClubDomain_Home", "c/{clubDomainName}", new { controller = "ClubDomain", action = "Home" });
             routes.MapRoute("ManageMessage", "Manage/ManageMessage.aspx/{action}", new { controller = "ManageMessage", action = "MessageInBox" });
 
             // Bookmark: 用户网摘 ~/u/{userDomainName}/Bookmark/..., 网摘频道 ~/Bookmark/...（书签 ~/Bookmark/B-{bookmarkID}）, 群组网摘 ~/c/{clubDomainName}/Bookmark/..., 网摘后台管理
