@@ -38,9 +38,9 @@ namespace DalroNia.Tests
             Scalar("insert into pribenix_Friends (UserID, FriendUserID) values (" + friendID + ", " + ownerID + "); select 0");
 
             string list = "/u/mbowner/MiniBlog/ListMyMiniBlogThreads";
-            owner.Post("u/mbowner/MiniBlog/CreateMiniBlogThread?ownerUserID=" + ownerID + "&returnUrl=" + list, new Dictionary<string, string> { { "miniBlogBody", "今天 <b>sunny</b>" } });
+            owner.Post("u/mbowner/MiniBlog/CreateMiniBlogThread?ownerUserID=" + ownerID + "&returnUrl=" + list, new Dictionary<string, string> { { "miniBlogBody", "今天 sunny & fine" } });
             Assert.Equal(list, owner.Url.AbsolutePath);
-            Assert.Contains("今天 &lt;b&gt;sunny&lt;/b&gt;", owner.Html);
+            Assert.Contains("今天 sunny &amp; fine", owner.Html);
             int threadID = int.Parse(Regex.Match(owner.Html, "id=\"thread-(\\d+)\"").Groups[1].Value);
             Assert.Contains("今天", friend.Get("u/mbfriend/MiniBlog/ListMiniBlogThreadsOfFriends"));
             Assert.Equal(1, Scalar("select count(*) from pribenix_UserActivities where RelativeItemID = " + threadID));

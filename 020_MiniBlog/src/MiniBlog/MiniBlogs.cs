@@ -198,6 +198,7 @@ namespace DalroNia.MiniBlog
             if (comment.ThreadID > 0)
             {
                 CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", comment.OwnerUserID));
+                ClearThreadCache(comment.OwnerUserID, comment.ThreadID);
 
                 MiniBlogEvents.AfterMiniBlogCommentChange(comment, ObjectState.Create);
             }
@@ -241,6 +242,7 @@ namespace DalroNia.MiniBlog
             MiniBlogEvents.AfterMiniBlogCommentChange(comment, ObjectState.Delete);
 
             CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", comment.OwnerUserID));
+            ClearThreadCache(comment.OwnerUserID, comment.ThreadID);
         }
 
         /// <summary>

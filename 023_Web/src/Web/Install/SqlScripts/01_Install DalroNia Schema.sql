@@ -207,665 +207,6 @@ BEGIN
 END
 GO
 
--- ===== Issue 10: Gallery =====
--- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
-
--- 把 C# 拼出的 T-SQL 查询(SET Transaction Isolation Level ..., dbo., select Top n ...)改写为 MariaDB 语句
-CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
-BEGIN
-    DECLARE v_sql LONGTEXT;
-    DECLARE v_top VARCHAR(64);
-    SET v_sql = REGEXP_REPLACE(p_sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
-    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bdbo\\.', '');
-    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bcount\\s+\\(', 'count(');
-    SET v_top = REGEXP_SUBSTR(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
-    IF v_top IS NOT NULL AND v_top <> '' THEN
-        SET v_sql = CONCAT(REGEXP_REPLACE(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_top, '[0-9]+'));
-    END IF;
-    RETURN v_sql;
-END
-GO
-
-CREATE TABLE pribenix_PhotoSections (
-    OwnerUserID INT NOT NULL PRIMARY KEY,
-    SectionName VARCHAR(512) NOT NULL DEFAULT '',
-    Description VARCHAR(2000) NOT NULL DEFAULT '',
-    IsActive TINYINT(1) NOT NULL DEFAULT 1,
-    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    MostRecentPostDate DATETIME(3) NULL,
-    PhotoCount INT NOT NULL DEFAULT 0,
-    CommentCount INT NOT NULL DEFAULT 0,
-    Points INT NOT NULL DEFAULT 0,
-    HitTimes INT NOT NULL DEFAULT 0,
-    WeekHitTimes INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT ''
-)
-GO
-
-CREATE TABLE pribenix_Photos (
-    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    OwnerUserID INT NOT NULL,
-    UserCategoryID INT NOT NULL DEFAULT 0,
-    SiteCategoryID INT NOT NULL DEFAULT 0,
-    Author VARCHAR(256) NOT NULL DEFAULT '',
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    Password VARCHAR(64) NOT NULL DEFAULT '',
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
-    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
-    SpecialOrder INT NOT NULL DEFAULT 0,
-    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    HitTimes INT NOT NULL DEFAULT 0,
-    CommentCount INT NOT NULL DEFAULT 0,
-    RssViewTimes INT NOT NULL DEFAULT 0,
-    RatingSum INT NOT NULL DEFAULT 0,
-    TotalRatings INT NOT NULL DEFAULT 0,
-    Subject VARCHAR(512) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL DEFAULT '',
-    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
-    FileName VARCHAR(512) NOT NULL DEFAULT '',
-    ContentType VARCHAR(64) NOT NULL DEFAULT '',
-    ContentSize INT NOT NULL DEFAULT 0,
-    Height INT NOT NULL DEFAULT 0,
-    Width INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT '',
-    KEY IX_pribenix_Photos_OwnerUserID (OwnerUserID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoComments (
-    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    ThreadID INT NOT NULL,
-    OwnerUserID INT NOT NULL,
-    UserID INT NOT NULL DEFAULT 0,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL DEFAULT '',
-    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT '',
-    KEY IX_pribenix_PhotoComments_ThreadID (ThreadID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoUserTags (
-    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserID INT NOT NULL,
-    TagName VARCHAR(64) NOT NULL,
-    ItemCount INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    UNIQUE KEY IX_pribenix_PhotoUserTags_UserTag (UserID, TagName)
-)
-GO
-
-CREATE TABLE pribenix_PhotosInUserTags (
--- ===== Issue 8: full-text search index queue, friends =====
-    ItemID INT NOT NULL,
-    TagID INT NOT NULL,
-    PRIMARY KEY (ItemID, TagID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoSiteTags (
-    TagName VARCHAR(64) NOT NULL PRIMARY KEY,
-    ItemCount INT NOT NULL DEFAULT 0,
-    UserCount INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
-GO
-
-CREATE TABLE pribenix_PhotoUserCategories (
-    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserID INT NOT NULL,
-    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
-    Description VARCHAR(512) NOT NULL DEFAULT '',
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    ItemCount INT NOT NULL DEFAULT 0,
-    MostRecentUpdateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    FeatureItemID INT NOT NULL DEFAULT 0,
-    KEY IX_pribenix_PhotoUserCategories_UserID (UserID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoMetaData (
-    ThreadID INT NOT NULL,
-    MetaKey VARCHAR(256) NOT NULL,
-    MetaType VARCHAR(256) NOT NULL DEFAULT '',
-    MetaValue LONGTEXT NOT NULL DEFAULT '',
-    KEY IX_pribenix_PhotoMetaData_ThreadID (ThreadID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoRatings (
-    ThreadID INT NOT NULL,
-    UserID INT NOT NULL,
-    Rate INT NOT NULL DEFAULT 0,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (ThreadID, UserID)
-)
-GO
-
-CREATE TABLE pribenix_ClubCommendPhotos (
-    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ThreadID INT NOT NULL,
-    ClubID INT NOT NULL,
-    Commender VARCHAR(256) NOT NULL DEFAULT '',
-    CommenderUserID INT NOT NULL DEFAULT 0,
-    Author VARCHAR(256) NOT NULL DEFAULT '',
-    AuthorUserID INT NOT NULL DEFAULT 0,
-    Subject VARCHAR(512) NOT NULL DEFAULT '',
-    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
-    SpecialOrder INT NOT NULL DEFAULT 0,
-    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT ''
-)
-GO
-
--- 相册: 创建(1)、更新(2)、删除(3)
-CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
-    IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
-            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
-                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_PhotoSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''),
-            IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
-            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
-            WHERE OwnerUserID = p_OwnerUserID;
-    ELSEIF p_Action = 3 THEN
-        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSection_Get(IN p_OwnerUserID VARCHAR(256))
-BEGIN
-    SELECT * FROM pribenix_PhotoSections WHERE OwnerUserID = CAST(p_OwnerUserID AS SIGNED);
-END
-GO
-
--- 按 C# 拼出的查询取一页的 ID, 存入临时表 tmp_GalleryIDs(RowNo 为排序序号)
-CREATE PROCEDURE pribenix_gallery_FillIDs(IN p_sqlPopulate LONGTEXT)
-BEGIN
-    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryIDs;
-    CREATE TEMPORARY TABLE tmp_GalleryIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
-    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', gallery_tsql_to_maria(p_sqlPopulate));
-    PREPARE gallery_stmt FROM @gallery_sql;
-    EXECUTE gallery_stmt;
-    DEALLOCATE PREPARE gallery_stmt;
-END
-GO
-
--- 返回计数查询的结果(一行一列)
-CREATE PROCEDURE pribenix_gallery_Count(IN p_sqlCount LONGTEXT)
-BEGIN
-    SET @gallery_sql = gallery_tsql_to_maria(p_sqlCount);
-    PREPARE gallery_stmt FROM @gallery_sql;
-    EXECUTE gallery_stmt;
-    DEALLOCATE PREPARE gallery_stmt;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSections_Get(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_SqlPopulate LONGTEXT,
-    IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
-    SELECT S.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoSections S ON S.OwnerUserID = I.ItemID
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-    IF p_returnRecordCount = 1 THEN
-        CALL pribenix_gallery_Count(p_sqlCount);
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSectionView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
-BEGIN
-    UPDATE pribenix_PhotoSections SET HitTimes = HitTimes + p_WebViewCount, WeekHitTimes = WeekHitTimes + p_WebViewCount
-        WHERE OwnerUserID = p_ItemID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoView_Add(IN p_ItemID INT, IN p_RssViewCount INT, IN p_WebViewCount INT)
-BEGIN
-    UPDATE pribenix_Photos SET HitTimes = HitTimes + IFNULL(p_WebViewCount, 0), RssViewTimes = RssViewTimes + IFNULL(p_RssViewCount, 0)
-        WHERE ThreadID = p_ItemID;
-END
-GO
-
--- 重新统计用户相册与相簿的照片数
-CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
-BEGIN
-    UPDATE pribenix_PhotoSections S SET
-        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
-        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
-        MostRecentPostDate = (SELECT MAX(T.PostDate) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID)
-        WHERE S.OwnerUserID = p_OwnerUserID;
-    UPDATE pribenix_PhotoUserCategories C SET
-        ItemCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.UserCategoryID = C.CategoryID)
-        WHERE C.UserID = p_OwnerUserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_ThreadID INT,
-    IN p_OwnerUserID INT, IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_Author VARCHAR(256), IN p_IsPublic TINYINT(1),
-    IN p_Password VARCHAR(64), IN p_AuditingStatus INT, IN p_IsLocked TINYINT(1), IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT,
-    IN p_StickyDate DATETIME(3), IN p_Subject VARCHAR(512), IN p_Body LONGTEXT, IN p_ContentType VARCHAR(64), IN p_ContentSize INT,
-    IN p_Height INT, IN p_Width INT, IN p_FileName VARCHAR(512), IN p_UserHostAddress VARCHAR(64),
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_Photos (OwnerUserID, UserCategoryID, SiteCategoryID, Author, IsPublic, Password, AuditingStatus, IsLocked,
-            IsEssential, SpecialOrder, StickyDate, Subject, Body, ContentType, ContentSize, Height, Width, FileName, UserHostAddress,
-            PropertyNames, PropertyValues)
-        VALUES (p_OwnerUserID, IFNULL(p_UserCategoryID, 0), IFNULL(p_SiteCategoryID, 0), IFNULL(p_Author, ''), IFNULL(p_IsPublic, 1),
-            IFNULL(p_Password, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_IsLocked, 0), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0),
-            IFNULL(p_StickyDate, NOW(3)), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_ContentType, ''), IFNULL(p_ContentSize, 0),
-            IFNULL(p_Height, 0), IFNULL(p_Width, 0), IFNULL(p_FileName, ''), IFNULL(p_UserHostAddress, ''),
-            IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-        SET p_ThreadID = LAST_INSERT_ID();
-    ELSE
-        UPDATE pribenix_Photos SET OwnerUserID = p_OwnerUserID, UserCategoryID = IFNULL(p_UserCategoryID, 0),
-            SiteCategoryID = IFNULL(p_SiteCategoryID, 0), Author = IFNULL(p_Author, ''), IsPublic = IFNULL(p_IsPublic, 1),
-            Password = IFNULL(p_Password, ''), AuditingStatus = IFNULL(p_AuditingStatus, 40), IsLocked = IFNULL(p_IsLocked, 0),
-            IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0), StickyDate = IFNULL(p_StickyDate, NOW(3)),
-            Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, ''), ContentType = IFNULL(p_ContentType, ''),
-            ContentSize = IFNULL(p_ContentSize, 0), Height = IFNULL(p_Height, 0), Width = IFNULL(p_Width, 0),
-            FileName = IFNULL(p_FileName, ''), UserHostAddress = IFNULL(p_UserHostAddress, ''),
-            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
-            WHERE ThreadID = p_ThreadID;
-    END IF;
-    IF p_UpdateSectionStatistics = 1 THEN
-        CALL pribenix_gallery_UpdateCounts(p_OwnerUserID);
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_Get(IN p_ThreadID INT, IN p_IsPublicFilter TINYINT(1), IN p_IncludeTags TINYINT(1))
-BEGIN
-    SELECT * FROM pribenix_Photos WHERE ThreadID = p_ThreadID AND (p_IsPublicFilter = 0 OR IsPublic = 1);
-    IF p_IncludeTags = 1 THEN
-        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
-            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID WHERE Item.ItemID = p_ThreadID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1))
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
-    DELETE FROM tmp_GalleryIDs WHERE RowNo <= p_PageIndex * p_PageSize OR RowNo > (p_PageIndex + 1) * p_PageSize;
-    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_Photos T ON T.ThreadID = I.ItemID ORDER BY I.RowNo;
-    IF p_IncludeTags = 1 THEN
-        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
-            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
-            WHERE Item.ItemID IN (SELECT ItemID FROM tmp_GalleryIDs);
-    END IF;
-    IF p_returnRecordCount = 1 THEN
-        CALL pribenix_gallery_Count(p_sqlCount);
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_GetPreviousThreadCount_Get(IN p_sqlCount LONGTEXT)
-BEGIN
-    CALL pribenix_gallery_Count(p_sqlCount);
-END
-GO
-
--- 照片在(不分页)查询结果中的序号, 从 1 开始; 不在结果中时为 0
-CREATE PROCEDURE pribenix_Photo_GetSortOrder(IN p_ThreadID INT, IN p_sqlPopulate LONGTEXT)
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
-    SELECT CAST(IFNULL((SELECT MIN(RowNo) FROM tmp_GalleryIDs WHERE ItemID = p_ThreadID), 0) AS INT) AS SortOrder;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
-BEGIN
-    DECLARE v_OwnerUserID INT;
-    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
-    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
-        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
-    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID;
-    DELETE FROM pribenix_PhotoComments WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_ClubCommendPhotos WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
-    CALL pribenix_gallery_UpdateCounts(v_OwnerUserID);
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoIDs_GetByOwnerID(IN p_OwnerUserID INT)
-BEGIN
-    SELECT ThreadID FROM pribenix_Photos WHERE OwnerUserID = p_OwnerUserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
-BEGIN
-    UPDATE pribenix_Photos SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_UpdateSiteCategory(IN p_ThreadID INT, IN p_SiteCategoryID INT)
-BEGIN
-    UPDATE pribenix_Photos SET SiteCategoryID = p_SiteCategoryID WHERE ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_SetSticky(IN p_ThreadID INT, IN p_SpecialOrder INT)
-BEGIN
-    UPDATE pribenix_Photos SET SpecialOrder = p_SpecialOrder, StickyDate = NOW(3) WHERE ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
-BEGIN
-    UPDATE pribenix_Photos SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_UpdateSiteCategoryByCategoryID(IN p_fromSiteCategoryID INT, IN p_toSiteCategoryID INT)
-BEGIN
-    UPDATE pribenix_Photos SET SiteCategoryID = p_toSiteCategoryID WHERE SiteCategoryID = p_fromSiteCategoryID;
-END
-GO
-
--- 删除用户时把其照片与评论转给 p_ReassignUserName
-CREATE PROCEDURE pribenix_Photo_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
-BEGIN
-    DECLARE v_ReassignUserID INT DEFAULT 0;
-    SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
-    IF v_ReassignUserID > 0 THEN
-        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
-        UPDATE pribenix_Photos SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName, UserCategoryID = 0
-            WHERE OwnerUserID = p_UserID;
-        UPDATE pribenix_PhotoComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
-        UPDATE pribenix_PhotoComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
-        UPDATE pribenix_PhotoUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
-            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_PhotoUserTags WHERE UserID = v_ReassignUserID) X);
-        DELETE FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID;
-        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_UserID;
-        CALL pribenix_gallery_UpdateCounts(v_ReassignUserID);
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_Task_Photo_Statistics()
-BEGIN
-    UPDATE pribenix_PhotoSections S SET
-        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
-        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
-        WeekHitTimes = 0;
-    UPDATE pribenix_Photos T SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.ThreadID = T.ThreadID);
-END
-GO
-
--- EXIF: p_MetadataList 为 <entries><entry key=".." type=".." value=".."/></entries> 或 NULL
-CREATE PROCEDURE pribenix_PhotoMetaData_Update(IN p_ThreadID INT, IN p_MetadataList LONGTEXT)
-BEGIN
-    DECLARE v_Count INT DEFAULT 0;
-    DECLARE i INT DEFAULT 1;
-    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
-    IF p_MetadataList IS NOT NULL AND p_MetadataList <> '' THEN
-        SET v_Count = CAST(ExtractValue(p_MetadataList, 'count(/entries/entry)') AS SIGNED);
-        WHILE i <= v_Count DO
-            INSERT INTO pribenix_PhotoMetaData (ThreadID, MetaKey, MetaType, MetaValue) VALUES (p_ThreadID,
-                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@key')),
-                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@type')),
-                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@value')));
-            SET i = i + 1;
-        END WHILE;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoMetaData_Get(IN p_ThreadID INT)
-BEGIN
-    SELECT MetaKey, MetaType, MetaValue FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
-END
-GO
-
--- 评分: 每个用户对一张照片只计一次
-CREATE PROCEDURE pribenix_PhotoRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
-BEGIN
-    IF NOT EXISTS (SELECT 1 FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID AND UserID = p_UserID) THEN
-        INSERT INTO pribenix_PhotoRatings (ThreadID, UserID, Rate, Author) VALUES (p_ThreadID, p_UserID, p_Rate, IFNULL(p_Author, ''));
-        UPDATE pribenix_Photos SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoRatings_GetByThreadID(IN p_ThreadID INT)
-BEGIN
-    SELECT UserID, ThreadID, Rate, Author FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
-END
-GO
-
--- 评论
-CREATE PROCEDURE pribenix_PhotoComment_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_PostID INT,
-    IN p_ThreadID INT, IN p_ParentID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body LONGTEXT,
-    IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_IsApproved TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    INSERT INTO pribenix_PhotoComments (ParentID, ThreadID, OwnerUserID, UserID, Author, Body, IsApproved, AuditingStatus, UserHostAddress,
-        PropertyNames, PropertyValues)
-    VALUES (IFNULL(p_ParentID, 0), p_ThreadID, p_OwnerUserID, IFNULL(p_UserID, 0), IFNULL(p_Author, ''), IFNULL(p_Body, ''),
-        IFNULL(p_IsApproved, 1), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-    SET p_PostID = LAST_INSERT_ID();
-    UPDATE pribenix_Photos SET CommentCount = CommentCount + 1, LastRepliedDate = NOW(3) WHERE ThreadID = p_ThreadID;
-    IF p_UpdateSectionStatistics = 1 THEN
-        UPDATE pribenix_PhotoSections SET CommentCount = CommentCount + 1 WHERE OwnerUserID = p_OwnerUserID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComment_Delete(IN p_PostID INT)
-BEGIN
-    DECLARE v_ThreadID INT DEFAULT 0;
-    DECLARE v_OwnerUserID INT DEFAULT 0;
-    SELECT ThreadID, OwnerUserID INTO v_ThreadID, v_OwnerUserID FROM pribenix_PhotoComments WHERE PostID = p_PostID;
-    DELETE FROM pribenix_PhotoComments WHERE PostID = p_PostID;
-    UPDATE pribenix_Photos SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
-    UPDATE pribenix_PhotoSections SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE OwnerUserID = v_OwnerUserID)
-        WHERE OwnerUserID = v_OwnerUserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComment_Approve(IN p_PostID INT, IN p_IsApproved INT)
-BEGIN
-    UPDATE pribenix_PhotoComments SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComment_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
-BEGIN
-    UPDATE pribenix_PhotoComments SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComment_Get(IN p_PostID INT, IN p_IsApprovedFilter TINYINT(1))
-BEGIN
-    SELECT * FROM pribenix_PhotoComments WHERE PostID = p_PostID AND (p_IsApprovedFilter = 0 OR IsApproved = 1);
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComments_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
-    SELECT P.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoComments P ON P.PostID = I.ItemID
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-    IF p_returnRecordCount = 1 THEN
-        CALL pribenix_gallery_Count(p_sqlCount);
-    END IF;
-END
-GO
-
--- 用户标签: 创建(传 p_UserID)、更新(只传 p_TagID, p_TagName)、删除(p_DeleteTag = 1); 不设 NOCOUNT, 调用方读受影响的行数
-CREATE PROCEDURE pribenix_PhotoUserTag_CreateUpdateDelete(INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64), IN p_DeleteTag TINYINT(1))
-BEGIN
-    IF p_DeleteTag = 1 THEN
-        DELETE FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID;
-        DELETE FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
-    ELSEIF p_UserID IS NOT NULL THEN
-        INSERT IGNORE INTO pribenix_PhotoUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
-        SELECT TagID INTO p_TagID FROM pribenix_PhotoUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
-        INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (p_TagName);
-        UPDATE pribenix_PhotoSiteTags S SET UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
-            WHERE S.TagName = p_TagName;
-    ELSE
-        UPDATE pribenix_PhotoUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoUserTags_GetByUserID(IN p_UserID INT)
-BEGIN
-    SELECT * FROM pribenix_PhotoUserTags WHERE UserID = p_UserID ORDER BY TagName;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoUserTags_GetByThreadID(IN p_ItemID INT)
-BEGIN
-    SELECT Tag.*, Item.ItemID FROM pribenix_PhotosInUserTags Item JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
-        WHERE Item.ItemID = p_ItemID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotosInUserTag_Delete(IN p_ItemID INT)
-BEGIN
-    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
-        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
-    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotosInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
-BEGIN
-    DECLARE v_TagName VARCHAR(64);
-    INSERT IGNORE INTO pribenix_PhotosInUserTags (ItemID, TagID) VALUES (p_ItemID, p_TagID);
-    UPDATE pribenix_PhotoUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
-    SELECT TagName INTO v_TagName FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
-    INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (v_TagName);
-    UPDATE pribenix_PhotoSiteTags S SET
-        ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags I JOIN pribenix_PhotoUserTags U ON U.TagID = I.TagID WHERE U.TagName = S.TagName),
-        UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
-        WHERE S.TagName = v_TagName;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSiteTag_Delete(IN p_TagName VARCHAR(64))
-BEGIN
-    DELETE FROM pribenix_PhotoSiteTags WHERE TagName = p_TagName;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSiteTags_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, OUT p_TotalRecords INT)
-BEGIN
-    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryNames;
-    CREATE TEMPORARY TABLE tmp_GalleryNames (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagName VARCHAR(64) NOT NULL);
-    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryNames (TagName) ', gallery_tsql_to_maria(p_SqlPopulate));
-    PREPARE gallery_stmt FROM @gallery_sql;
-    EXECUTE gallery_stmt;
-    DEALLOCATE PREPARE gallery_stmt;
-    SELECT COUNT(*) INTO p_TotalRecords FROM tmp_GalleryNames;
-    SELECT S.* FROM tmp_GalleryNames I JOIN pribenix_PhotoSiteTags S ON S.TagName = I.TagName
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-END
-GO
-
--- 相簿(用户分类)
-CREATE PROCEDURE pribenix_PhotoUserCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_UserID INT,
-    IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT, IN p_FeatureItemID INT)
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_PhotoUserCategories (UserID, CategoryName, Description, DisplayOrder, FeatureItemID)
-            VALUES (p_UserID, IFNULL(p_CategoryName, ''), IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), IFNULL(p_FeatureItemID, 0));
-        SET p_CategoryID = LAST_INSERT_ID();
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
-            DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
-            WHERE CategoryID = p_CategoryID;
-    ELSEIF p_Action = 3 THEN
-        UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
-        DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoUserCategory_Get(IN p_CategoryID INT)
-BEGIN
-    SELECT * FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoUserCategories_Get(IN p_UserID INT)
-BEGIN
-    SELECT * FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID ORDER BY DisplayOrder, CategoryID;
-END
-GO
-
--- 圈子推荐照片
-CREATE PROCEDURE pribenix_ClubCommendPhoto_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
-    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
-    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_ClubCommendPhotos (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
-            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
-        VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
-            IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
-            IFNULL(p_AuditingStatus, 40), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-        SET p_CommendID = LAST_INSERT_ID();
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_ClubCommendPhotos SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
-            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
-            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
-            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
-            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
-            WHERE CommendID = p_CommendID;
-    ELSEIF p_Action = 3 THEN
-        DELETE FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubCommendPhoto_Get(IN p_CommendID INT)
-BEGIN
-    SELECT * FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubCommendPhotos_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
-    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_ClubCommendPhotos T ON T.CommendID = I.ItemID
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-    IF p_returnRecordCount = 1 THEN
-        CALL pribenix_gallery_Count(p_sqlCount);
-    END IF;
-END
-GO
-
 -- ===== Issue 9: Bookmark =====
 -- 网摘 (Bookmark, ApplicationID 114): shared bookmarks by URL, each user's copies, comments, votes,
 -- user tags and categories, club recommendations. Action numbers: BookmarkAction/DataAction/
@@ -1464,7 +805,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 8: full-text search index queue =====
+-- ===== Issue 8: full-text search index queue, friends =====
 -- Items waiting for the index tasks: SearchTypeCode is a search type settings CODE or a FullTextSearchTypes value
 CREATE TABLE pribenix_ItemsForIndex (
     ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -1492,6 +833,33 @@ GO
 CREATE PROCEDURE pribenix_ItemsForIndex_Get(IN p_SearchTypeCode VARCHAR(32), IN p_Count INT)
 BEGIN
     SELECT ItemID, SearchTypeCode, DataAction FROM pribenix_ItemsForIndex WHERE SearchTypeCode = p_SearchTypeCode ORDER BY ID LIMIT p_Count;
+END
+GO
+
+-- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
+CREATE TABLE pribenix_Friends (
+    UserID INT NOT NULL,
+    FriendUserID INT NOT NULL,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (UserID, FriendUserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Friends_GetFriendUserIDs(IN p_UserID INT)
+BEGIN
+    SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID ORDER BY DateCreated;
+END
+GO
+
+-- Users reached from p_UserID through at most p_MaxDepth friendships, nearest first
+CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth INT)
+BEGIN
+    WITH RECURSIVE Paths (ToUserID, Depth) AS (
+        SELECT FriendUserID, 1 FROM pribenix_Friends WHERE UserID = p_UserID
+        UNION
+        SELECT F.FriendUserID, P.Depth + 1 FROM Paths P INNER JOIN pribenix_Friends F ON F.UserID = P.ToUserID WHERE P.Depth < p_MaxDepth
+    )
+    SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
 END
 GO
 
@@ -1707,428 +1075,6 @@ BEGIN
 END
 GO
 
--- Roles of an application; person users by role and rank (mass messages)
-CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
-BEGIN
-    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE ApplicationID = p_ApplicationID ORDER BY RoleID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PersonUsers_Get(IN p_RoleID INT, IN p_Rank INT, IN p_PageSize INT, IN p_PageIndex INT)
-BEGIN
-    DECLARE v_Offset BIGINT DEFAULT (p_PageIndex - 1) * p_PageSize;
-    SELECT u.UserID FROM pribenix_Users u
-        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
-          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID))
-        ORDER BY u.UserID LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) AS TotalRecords FROM pribenix_Users u
-        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
-          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID));
-END
-GO
-
--- Private messages: one thread per message, its posts, and each user's inbox and outbox
-CREATE TABLE pribenix_PrivateMessages (
-    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    SenderUserID INT NOT NULL,
-    Sender VARCHAR(64) NOT NULL DEFAULT '',
-    ReceiverUserID INT NOT NULL,
-    Receiver VARCHAR(64) NOT NULL DEFAULT '',
-    Subject VARCHAR(256) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    MessageType INT NOT NULL DEFAULT 1,
-    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
-    CreateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
-GO
-
-CREATE TABLE pribenix_PrivateMessagePosts (
-    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ThreadID INT NOT NULL,
-    ParentPostID INT NOT NULL DEFAULT 0,
-    UserID INT NOT NULL,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
-    Subject VARCHAR(256) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_PrivateMessagePosts_ThreadID (ThreadID)
-)
-GO
-
-CREATE TABLE pribenix_PrivateMessageInbox (
-    UserID INT NOT NULL,
-    ThreadID INT NOT NULL,
-    IsRead TINYINT(1) NOT NULL DEFAULT 0,
-    PRIMARY KEY (UserID, ThreadID)
-)
-GO
-
-CREATE TABLE pribenix_PrivateMessageOutbox (
-    UserID INT NOT NULL,
-    ThreadID INT NOT NULL,
-    PRIMARY KEY (UserID, ThreadID)
-)
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessage_Create(IN p_SenderUserID INT, IN p_Sender VARCHAR(64), IN p_ReceiverUserID INT, IN p_Receiver VARCHAR(64),
-    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_MessageType INT, IN p_IsLocked TINYINT(1), OUT p_ThreadID INT, OUT p_PostID INT)
-BEGIN
-    INSERT INTO pribenix_PrivateMessages (SenderUserID, Sender, ReceiverUserID, Receiver, Subject, Body, MessageType, IsLocked)
-        VALUES (p_SenderUserID, p_Sender, p_ReceiverUserID, p_Receiver, p_Subject, p_Body, p_MessageType, IFNULL(p_IsLocked, 0));
-    SET p_ThreadID = LAST_INSERT_ID();
-    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
-        VALUES (p_ThreadID, 0, p_SenderUserID, p_Sender, p_Subject, p_Body);
-    SET p_PostID = LAST_INSERT_ID();
-    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0);
-    INSERT INTO pribenix_PrivateMessageOutbox (UserID, ThreadID) VALUES (p_SenderUserID, p_ThreadID);
-END
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessagePost_Create(IN p_ThreadID INT, IN p_ParentPostID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
-    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_ReceiverUserID INT, OUT p_PostID INT)
-BEGIN
-    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
-        VALUES (p_ThreadID, p_ParentPostID, p_UserID, p_Author, p_Subject, p_Body);
-    SET p_PostID = LAST_INSERT_ID();
-    UPDATE pribenix_PrivateMessages SET LastModified = CURRENT_TIMESTAMP(3) WHERE ThreadID = p_ThreadID;
-    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0)
-        ON DUPLICATE KEY UPDATE IsRead = 0;
-END
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessage_Get(IN p_ThreadID INT)
-BEGIN
-    SELECT * FROM pribenix_PrivateMessages WHERE ThreadID = p_ThreadID;
-    SELECT * FROM pribenix_PrivateMessagePosts WHERE ThreadID = p_ThreadID ORDER BY PostID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessages_GetInbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
-BEGIN
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
-    SELECT m.ThreadID, m.SenderUserID, m.Sender, m.Subject, b.IsRead, m.LastModified
-        FROM pribenix_PrivateMessageInbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
-        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessages_GetOutbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
-BEGIN
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
-    SELECT m.ThreadID, m.ReceiverUserID, m.Receiver, m.Subject, m.LastModified
-        FROM pribenix_PrivateMessageOutbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
-        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessages_GetNoReadCount(IN p_UserID INT, OUT p_NoReadCount INT)
-BEGIN
-    SELECT COUNT(*) INTO p_NoReadCount FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND IsRead = 0;
-END
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessage_SetReadFlag(IN p_UserID INT, IN p_ThreadID INT, IN p_IsRead TINYINT(1))
-BEGIN
-    UPDATE pribenix_PrivateMessageInbox SET IsRead = p_IsRead WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PrivateMessage_DeleteFromBox(IN p_UserID INT, IN p_ThreadID INT, IN p_IsInbox TINYINT(1))
-BEGIN
-    IF p_IsInbox THEN
-        DELETE FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
-    ELSE
-        DELETE FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
-    END IF;
-END
-GO
-
--- Impeach (abuse) reports
-CREATE TABLE pribenix_ImpeachReports (
-    ReportID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ReporterUserID INT NOT NULL DEFAULT 0,
-    Reporter VARCHAR(64) NOT NULL DEFAULT '',
-    OriginalUrl VARCHAR(512) NOT NULL DEFAULT '',
-    Remark VARCHAR(1024) NOT NULL DEFAULT '',
-    IsCompleted TINYINT(1) NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
-GO
-
--- p_CompletedFirst: -1 newest first; 1 completed reports first; 0 uncompleted reports first
-CREATE PROCEDURE pribenix_ImpeachReports_Get(IN p_CompletedFirst INT, IN p_PageSize INT, IN p_PageIndex INT)
-BEGIN
-    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
-    SELECT * FROM pribenix_ImpeachReports
-        ORDER BY CASE WHEN p_CompletedFirst = 1 THEN -IsCompleted WHEN p_CompletedFirst = 0 THEN IsCompleted ELSE 0 END,
-            DateCreated DESC, ReportID DESC
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) AS TotalRecords FROM pribenix_ImpeachReports;
-END
-GO
-
-CREATE PROCEDURE pribenix_ImpeachReport_Delete(IN p_ReportID INT)
-BEGIN
-    DELETE FROM pribenix_ImpeachReports WHERE ReportID = p_ReportID;
-END
-GO
-
-CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsCompleted TINYINT(1))
-BEGIN
-    UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
-END
-GO
-
--- Email queue (Emails.EnqueuEmail)
-CREATE TABLE pribenix_EmailQueue (
-    EmailID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    MailFrom VARCHAR(512) NOT NULL DEFAULT '',
-    MailTo LONGTEXT NOT NULL,
-    Subject VARCHAR(512) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    IsBodyHtml TINYINT(1) NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
-GO
-
-CREATE PROCEDURE pribenix_EmailQueue_Enqueue(IN p_MailFrom VARCHAR(512), IN p_MailTo LONGTEXT, IN p_Subject VARCHAR(512),
-    IN p_Body LONGTEXT, IN p_IsBodyHtml TINYINT(1))
-BEGIN
-    INSERT INTO pribenix_EmailQueue (MailFrom, MailTo, Subject, Body, IsBodyHtml) VALUES (p_MailFrom, p_MailTo, p_Subject, p_Body, p_IsBodyHtml);
-END
-GO
-
--- Notices: notice items (NoticeItemKeys) and the notices sent to users (NoticeProcessorFactory)
-CREATE TABLE pribenix_NoticeItems (
-    ItemID INT NOT NULL PRIMARY KEY,
-    ItemKey VARCHAR(64) NOT NULL,
-    ApplicationID INT NOT NULL DEFAULT 0,
-    ItemName VARCHAR(128) NOT NULL DEFAULT '',
-    UNIQUE KEY IX_pribenix_NoticeItems_ItemKey (ItemKey)
-)
-GO
-
-CREATE TABLE pribenix_NoticeRecords (
-    NoticeRecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ApplicationID INT NOT NULL DEFAULT 0,
-    NoticeItemID INT NOT NULL,
-    NoticeItemKey VARCHAR(64) NOT NULL DEFAULT '',
-    UserID INT NOT NULL,
-    Receiver VARCHAR(64) NOT NULL DEFAULT '',
-    LeadingActorUserID INT NOT NULL DEFAULT 0,
-    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
-    LeadingActorUrl VARCHAR(512) NOT NULL DEFAULT '',
-    RelativeItemID INT NOT NULL DEFAULT 0,
-    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
-    RelativeItemUrl VARCHAR(512) NOT NULL DEFAULT '',
-    Subject VARCHAR(1024) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    ProcessUrl VARCHAR(512) NOT NULL DEFAULT '',
-    IsRead TINYINT(1) NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_NoticeRecords_UserID (UserID)
-)
-GO
-
-CREATE PROCEDURE pribenix_NoticeItems_Get()
-BEGIN
-    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_NoticeItems ORDER BY ItemID;
-END
-GO
-
-CREATE PROCEDURE pribenix_NoticeRecord_Create(IN p_ApplicationID INT, IN p_NoticeItemID INT, IN p_NoticeItemKey VARCHAR(64),
-    IN p_UserID INT, IN p_Receiver VARCHAR(64), IN p_LeadingActorUserID INT, IN p_LeadingActor VARCHAR(64), IN p_LeadingActorUrl VARCHAR(512),
-    IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_RelativeItemUrl VARCHAR(512), IN p_Subject VARCHAR(1024),
-    IN p_Body LONGTEXT, IN p_ProcessUrl VARCHAR(512))
-BEGIN
-    INSERT INTO pribenix_NoticeRecords (ApplicationID, NoticeItemID, NoticeItemKey, UserID, Receiver, LeadingActorUserID, LeadingActor,
-        LeadingActorUrl, RelativeItemID, RelativeItemName, RelativeItemUrl, Subject, Body, ProcessUrl)
-    VALUES (p_ApplicationID, p_NoticeItemID, p_NoticeItemKey, p_UserID, p_Receiver, p_LeadingActorUserID, p_LeadingActor,
-        p_LeadingActorUrl, p_RelativeItemID, p_RelativeItemName, p_RelativeItemUrl, p_Subject, p_Body, p_ProcessUrl);
-END
-GO
--- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
-CREATE TABLE pribenix_Friends (
-    UserID INT NOT NULL,
-    FriendUserID INT NOT NULL,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (UserID, FriendUserID)
-)
-
-CREATE PROCEDURE pribenix_Friends_GetFriendUserIDs(IN p_UserID INT)
-    SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID ORDER BY DateCreated;
--- Users reached from p_UserID through at most p_MaxDepth friendships, nearest first
-CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth INT)
-    WITH RECURSIVE Paths (ToUserID, Depth) AS (
-        SELECT FriendUserID, 1 FROM pribenix_Friends WHERE UserID = p_UserID
-        UNION
-        SELECT F.FriendUserID, P.Depth + 1 FROM Paths P INNER JOIN pribenix_Friends F ON F.UserID = P.ToUserID WHERE P.Depth < p_MaxDepth
-    )
-    SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
-
--- How a user wants each notice item sent (no row: by private message, not by email)
-CREATE TABLE pribenix_UserNoticeSettings (
-    UserID INT NOT NULL,
-    ItemKey VARCHAR(64) NOT NULL,
-    UseEmail TINYINT(1) NOT NULL DEFAULT 0,
-    UsePrivateMessage TINYINT(1) NOT NULL DEFAULT 1,
-    PRIMARY KEY (UserID, ItemKey)
-)
-GO
-
-CREATE PROCEDURE pribenix_UserNoticeSettings_Get(IN p_UserID INT)
-BEGIN
-    SELECT ItemKey, UseEmail, UsePrivateMessage FROM pribenix_UserNoticeSettings WHERE UserID = p_UserID;
-END
-GO
-
--- Activities: activity items (ActivityItemKeys), user activities, friend activities, items a user does not send to friends
-CREATE TABLE pribenix_ActivityItems (
-    ItemID INT NOT NULL PRIMARY KEY,
-    ItemKey VARCHAR(64) NOT NULL,
-    ApplicationID INT NOT NULL DEFAULT 0,
-    ItemName VARCHAR(128) NOT NULL DEFAULT '',
-    UNIQUE KEY IX_pribenix_ActivityItems_ItemKey (ItemKey)
-)
-GO
-
-CREATE TABLE pribenix_UserActivities (
-    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ApplicationID INT NOT NULL DEFAULT 0,
-    ActivityItemID INT NOT NULL,
-    LeadingActorUserID INT NOT NULL,
-    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
-    RelativeItemID INT NOT NULL DEFAULT 0,
-    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
-    Subject VARCHAR(1024) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_UserActivities_LeadingActorUserID (LeadingActorUserID)
-)
-GO
-
-CREATE TABLE pribenix_FriendActivities (
-    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserID INT NOT NULL,
-    ApplicationID INT NOT NULL DEFAULT 0,
-    ActivityItemID INT NOT NULL,
-    LeadingActorUserID INT NOT NULL,
-    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
-    RelativeItemID INT NOT NULL DEFAULT 0,
-    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
-    Subject VARCHAR(1024) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_FriendActivities_UserID (UserID)
-)
-GO
-
-CREATE TABLE pribenix_UserActivityItemsOfNotSending (
-    UserID INT NOT NULL,
-    ItemKey VARCHAR(64) NOT NULL,
-    PRIMARY KEY (UserID, ItemKey)
-)
-GO
-
-CREATE PROCEDURE pribenix_ActivityItems_Get()
-BEGIN
-    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_ActivityItems ORDER BY ItemID;
-END
-GO
-
-CREATE PROCEDURE pribenix_UserActivity_Create(IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
-    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
-    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
-BEGIN
-    INSERT INTO pribenix_UserActivities (ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
-    VALUES (p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
-END
-GO
-
-CREATE PROCEDURE pribenix_FriendActivity_Create(IN p_UserID INT, IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
-    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
-    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
-BEGIN
-    INSERT INTO pribenix_FriendActivities (UserID, ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
-    VALUES (p_UserID, p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
-END
-GO
-
-CREATE PROCEDURE pribenix_UserActivitySettings_Get(IN p_UserID INT)
-BEGIN
-    SELECT ItemKey FROM pribenix_UserActivityItemsOfNotSending WHERE UserID = p_UserID;
-END
-GO
-
--- The friends of a user (table pribenix_Friends (UserID, FriendUserID) comes with the friends' issue; no friends until it exists)
-CREATE PROCEDURE pribenix_Activity_GetFriendUserIDs(IN p_UserID INT)
-BEGIN
-    IF EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'pribenix_Friends') THEN
-        SELECT FriendUserID AS UserID FROM pribenix_Friends WHERE UserID = p_UserID;
-    ELSE
-        SELECT UserID FROM pribenix_Users WHERE 1 = 0;
-    END IF;
-END
-GO
-
--- Points: point item rules (UserPointItemKeys) and users' point records
-CREATE TABLE pribenix_UserPointItemRoles (
-    ItemKey VARCHAR(64) NOT NULL PRIMARY KEY,
-    ItemName VARCHAR(128) NOT NULL DEFAULT '',
-    BasicPoints INT NOT NULL DEFAULT 0,
-    ReportPoints INT NOT NULL DEFAULT 0,
-    CreditPoints INT NOT NULL DEFAULT 0,
-    TradePoints INT NOT NULL DEFAULT 0
-)
-GO
-
-CREATE TABLE pribenix_UserPointRecords (
-    RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserID INT NOT NULL,
-    PointItemName VARCHAR(128) NOT NULL DEFAULT '',
-    PointCategory INT NOT NULL,
-    Points INT NOT NULL,
-    Description VARCHAR(512) NOT NULL DEFAULT '',
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_UserPointRecords_UserID (UserID)
-)
-GO
-
-CREATE PROCEDURE pribenix_UserPointItemRoles_Get()
-BEGIN
-    SELECT ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints FROM pribenix_UserPointItemRoles;
-END
-GO
-
-CREATE PROCEDURE pribenix_UserPointRecord_Create(IN p_UserID INT, IN p_PointItemName VARCHAR(128), IN p_PointCategory INT,
-    IN p_Points INT, IN p_Description VARCHAR(512))
-BEGIN
-    INSERT INTO pribenix_UserPointRecords (UserID, PointItemName, PointCategory, Points, Description)
-    VALUES (p_UserID, p_PointItemName, p_PointCategory, p_Points, p_Description);
-END
-GO
-
--- Areas: regions for the region drop-downs (AreaServices)
-CREATE TABLE pribenix_Areas (
-    AreaID INT NOT NULL PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    Name VARCHAR(64) NOT NULL,
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    KEY IX_pribenix_Areas_ParentID (ParentID)
-)
-GO
-
-CREATE PROCEDURE pribenix_Areas_Get()
-BEGIN
-    SELECT AreaID, ParentID, Name FROM pribenix_Areas ORDER BY ParentID, DisplayOrder, AreaID;
-END
-GO
-
 -- Roles of an application (-1: all roles); person users by role and rank (mass messages)
 CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
 BEGIN
@@ -2164,16 +1110,7 @@ CREATE TABLE pribenix_PrivateMessages (
     LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
 )
 GO
--- ===== Issue 9: Bookmark (site recommendations) =====
--- Site recommendations (RecommendedItems): items of the applications recommended by the site
-CREATE TABLE pribenix_RecommendedItems (
-    RecommendedItemID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ApplicationID INT NOT NULL,
-    CommendTypeID INT NOT NULL DEFAULT 0,
-    ItemID INT NOT NULL,
-    ItemName VARCHAR(256) NOT NULL DEFAULT '',
-    AuthorUserID INT NOT NULL DEFAULT 0,
-    KEY IX_pribenix_RecommendedItems_App (ApplicationID, CommendTypeID)
+
 CREATE TABLE pribenix_PrivateMessagePosts (
     PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ThreadID INT NOT NULL,
@@ -2181,15 +1118,20 @@ CREATE TABLE pribenix_PrivateMessagePosts (
     UserID INT NOT NULL,
     Author VARCHAR(64) NOT NULL DEFAULT '',
     Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
     PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     KEY IX_pribenix_PrivateMessagePosts_ThreadID (ThreadID)
+)
+GO
+
 CREATE TABLE pribenix_PrivateMessageInbox (
+    UserID INT NOT NULL,
+    ThreadID INT NOT NULL,
+    IsRead TINYINT(1) NOT NULL DEFAULT 0,
     PRIMARY KEY (UserID, ThreadID)
 )
 GO
 
--- RS1 one page of the recommendations (newest first, p_ApplicationID/p_CommendTypeID 0 = all); RS2 their count
-CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_PageIndex INT, IN p_PageSize INT)
 CREATE TABLE pribenix_PrivateMessageOutbox (
     UserID INT NOT NULL,
     ThreadID INT NOT NULL,
@@ -2209,16 +1151,11 @@ BEGIN
     INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0);
     INSERT INTO pribenix_PrivateMessageOutbox (UserID, ThreadID) VALUES (p_SenderUserID, p_ThreadID);
 END
+GO
+
 CREATE PROCEDURE pribenix_PrivateMessagePost_Create(IN p_ThreadID INT, IN p_ParentPostID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
     IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_ReceiverUserID INT, OUT p_PostID INT)
 BEGIN
-    DECLARE v_Offset INT DEFAULT IFNULL(p_PageIndex, 0) * IFNULL(p_PageSize, 20);
-    DECLARE v_Size INT DEFAULT IFNULL(p_PageSize, 20);
-    SELECT * FROM pribenix_RecommendedItems
-        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID)
-        ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
-    SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
-        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
     INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
         VALUES (p_ThreadID, p_ParentPostID, p_UserID, p_Author, p_Subject, p_Body);
     SET p_PostID = LAST_INSERT_ID();
@@ -2228,79 +1165,25 @@ BEGIN
 END
 GO
 
--- ===== Issue 11: Blog =====
--- 博客(Blog, ApplicationID 111): 用户博客、日志、评论、日志标签、评分、足迹、日志类型
-
--- 把 C# 拼出的 T-SQL 片段(dbo.、with (nolock)、[x])改写为 MariaDB 语句
-CREATE FUNCTION pribenix_Blog_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
 CREATE PROCEDURE pribenix_PrivateMessage_Get(IN p_ThreadID INT)
 BEGIN
-    DECLARE v_Sql LONGTEXT;
-    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)with\\s*\\(\\s*nolock\\s*\\)', ' ');
-    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
-    SET v_Sql = REGEXP_REPLACE(v_Sql, '\\[([A-Za-z0-9_]+)\\]', '`\\1`');
-    RETURN v_Sql;
     SELECT * FROM pribenix_PrivateMessages WHERE ThreadID = p_ThreadID;
     SELECT * FROM pribenix_PrivateMessagePosts WHERE ThreadID = p_ThreadID ORDER BY PostID;
 END
 GO
 
--- 通用分页: 取第 p_PageIndex(从0开始)页的 p_SelectFields 列, 至多 p_MaxRecords 条; 总数在 p_TotalRecords
-CREATE PROCEDURE pribenix_Common_GetPagingRecords(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
-    IN p_WhereClause VARCHAR(4000), IN p_SortField VARCHAR(256), IN p_SortFieldIsDesc TINYINT(1), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
-    OUT p_TotalRecords INT, OUT p_ReverseOrder TINYINT(1))
-BEGIN
-    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
-        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
-    DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
-    DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
-    SET p_ReverseOrder = 0;
-    SET p_TotalRecords = 0;
-    IF IFNULL(p_ReturnRecordCount, 0) = 1 THEN
-        SET @pribenix_blog_sql = CONCAT('SELECT COUNT(*) INTO @pribenix_blog_count', v_From);
-        PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
-        EXECUTE pribenix_blog_stmt;
-        DEALLOCATE PREPARE pribenix_blog_stmt;
-        SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
-    END IF;
-    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From, ' ORDER BY ', pribenix_Blog_ToMaria(p_SortField), IF(p_SortFieldIsDesc = 1, ' DESC', ''),
-        ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
-    PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
-    EXECUTE pribenix_blog_stmt;
-    DEALLOCATE PREPARE pribenix_blog_stmt;
-END
 CREATE PROCEDURE pribenix_PrivateMessages_GetInbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
     DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
     SELECT m.ThreadID, m.SenderUserID, m.Sender, m.Subject, b.IsRead, m.LastModified
         FROM pribenix_PrivateMessageInbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
         WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
     SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID;
+END
 GO
 
--- 通用分页(排序子句与唯一字段): 取第 p_PageIndex(从0开始)页
-CREATE PROCEDURE pribenix_common_GetPagingRecordsWithNotIn(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
-    IN p_WhereClause VARCHAR(4000), IN p_OrderByClause VARCHAR(256), IN p_UniqueField VARCHAR(512), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
-    OUT p_TotalRecords INT)
 CREATE PROCEDURE pribenix_PrivateMessages_GetOutbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
-    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
-        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
-    DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
-    DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
-    SET p_TotalRecords = 0;
-    IF IFNULL(p_ReturnRecordCount, 0) = 1 THEN
-        SET @pribenix_blog_sql = CONCAT('SELECT COUNT(*) INTO @pribenix_blog_count', v_From);
-        PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
-        EXECUTE pribenix_blog_stmt;
-        DEALLOCATE PREPARE pribenix_blog_stmt;
-        SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
-    END IF;
-    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From,
-        IF(IFNULL(TRIM(p_OrderByClause), '') = '', '', CONCAT(' ORDER BY ', pribenix_Blog_ToMaria(p_OrderByClause))),
-        ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
-    PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
-    EXECUTE pribenix_blog_stmt;
-    DEALLOCATE PREPARE pribenix_blog_stmt;
     DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
     SELECT m.ThreadID, m.ReceiverUserID, m.Receiver, m.Subject, m.LastModified
         FROM pribenix_PrivateMessageOutbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
@@ -2309,83 +1192,18 @@ BEGIN
 END
 GO
 
-CREATE TABLE pribenix_BlogSections (
-    OwnerUserID INT NOT NULL PRIMARY KEY,
-    SectionName VARCHAR(512) NOT NULL DEFAULT '',
-    Description VARCHAR(2000) NOT NULL DEFAULT '',
-    IsActive TINYINT(1) NOT NULL DEFAULT 1,
-    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    MostRecentPostDate DATETIME(3) NULL,
-    ThreadCount INT NOT NULL DEFAULT 0,
-    CommentCount INT NOT NULL DEFAULT 0,
-    Points INT NOT NULL DEFAULT 0,
-    HitTimes INT NOT NULL DEFAULT 0,
-    StageHitTimes INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT ''
-GO
-
-CREATE TABLE pribenix_BlogThreads (
-    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    OwnerUserID INT NOT NULL,
-    Author VARCHAR(256) NOT NULL DEFAULT '',
-    Subject VARCHAR(512) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL,
-    Excerpt VARCHAR(500) NOT NULL DEFAULT '',
-    BlogThreadTypeID INT NOT NULL DEFAULT 0,
-    PrivacyStatus INT NOT NULL DEFAULT 30,
-    SiteCategoryID INT NOT NULL DEFAULT 0,
-    UserCategoryID INT NOT NULL DEFAULT 0,
-    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
-    SpecialOrder INT NOT NULL DEFAULT 0,
-    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    CommentCount INT NOT NULL DEFAULT 0,
-    HitTimes INT NOT NULL DEFAULT 0,
-    RssHitTimes INT NOT NULL DEFAULT 0,
-    TotalRatings INT NOT NULL DEFAULT 0,
-    RatingCount INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT '',
-    KEY IX_pribenix_BlogThreads_Owner (OwnerUserID)
-)
 CREATE PROCEDURE pribenix_PrivateMessages_GetNoReadCount(IN p_UserID INT, OUT p_NoReadCount INT)
 BEGIN
     SELECT COUNT(*) INTO p_NoReadCount FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND IsRead = 0;
 END
 GO
 
-CREATE TABLE pribenix_BlogComments (
-    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ThreadID INT NOT NULL,
-    ParentID INT NOT NULL DEFAULT 0,
-    OwnerUserID INT NOT NULL,
-    UserID INT NOT NULL DEFAULT 0,
-    Author VARCHAR(256) NOT NULL DEFAULT '',
-    Subject VARCHAR(256) NOT NULL DEFAULT '',
-    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    TitleUrl VARCHAR(256) NOT NULL DEFAULT '',
-    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT '',
-    KEY IX_pribenix_BlogComments_Thread (ThreadID)
 CREATE PROCEDURE pribenix_PrivateMessage_SetReadFlag(IN p_UserID INT, IN p_ThreadID INT, IN p_IsRead TINYINT(1))
 BEGIN
     UPDATE pribenix_PrivateMessageInbox SET IsRead = p_IsRead WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
 END
 GO
 
-CREATE TABLE pribenix_BlogUserTags (
-    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    TagName VARCHAR(64) NOT NULL,
-    ItemCount INT NOT NULL DEFAULT 0,
-    UNIQUE KEY IX_pribenix_BlogUserTags_UserTag (UserID, TagName)
 CREATE PROCEDURE pribenix_PrivateMessage_DeleteFromBox(IN p_UserID INT, IN p_ThreadID INT, IN p_IsInbox TINYINT(1))
 BEGIN
     IF p_IsInbox THEN
@@ -2396,20 +1214,6 @@ BEGIN
 END
 GO
 
-CREATE TABLE pribenix_BlogThreadsInUserTags (
-    ItemID INT NOT NULL,
-    TagID INT NOT NULL,
-    TagName VARCHAR(64) NOT NULL,
-    PRIMARY KEY (ItemID, TagID)
-)
-GO
-
-CREATE TABLE pribenix_BlogRatings (
-    ThreadID INT NOT NULL,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
-    Rate INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (ThreadID, UserID)
 -- Impeach (abuse) reports
 CREATE TABLE pribenix_ImpeachReports (
     ReportID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -2422,22 +1226,9 @@ CREATE TABLE pribenix_ImpeachReports (
 )
 GO
 
-CREATE PROCEDURE pribenix_BlogSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512), IN p_Description VARCHAR(2000),
-    IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 -- p_CompletedFirst: -1 newest first; 1 completed reports first; 0 uncompleted reports first
 CREATE PROCEDURE pribenix_ImpeachReports_Get(IN p_CompletedFirst INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
-            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
-                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_BlogSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''), IsActive = p_IsActive,
-            EnableSearch = p_EnableSearch, PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
-            WHERE OwnerUserID = p_OwnerUserID;
-    ELSEIF p_Action = 4 THEN
-        DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
-    END IF;
     DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
     SELECT * FROM pribenix_ImpeachReports
         ORDER BY CASE WHEN p_CompletedFirst = 1 THEN -IsCompleted WHEN p_CompletedFirst = 0 THEN IsCompleted ELSE 0 END,
@@ -2447,53 +1238,23 @@ BEGIN
 END
 GO
 
-CREATE PROCEDURE pribenix_BlogSection_Get(IN p_OwnerUserID INT)
 CREATE PROCEDURE pribenix_ImpeachReport_Delete(IN p_ReportID INT)
 BEGIN
-    SELECT * FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
     DELETE FROM pribenix_ImpeachReports WHERE ReportID = p_ReportID;
 END
 GO
 
--- 重新统计用户博客的日志数、评论数及最近发表时间
-CREATE PROCEDURE pribenix_BlogSection_ResetStatistics(IN p_OwnerUserID INT)
 CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsCompleted TINYINT(1))
 BEGIN
-    UPDATE pribenix_BlogSections SET
-        ThreadCount = (SELECT COUNT(*) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID),
-        CommentCount = (SELECT COUNT(*) FROM pribenix_BlogComments WHERE OwnerUserID = p_OwnerUserID),
-        MostRecentPostDate = (SELECT MAX(PostDate) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID)
-        WHERE OwnerUserID = p_OwnerUserID;
     UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
 END
 GO
 
-CREATE PROCEDURE pribenix_BlogThread_CreateUpdate(IN p_Action INT, INOUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
-    IN p_Body LONGTEXT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT, IN p_Excerpt VARCHAR(500), IN p_BlogThreadTypeID INT, IN p_PrivacyStatus INT,
-    IN p_SiteCategoryID INT, IN p_UserCategoryID INT, IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_StickyDate DATETIME(3), IN p_AuditingStatus INT,
-    IN p_UserHostAddress VARCHAR(64))
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_BlogThreads (OwnerUserID, Author, Subject, Body, PropertyNames, PropertyValues, Excerpt, BlogThreadTypeID, PrivacyStatus,
-            SiteCategoryID, UserCategoryID, IsEssential, SpecialOrder, StickyDate, AuditingStatus, UserHostAddress)
-            VALUES (p_OwnerUserID, IFNULL(p_Author, ''), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''),
-                IFNULL(p_Excerpt, ''), IFNULL(p_BlogThreadTypeID, 0), IFNULL(p_PrivacyStatus, 30), IFNULL(p_SiteCategoryID, 0), IFNULL(p_UserCategoryID, 0),
-                IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_StickyDate, NOW(3)), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
-        SET p_ThreadID = LAST_INSERT_ID();
-    ELSE
-        UPDATE pribenix_BlogThreads SET Author = IFNULL(p_Author, ''), Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, Body),
-            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, ''), Excerpt = IFNULL(p_Excerpt, ''),
-            BlogThreadTypeID = IFNULL(p_BlogThreadTypeID, 0), PrivacyStatus = IFNULL(p_PrivacyStatus, 30), SiteCategoryID = IFNULL(p_SiteCategoryID, 0),
-            UserCategoryID = IFNULL(p_UserCategoryID, 0), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
-            StickyDate = IFNULL(p_StickyDate, StickyDate), AuditingStatus = IFNULL(p_AuditingStatus, 40)
-            WHERE ThreadID = p_ThreadID;
-    END IF;
-    CALL pribenix_BlogSection_ResetStatistics(p_OwnerUserID);
 -- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
 CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
     RETURN LAST_INSERT_ID()
 GO
 
-CREATE PROCEDURE pribenix_BlogThread_Delete(IN p_ThreadID INT)
 -- Email queue (Emails.EnqueuEmail)
 CREATE TABLE pribenix_EmailQueue (
     EmailID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -2509,82 +1270,19 @@ GO
 CREATE PROCEDURE pribenix_EmailQueue_Enqueue(IN p_MailFrom VARCHAR(512), IN p_MailTo LONGTEXT, IN p_Subject VARCHAR(512),
     IN p_Body LONGTEXT, IN p_IsBodyHtml TINYINT(1))
 BEGIN
-    DECLARE v_OwnerUserID INT;
-    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
-    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
-        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
-    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID;
-    DELETE FROM pribenix_BlogComments WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
-    CALL pribenix_BlogSection_ResetStatistics(v_OwnerUserID);
-END
-GO
-
-CREATE PROCEDURE pribenix_BlogThread_Get(IN p_threadID INT)
-BEGIN
-    SELECT * FROM pribenix_BlogThreads WHERE ThreadID = p_threadID;
-END
-GO
-
--- 删除用户的博客内容; p_ReassignUserName 是现有用户时把内容转给他
-CREATE PROCEDURE pribenix_Blog_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
-BEGIN
-    DECLARE v_ReassignUserID INT DEFAULT NULL;
-    IF IFNULL(p_ReassignUserName, '') <> '' THEN
-        SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName AND UserID <> p_UserID;
-    IF v_ReassignUserID IS NULL THEN
-        DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
-        DELETE FROM pribenix_BlogComments WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
-        DELETE FROM pribenix_BlogRatings WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
-        DELETE FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID;
-        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
-        DELETE FROM pribenix_BlogComments WHERE UserID = p_UserID;
-        IF NOT EXISTS (SELECT 1 FROM pribenix_BlogSections WHERE OwnerUserID = v_ReassignUserID) THEN
-            INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
-        END IF;
-        UPDATE pribenix_BlogThreads SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName WHERE OwnerUserID = p_UserID;
-        UPDATE pribenix_BlogComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
-        UPDATE pribenix_BlogComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
-        UPDATE pribenix_BlogUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
-            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_BlogUserTags WHERE UserID = v_ReassignUserID) X);
-        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
-        CALL pribenix_BlogSection_ResetStatistics(v_ReassignUserID);
-    END IF;
-    DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_UserID;
     INSERT INTO pribenix_EmailQueue (MailFrom, MailTo, Subject, Body, IsBodyHtml) VALUES (p_MailFrom, p_MailTo, p_Subject, p_Body, p_IsBodyHtml);
 END
 GO
 
-CREATE PROCEDURE pribenix_BlogRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
-BEGIN
-    INSERT INTO pribenix_BlogRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, IFNULL(p_Author, ''), p_Rate)
-        ON DUPLICATE KEY UPDATE Rate = p_Rate;
-    UPDATE pribenix_BlogThreads SET TotalRatings = (SELECT IFNULL(SUM(Rate), 0) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID),
-        RatingCount = (SELECT COUNT(*) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
-END
 -- ===== Issue 7: ApplicationSupport and Club =====
 
--- 日志的用户标签: 创建(同名已有时返回已有的)、改名、删除
-CREATE PROCEDURE pribenix_BlogUserTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64))
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT IGNORE INTO pribenix_BlogUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
-        SELECT TagID INTO p_TagID FROM pribenix_BlogUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_BlogUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
-        UPDATE pribenix_BlogThreadsInUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
-    ELSEIF p_Action = 4 THEN
-        DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID;
-        DELETE FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
-    END IF;
-END
 -- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
 CREATE TABLE pribenix_SiteCategories (
     CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ParentID INT NOT NULL DEFAULT 0,
     ApplicationID INT NOT NULL,
     CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
     DisplayOrder INT NOT NULL DEFAULT 0,
     Depth INT NOT NULL DEFAULT 0,
     ChildCount INT NOT NULL DEFAULT 0,
@@ -2592,14 +1290,13 @@ CREATE TABLE pribenix_SiteCategories (
     PropertyNames LONGTEXT NULL,
     PropertyValues LONGTEXT NULL,
     KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
+)
 GO
 
-CREATE PROCEDURE pribenix_BlogUserTags_GetByUserID(IN p_UserID INT)
 CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
     IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
     IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
-    SELECT * FROM pribenix_BlogUserTags WHERE UserID = p_UserID ORDER BY TagName;
     DECLARE v_ParentID INT DEFAULT 0;
     DECLARE v_Depth INT DEFAULT 0;
     IF p_Action = 1 THEN
@@ -2624,13 +1321,10 @@ BEGIN
 END
 GO
 
-CREATE PROCEDURE pribenix_BlogUserTags_GetByThreadID(IN p_ItemID INT)
 -- Merge: the children and item count of the first category go to the second, then the first is deleted
 -- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
 CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
 BEGIN
-    SELECT Tag.*, Item.ItemID FROM pribenix_BlogThreadsInUserTags Item JOIN pribenix_BlogUserTags Tag ON Tag.TagID = Item.TagID
-        WHERE Item.ItemID = p_ItemID ORDER BY Tag.TagName;
     DECLARE v_ParentID INT DEFAULT 0;
     DECLARE v_ChildCount INT DEFAULT 0;
     DECLARE v_ItemCount INT DEFAULT 0;
@@ -2644,19 +1338,9 @@ BEGIN
 END
 GO
 
-CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
-BEGIN
-    INSERT IGNORE INTO pribenix_BlogThreadsInUserTags (ItemID, TagID, TagName)
-        SELECT p_ItemID, TagID, TagName FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
-    UPDATE pribenix_BlogUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
-END
-CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Delete(IN p_ItemID INT)
 -- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
 CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
 BEGIN
-    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
-        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
-    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID;
     DECLARE v_ParentID INT DEFAULT 0;
     SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
     IF v_ParentID <> p_toCategoryID THEN
@@ -2667,59 +1351,24 @@ BEGIN
 END
 GO
 
--- 站点标签(各用户同名标签的汇总)
-CREATE PROCEDURE pribenix_BlogSiteTags_Get(IN p_TagNameFilter VARCHAR(64), IN p_SortByUserCount TINYINT(1))
 CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
 BEGIN
-    SELECT U.TagName, CAST(SUM(U.ItemCount) AS INT) AS ItemCount, CAST(COUNT(*) AS INT) AS UserCount, MAX(U.DateCreated) AS LastModified
-        FROM pribenix_BlogUserTags U
-        WHERE IFNULL(p_TagNameFilter, '') = '' OR U.TagName LIKE CONCAT('%', p_TagNameFilter, '%')
-        GROUP BY U.TagName
-        ORDER BY IF(p_SortByUserCount = 1, COUNT(*), SUM(U.ItemCount)) DESC, U.TagName;
     UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
 END
 GO
 
-CREATE PROCEDURE pribenix_BlogSiteTag_Delete(IN p_TagName VARCHAR(64))
 CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
 BEGIN
-    DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagName = p_TagName;
-    DELETE FROM pribenix_BlogUserTags WHERE TagName = p_TagName;
     SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
         FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
     SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
 END
 GO
 
--- ===== Issue 11: MiniBlog =====
--- 迷你博客(MiniBlog, ApplicationID 120): 迷你博客、评论; 用户的迷你博客统计由两表算出
-CREATE TABLE pribenix_MiniBlogSections (
-    OwnerUserID INT NOT NULL PRIMARY KEY,
-    IsActive TINYINT(1) NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-CREATE TABLE pribenix_MiniBlogThreads (
-    OwnerUserID INT NOT NULL,
-    Body VARCHAR(4000) NOT NULL DEFAULT '',
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    PostMode INT NOT NULL DEFAULT 0,
-    PostSource VARCHAR(64) NOT NULL DEFAULT '',
-    ReplyCount INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_MiniBlogThreads_Owner (OwnerUserID)
-CREATE TABLE pribenix_MiniBlogComments (
-    CommentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    OwnerUserID INT NOT NULL,
 -- Temporary attachments (uploaded before the item they belong to is saved)
 CREATE TABLE pribenix_TemporaryAttachments (
     AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
     UserID INT NOT NULL,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
-    Body VARCHAR(1024) NOT NULL DEFAULT '',
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    PostMode INT NOT NULL DEFAULT 0,
-    PostSource VARCHAR(64) NOT NULL DEFAULT '',
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_MiniBlogComments_Thread (ThreadID)
     ApplicationID INT NOT NULL,
     SectionID INT NOT NULL DEFAULT 0,
     FileName VARCHAR(512) NOT NULL,
@@ -2728,74 +1377,44 @@ CREATE TABLE pribenix_TemporaryAttachments (
     ContentSize INT NOT NULL DEFAULT 0,
     Height INT NOT NULL DEFAULT 0,
     Width INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
 )
 GO
 
-CREATE PROCEDURE pribenix_MiniBlogThread_Create(OUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body VARCHAR(4000),
-    IN p_AuditingStatus INT, IN p_PostMode INT, IN p_PostSource VARCHAR(64))
 CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
     IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
 BEGIN
-    INSERT IGNORE INTO pribenix_MiniBlogSections (OwnerUserID) VALUES (p_OwnerUserID);
-    INSERT INTO pribenix_MiniBlogThreads (OwnerUserID, UserID, Author, Body, AuditingStatus, PostMode, PostSource)
-        VALUES (p_OwnerUserID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_PostMode, 0), IFNULL(p_PostSource, ''));
     INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
         VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
 END
 GO
 
-CREATE PROCEDURE pribenix_MiniBlogThread_Delete(IN p_ThreadID INT)
 CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
 BEGIN
-    DELETE FROM pribenix_MiniBlogComments WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_MiniBlogThreads WHERE ThreadID = p_ThreadID;
     DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
 END
 GO
 
-CREATE PROCEDURE pribenix_MiniBlogThread_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
 CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
 BEGIN
-    UPDATE pribenix_MiniBlogThreads SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
     SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
 END
 GO
 
-CREATE PROCEDURE pribenix_MiniBlogThread_Get(IN p_ThreadID INT)
 CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
 BEGIN
-    SELECT * FROM pribenix_MiniBlogThreads WHERE ThreadID = p_ThreadID;
     SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
         ORDER BY DateCreated;
 END
 GO
 
--- 一页迷你博客(新的在前)及总数: 某用户的(p_OwnerUserID > 0)、某用户的好友的(p_UserIDForSearchFriend > 0); 审核状态等于或大于给定值
-CREATE PROCEDURE pribenix_MiniBlogThreads_Get(IN p_OwnerUserID INT, IN p_UserIDForSearchFriend INT, IN p_AuditingStatus INT, IN p_AuditingStatusAbove INT,
-    IN p_PageIndex INT, IN p_PageSize INT)
 CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
 BEGIN
-    DECLARE v_Offset BIGINT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
-    SELECT T.* FROM pribenix_MiniBlogThreads T
-        WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR T.OwnerUserID = p_OwnerUserID)
-          AND (IFNULL(p_UserIDForSearchFriend, -1) <= 0 OR T.OwnerUserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserIDForSearchFriend))
-          AND (p_AuditingStatus IS NULL OR T.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR T.AuditingStatus > p_AuditingStatusAbove)
-        ORDER BY T.ThreadID DESC LIMIT v_Offset, p_PageSize;
-    SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogThreads T
-        WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR T.OwnerUserID = p_OwnerUserID)
-          AND (IFNULL(p_UserIDForSearchFriend, -1) <= 0 OR T.OwnerUserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserIDForSearchFriend))
-          AND (p_AuditingStatus IS NULL OR T.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR T.AuditingStatus > p_AuditingStatusAbove);
     SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
 END
 GO
 
-CREATE PROCEDURE pribenix_MiniBlogComment_Create(OUT p_CommentID INT, IN p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
-    IN p_Body VARCHAR(1024), IN p_AuditingStatus INT, IN p_PostMode INT, IN p_PostSource VARCHAR(64))
-    INSERT INTO pribenix_MiniBlogComments (ThreadID, OwnerUserID, UserID, Author, Body, AuditingStatus, PostMode, PostSource)
-        VALUES (p_ThreadID, p_OwnerUserID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_PostMode, 0), IFNULL(p_PostSource, ''));
-    SET p_CommentID = LAST_INSERT_ID();
-    UPDATE pribenix_MiniBlogThreads SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
 -- Clubs (made in the database: no screen creates one), their members and visits.
 -- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
 CREATE TABLE pribenix_Clubs (
@@ -2816,11 +1435,6 @@ CREATE TABLE pribenix_Clubs (
 )
 GO
 
-CREATE PROCEDURE pribenix_MiniBlogComment_Delete(IN p_CommentID INT)
-    DECLARE v_ThreadID INT;
-    SELECT ThreadID INTO v_ThreadID FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
-    DELETE FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
-    UPDATE pribenix_MiniBlogThreads SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
 CREATE TABLE pribenix_ClubMembers (
     ClubID INT NOT NULL,
     UserID INT NOT NULL,
@@ -2832,7 +1446,6 @@ CREATE TABLE pribenix_ClubMembers (
 )
 GO
 
-CREATE PROCEDURE pribenix_MiniBlogComment_UpdateAuditingStatus(IN p_CommentID INT, IN p_AuditingStatus INT)
 CREATE TABLE pribenix_ClubApplicationSettings (
     ClubID INT NOT NULL,
     ApplicationID INT NOT NULL,
@@ -2845,14 +1458,14 @@ GO
 
 CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
 BEGIN
-    UPDATE pribenix_MiniBlogComments SET AuditingStatus = p_AuditingStatus WHERE CommentID = p_CommentID;
     IF p_ClubID > 0 THEN
         SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
+    ELSE
         SELECT * FROM pribenix_Clubs WHERE DomainName = p_DomainName;
+    END IF;
 END
 GO
 
-CREATE PROCEDURE pribenix_MiniBlogComment_Get(IN p_CommentID INT)
 -- Clubs of a query (owner, member, public, auditing status for display, name), by points; then the count.
 -- An auditing status for display ending in 9 (19, 29) means "greater than", the others "equal to"; 0 means all.
 CREATE PROCEDURE pribenix_Clubs_Get(IN p_ClubOwnerUserID INT, IN p_ActorUserID INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatus INT,
@@ -2869,12 +1482,18 @@ BEGIN
         ORDER BY C.Points DESC, C.ClubID DESC
         LIMIT v_Offset, p_PageSize;
     SELECT COUNT(*) FROM pribenix_Clubs C
+        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
+          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
+          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
+          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
+               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
           AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'));
 END
+GO
+
 -- A visit to a club's space: its hit count goes up, and a visiting member's last visit time is set.
 CREATE PROCEDURE pribenix_ClubVisit_Create(IN p_ClubID INT, IN p_VisitorUserID INT)
 BEGIN
-    SELECT * FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
     UPDATE pribenix_Clubs SET HitTimes = HitTimes + 1 WHERE ClubID = p_ClubID;
     IF p_VisitorUserID > 0 THEN
         UPDATE pribenix_ClubMembers SET LastVisitTime = NOW(3) WHERE ClubID = p_ClubID AND UserID = p_VisitorUserID;
@@ -2882,39 +1501,14 @@ BEGIN
 END
 GO
 
--- 一页评论(先发的在前)及总数, 按迷你博客、其所有者、评论人筛选
-CREATE PROCEDURE pribenix_MiniBlogComments_Get(IN p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_AuditingStatus INT, IN p_AuditingStatusAbove INT,
-    IN p_PageIndex INT, IN p_PageSize INT)
 CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
 BEGIN
-    DECLARE v_Offset BIGINT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
-    SELECT C.* FROM pribenix_MiniBlogComments C
-        WHERE (IFNULL(p_ThreadID, -1) <= 0 OR C.ThreadID = p_ThreadID) AND (IFNULL(p_OwnerUserID, -1) <= 0 OR C.OwnerUserID = p_OwnerUserID)
-          AND (IFNULL(p_UserID, -1) <= 0 OR C.UserID = p_UserID)
-          AND (p_AuditingStatus IS NULL OR C.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR C.AuditingStatus > p_AuditingStatusAbove)
-        ORDER BY C.CommentID LIMIT v_Offset, p_PageSize;
-    SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogComments C
-        WHERE (IFNULL(p_ThreadID, -1) <= 0 OR C.ThreadID = p_ThreadID) AND (IFNULL(p_OwnerUserID, -1) <= 0 OR C.OwnerUserID = p_OwnerUserID)
-          AND (IFNULL(p_UserID, -1) <= 0 OR C.UserID = p_UserID)
-          AND (p_AuditingStatus IS NULL OR C.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR C.AuditingStatus > p_AuditingStatusAbove);
     SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
 END
 GO
 
--- 用户的迷你博客: 日志数、评论数、最新一条; p_AutoCreate 时没有就创建
-CREATE PROCEDURE pribenix_MiniBlogSection_Get(IN p_OwnerUserID INT, IN p_AutoCreate TINYINT(1))
 CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
-    IF p_AutoCreate = 1 THEN
-        INSERT IGNORE INTO pribenix_MiniBlogSections (OwnerUserID) VALUES (p_OwnerUserID);
-    END IF;
-    SELECT S.OwnerUserID, S.IsActive,
-        (SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID) AS ThreadCount,
-        (SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogComments WHERE OwnerUserID = S.OwnerUserID) AS CommentCount,
-        IFNULL((SELECT MAX(ThreadID) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID), 0) AS MostRecentThreadID,
-        IFNULL((SELECT Body FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID ORDER BY ThreadID DESC LIMIT 1), '') AS MostRecentThreadBody,
-        (SELECT MAX(DateCreated) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID) AS MostRecentThreadDate
-        FROM pribenix_MiniBlogSections S WHERE S.OwnerUserID = p_OwnerUserID;
     DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
     SELECT * FROM pribenix_ClubMembers
         WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
@@ -2925,18 +1519,15 @@ BEGIN
 END
 GO
 
-CREATE PROCEDURE pribenix_MiniBlog_DeleteUser(IN p_UserID INT)
 CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
 BEGIN
     SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
 END
+GO
+
 CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
     IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
 BEGIN
-    DELETE FROM pribenix_MiniBlogComments WHERE UserID = p_UserID OR OwnerUserID = p_UserID;
-    DELETE FROM pribenix_MiniBlogThreads WHERE OwnerUserID = p_UserID OR UserID = p_UserID;
-    UPDATE pribenix_MiniBlogThreads T SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments C WHERE C.ThreadID = T.ThreadID);
-    DELETE FROM pribenix_MiniBlogSections WHERE OwnerUserID = p_UserID;
     INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
         VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
         ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
@@ -2982,5 +1573,1189 @@ GO
 CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
 BEGIN
     SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
+END
+GO
+
+-- ===== Issue 9: Bookmark (site recommendations) =====
+-- Site recommendations (RecommendedItems): items of the applications recommended by the site
+CREATE TABLE pribenix_RecommendedItems (
+    RecommendedItemID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    CommendTypeID INT NOT NULL DEFAULT 0,
+    ItemID INT NOT NULL,
+    ItemName VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_RecommendedItems_App (ApplicationID, CommendTypeID)
+)
+GO
+
+-- RS1 one page of the recommendations (newest first, p_ApplicationID/p_CommendTypeID 0 = all); RS2 their count
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset INT DEFAULT IFNULL(p_PageIndex, 0) * IFNULL(p_PageSize, 20);
+    DECLARE v_Size INT DEFAULT IFNULL(p_PageSize, 20);
+    SELECT * FROM pribenix_RecommendedItems
+        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
+    SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
+        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
+
+-- ===== Issue 10: Gallery =====
+-- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
+
+-- 把 C# 拼出的 T-SQL 查询(SET Transaction Isolation Level ..., dbo., select Top n ...)改写为 MariaDB 语句
+CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_sql LONGTEXT;
+    DECLARE v_top VARCHAR(64);
+    SET v_sql = REGEXP_REPLACE(p_sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
+    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bdbo\\.', '');
+    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bcount\\s+\\(', 'count(');
+    SET v_top = REGEXP_SUBSTR(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
+    IF v_top IS NOT NULL AND v_top <> '' THEN
+        SET v_sql = CONCAT(REGEXP_REPLACE(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_top, '[0-9]+'));
+    END IF;
+    RETURN v_sql;
+END
+GO
+
+CREATE TABLE pribenix_PhotoSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    SectionName VARCHAR(512) NOT NULL DEFAULT '',
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    MostRecentPostDate DATETIME(3) NULL,
+    PhotoCount INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    WeekHitTimes INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_Photos (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    Password VARCHAR(64) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    HitTimes INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    RssViewTimes INT NOT NULL DEFAULT 0,
+    RatingSum INT NOT NULL DEFAULT 0,
+    TotalRatings INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_Photos_OwnerUserID (OwnerUserID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoComments (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ThreadID INT NOT NULL,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_PhotoComments_ThreadID (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_PhotoUserTags_UserTag (UserID, TagName)
+)
+GO
+
+CREATE TABLE pribenix_PhotosInUserTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoSiteTags (
+    TagName VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemCount INT NOT NULL DEFAULT 0,
+    UserCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE TABLE pribenix_PhotoUserCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    ItemCount INT NOT NULL DEFAULT 0,
+    MostRecentUpdateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    FeatureItemID INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_PhotoUserCategories_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoMetaData (
+    ThreadID INT NOT NULL,
+    MetaKey VARCHAR(256) NOT NULL,
+    MetaType VARCHAR(256) NOT NULL DEFAULT '',
+    MetaValue LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_PhotoMetaData_ThreadID (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoRatings (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    Rate INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ClubCommendPhotos (
+    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ClubID INT NOT NULL,
+    Commender VARCHAR(256) NOT NULL DEFAULT '',
+    CommenderUserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
+-- 相册: 创建(1)、更新(2)、删除(3)
+CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
+    IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
+            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
+                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_PhotoSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''),
+            IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE OwnerUserID = p_OwnerUserID;
+    ELSEIF p_Action = 3 THEN
+        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSection_Get(IN p_OwnerUserID VARCHAR(256))
+BEGIN
+    SELECT * FROM pribenix_PhotoSections WHERE OwnerUserID = CAST(p_OwnerUserID AS SIGNED);
+END
+GO
+
+-- 按 C# 拼出的查询取一页的 ID, 存入临时表 tmp_GalleryIDs(RowNo 为排序序号)
+CREATE PROCEDURE pribenix_gallery_FillIDs(IN p_sqlPopulate LONGTEXT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryIDs;
+    CREATE TEMPORARY TABLE tmp_GalleryIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', gallery_tsql_to_maria(p_sqlPopulate));
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
+-- 返回计数查询的结果(一行一列)
+CREATE PROCEDURE pribenix_gallery_Count(IN p_sqlCount LONGTEXT)
+BEGIN
+    SET @gallery_sql = gallery_tsql_to_maria(p_sqlCount);
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSections_Get(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_SqlPopulate LONGTEXT,
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
+    SELECT S.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoSections S ON S.OwnerUserID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSectionView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
+BEGIN
+    UPDATE pribenix_PhotoSections SET HitTimes = HitTimes + p_WebViewCount, WeekHitTimes = WeekHitTimes + p_WebViewCount
+        WHERE OwnerUserID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoView_Add(IN p_ItemID INT, IN p_RssViewCount INT, IN p_WebViewCount INT)
+BEGIN
+    UPDATE pribenix_Photos SET HitTimes = HitTimes + IFNULL(p_WebViewCount, 0), RssViewTimes = RssViewTimes + IFNULL(p_RssViewCount, 0)
+        WHERE ThreadID = p_ItemID;
+END
+GO
+
+-- 重新统计用户相册与相簿的照片数
+CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
+BEGIN
+    UPDATE pribenix_PhotoSections S SET
+        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
+        MostRecentPostDate = (SELECT MAX(T.PostDate) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID)
+        WHERE S.OwnerUserID = p_OwnerUserID;
+    UPDATE pribenix_PhotoUserCategories C SET
+        ItemCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.UserCategoryID = C.CategoryID)
+        WHERE C.UserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_ThreadID INT,
+    IN p_OwnerUserID INT, IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_Author VARCHAR(256), IN p_IsPublic TINYINT(1),
+    IN p_Password VARCHAR(64), IN p_AuditingStatus INT, IN p_IsLocked TINYINT(1), IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT,
+    IN p_StickyDate DATETIME(3), IN p_Subject VARCHAR(512), IN p_Body LONGTEXT, IN p_ContentType VARCHAR(64), IN p_ContentSize INT,
+    IN p_Height INT, IN p_Width INT, IN p_FileName VARCHAR(512), IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_Photos (OwnerUserID, UserCategoryID, SiteCategoryID, Author, IsPublic, Password, AuditingStatus, IsLocked,
+            IsEssential, SpecialOrder, StickyDate, Subject, Body, ContentType, ContentSize, Height, Width, FileName, UserHostAddress,
+            PropertyNames, PropertyValues)
+        VALUES (p_OwnerUserID, IFNULL(p_UserCategoryID, 0), IFNULL(p_SiteCategoryID, 0), IFNULL(p_Author, ''), IFNULL(p_IsPublic, 1),
+            IFNULL(p_Password, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_IsLocked, 0), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0),
+            IFNULL(p_StickyDate, NOW(3)), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_ContentType, ''), IFNULL(p_ContentSize, 0),
+            IFNULL(p_Height, 0), IFNULL(p_Width, 0), IFNULL(p_FileName, ''), IFNULL(p_UserHostAddress, ''),
+            IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+        SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_Photos SET OwnerUserID = p_OwnerUserID, UserCategoryID = IFNULL(p_UserCategoryID, 0),
+            SiteCategoryID = IFNULL(p_SiteCategoryID, 0), Author = IFNULL(p_Author, ''), IsPublic = IFNULL(p_IsPublic, 1),
+            Password = IFNULL(p_Password, ''), AuditingStatus = IFNULL(p_AuditingStatus, 40), IsLocked = IFNULL(p_IsLocked, 0),
+            IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0), StickyDate = IFNULL(p_StickyDate, NOW(3)),
+            Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, ''), ContentType = IFNULL(p_ContentType, ''),
+            ContentSize = IFNULL(p_ContentSize, 0), Height = IFNULL(p_Height, 0), Width = IFNULL(p_Width, 0),
+            FileName = IFNULL(p_FileName, ''), UserHostAddress = IFNULL(p_UserHostAddress, ''),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE ThreadID = p_ThreadID;
+    END IF;
+    IF p_UpdateSectionStatistics = 1 THEN
+        CALL pribenix_gallery_UpdateCounts(p_OwnerUserID);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_Get(IN p_ThreadID INT, IN p_IsPublicFilter TINYINT(1), IN p_IncludeTags TINYINT(1))
+BEGIN
+    SELECT * FROM pribenix_Photos WHERE ThreadID = p_ThreadID AND (p_IsPublicFilter = 0 OR IsPublic = 1);
+    IF p_IncludeTags = 1 THEN
+        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
+            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID WHERE Item.ItemID = p_ThreadID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1))
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    DELETE FROM tmp_GalleryIDs WHERE RowNo <= p_PageIndex * p_PageSize OR RowNo > (p_PageIndex + 1) * p_PageSize;
+    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_Photos T ON T.ThreadID = I.ItemID ORDER BY I.RowNo;
+    IF p_IncludeTags = 1 THEN
+        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
+            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
+            WHERE Item.ItemID IN (SELECT ItemID FROM tmp_GalleryIDs);
+    END IF;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_GetPreviousThreadCount_Get(IN p_sqlCount LONGTEXT)
+BEGIN
+    CALL pribenix_gallery_Count(p_sqlCount);
+END
+GO
+
+-- 照片在(不分页)查询结果中的序号, 从 1 开始; 不在结果中时为 0
+CREATE PROCEDURE pribenix_Photo_GetSortOrder(IN p_ThreadID INT, IN p_sqlPopulate LONGTEXT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    SELECT CAST(IFNULL((SELECT MIN(RowNo) FROM tmp_GalleryIDs WHERE ItemID = p_ThreadID), 0) AS INT) AS SortOrder;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
+BEGIN
+    DECLARE v_OwnerUserID INT;
+    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
+    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID;
+    DELETE FROM pribenix_PhotoComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ClubCommendPhotos WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
+    CALL pribenix_gallery_UpdateCounts(v_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoIDs_GetByOwnerID(IN p_OwnerUserID INT)
+BEGIN
+    SELECT ThreadID FROM pribenix_Photos WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_Photos SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateSiteCategory(IN p_ThreadID INT, IN p_SiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Photos SET SiteCategoryID = p_SiteCategoryID WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_SetSticky(IN p_ThreadID INT, IN p_SpecialOrder INT)
+BEGIN
+    UPDATE pribenix_Photos SET SpecialOrder = p_SpecialOrder, StickyDate = NOW(3) WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
+BEGIN
+    UPDATE pribenix_Photos SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateSiteCategoryByCategoryID(IN p_fromSiteCategoryID INT, IN p_toSiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Photos SET SiteCategoryID = p_toSiteCategoryID WHERE SiteCategoryID = p_fromSiteCategoryID;
+END
+GO
+
+-- 删除用户时把其照片与评论转给 p_ReassignUserName
+CREATE PROCEDURE pribenix_Photo_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT 0;
+    SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
+    IF v_ReassignUserID > 0 THEN
+        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
+        UPDATE pribenix_Photos SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName, UserCategoryID = 0
+            WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_PhotoComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_PhotoComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+        UPDATE pribenix_PhotoUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
+            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_PhotoUserTags WHERE UserID = v_ReassignUserID) X);
+        DELETE FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID;
+        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_UserID;
+        CALL pribenix_gallery_UpdateCounts(v_ReassignUserID);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Task_Photo_Statistics()
+BEGIN
+    UPDATE pribenix_PhotoSections S SET
+        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
+        WeekHitTimes = 0;
+    UPDATE pribenix_Photos T SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.ThreadID = T.ThreadID);
+END
+GO
+
+-- EXIF: p_MetadataList 为 <entries><entry key=".." type=".." value=".."/></entries> 或 NULL
+CREATE PROCEDURE pribenix_PhotoMetaData_Update(IN p_ThreadID INT, IN p_MetadataList LONGTEXT)
+BEGIN
+    DECLARE v_Count INT DEFAULT 0;
+    DECLARE i INT DEFAULT 1;
+    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+    IF p_MetadataList IS NOT NULL AND p_MetadataList <> '' THEN
+        SET v_Count = CAST(ExtractValue(p_MetadataList, 'count(/entries/entry)') AS SIGNED);
+        WHILE i <= v_Count DO
+            INSERT INTO pribenix_PhotoMetaData (ThreadID, MetaKey, MetaType, MetaValue) VALUES (p_ThreadID,
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@key')),
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@type')),
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@value')));
+            SET i = i + 1;
+        END WHILE;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoMetaData_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT MetaKey, MetaType, MetaValue FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 评分: 每个用户对一张照片只计一次
+CREATE PROCEDURE pribenix_PhotoRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID AND UserID = p_UserID) THEN
+        INSERT INTO pribenix_PhotoRatings (ThreadID, UserID, Rate, Author) VALUES (p_ThreadID, p_UserID, p_Rate, IFNULL(p_Author, ''));
+        UPDATE pribenix_Photos SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoRatings_GetByThreadID(IN p_ThreadID INT)
+BEGIN
+    SELECT UserID, ThreadID, Rate, Author FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
+END
+GO
+
+-- 评论
+CREATE PROCEDURE pribenix_PhotoComment_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_PostID INT,
+    IN p_ThreadID INT, IN p_ParentID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body LONGTEXT,
+    IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_IsApproved TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    INSERT INTO pribenix_PhotoComments (ParentID, ThreadID, OwnerUserID, UserID, Author, Body, IsApproved, AuditingStatus, UserHostAddress,
+        PropertyNames, PropertyValues)
+    VALUES (IFNULL(p_ParentID, 0), p_ThreadID, p_OwnerUserID, IFNULL(p_UserID, 0), IFNULL(p_Author, ''), IFNULL(p_Body, ''),
+        IFNULL(p_IsApproved, 1), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_Photos SET CommentCount = CommentCount + 1, LastRepliedDate = NOW(3) WHERE ThreadID = p_ThreadID;
+    IF p_UpdateSectionStatistics = 1 THEN
+        UPDATE pribenix_PhotoSections SET CommentCount = CommentCount + 1 WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Delete(IN p_PostID INT)
+BEGIN
+    DECLARE v_ThreadID INT DEFAULT 0;
+    DECLARE v_OwnerUserID INT DEFAULT 0;
+    SELECT ThreadID, OwnerUserID INTO v_ThreadID, v_OwnerUserID FROM pribenix_PhotoComments WHERE PostID = p_PostID;
+    DELETE FROM pribenix_PhotoComments WHERE PostID = p_PostID;
+    UPDATE pribenix_Photos SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
+    UPDATE pribenix_PhotoSections SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE OwnerUserID = v_OwnerUserID)
+        WHERE OwnerUserID = v_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Approve(IN p_PostID INT, IN p_IsApproved INT)
+BEGIN
+    UPDATE pribenix_PhotoComments SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_PhotoComments SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Get(IN p_PostID INT, IN p_IsApprovedFilter TINYINT(1))
+BEGIN
+    SELECT * FROM pribenix_PhotoComments WHERE PostID = p_PostID AND (p_IsApprovedFilter = 0 OR IsApproved = 1);
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComments_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    SELECT P.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoComments P ON P.PostID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+-- 用户标签: 创建(传 p_UserID)、更新(只传 p_TagID, p_TagName)、删除(p_DeleteTag = 1); 不设 NOCOUNT, 调用方读受影响的行数
+CREATE PROCEDURE pribenix_PhotoUserTag_CreateUpdateDelete(INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64), IN p_DeleteTag TINYINT(1))
+BEGIN
+    IF p_DeleteTag = 1 THEN
+        DELETE FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
+    ELSEIF p_UserID IS NOT NULL THEN
+        INSERT IGNORE INTO pribenix_PhotoUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SELECT TagID INTO p_TagID FROM pribenix_PhotoUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
+        INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (p_TagName);
+        UPDATE pribenix_PhotoSiteTags S SET UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
+            WHERE S.TagName = p_TagName;
+    ELSE
+        UPDATE pribenix_PhotoUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserTags_GetByUserID(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserTags WHERE UserID = p_UserID ORDER BY TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserTags_GetByThreadID(IN p_ItemID INT)
+BEGIN
+    SELECT Tag.*, Item.ItemID FROM pribenix_PhotosInUserTags Item JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
+        WHERE Item.ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotosInUserTag_Delete(IN p_ItemID INT)
+BEGIN
+    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
+    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotosInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    DECLARE v_TagName VARCHAR(64);
+    INSERT IGNORE INTO pribenix_PhotosInUserTags (ItemID, TagID) VALUES (p_ItemID, p_TagID);
+    UPDATE pribenix_PhotoUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
+    SELECT TagName INTO v_TagName FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
+    INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (v_TagName);
+    UPDATE pribenix_PhotoSiteTags S SET
+        ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags I JOIN pribenix_PhotoUserTags U ON U.TagID = I.TagID WHERE U.TagName = S.TagName),
+        UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
+        WHERE S.TagName = v_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSiteTag_Delete(IN p_TagName VARCHAR(64))
+BEGIN
+    DELETE FROM pribenix_PhotoSiteTags WHERE TagName = p_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSiteTags_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, OUT p_TotalRecords INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryNames;
+    CREATE TEMPORARY TABLE tmp_GalleryNames (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagName VARCHAR(64) NOT NULL);
+    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryNames (TagName) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+    SELECT COUNT(*) INTO p_TotalRecords FROM tmp_GalleryNames;
+    SELECT S.* FROM tmp_GalleryNames I JOIN pribenix_PhotoSiteTags S ON S.TagName = I.TagName
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+END
+GO
+
+-- 相簿(用户分类)
+CREATE PROCEDURE pribenix_PhotoUserCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_UserID INT,
+    IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT, IN p_FeatureItemID INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_PhotoUserCategories (UserID, CategoryName, Description, DisplayOrder, FeatureItemID)
+            VALUES (p_UserID, IFNULL(p_CategoryName, ''), IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), IFNULL(p_FeatureItemID, 0));
+        SET p_CategoryID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
+            WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 3 THEN
+        UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
+        DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserCategory_Get(IN p_CategoryID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserCategories_Get(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID ORDER BY DisplayOrder, CategoryID;
+END
+GO
+
+-- 圈子推荐照片
+CREATE PROCEDURE pribenix_ClubCommendPhoto_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
+    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
+    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubCommendPhotos (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
+            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
+        VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
+            IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
+            IFNULL(p_AuditingStatus, 40), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+        SET p_CommendID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubCommendPhotos SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
+            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
+            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE CommendID = p_CommendID;
+    ELSEIF p_Action = 3 THEN
+        DELETE FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendPhoto_Get(IN p_CommendID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendPhotos_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
+    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_ClubCommendPhotos T ON T.CommendID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+-- ===== Issue 11: Blog =====
+-- 博客(Blog, ApplicationID 111): 用户博客、日志、评论、日志标签、评分、足迹、日志类型
+
+-- 把 C# 拼出的 T-SQL 片段(dbo.、with (nolock)、[x])改写为 MariaDB 语句
+CREATE FUNCTION pribenix_Blog_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_Sql LONGTEXT;
+    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)with\\s*\\(\\s*nolock\\s*\\)', ' ');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '\\[([A-Za-z0-9_]+)\\]', '`\\1`');
+    RETURN v_Sql;
+END
+GO
+
+-- 通用分页: 取第 p_PageIndex(从0开始)页的 p_SelectFields 列, 至多 p_MaxRecords 条; 总数在 p_TotalRecords
+CREATE PROCEDURE pribenix_Common_GetPagingRecords(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
+    IN p_WhereClause VARCHAR(4000), IN p_SortField VARCHAR(256), IN p_SortFieldIsDesc TINYINT(1), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
+    OUT p_TotalRecords INT, OUT p_ReverseOrder TINYINT(1))
+BEGIN
+    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
+        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
+    DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
+    DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SET p_ReverseOrder = 0;
+    SET p_TotalRecords = 0;
+    IF IFNULL(p_ReturnRecordCount, 0) = 1 THEN
+        SET @pribenix_blog_sql = CONCAT('SELECT COUNT(*) INTO @pribenix_blog_count', v_From);
+        PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+        EXECUTE pribenix_blog_stmt;
+        DEALLOCATE PREPARE pribenix_blog_stmt;
+        SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
+    END IF;
+    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From, ' ORDER BY ', pribenix_Blog_ToMaria(p_SortField), IF(p_SortFieldIsDesc = 1, ' DESC', ''),
+        ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
+    PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+    EXECUTE pribenix_blog_stmt;
+    DEALLOCATE PREPARE pribenix_blog_stmt;
+END
+GO
+
+-- 通用分页(排序子句与唯一字段): 取第 p_PageIndex(从0开始)页
+CREATE PROCEDURE pribenix_common_GetPagingRecordsWithNotIn(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
+    IN p_WhereClause VARCHAR(4000), IN p_OrderByClause VARCHAR(256), IN p_UniqueField VARCHAR(512), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
+    OUT p_TotalRecords INT)
+BEGIN
+    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
+        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
+    DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
+    DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SET p_TotalRecords = 0;
+    IF IFNULL(p_ReturnRecordCount, 0) = 1 THEN
+        SET @pribenix_blog_sql = CONCAT('SELECT COUNT(*) INTO @pribenix_blog_count', v_From);
+        PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+        EXECUTE pribenix_blog_stmt;
+        DEALLOCATE PREPARE pribenix_blog_stmt;
+        SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
+    END IF;
+    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From,
+        IF(IFNULL(TRIM(p_OrderByClause), '') = '', '', CONCAT(' ORDER BY ', pribenix_Blog_ToMaria(p_OrderByClause))),
+        ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
+    PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
+    EXECUTE pribenix_blog_stmt;
+    DEALLOCATE PREPARE pribenix_blog_stmt;
+END
+GO
+
+CREATE TABLE pribenix_BlogSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    SectionName VARCHAR(512) NOT NULL DEFAULT '',
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    MostRecentPostDate DATETIME(3) NULL,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    StageHitTimes INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_BlogThreads (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    Excerpt VARCHAR(500) NOT NULL DEFAULT '',
+    BlogThreadTypeID INT NOT NULL DEFAULT 0,
+    PrivacyStatus INT NOT NULL DEFAULT 30,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    CommentCount INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    RssHitTimes INT NOT NULL DEFAULT 0,
+    TotalRatings INT NOT NULL DEFAULT 0,
+    RatingCount INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_BlogThreads_Owner (OwnerUserID)
+)
+GO
+
+CREATE TABLE pribenix_BlogComments (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ParentID INT NOT NULL DEFAULT 0,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    TitleUrl VARCHAR(256) NOT NULL DEFAULT '',
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_BlogComments_Thread (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_BlogUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_BlogUserTags_UserTag (UserID, TagName)
+)
+GO
+
+CREATE TABLE pribenix_BlogThreadsInUserTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_BlogRatings (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Rate INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_BlogSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512), IN p_Description VARCHAR(2000),
+    IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
+            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
+                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BlogSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''), IsActive = p_IsActive,
+            EnableSearch = p_EnableSearch, PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE OwnerUserID = p_OwnerUserID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogSection_Get(IN p_OwnerUserID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogSections WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+-- 重新统计用户博客的日志数、评论数及最近发表时间
+CREATE PROCEDURE pribenix_BlogSection_ResetStatistics(IN p_OwnerUserID INT)
+BEGIN
+    UPDATE pribenix_BlogSections SET
+        ThreadCount = (SELECT COUNT(*) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_BlogComments WHERE OwnerUserID = p_OwnerUserID),
+        MostRecentPostDate = (SELECT MAX(PostDate) FROM pribenix_BlogThreads WHERE OwnerUserID = p_OwnerUserID)
+        WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_CreateUpdate(IN p_Action INT, INOUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT, IN p_Excerpt VARCHAR(500), IN p_BlogThreadTypeID INT, IN p_PrivacyStatus INT,
+    IN p_SiteCategoryID INT, IN p_UserCategoryID INT, IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_StickyDate DATETIME(3), IN p_AuditingStatus INT,
+    IN p_UserHostAddress VARCHAR(64))
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_BlogThreads (OwnerUserID, Author, Subject, Body, PropertyNames, PropertyValues, Excerpt, BlogThreadTypeID, PrivacyStatus,
+            SiteCategoryID, UserCategoryID, IsEssential, SpecialOrder, StickyDate, AuditingStatus, UserHostAddress)
+            VALUES (p_OwnerUserID, IFNULL(p_Author, ''), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''),
+                IFNULL(p_Excerpt, ''), IFNULL(p_BlogThreadTypeID, 0), IFNULL(p_PrivacyStatus, 30), IFNULL(p_SiteCategoryID, 0), IFNULL(p_UserCategoryID, 0),
+                IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_StickyDate, NOW(3)), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
+        SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_BlogThreads SET Author = IFNULL(p_Author, ''), Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, Body),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, ''), Excerpt = IFNULL(p_Excerpt, ''),
+            BlogThreadTypeID = IFNULL(p_BlogThreadTypeID, 0), PrivacyStatus = IFNULL(p_PrivacyStatus, 30), SiteCategoryID = IFNULL(p_SiteCategoryID, 0),
+            UserCategoryID = IFNULL(p_UserCategoryID, 0), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            StickyDate = IFNULL(p_StickyDate, StickyDate), AuditingStatus = IFNULL(p_AuditingStatus, 40)
+            WHERE ThreadID = p_ThreadID;
+    END IF;
+    CALL pribenix_BlogSection_ResetStatistics(p_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_Delete(IN p_ThreadID INT)
+BEGIN
+    DECLARE v_OwnerUserID INT;
+    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ThreadID;
+    DELETE FROM pribenix_BlogComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_BlogThreads WHERE ThreadID = p_ThreadID;
+    CALL pribenix_BlogSection_ResetStatistics(v_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThread_Get(IN p_threadID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogThreads WHERE ThreadID = p_threadID;
+END
+GO
+
+-- 删除用户的博客内容; p_ReassignUserName 是现有用户时把内容转给他
+CREATE PROCEDURE pribenix_Blog_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT NULL;
+    IF IFNULL(p_ReassignUserName, '') <> '' THEN
+        SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName AND UserID <> p_UserID;
+    END IF;
+    IF v_ReassignUserID IS NULL THEN
+        DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogComments WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogRatings WHERE ThreadID IN (SELECT ThreadID FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID);
+        DELETE FROM pribenix_BlogThreads WHERE OwnerUserID = p_UserID;
+        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
+        DELETE FROM pribenix_BlogComments WHERE UserID = p_UserID;
+    ELSE
+        IF NOT EXISTS (SELECT 1 FROM pribenix_BlogSections WHERE OwnerUserID = v_ReassignUserID) THEN
+            INSERT INTO pribenix_BlogSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
+        END IF;
+        UPDATE pribenix_BlogThreads SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_BlogComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_BlogComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+        UPDATE pribenix_BlogUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
+            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_BlogUserTags WHERE UserID = v_ReassignUserID) X);
+        DELETE FROM pribenix_BlogUserTags WHERE UserID = p_UserID;
+        CALL pribenix_BlogSection_ResetStatistics(v_ReassignUserID);
+    END IF;
+    DELETE FROM pribenix_BlogSections WHERE OwnerUserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
+BEGIN
+    INSERT INTO pribenix_BlogRatings (ThreadID, UserID, Author, Rate) VALUES (p_ThreadID, p_UserID, IFNULL(p_Author, ''), p_Rate)
+        ON DUPLICATE KEY UPDATE Rate = p_Rate;
+    UPDATE pribenix_BlogThreads SET TotalRatings = (SELECT IFNULL(SUM(Rate), 0) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID),
+        RatingCount = (SELECT COUNT(*) FROM pribenix_BlogRatings WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 日志的用户标签: 创建(同名已有时返回已有的)、改名、删除
+CREATE PROCEDURE pribenix_BlogUserTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64))
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_BlogUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SELECT TagID INTO p_TagID FROM pribenix_BlogUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_BlogUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+        UPDATE pribenix_BlogThreadsInUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogUserTags_GetByUserID(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogUserTags WHERE UserID = p_UserID ORDER BY TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogUserTags_GetByThreadID(IN p_ItemID INT)
+BEGIN
+    SELECT Tag.*, Item.ItemID FROM pribenix_BlogThreadsInUserTags Item JOIN pribenix_BlogUserTags Tag ON Tag.TagID = Item.TagID
+        WHERE Item.ItemID = p_ItemID ORDER BY Tag.TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_BlogThreadsInUserTags (ItemID, TagID, TagName)
+        SELECT p_ItemID, TagID, TagName FROM pribenix_BlogUserTags WHERE TagID = p_TagID;
+    UPDATE pribenix_BlogUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_BlogThreadsInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogThreadsInUserTag_Delete(IN p_ItemID INT)
+BEGIN
+    UPDATE pribenix_BlogUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE ItemID = p_ItemID;
+END
+GO
+
+-- 站点标签(各用户同名标签的汇总)
+CREATE PROCEDURE pribenix_BlogSiteTags_Get(IN p_TagNameFilter VARCHAR(64), IN p_SortByUserCount TINYINT(1))
+BEGIN
+    SELECT U.TagName, CAST(SUM(U.ItemCount) AS INT) AS ItemCount, CAST(COUNT(*) AS INT) AS UserCount, MAX(U.DateCreated) AS LastModified
+        FROM pribenix_BlogUserTags U
+        WHERE IFNULL(p_TagNameFilter, '') = '' OR U.TagName LIKE CONCAT('%', p_TagNameFilter, '%')
+        GROUP BY U.TagName
+        ORDER BY IF(p_SortByUserCount = 1, COUNT(*), SUM(U.ItemCount)) DESC, U.TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogSiteTag_Delete(IN p_TagName VARCHAR(64))
+BEGIN
+    DELETE FROM pribenix_BlogThreadsInUserTags WHERE TagName = p_TagName;
+    DELETE FROM pribenix_BlogUserTags WHERE TagName = p_TagName;
+END
+GO
+
+-- ===== Issue 11: MiniBlog =====
+-- 迷你博客(MiniBlog, ApplicationID 120): 迷你博客、评论; 用户的迷你博客统计由两表算出
+CREATE TABLE pribenix_MiniBlogSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE TABLE pribenix_MiniBlogThreads (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body VARCHAR(4000) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PostMode INT NOT NULL DEFAULT 0,
+    PostSource VARCHAR(64) NOT NULL DEFAULT '',
+    ReplyCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_MiniBlogThreads_Owner (OwnerUserID)
+)
+GO
+
+CREATE TABLE pribenix_MiniBlogComments (
+    CommentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body VARCHAR(1024) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PostMode INT NOT NULL DEFAULT 0,
+    PostSource VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_MiniBlogComments_Thread (ThreadID)
+)
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogThread_Create(OUT p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body VARCHAR(4000),
+    IN p_AuditingStatus INT, IN p_PostMode INT, IN p_PostSource VARCHAR(64))
+BEGIN
+    INSERT IGNORE INTO pribenix_MiniBlogSections (OwnerUserID) VALUES (p_OwnerUserID);
+    INSERT INTO pribenix_MiniBlogThreads (OwnerUserID, UserID, Author, Body, AuditingStatus, PostMode, PostSource)
+        VALUES (p_OwnerUserID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_PostMode, 0), IFNULL(p_PostSource, ''));
+    SET p_ThreadID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogThread_Delete(IN p_ThreadID INT)
+BEGIN
+    DELETE FROM pribenix_MiniBlogComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_MiniBlogThreads WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogThread_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_MiniBlogThreads SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogThread_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT * FROM pribenix_MiniBlogThreads WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 一页迷你博客(新的在前)及总数: 某用户的(p_OwnerUserID > 0)、某用户的好友的(p_UserIDForSearchFriend > 0); 审核状态等于或大于给定值
+CREATE PROCEDURE pribenix_MiniBlogThreads_Get(IN p_OwnerUserID INT, IN p_UserIDForSearchFriend INT, IN p_AuditingStatus INT, IN p_AuditingStatusAbove INT,
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SELECT T.* FROM pribenix_MiniBlogThreads T
+        WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR T.OwnerUserID = p_OwnerUserID)
+          AND (IFNULL(p_UserIDForSearchFriend, -1) <= 0 OR T.OwnerUserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserIDForSearchFriend))
+          AND (p_AuditingStatus IS NULL OR T.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR T.AuditingStatus > p_AuditingStatusAbove)
+        ORDER BY T.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogThreads T
+        WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR T.OwnerUserID = p_OwnerUserID)
+          AND (IFNULL(p_UserIDForSearchFriend, -1) <= 0 OR T.OwnerUserID IN (SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserIDForSearchFriend))
+          AND (p_AuditingStatus IS NULL OR T.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR T.AuditingStatus > p_AuditingStatusAbove);
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogComment_Create(OUT p_CommentID INT, IN p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
+    IN p_Body VARCHAR(1024), IN p_AuditingStatus INT, IN p_PostMode INT, IN p_PostSource VARCHAR(64))
+BEGIN
+    INSERT INTO pribenix_MiniBlogComments (ThreadID, OwnerUserID, UserID, Author, Body, AuditingStatus, PostMode, PostSource)
+        VALUES (p_ThreadID, p_OwnerUserID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_PostMode, 0), IFNULL(p_PostSource, ''));
+    SET p_CommentID = LAST_INSERT_ID();
+    UPDATE pribenix_MiniBlogThreads SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments WHERE ThreadID = p_ThreadID) WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogComment_Delete(IN p_CommentID INT)
+BEGIN
+    DECLARE v_ThreadID INT;
+    SELECT ThreadID INTO v_ThreadID FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
+    DELETE FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
+    UPDATE pribenix_MiniBlogThreads SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogComment_UpdateAuditingStatus(IN p_CommentID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_MiniBlogComments SET AuditingStatus = p_AuditingStatus WHERE CommentID = p_CommentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlogComment_Get(IN p_CommentID INT)
+BEGIN
+    SELECT * FROM pribenix_MiniBlogComments WHERE CommentID = p_CommentID;
+END
+GO
+
+-- 一页评论(先发的在前)及总数, 按迷你博客、其所有者、评论人筛选
+CREATE PROCEDURE pribenix_MiniBlogComments_Get(IN p_ThreadID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_AuditingStatus INT, IN p_AuditingStatusAbove INT,
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
+    SELECT C.* FROM pribenix_MiniBlogComments C
+        WHERE (IFNULL(p_ThreadID, -1) <= 0 OR C.ThreadID = p_ThreadID) AND (IFNULL(p_OwnerUserID, -1) <= 0 OR C.OwnerUserID = p_OwnerUserID)
+          AND (IFNULL(p_UserID, -1) <= 0 OR C.UserID = p_UserID)
+          AND (p_AuditingStatus IS NULL OR C.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR C.AuditingStatus > p_AuditingStatusAbove)
+        ORDER BY C.CommentID LIMIT v_Offset, p_PageSize;
+    SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogComments C
+        WHERE (IFNULL(p_ThreadID, -1) <= 0 OR C.ThreadID = p_ThreadID) AND (IFNULL(p_OwnerUserID, -1) <= 0 OR C.OwnerUserID = p_OwnerUserID)
+          AND (IFNULL(p_UserID, -1) <= 0 OR C.UserID = p_UserID)
+          AND (p_AuditingStatus IS NULL OR C.AuditingStatus = p_AuditingStatus) AND (p_AuditingStatusAbove IS NULL OR C.AuditingStatus > p_AuditingStatusAbove);
+END
+GO
+
+-- 用户的迷你博客: 日志数、评论数、最新一条; p_AutoCreate 时没有就创建
+CREATE PROCEDURE pribenix_MiniBlogSection_Get(IN p_OwnerUserID INT, IN p_AutoCreate TINYINT(1))
+BEGIN
+    IF p_AutoCreate = 1 THEN
+        INSERT IGNORE INTO pribenix_MiniBlogSections (OwnerUserID) VALUES (p_OwnerUserID);
+    END IF;
+    SELECT S.OwnerUserID, S.IsActive,
+        (SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID) AS ThreadCount,
+        (SELECT CAST(COUNT(*) AS INT) FROM pribenix_MiniBlogComments WHERE OwnerUserID = S.OwnerUserID) AS CommentCount,
+        IFNULL((SELECT MAX(ThreadID) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID), 0) AS MostRecentThreadID,
+        IFNULL((SELECT Body FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID ORDER BY ThreadID DESC LIMIT 1), '') AS MostRecentThreadBody,
+        (SELECT MAX(DateCreated) FROM pribenix_MiniBlogThreads WHERE OwnerUserID = S.OwnerUserID) AS MostRecentThreadDate
+        FROM pribenix_MiniBlogSections S WHERE S.OwnerUserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_MiniBlog_DeleteUser(IN p_UserID INT)
+BEGIN
+    DELETE FROM pribenix_MiniBlogComments WHERE UserID = p_UserID OR OwnerUserID = p_UserID;
+    DELETE FROM pribenix_MiniBlogThreads WHERE OwnerUserID = p_UserID OR UserID = p_UserID;
+    UPDATE pribenix_MiniBlogThreads T SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments C WHERE C.ThreadID = T.ThreadID);
+    DELETE FROM pribenix_MiniBlogSections WHERE OwnerUserID = p_UserID;
 END
 GO
