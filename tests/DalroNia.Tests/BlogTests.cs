@@ -83,5 +83,33 @@ namespace DalroNia.Tests
             Assert.Contains("<boolean>1</boolean>", Call(api, "blogger.deletePost", S(""), S(postID), S("mwuser"), S("secret2"), "<boolean>1</boolean>"));
             Assert.Equal(0, System.Convert.ToInt32(Scalar("select count(*) from pribenix_BlogThreads where ThreadID = " + postID)));
         }
+    
+
+        [Fact]
+        public void UserDeletion_PurgesOrReassignsBlogContent_AndPurgesMiniBlog()
+        {
+            var site = new WebClient(InstalledSite.BaseUrl);
+            foreach (var name in new[] { "gone1", "gone2", "heir" })
+                site.Register(name, "secret6");
+            string api = InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx";
+            int gone1 = (int)Scalar("select UserID from pribenix_Users where UserName = 'gone1'");
+            int gone2 = (int)Scalar("select UserID from pribenix_Users where UserName = 'gone2'");
+            int heir = (int)Scalar("select UserID from pribenix_Users where UserName = 'heir'");
+            Call(api, "metaWeblog.newPost", S(gone1.ToString()), S("gone1"), S("secret6"), PostStruct("post of gone1", "body", "tag"), "<boolean>1</boolean>");
+            Call(api, "metaWeblog.newPost", S(gone2.ToString()), S("gone2"), S("secret6"), PostStruct("post of gone2", "body", "tag"), "<boolean>1</boolean>");
+            Assert.Equal(2, System.Convert.ToInt32(Scalar("select count(*) from pribenix_BlogThreads where OwnerUserID in (" + gone1 + ", " + gone2 + ")")));
+            Scalar("insert into pribenix_MiniBlogThreads (OwnerUserID, UserID, Body) values (" + gone1 + ", " + gone1 + ", 'mini'); select 0");
+
+            InProcessSite.Enter();
+            DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser(gone1, false), null);
+            DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser(gone2, false), "heir");
+
+            string count = "select count(*) from {0} where {1} = {2}";
+            Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_BlogThreads", "OwnerUserID", gone1))));
+            Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_BlogSections", "OwnerUserID", gone1))));
+            Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_MiniBlogThreads", "OwnerUserID", gone1))));
+            Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_BlogThreads", "OwnerUserID", gone2))));
+            Assert.Equal("post of gone2", Scalar("select Subject from pribenix_BlogThreads where OwnerUserID = " + heir));
+        }
     }
 }
