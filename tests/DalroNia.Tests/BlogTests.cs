@@ -1,4 +1,5 @@
 using System.Data.SqlClient;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -110,6 +111,35 @@ namespace DalroNia.Tests
             Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_MiniBlogThreads", "OwnerUserID", gone1))));
             Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_BlogThreads", "OwnerUserID", gone2))));
             Assert.Equal("post of gone2", Scalar("select Subject from pribenix_BlogThreads where OwnerUserID = " + heir));
+        }
+    
+
+        [Fact]
+        public void Rss_OfPostsByTagAndOfComments_AndCommentUrlRedirects()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("rssuser", "secret7");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'rssuser'");
+            string api = InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx";
+            Call(api, "metaWeblog.newPost", S(userID.ToString()), S("rssuser"), S("secret7"), PostStruct("apple post", "a", "fruit"), "<boolean>1</boolean>");
+            string second = Call(api, "metaWeblog.newPost", S(userID.ToString()), S("rssuser"), S("secret7"), PostStruct("car post", "c", "car"), "<boolean>1</boolean>");
+            string threadID = Regex.Match(second, "<string>(\\d+)</string>").Groups[1].Value;
+            Scalar("insert into pribenix_BlogComments (ThreadID, OwnerUserID, UserID, Author, Body) values (" + threadID + ", " + userID + ", 0, 'guest', 'great car'); select 0");
+            int postID = (int)Scalar("select max(PostID) from pribenix_BlogComments");
+
+            var reader = new WebClient(InstalledSite.BaseUrl);
+            var all = System.Xml.Linq.XDocument.Parse(reader.Get("services/Blog/Rss.ashx?UserDomainName=rssuser"));
+            Assert.Equal(new[] { "car post", "apple post" }, all.Descendants("item").Select(i => (string)i.Element("title")));
+            var byTag = System.Xml.Linq.XDocument.Parse(reader.Get("services/Blog/Rss.ashx?UserDomainName=rssuser&TagName=fruit"));
+            Assert.Equal(new[] { "apple post" }, byTag.Descendants("item").Select(i => (string)i.Element("title")));
+            var comments = System.Xml.Linq.XDocument.Parse(reader.Get("services/Blog/CommentRss.ashx?UserDomainName=rssuser&ThreadID=" + threadID));
+            Assert.Equal(new[] { "great car" }, comments.Descendants("item").Select(i => (string)i.Element("description")));
+
+            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                var response = client.GetAsync(InstalledSite.BaseUrl + "services/Blog/CommentUrl.ashx?ThreadID=" + threadID + "&anchorPostID=" + postID).Result;
+                Assert.Equal(301, (int)response.StatusCode);
+                Assert.EndsWith("/u/rssuser/Blog/ShowBlogThread/" + threadID + "?pageIndex=1#" + postID, response.Headers.Location.ToString());
+            }
         }
     }
 }

@@ -74,5 +74,42 @@ namespace DalroNia.Blog
             else
                 return WebUtils.ResolveUrl("~/Blog.aspx");
         }
+
+        /// <summary>
+        /// 日志页中的一条评论
+        /// </summary>
+        public static string ShowBlogThread(this SiteUrls siteUrls, string userName, BlogThread thread, int postID)
+        {
+            return ShowBlogThread(siteUrls, userName, thread) + "#" + postID;
+        }
+
+        /// <summary>
+        /// 日志评论的某一页
+        /// </summary>
+        public static string ShowBlogCommentsPaged(this SiteUrls siteUrls, BlogThread thread, int pageIndex)
+        {
+            return ShowBlogThread(siteUrls, UserID2UserNameDictionaryName(thread.OwnerUserID), thread) + "?pageIndex=" + pageIndex;
+        }
+
+        /// <summary>
+        /// 日志评论的某一页中的一条评论
+        /// </summary>
+        public static string ShowBlogCommentsPaged(this SiteUrls siteUrls, BlogThread thread, int pageIndex, int anchorPostID)
+        {
+            return ShowBlogCommentsPaged(siteUrls, thread, pageIndex) + "#" + anchorPostID;
+        }
+
+        /// <summary>
+        /// 日志评论的 RSS
+        /// </summary>
+        public static string BlogCommentRss(this SiteUrls siteUrls, string userName, int threadID)
+        {
+            return WebUtils.ResolveUrl(String.Format("~/services/Blog/CommentRss.ashx?UserDomainName={0}&ThreadID={1}", WebUtils.UrlEncode(userName), threadID));
+        }
+
+        private static string UserID2UserNameDictionaryName(int userID)
+        {
+            return DalroNia.Common.UserID2UserNameDictionary.GetUserName(userID);
+        }
     }
 }

@@ -184,5 +184,10 @@ namespace DalroNia.Common
         /// 用户动态中的链接是否在新窗口打开
         /// </summary>
         public bool OpenNewWindowInUserActivity { get; set; }
+
+        /// <summary>
+        /// 站点标识（RSS 项的 guid 以它开头）
+        /// </summary>
+        public string SiteKey { get; set; } = "PRIBENIX";
     }
 }

@@ -4,6 +4,7 @@ using System.Text;
 using System.Web;
 using DalroNia.Common;
 using DalroNia.Utils;
+using DalroNia.Configuration;
 using DalroNia.Web;
 
 namespace DalroNia.Blog.Handlers
@@ -98,7 +99,7 @@ namespace DalroNia.Blog.Handlers
             channel.Title = CurrentBlog.SectionName;
             channel.Link = FormatUrl(SiteUrls.Instance().UserChannelHome(blogOwner, ApplicationIDs.Instance().Blog()));
             channel.Description = CurrentBlog.Description;
-            channel.Generator = DalroNia.Common.PRIBENIXConfig.Instance().DalroNiaVersionInfo;
+            channel.Generator = DalroNia.Configuration.PRIBENIXConfig.Instance().DalroNiaVersionInfo;
 
             System.Collections.Generic.List<DalroNia.Rss.RssItem> rssItems = new System.Collections.Generic.List<DalroNia.Rss.RssItem>();
             foreach (BlogComment post in posts)
@@ -115,7 +116,7 @@ namespace DalroNia.Blog.Handlers
 
                 rssItem.Guid = guid;
                 
-                BlogThread tp = BlogThreads.GetThread(post.ParentID, PrivacyStatuses.All, false);
+                BlogThread tp = BlogThreads.GetThread(post.ThreadID, PrivacyStatuses.All, false);
                 if (tp != null)
                 {
                     rssItem.Title = WebUtils.HtmlDecode("re: " + tp.Subject);

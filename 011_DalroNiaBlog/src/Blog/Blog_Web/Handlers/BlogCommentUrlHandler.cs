@@ -2,6 +2,7 @@ using System.Web;
 using DalroNia.Common;
 using System.Web.Routing;
 using DalroNia.Utils;
+using DalroNia.Configuration;
 
 namespace DalroNia.Blog.Handlers
 {

@@ -4,6 +4,7 @@ using System.Text;
 using System.Web;
 using DalroNia.Common;
 using DalroNia.Utils;
+using DalroNia.Configuration;
 using DalroNia.Web;
 
 namespace DalroNia.Blog.Handlers
@@ -80,7 +81,7 @@ namespace DalroNia.Blog.Handlers
 
             User user = DalroNia.Common.Users.GetUser(CurrentBlog.OwnerUserID, false);
 
-            PagingDataSet<BlogThread> dataSet = BlogThreads.GetThreads(user.UserID, null, null, 1);
+            PagingDataSet<BlogThread> dataSet = BlogThreads.GetThreads(user.UserID, TagName, null, 1);
 
 
             IList<BlogThread> posts = (dataSet.TotalRecords > BlogSectionConfiguration.Instance().RssDefaultThreadsPerFeed) ? dataSet.Records : dataSet.Records;
@@ -98,7 +99,7 @@ namespace DalroNia.Blog.Handlers
             channel.Title = CurrentBlog.SectionName;
             channel.Link = FormatUrl(SiteUrls.Instance().UserChannelHome(user, ApplicationIDs.Instance().Blog()));
             channel.Description = CurrentBlog.Description;
-            channel.Generator = DalroNia.Common.PRIBENIXConfig.Instance().DalroNiaVersionInfo;
+            channel.Generator = DalroNia.Configuration.PRIBENIXConfig.Instance().DalroNiaVersionInfo;
 
 
             System.Collections.Generic.List<DalroNia.Rss.RssItem> rssItems = new System.Collections.Generic.List<DalroNia.Rss.RssItem>();

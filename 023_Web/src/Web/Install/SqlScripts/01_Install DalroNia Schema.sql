@@ -2602,6 +2602,12 @@ BEGIN
 END
 GO
 
+CREATE PROCEDURE pribenix_BlogComment_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogComments WHERE PostID = p_PostID;
+END
+GO
+
 -- ===== Issue 11: MiniBlog =====
 -- 迷你博客(MiniBlog, ApplicationID 120): 迷你博客、评论; 用户的迷你博客统计由两表算出
 CREATE TABLE pribenix_MiniBlogSections (
