@@ -111,5 +111,16 @@ namespace DalroNia.Blog
         {
             return DalroNia.Common.UserID2UserNameDictionary.GetUserName(userID);
         }
+
+        /// <summary>
+        /// 日志页中评论所在的位置（gotoPostID 为该评论所属的一级评论，anchorPostID 为要定位的评论）
+        /// </summary>
+        public static string ShowBlogThreadGotoPageIndex(this SiteUrls siteUrls, string userName, int threadID, int gotoPostID, int anchorPostID)
+        {
+            if (siteUrls.IISVersion >= 7)
+                return WebUtils.ResolveUrl(String.Format("~/u/{0}/Blog/ShowBlogThread/{1}?gotoPostID={2}#{3}", userName, threadID, gotoPostID, anchorPostID));
+            else
+                return WebUtils.ResolveUrl(String.Format("~/u/{0}/Blog.aspx/ShowBlogThread/{1}?gotoPostID={2}#{3}", userName, threadID, gotoPostID, anchorPostID));
+        }
     }
 }

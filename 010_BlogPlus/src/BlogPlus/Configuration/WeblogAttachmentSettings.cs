@@ -1,5 +1,6 @@
 using System.Xml.Serialization;
 using DalroNia.Application;
+using DalroNia.Common;
 
 
 

@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using DalroNia.Blog;
 using DalroNia.Utils;
 using DalroNia.Web;
+using DalroNia.Configuration;
 
 namespace DalroNia.Blog.Modules
 {

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Text;
 using DalroNia.Common;
+using DalroNia.Application;
+using DalroNia.Configuration;
 using System.Xml.Linq;
 
 namespace DalroNia.Blog.Modules

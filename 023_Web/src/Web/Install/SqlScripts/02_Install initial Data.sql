@@ -60,6 +60,16 @@ INSERT INTO pribenix_Areas (AreaID, ParentID, Name, DisplayOrder) VALUES
     (320100, 320000, '南京市', 1), (320500, 320000, '苏州市', 2), (320200, 320000, '无锡市', 3)
 GO
 
+-- ===== Issue 11: Blog =====
+-- NoticeItemKeys: NewBlogComment; UserPointItemKeys: RateBlogThread (ApplicationID Blog 111)
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (1111, 'NewBlogComment', 111, '日志的新评论')
+GO
+
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('RateBlogThread', '为日志评分', 1, 0, 0, 0)
+GO
+
 -- ===== Issue 11: MiniBlog =====
 -- NoticeItemKeys: NewMiniBlogComment; ActivityItemKeys: NewMiniBlogThread, NewMiniBlogComment (ApplicationID MiniBlog 120)
 INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
