@@ -141,5 +141,21 @@ namespace DalroNia.Tests
                 Assert.EndsWith("/u/rssuser/Blog/ShowBlogThread/" + threadID + "?pageIndex=1#" + postID, response.Headers.Location.ToString());
             }
         }
+    
+
+        /// <summary>Job 7's rule (its club controller is not built yet): posts recommended to a club, made as input in
+        /// the database, are listed per club through BlogThreadClubCommendManager and removed one by one.</summary>
+        [Fact]
+        public void ClubRecommendations_ListedPerClub_AndRemoved()
+        {
+            Scalar("insert into pribenix_ClubCommendBlogThreads (ThreadID, ClubID, Subject) values (901, 71, 'one'), (902, 71, 'two'), (903, 72, 'other'); select 0");
+            InProcessSite.Enter();
+            var manager = DalroNia.Blog.BlogThreadClubCommendManager.Instance();
+            var listed = manager.GetCommendedThreads(new DalroNia.Club.ClubApplicationCommendQuery { ClubID = 71 }, false);
+            Assert.Equal(new[] { "one", "two" }, listed.Records.Select(c => c.Subject).OrderBy(x => x));
+            manager.OperateThreadToClub(listed.Records.First(c => c.Subject == "two"), DalroNia.Common.DataProviderAction.Delete);
+            Assert.Equal(new[] { "one" }, manager.GetCommendedThreads(new DalroNia.Club.ClubApplicationCommendQuery { ClubID = 71 }, false).Records.Select(c => c.Subject));
+            Assert.Equal(1, System.Convert.ToInt32(Scalar("select count(*) from pribenix_ClubCommendBlogThreads where ClubID = 72")));
+        }
     }
 }

@@ -2608,6 +2608,69 @@ BEGIN
 END
 GO
 
+-- 推荐到群组的日志(没有首个提交的博客页面推荐日志: 由数据库输入)
+CREATE TABLE pribenix_ClubCommendBlogThreads (
+    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ClubID INT NOT NULL,
+    Commender VARCHAR(256) NOT NULL DEFAULT '',
+    CommenderUserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_ClubCommendBlogThreads_Club (ClubID)
+)
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendBlogThread_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
+    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
+    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubCommendBlogThreads (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
+            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
+            VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
+                    IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
+                    IFNULL(p_AuditingStatus, 40), p_PropertyNames, p_PropertyValues);
+        SET p_CommendID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubCommendBlogThreads SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
+            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
+            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE CommendID = p_CommendID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_ClubCommendBlogThreads WHERE CommendID = p_CommendID;
+    END IF;
+    SET p_CommendID = IFNULL(p_CommendID, 0);
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendBlogThread_Get(IN p_CommendID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubCommendBlogThreads WHERE CommendID = p_CommendID;
+END
+GO
+
+-- 一页推荐(p_SqlPopulate 选出 CommendID, 展开为整行)及总数
+CREATE PROCEDURE pribenix_ClubCommendBlogThreads_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_Bookmark_PageIDs(p_SqlPopulate, p_PageIndex, p_PageSize);
+    SELECT T2.* FROM pribenix_tmp_PageIDs T INNER JOIN pribenix_ClubCommendBlogThreads T2 ON T2.CommendID = T.ID ORDER BY T.RowNo;
+    CALL pribenix_Bookmark_PageCount(p_sqlCount, p_returnRecordCount);
+END
+GO
+
 -- ===== Issue 11: MiniBlog =====
 -- 迷你博客(MiniBlog, ApplicationID 120): 迷你博客、评论; 用户的迷你博客统计由两表算出
 CREATE TABLE pribenix_MiniBlogSections (
