@@ -155,6 +155,16 @@ namespace DalroNia.Blog
             return ToPagingDataSet(ids, pageSize, pageIndex);
         }
 
+        /// <summary>
+        /// 按查询条件获取站点的公开日志（不分页时取前 PageSize 篇）
+        /// </summary>
+        public static PagingDataSet<BlogThread> GetBlogThreads(BlogThreadQuery query)
+        {
+            int maxRecords = query.EnablePaging ? BlogSectionConfiguration.Instance().PrimaryMaxRecords : query.PageSize;
+            BlockPagingID ids = BlogDataProvider.Instance().GetBlogThreadIDsSortBy(null, null, query.SortBy, maxRecords, PrivacyStatusesForDisplay.Public, query.AuditingStatusForDisplay);
+            return ToPagingDataSet(ids, query.PageSize, query.EnablePaging ? query.PageIndex : 1);
+        }
+
         private static PagingDataSet<BlogThread> ToPagingDataSet(BlockPagingID ids, int pageSize, int pageIndex)
         {
             PagingDataSet<BlogThread> result = new PagingDataSet<BlogThread>(GetThreads(ids.GetPagingIDs(pageSize, pageIndex)));

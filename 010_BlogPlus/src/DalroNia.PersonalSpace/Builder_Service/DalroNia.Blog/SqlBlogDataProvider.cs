@@ -213,7 +213,7 @@ namespace DalroNia.Blog
 
                     if (categoryID != null && categoryID > 0)
                     {
-                        List<SiteCategory> childCategories = SiteCategories.Instance(ApplicationIDs.Instance().Blog()).GetAllChilds((int)categoryID);
+                        List<SiteCategory> childCategories = SiteCategories.Instance(ApplicationIDs.Instance().Blog()).GetAllChilds((int)categoryID, false);
                         System.Text.StringBuilder categoryIDString = new System.Text.StringBuilder();
                         categoryIDString.Append(categoryID);
                         if (childCategories != null && childCategories.Count > 0)

@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using DalroNia.Common;
-using DalroNia.Common.ManagePages;
 using DalroNia.Common.Controllers;
 using DalroNia.Utils;
 using DalroNia.Web;
@@ -127,7 +126,7 @@ namespace DalroNia.Blog.Controllers
             {
                 if (commend != null)
                 {
-                    BlogThread thread = BlogThreads.GetThread(commend.ThreadID, false);
+                    BlogThread thread = BlogThreads.GetThread(commend.ThreadID, null, false);
 
                     if (thread != null)
                     {
@@ -179,7 +178,7 @@ namespace DalroNia.Blog.Controllers
             if (!ClubPermission.AccessCheck(club, CurrentUser, PermissionItemKeys.Instance().ManageCommendedItemOfClub(), HttpContext, SiteUrls.Instance().Login(true)))
                 return new EmptyResult();
 
-            string commendItemsCheckBoxGroup = Request.Form.Get<string>("commendItemsCheckBoxGroup", string.Empty);
+            string commendItemsCheckBoxGroup = Request.Form.GetString("commendItemsCheckBoxGroup", string.Empty);
             if (!string.IsNullOrEmpty(commendItemsCheckBoxGroup))
             {
                 string[] deleteIDs = commendItemsCheckBoxGroup.Split(',');

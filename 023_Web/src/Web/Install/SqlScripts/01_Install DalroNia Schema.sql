@@ -207,6 +207,664 @@ BEGIN
 END
 GO
 
+-- ===== Issue 10: Gallery =====
+-- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
+
+-- 把 C# 拼出的 T-SQL 查询(SET Transaction Isolation Level ..., dbo., select Top n ...)改写为 MariaDB 语句
+CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_sql LONGTEXT;
+    DECLARE v_top VARCHAR(64);
+    SET v_sql = REGEXP_REPLACE(p_sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
+    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bdbo\\.', '');
+    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bcount\\s+\\(', 'count(');
+    SET v_top = REGEXP_SUBSTR(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
+    IF v_top IS NOT NULL AND v_top <> '' THEN
+        SET v_sql = CONCAT(REGEXP_REPLACE(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_top, '[0-9]+'));
+    END IF;
+    RETURN v_sql;
+END
+GO
+
+CREATE TABLE pribenix_PhotoSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    SectionName VARCHAR(512) NOT NULL DEFAULT '',
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    MostRecentPostDate DATETIME(3) NULL,
+    PhotoCount INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    WeekHitTimes INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
+CREATE TABLE pribenix_Photos (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    Password VARCHAR(64) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    HitTimes INT NOT NULL DEFAULT 0,
+    CommentCount INT NOT NULL DEFAULT 0,
+    RssViewTimes INT NOT NULL DEFAULT 0,
+    RatingSum INT NOT NULL DEFAULT 0,
+    TotalRatings INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_Photos_OwnerUserID (OwnerUserID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoComments (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ThreadID INT NOT NULL,
+    OwnerUserID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_PhotoComments_ThreadID (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoUserTags (
+    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_PhotoUserTags_UserTag (UserID, TagName)
+)
+GO
+
+CREATE TABLE pribenix_PhotosInUserTags (
+    ItemID INT NOT NULL,
+    TagID INT NOT NULL,
+    PRIMARY KEY (ItemID, TagID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoSiteTags (
+    TagName VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemCount INT NOT NULL DEFAULT 0,
+    UserCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE TABLE pribenix_PhotoUserCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    ItemCount INT NOT NULL DEFAULT 0,
+    MostRecentUpdateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    FeatureItemID INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_PhotoUserCategories_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoMetaData (
+    ThreadID INT NOT NULL,
+    MetaKey VARCHAR(256) NOT NULL,
+    MetaType VARCHAR(256) NOT NULL DEFAULT '',
+    MetaValue LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_PhotoMetaData_ThreadID (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PhotoRatings (
+    ThreadID INT NOT NULL,
+    UserID INT NOT NULL,
+    Rate INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ThreadID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ClubCommendPhotos (
+    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ClubID INT NOT NULL,
+    Commender VARCHAR(256) NOT NULL DEFAULT '',
+    CommenderUserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
+-- 相册: 创建(1)、更新(2)、删除(3)
+CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
+    IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
+            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
+                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_PhotoSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''),
+            IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE OwnerUserID = p_OwnerUserID;
+    ELSEIF p_Action = 3 THEN
+        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSection_Get(IN p_OwnerUserID VARCHAR(256))
+BEGIN
+    SELECT * FROM pribenix_PhotoSections WHERE OwnerUserID = CAST(p_OwnerUserID AS SIGNED);
+END
+GO
+
+-- 按 C# 拼出的查询取一页的 ID, 存入临时表 tmp_GalleryIDs(RowNo 为排序序号)
+CREATE PROCEDURE pribenix_gallery_FillIDs(IN p_sqlPopulate LONGTEXT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryIDs;
+    CREATE TEMPORARY TABLE tmp_GalleryIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', gallery_tsql_to_maria(p_sqlPopulate));
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
+-- 返回计数查询的结果(一行一列)
+CREATE PROCEDURE pribenix_gallery_Count(IN p_sqlCount LONGTEXT)
+BEGIN
+    SET @gallery_sql = gallery_tsql_to_maria(p_sqlCount);
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSections_Get(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_SqlPopulate LONGTEXT,
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
+    SELECT S.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoSections S ON S.OwnerUserID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSectionView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
+BEGIN
+    UPDATE pribenix_PhotoSections SET HitTimes = HitTimes + p_WebViewCount, WeekHitTimes = WeekHitTimes + p_WebViewCount
+        WHERE OwnerUserID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoView_Add(IN p_ItemID INT, IN p_RssViewCount INT, IN p_WebViewCount INT)
+BEGIN
+    UPDATE pribenix_Photos SET HitTimes = HitTimes + IFNULL(p_WebViewCount, 0), RssViewTimes = RssViewTimes + IFNULL(p_RssViewCount, 0)
+        WHERE ThreadID = p_ItemID;
+END
+GO
+
+-- 重新统计用户相册与相簿的照片数
+CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
+BEGIN
+    UPDATE pribenix_PhotoSections S SET
+        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
+        MostRecentPostDate = (SELECT MAX(T.PostDate) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID)
+        WHERE S.OwnerUserID = p_OwnerUserID;
+    UPDATE pribenix_PhotoUserCategories C SET
+        ItemCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.UserCategoryID = C.CategoryID)
+        WHERE C.UserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_ThreadID INT,
+    IN p_OwnerUserID INT, IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_Author VARCHAR(256), IN p_IsPublic TINYINT(1),
+    IN p_Password VARCHAR(64), IN p_AuditingStatus INT, IN p_IsLocked TINYINT(1), IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT,
+    IN p_StickyDate DATETIME(3), IN p_Subject VARCHAR(512), IN p_Body LONGTEXT, IN p_ContentType VARCHAR(64), IN p_ContentSize INT,
+    IN p_Height INT, IN p_Width INT, IN p_FileName VARCHAR(512), IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_Photos (OwnerUserID, UserCategoryID, SiteCategoryID, Author, IsPublic, Password, AuditingStatus, IsLocked,
+            IsEssential, SpecialOrder, StickyDate, Subject, Body, ContentType, ContentSize, Height, Width, FileName, UserHostAddress,
+            PropertyNames, PropertyValues)
+        VALUES (p_OwnerUserID, IFNULL(p_UserCategoryID, 0), IFNULL(p_SiteCategoryID, 0), IFNULL(p_Author, ''), IFNULL(p_IsPublic, 1),
+            IFNULL(p_Password, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_IsLocked, 0), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0),
+            IFNULL(p_StickyDate, NOW(3)), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_ContentType, ''), IFNULL(p_ContentSize, 0),
+            IFNULL(p_Height, 0), IFNULL(p_Width, 0), IFNULL(p_FileName, ''), IFNULL(p_UserHostAddress, ''),
+            IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+        SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_Photos SET OwnerUserID = p_OwnerUserID, UserCategoryID = IFNULL(p_UserCategoryID, 0),
+            SiteCategoryID = IFNULL(p_SiteCategoryID, 0), Author = IFNULL(p_Author, ''), IsPublic = IFNULL(p_IsPublic, 1),
+            Password = IFNULL(p_Password, ''), AuditingStatus = IFNULL(p_AuditingStatus, 40), IsLocked = IFNULL(p_IsLocked, 0),
+            IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0), StickyDate = IFNULL(p_StickyDate, NOW(3)),
+            Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, ''), ContentType = IFNULL(p_ContentType, ''),
+            ContentSize = IFNULL(p_ContentSize, 0), Height = IFNULL(p_Height, 0), Width = IFNULL(p_Width, 0),
+            FileName = IFNULL(p_FileName, ''), UserHostAddress = IFNULL(p_UserHostAddress, ''),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE ThreadID = p_ThreadID;
+    END IF;
+    IF p_UpdateSectionStatistics = 1 THEN
+        CALL pribenix_gallery_UpdateCounts(p_OwnerUserID);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_Get(IN p_ThreadID INT, IN p_IsPublicFilter TINYINT(1), IN p_IncludeTags TINYINT(1))
+BEGIN
+    SELECT * FROM pribenix_Photos WHERE ThreadID = p_ThreadID AND (p_IsPublicFilter = 0 OR IsPublic = 1);
+    IF p_IncludeTags = 1 THEN
+        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
+            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID WHERE Item.ItemID = p_ThreadID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1))
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    DELETE FROM tmp_GalleryIDs WHERE RowNo <= p_PageIndex * p_PageSize OR RowNo > (p_PageIndex + 1) * p_PageSize;
+    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_Photos T ON T.ThreadID = I.ItemID ORDER BY I.RowNo;
+    IF p_IncludeTags = 1 THEN
+        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
+            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
+            WHERE Item.ItemID IN (SELECT ItemID FROM tmp_GalleryIDs);
+    END IF;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_GetPreviousThreadCount_Get(IN p_sqlCount LONGTEXT)
+BEGIN
+    CALL pribenix_gallery_Count(p_sqlCount);
+END
+GO
+
+-- 照片在(不分页)查询结果中的序号, 从 1 开始; 不在结果中时为 0
+CREATE PROCEDURE pribenix_Photo_GetSortOrder(IN p_ThreadID INT, IN p_sqlPopulate LONGTEXT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    SELECT CAST(IFNULL((SELECT MIN(RowNo) FROM tmp_GalleryIDs WHERE ItemID = p_ThreadID), 0) AS INT) AS SortOrder;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
+BEGIN
+    DECLARE v_OwnerUserID INT;
+    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
+    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
+    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID;
+    DELETE FROM pribenix_PhotoComments WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_ClubCommendPhotos WHERE ThreadID = p_ThreadID;
+    DELETE FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
+    CALL pribenix_gallery_UpdateCounts(v_OwnerUserID);
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoIDs_GetByOwnerID(IN p_OwnerUserID INT)
+BEGIN
+    SELECT ThreadID FROM pribenix_Photos WHERE OwnerUserID = p_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_Photos SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateSiteCategory(IN p_ThreadID INT, IN p_SiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Photos SET SiteCategoryID = p_SiteCategoryID WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_SetSticky(IN p_ThreadID INT, IN p_SpecialOrder INT)
+BEGIN
+    UPDATE pribenix_Photos SET SpecialOrder = p_SpecialOrder, StickyDate = NOW(3) WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
+BEGIN
+    UPDATE pribenix_Photos SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_Photo_UpdateSiteCategoryByCategoryID(IN p_fromSiteCategoryID INT, IN p_toSiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_Photos SET SiteCategoryID = p_toSiteCategoryID WHERE SiteCategoryID = p_fromSiteCategoryID;
+END
+GO
+
+-- 删除用户时把其照片与评论转给 p_ReassignUserName
+CREATE PROCEDURE pribenix_Photo_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
+BEGIN
+    DECLARE v_ReassignUserID INT DEFAULT 0;
+    SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
+    IF v_ReassignUserID > 0 THEN
+        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
+        UPDATE pribenix_Photos SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName, UserCategoryID = 0
+            WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_PhotoComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
+        UPDATE pribenix_PhotoComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
+        UPDATE pribenix_PhotoUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
+            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_PhotoUserTags WHERE UserID = v_ReassignUserID) X);
+        DELETE FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID;
+        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_UserID;
+        CALL pribenix_gallery_UpdateCounts(v_ReassignUserID);
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Task_Photo_Statistics()
+BEGIN
+    UPDATE pribenix_PhotoSections S SET
+        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
+        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
+        WeekHitTimes = 0;
+    UPDATE pribenix_Photos T SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.ThreadID = T.ThreadID);
+END
+GO
+
+-- EXIF: p_MetadataList 为 <entries><entry key=".." type=".." value=".."/></entries> 或 NULL
+CREATE PROCEDURE pribenix_PhotoMetaData_Update(IN p_ThreadID INT, IN p_MetadataList LONGTEXT)
+BEGIN
+    DECLARE v_Count INT DEFAULT 0;
+    DECLARE i INT DEFAULT 1;
+    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+    IF p_MetadataList IS NOT NULL AND p_MetadataList <> '' THEN
+        SET v_Count = CAST(ExtractValue(p_MetadataList, 'count(/entries/entry)') AS SIGNED);
+        WHILE i <= v_Count DO
+            INSERT INTO pribenix_PhotoMetaData (ThreadID, MetaKey, MetaType, MetaValue) VALUES (p_ThreadID,
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@key')),
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@type')),
+                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@value')));
+            SET i = i + 1;
+        END WHILE;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoMetaData_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT MetaKey, MetaType, MetaValue FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- 评分: 每个用户对一张照片只计一次
+CREATE PROCEDURE pribenix_PhotoRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID AND UserID = p_UserID) THEN
+        INSERT INTO pribenix_PhotoRatings (ThreadID, UserID, Rate, Author) VALUES (p_ThreadID, p_UserID, p_Rate, IFNULL(p_Author, ''));
+        UPDATE pribenix_Photos SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoRatings_GetByThreadID(IN p_ThreadID INT)
+BEGIN
+    SELECT UserID, ThreadID, Rate, Author FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
+END
+GO
+
+-- 评论
+CREATE PROCEDURE pribenix_PhotoComment_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_PostID INT,
+    IN p_ThreadID INT, IN p_ParentID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body LONGTEXT,
+    IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_IsApproved TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    INSERT INTO pribenix_PhotoComments (ParentID, ThreadID, OwnerUserID, UserID, Author, Body, IsApproved, AuditingStatus, UserHostAddress,
+        PropertyNames, PropertyValues)
+    VALUES (IFNULL(p_ParentID, 0), p_ThreadID, p_OwnerUserID, IFNULL(p_UserID, 0), IFNULL(p_Author, ''), IFNULL(p_Body, ''),
+        IFNULL(p_IsApproved, 1), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_Photos SET CommentCount = CommentCount + 1, LastRepliedDate = NOW(3) WHERE ThreadID = p_ThreadID;
+    IF p_UpdateSectionStatistics = 1 THEN
+        UPDATE pribenix_PhotoSections SET CommentCount = CommentCount + 1 WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Delete(IN p_PostID INT)
+BEGIN
+    DECLARE v_ThreadID INT DEFAULT 0;
+    DECLARE v_OwnerUserID INT DEFAULT 0;
+    SELECT ThreadID, OwnerUserID INTO v_ThreadID, v_OwnerUserID FROM pribenix_PhotoComments WHERE PostID = p_PostID;
+    DELETE FROM pribenix_PhotoComments WHERE PostID = p_PostID;
+    UPDATE pribenix_Photos SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
+    UPDATE pribenix_PhotoSections SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE OwnerUserID = v_OwnerUserID)
+        WHERE OwnerUserID = v_OwnerUserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Approve(IN p_PostID INT, IN p_IsApproved INT)
+BEGIN
+    UPDATE pribenix_PhotoComments SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_PhotoComments SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComment_Get(IN p_PostID INT, IN p_IsApprovedFilter TINYINT(1))
+BEGIN
+    SELECT * FROM pribenix_PhotoComments WHERE PostID = p_PostID AND (p_IsApprovedFilter = 0 OR IsApproved = 1);
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoComments_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
+    SELECT P.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoComments P ON P.PostID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
+-- 用户标签: 创建(传 p_UserID)、更新(只传 p_TagID, p_TagName)、删除(p_DeleteTag = 1); 不设 NOCOUNT, 调用方读受影响的行数
+CREATE PROCEDURE pribenix_PhotoUserTag_CreateUpdateDelete(INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64), IN p_DeleteTag TINYINT(1))
+BEGIN
+    IF p_DeleteTag = 1 THEN
+        DELETE FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID;
+        DELETE FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
+    ELSEIF p_UserID IS NOT NULL THEN
+        INSERT IGNORE INTO pribenix_PhotoUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
+        SELECT TagID INTO p_TagID FROM pribenix_PhotoUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
+        INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (p_TagName);
+        UPDATE pribenix_PhotoSiteTags S SET UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
+            WHERE S.TagName = p_TagName;
+    ELSE
+        UPDATE pribenix_PhotoUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserTags_GetByUserID(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserTags WHERE UserID = p_UserID ORDER BY TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserTags_GetByThreadID(IN p_ItemID INT)
+BEGIN
+    SELECT Tag.*, Item.ItemID FROM pribenix_PhotosInUserTags Item JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
+        WHERE Item.ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotosInUserTag_Delete(IN p_ItemID INT)
+BEGIN
+    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
+        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
+    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotosInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
+BEGIN
+    DECLARE v_TagName VARCHAR(64);
+    INSERT IGNORE INTO pribenix_PhotosInUserTags (ItemID, TagID) VALUES (p_ItemID, p_TagID);
+    UPDATE pribenix_PhotoUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
+    SELECT TagName INTO v_TagName FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
+    INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (v_TagName);
+    UPDATE pribenix_PhotoSiteTags S SET
+        ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags I JOIN pribenix_PhotoUserTags U ON U.TagID = I.TagID WHERE U.TagName = S.TagName),
+        UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
+        WHERE S.TagName = v_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSiteTag_Delete(IN p_TagName VARCHAR(64))
+BEGIN
+    DELETE FROM pribenix_PhotoSiteTags WHERE TagName = p_TagName;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoSiteTags_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, OUT p_TotalRecords INT)
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryNames;
+    CREATE TEMPORARY TABLE tmp_GalleryNames (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagName VARCHAR(64) NOT NULL);
+    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryNames (TagName) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE gallery_stmt FROM @gallery_sql;
+    EXECUTE gallery_stmt;
+    DEALLOCATE PREPARE gallery_stmt;
+    SELECT COUNT(*) INTO p_TotalRecords FROM tmp_GalleryNames;
+    SELECT S.* FROM tmp_GalleryNames I JOIN pribenix_PhotoSiteTags S ON S.TagName = I.TagName
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+END
+GO
+
+-- 相簿(用户分类)
+CREATE PROCEDURE pribenix_PhotoUserCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_UserID INT,
+    IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT, IN p_FeatureItemID INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_PhotoUserCategories (UserID, CategoryName, Description, DisplayOrder, FeatureItemID)
+            VALUES (p_UserID, IFNULL(p_CategoryName, ''), IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), IFNULL(p_FeatureItemID, 0));
+        SET p_CategoryID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
+            WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 3 THEN
+        UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
+        DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserCategory_Get(IN p_CategoryID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PhotoUserCategories_Get(IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID ORDER BY DisplayOrder, CategoryID;
+END
+GO
+
+-- 圈子推荐照片
+CREATE PROCEDURE pribenix_ClubCommendPhoto_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
+    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
+    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubCommendPhotos (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
+            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
+        VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
+            IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
+            IFNULL(p_AuditingStatus, 40), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+        SET p_CommendID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubCommendPhotos SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
+            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
+            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE CommendID = p_CommendID;
+    ELSEIF p_Action = 3 THEN
+        DELETE FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendPhoto_Get(IN p_CommendID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendPhotos_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
+    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_ClubCommendPhotos T ON T.CommendID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
 -- ===== Issue 9: Bookmark =====
 -- 网摘 (Bookmark, ApplicationID 114): shared bookmarks by URL, each user's copies, comments, votes,
 -- user tags and categories, club recommendations. Action numbers: BookmarkAction/DataAction/
@@ -1576,687 +2234,326 @@ BEGIN
 END
 GO
 
--- ===== Issue 9: Bookmark (site recommendations) =====
--- Site recommendations (RecommendedItems): items of the applications recommended by the site
+-- ===== Issue 10: Gallery (the applications, user application settings and recommended items it reads) =====
+-- 站点的应用: 停用的应用(IsEnabled = 0); 没有记录的应用是启用的
+CREATE TABLE pribenix_Applications (
+    ApplicationID INT NOT NULL PRIMARY KEY,
+    IsEnabled TINYINT(1) NOT NULL DEFAULT 1
+)
+GO
+
+CREATE PROCEDURE pribenix_Applications_GetDisabled()
+BEGIN
+    SELECT ApplicationID FROM pribenix_Applications WHERE IsEnabled = 0;
+END
+GO
+
+-- 用户的应用设置(是否在个人空间中显示)
+CREATE TABLE pribenix_UserApplicationSettings (
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    DisplayInUserDomain TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
+END
+GO
+
+-- 站点推荐的内容(由数据库输入)
 CREATE TABLE pribenix_RecommendedItems (
-    RecommendedItemID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    RecommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ApplicationID INT NOT NULL,
     CommendTypeID INT NOT NULL DEFAULT 0,
     ItemID INT NOT NULL,
-    ItemName VARCHAR(256) NOT NULL DEFAULT '',
+    ItemName VARCHAR(512) NOT NULL DEFAULT '',
     AuthorUserID INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_RecommendedItems_App (ApplicationID, CommendTypeID)
-)
-GO
-
--- RS1 one page of the recommendations (newest first, p_ApplicationID/p_CommendTypeID 0 = all); RS2 their count
-CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    DECLARE v_Offset INT DEFAULT IFNULL(p_PageIndex, 0) * IFNULL(p_PageSize, 20);
-    DECLARE v_Size INT DEFAULT IFNULL(p_PageSize, 20);
-    SELECT * FROM pribenix_RecommendedItems
-        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID)
-        ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
-    SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
-        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
-END
-GO
-
--- ===== Issue 10: Gallery =====
--- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
-
--- 把 C# 拼出的 T-SQL 查询(SET Transaction Isolation Level ..., dbo., select Top n ...)改写为 MariaDB 语句
-CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
-BEGIN
-    DECLARE v_sql LONGTEXT;
-    DECLARE v_top VARCHAR(64);
-    SET v_sql = REGEXP_REPLACE(p_sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
-    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bdbo\\.', '');
-    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bcount\\s+\\(', 'count(');
-    SET v_top = REGEXP_SUBSTR(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
-    IF v_top IS NOT NULL AND v_top <> '' THEN
-        SET v_sql = CONCAT(REGEXP_REPLACE(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_top, '[0-9]+'));
-    END IF;
-    RETURN v_sql;
-END
-GO
-
-CREATE TABLE pribenix_PhotoSections (
-    OwnerUserID INT NOT NULL PRIMARY KEY,
-    SectionName VARCHAR(512) NOT NULL DEFAULT '',
-    Description VARCHAR(2000) NOT NULL DEFAULT '',
-    IsActive TINYINT(1) NOT NULL DEFAULT 1,
-    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    MostRecentPostDate DATETIME(3) NULL,
-    PhotoCount INT NOT NULL DEFAULT 0,
-    CommentCount INT NOT NULL DEFAULT 0,
-    Points INT NOT NULL DEFAULT 0,
-    HitTimes INT NOT NULL DEFAULT 0,
-    WeekHitTimes INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT ''
-)
-GO
-
-CREATE TABLE pribenix_Photos (
-    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    OwnerUserID INT NOT NULL,
-    UserCategoryID INT NOT NULL DEFAULT 0,
-    SiteCategoryID INT NOT NULL DEFAULT 0,
-    Author VARCHAR(256) NOT NULL DEFAULT '',
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    Password VARCHAR(64) NOT NULL DEFAULT '',
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
-    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
-    SpecialOrder INT NOT NULL DEFAULT 0,
-    StickyDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    HitTimes INT NOT NULL DEFAULT 0,
-    CommentCount INT NOT NULL DEFAULT 0,
-    RssViewTimes INT NOT NULL DEFAULT 0,
-    RatingSum INT NOT NULL DEFAULT 0,
-    TotalRatings INT NOT NULL DEFAULT 0,
-    Subject VARCHAR(512) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL DEFAULT '',
-    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
-    FileName VARCHAR(512) NOT NULL DEFAULT '',
-    ContentType VARCHAR(64) NOT NULL DEFAULT '',
-    ContentSize INT NOT NULL DEFAULT 0,
-    Height INT NOT NULL DEFAULT 0,
-    Width INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT '',
-    KEY IX_pribenix_Photos_OwnerUserID (OwnerUserID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoComments (
-    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    ThreadID INT NOT NULL,
-    OwnerUserID INT NOT NULL,
-    UserID INT NOT NULL DEFAULT 0,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
-    Body LONGTEXT NOT NULL DEFAULT '',
-    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT '',
-    KEY IX_pribenix_PhotoComments_ThreadID (ThreadID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoUserTags (
-    TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserID INT NOT NULL,
-    TagName VARCHAR(64) NOT NULL,
-    ItemCount INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    UNIQUE KEY IX_pribenix_PhotoUserTags_UserTag (UserID, TagName)
-)
-GO
-
-CREATE TABLE pribenix_PhotosInUserTags (
-    ItemID INT NOT NULL,
-    TagID INT NOT NULL,
-    PRIMARY KEY (ItemID, TagID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoSiteTags (
-    TagName VARCHAR(64) NOT NULL PRIMARY KEY,
-    ItemCount INT NOT NULL DEFAULT 0,
-    UserCount INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
 )
 GO
 
-CREATE TABLE pribenix_PhotoUserCategories (
-    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    UserID INT NOT NULL,
-    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
-    Description VARCHAR(512) NOT NULL DEFAULT '',
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    ItemCount INT NOT NULL DEFAULT 0,
-    MostRecentUpdateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    FeatureItemID INT NOT NULL DEFAULT 0,
-    KEY IX_pribenix_PhotoUserCategories_UserID (UserID)
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_SortDescending TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset INT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT * FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY CASE WHEN p_SortDescending = 1 THEN DateCreated END DESC, CASE WHEN p_SortDescending = 0 THEN DateCreated END ASC, RecommendID
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
+
+-- ===== Issue 7: guestbooks (user and club) =====
+
+CREATE TABLE pribenix_UserGuestbooks (
+    GuestbookID INT NOT NULL PRIMARY KEY,
+    IsActive TINYINT(1) NOT NULL DEFAULT 0,
+    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 1,
+    PostCount INT NOT NULL DEFAULT 0,
+    MostRecentPostDate DATETIME(3) NULL,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL
 )
 GO
 
-CREATE TABLE pribenix_PhotoMetaData (
-    ThreadID INT NOT NULL,
-    MetaKey VARCHAR(256) NOT NULL,
-    MetaType VARCHAR(256) NOT NULL DEFAULT '',
-    MetaValue LONGTEXT NOT NULL DEFAULT '',
-    KEY IX_pribenix_PhotoMetaData_ThreadID (ThreadID)
-)
-GO
-
-CREATE TABLE pribenix_PhotoRatings (
-    ThreadID INT NOT NULL,
-    UserID INT NOT NULL,
-    Rate INT NOT NULL DEFAULT 0,
-    Author VARCHAR(64) NOT NULL DEFAULT '',
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (ThreadID, UserID)
-)
-GO
-
-CREATE TABLE pribenix_ClubCommendPhotos (
-    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ThreadID INT NOT NULL,
-    ClubID INT NOT NULL,
-    Commender VARCHAR(256) NOT NULL DEFAULT '',
-    CommenderUserID INT NOT NULL DEFAULT 0,
+CREATE TABLE pribenix_UserGuestbookPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ParentIDList VARCHAR(512) NULL,
+    GuestbookID INT NOT NULL,
+    UserID INT NULL,
     Author VARCHAR(256) NOT NULL DEFAULT '',
-    AuthorUserID INT NOT NULL DEFAULT 0,
     Subject VARCHAR(512) NOT NULL DEFAULT '',
-    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
-    SpecialOrder INT NOT NULL DEFAULT 0,
-    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
-    AuditingStatus INT NOT NULL DEFAULT 40,
-    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NOT NULL DEFAULT '',
-    PropertyValues LONGTEXT NOT NULL DEFAULT ''
+    Body LONGTEXT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NULL,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_UserGuestbookPosts_GuestbookID (GuestbookID)
 )
 GO
 
--- 相册: 创建(1)、更新(2)、删除(3)
-CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
-    IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
-            VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
-                IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_PhotoSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''),
-            IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
-            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
-            WHERE OwnerUserID = p_OwnerUserID;
-    ELSEIF p_Action = 3 THEN
-        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSection_Get(IN p_OwnerUserID VARCHAR(256))
-BEGIN
-    SELECT * FROM pribenix_PhotoSections WHERE OwnerUserID = CAST(p_OwnerUserID AS SIGNED);
-END
-GO
-
--- 按 C# 拼出的查询取一页的 ID, 存入临时表 tmp_GalleryIDs(RowNo 为排序序号)
-CREATE PROCEDURE pribenix_gallery_FillIDs(IN p_sqlPopulate LONGTEXT)
-BEGIN
-    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryIDs;
-    CREATE TEMPORARY TABLE tmp_GalleryIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
-    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', gallery_tsql_to_maria(p_sqlPopulate));
-    PREPARE gallery_stmt FROM @gallery_sql;
-    EXECUTE gallery_stmt;
-    DEALLOCATE PREPARE gallery_stmt;
-END
-GO
-
--- 返回计数查询的结果(一行一列)
-CREATE PROCEDURE pribenix_gallery_Count(IN p_sqlCount LONGTEXT)
-BEGIN
-    SET @gallery_sql = gallery_tsql_to_maria(p_sqlCount);
-    PREPARE gallery_stmt FROM @gallery_sql;
-    EXECUTE gallery_stmt;
-    DEALLOCATE PREPARE gallery_stmt;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSections_Get(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_SqlPopulate LONGTEXT,
-    IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
-    SELECT S.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoSections S ON S.OwnerUserID = I.ItemID
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-    IF p_returnRecordCount = 1 THEN
-        CALL pribenix_gallery_Count(p_sqlCount);
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSectionView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
-BEGIN
-    UPDATE pribenix_PhotoSections SET HitTimes = HitTimes + p_WebViewCount, WeekHitTimes = WeekHitTimes + p_WebViewCount
-        WHERE OwnerUserID = p_ItemID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoView_Add(IN p_ItemID INT, IN p_RssViewCount INT, IN p_WebViewCount INT)
-BEGIN
-    UPDATE pribenix_Photos SET HitTimes = HitTimes + IFNULL(p_WebViewCount, 0), RssViewTimes = RssViewTimes + IFNULL(p_RssViewCount, 0)
-        WHERE ThreadID = p_ItemID;
-END
-GO
-
--- 重新统计用户相册与相簿的照片数
-CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
-BEGIN
-    UPDATE pribenix_PhotoSections S SET
-        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
-        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
-        MostRecentPostDate = (SELECT MAX(T.PostDate) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID)
-        WHERE S.OwnerUserID = p_OwnerUserID;
-    UPDATE pribenix_PhotoUserCategories C SET
-        ItemCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.UserCategoryID = C.CategoryID)
-        WHERE C.UserID = p_OwnerUserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_ThreadID INT,
-    IN p_OwnerUserID INT, IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_Author VARCHAR(256), IN p_IsPublic TINYINT(1),
-    IN p_Password VARCHAR(64), IN p_AuditingStatus INT, IN p_IsLocked TINYINT(1), IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT,
-    IN p_StickyDate DATETIME(3), IN p_Subject VARCHAR(512), IN p_Body LONGTEXT, IN p_ContentType VARCHAR(64), IN p_ContentSize INT,
-    IN p_Height INT, IN p_Width INT, IN p_FileName VARCHAR(512), IN p_UserHostAddress VARCHAR(64),
+-- The guestbook of an owner (a user, UserID): GuestbookID is the owner's ID. Action: 1 create, 2 update, 4 delete.
+CREATE PROCEDURE pribenix_UserGuestbook_CreateUpdateDelete(IN p_GuestbookID INT, IN p_Action INT, IN p_IsActive TINYINT(1),
+    IN p_MostRecentPostDate DATETIME(3), IN p_EnableAnonymousPosting TINYINT(1), IN p_PostCount INT,
     IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
     IF p_Action = 1 THEN
-        INSERT INTO pribenix_Photos (OwnerUserID, UserCategoryID, SiteCategoryID, Author, IsPublic, Password, AuditingStatus, IsLocked,
-            IsEssential, SpecialOrder, StickyDate, Subject, Body, ContentType, ContentSize, Height, Width, FileName, UserHostAddress,
-            PropertyNames, PropertyValues)
-        VALUES (p_OwnerUserID, IFNULL(p_UserCategoryID, 0), IFNULL(p_SiteCategoryID, 0), IFNULL(p_Author, ''), IFNULL(p_IsPublic, 1),
-            IFNULL(p_Password, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_IsLocked, 0), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0),
-            IFNULL(p_StickyDate, NOW(3)), IFNULL(p_Subject, ''), IFNULL(p_Body, ''), IFNULL(p_ContentType, ''), IFNULL(p_ContentSize, 0),
-            IFNULL(p_Height, 0), IFNULL(p_Width, 0), IFNULL(p_FileName, ''), IFNULL(p_UserHostAddress, ''),
-            IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-        SET p_ThreadID = LAST_INSERT_ID();
-    ELSE
-        UPDATE pribenix_Photos SET OwnerUserID = p_OwnerUserID, UserCategoryID = IFNULL(p_UserCategoryID, 0),
-            SiteCategoryID = IFNULL(p_SiteCategoryID, 0), Author = IFNULL(p_Author, ''), IsPublic = IFNULL(p_IsPublic, 1),
-            Password = IFNULL(p_Password, ''), AuditingStatus = IFNULL(p_AuditingStatus, 40), IsLocked = IFNULL(p_IsLocked, 0),
-            IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0), StickyDate = IFNULL(p_StickyDate, NOW(3)),
-            Subject = IFNULL(p_Subject, ''), Body = IFNULL(p_Body, ''), ContentType = IFNULL(p_ContentType, ''),
-            ContentSize = IFNULL(p_ContentSize, 0), Height = IFNULL(p_Height, 0), Width = IFNULL(p_Width, 0),
-            FileName = IFNULL(p_FileName, ''), UserHostAddress = IFNULL(p_UserHostAddress, ''),
-            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
-            WHERE ThreadID = p_ThreadID;
-    END IF;
-    IF p_UpdateSectionStatistics = 1 THEN
-        CALL pribenix_gallery_UpdateCounts(p_OwnerUserID);
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_Get(IN p_ThreadID INT, IN p_IsPublicFilter TINYINT(1), IN p_IncludeTags TINYINT(1))
-BEGIN
-    SELECT * FROM pribenix_Photos WHERE ThreadID = p_ThreadID AND (p_IsPublicFilter = 0 OR IsPublic = 1);
-    IF p_IncludeTags = 1 THEN
-        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
-            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID WHERE Item.ItemID = p_ThreadID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1))
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
-    DELETE FROM tmp_GalleryIDs WHERE RowNo <= p_PageIndex * p_PageSize OR RowNo > (p_PageIndex + 1) * p_PageSize;
-    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_Photos T ON T.ThreadID = I.ItemID ORDER BY I.RowNo;
-    IF p_IncludeTags = 1 THEN
-        SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
-            JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
-            WHERE Item.ItemID IN (SELECT ItemID FROM tmp_GalleryIDs);
-    END IF;
-    IF p_returnRecordCount = 1 THEN
-        CALL pribenix_gallery_Count(p_sqlCount);
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_GetPreviousThreadCount_Get(IN p_sqlCount LONGTEXT)
-BEGIN
-    CALL pribenix_gallery_Count(p_sqlCount);
-END
-GO
-
--- 照片在(不分页)查询结果中的序号, 从 1 开始; 不在结果中时为 0
-CREATE PROCEDURE pribenix_Photo_GetSortOrder(IN p_ThreadID INT, IN p_sqlPopulate LONGTEXT)
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
-    SELECT CAST(IFNULL((SELECT MIN(RowNo) FROM tmp_GalleryIDs WHERE ItemID = p_ThreadID), 0) AS INT) AS SortOrder;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
-BEGIN
-    DECLARE v_OwnerUserID INT;
-    SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
-    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
-        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID) AND ItemCount > 0;
-    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ThreadID;
-    DELETE FROM pribenix_PhotoComments WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_ClubCommendPhotos WHERE ThreadID = p_ThreadID;
-    DELETE FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
-    CALL pribenix_gallery_UpdateCounts(v_OwnerUserID);
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoIDs_GetByOwnerID(IN p_OwnerUserID INT)
-BEGIN
-    SELECT ThreadID FROM pribenix_Photos WHERE OwnerUserID = p_OwnerUserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
-BEGIN
-    UPDATE pribenix_Photos SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_UpdateSiteCategory(IN p_ThreadID INT, IN p_SiteCategoryID INT)
-BEGIN
-    UPDATE pribenix_Photos SET SiteCategoryID = p_SiteCategoryID WHERE ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_SetSticky(IN p_ThreadID INT, IN p_SpecialOrder INT)
-BEGIN
-    UPDATE pribenix_Photos SET SpecialOrder = p_SpecialOrder, StickyDate = NOW(3) WHERE ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_SetEssential(IN p_ThreadID INT, IN p_IsEssential TINYINT(1))
-BEGIN
-    UPDATE pribenix_Photos SET IsEssential = p_IsEssential WHERE ThreadID = p_ThreadID;
-END
-GO
-
-CREATE PROCEDURE pribenix_Photo_UpdateSiteCategoryByCategoryID(IN p_fromSiteCategoryID INT, IN p_toSiteCategoryID INT)
-BEGIN
-    UPDATE pribenix_Photos SET SiteCategoryID = p_toSiteCategoryID WHERE SiteCategoryID = p_fromSiteCategoryID;
-END
-GO
-
--- 删除用户时把其照片与评论转给 p_ReassignUserName
-CREATE PROCEDURE pribenix_Photo_DeleteUserAndReassignContent(IN p_UserID INT, IN p_ReassignUserName VARCHAR(64))
-BEGIN
-    DECLARE v_ReassignUserID INT DEFAULT 0;
-    SELECT UserID INTO v_ReassignUserID FROM pribenix_Users WHERE UserName = p_ReassignUserName;
-    IF v_ReassignUserID > 0 THEN
-        INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName) VALUES (v_ReassignUserID, p_ReassignUserName);
-        UPDATE pribenix_Photos SET OwnerUserID = v_ReassignUserID, Author = p_ReassignUserName, UserCategoryID = 0
-            WHERE OwnerUserID = p_UserID;
-        UPDATE pribenix_PhotoComments SET OwnerUserID = v_ReassignUserID WHERE OwnerUserID = p_UserID;
-        UPDATE pribenix_PhotoComments SET UserID = v_ReassignUserID, Author = p_ReassignUserName WHERE UserID = p_UserID;
-        UPDATE pribenix_PhotoUserTags SET UserID = v_ReassignUserID WHERE UserID = p_UserID
-            AND TagName NOT IN (SELECT TagName FROM (SELECT TagName FROM pribenix_PhotoUserTags WHERE UserID = v_ReassignUserID) X);
-        DELETE FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID;
-        DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_UserID;
-        CALL pribenix_gallery_UpdateCounts(v_ReassignUserID);
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_Task_Photo_Statistics()
-BEGIN
-    UPDATE pribenix_PhotoSections S SET
-        PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
-        CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
-        WeekHitTimes = 0;
-    UPDATE pribenix_Photos T SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.ThreadID = T.ThreadID);
-END
-GO
-
--- EXIF: p_MetadataList 为 <entries><entry key=".." type=".." value=".."/></entries> 或 NULL
-CREATE PROCEDURE pribenix_PhotoMetaData_Update(IN p_ThreadID INT, IN p_MetadataList LONGTEXT)
-BEGIN
-    DECLARE v_Count INT DEFAULT 0;
-    DECLARE i INT DEFAULT 1;
-    DELETE FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
-    IF p_MetadataList IS NOT NULL AND p_MetadataList <> '' THEN
-        SET v_Count = CAST(ExtractValue(p_MetadataList, 'count(/entries/entry)') AS SIGNED);
-        WHILE i <= v_Count DO
-            INSERT INTO pribenix_PhotoMetaData (ThreadID, MetaKey, MetaType, MetaValue) VALUES (p_ThreadID,
-                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@key')),
-                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@type')),
-                ExtractValue(p_MetadataList, CONCAT('/entries/entry[', i, ']/@value')));
-            SET i = i + 1;
-        END WHILE;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoMetaData_Get(IN p_ThreadID INT)
-BEGIN
-    SELECT MetaKey, MetaType, MetaValue FROM pribenix_PhotoMetaData WHERE ThreadID = p_ThreadID;
-END
-GO
-
--- 评分: 每个用户对一张照片只计一次
-CREATE PROCEDURE pribenix_PhotoRating_Rate(IN p_Author VARCHAR(64), IN p_ThreadID INT, IN p_Rate INT, IN p_UserID INT)
-BEGIN
-    IF NOT EXISTS (SELECT 1 FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID AND UserID = p_UserID) THEN
-        INSERT INTO pribenix_PhotoRatings (ThreadID, UserID, Rate, Author) VALUES (p_ThreadID, p_UserID, p_Rate, IFNULL(p_Author, ''));
-        UPDATE pribenix_Photos SET RatingSum = RatingSum + p_Rate, TotalRatings = TotalRatings + 1 WHERE ThreadID = p_ThreadID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoRatings_GetByThreadID(IN p_ThreadID INT)
-BEGIN
-    SELECT UserID, ThreadID, Rate, Author FROM pribenix_PhotoRatings WHERE ThreadID = p_ThreadID ORDER BY DateCreated DESC;
-END
-GO
-
--- 评论
-CREATE PROCEDURE pribenix_PhotoComment_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_PostID INT,
-    IN p_ThreadID INT, IN p_ParentID INT, IN p_OwnerUserID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_Body LONGTEXT,
-    IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), IN p_IsApproved TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    INSERT INTO pribenix_PhotoComments (ParentID, ThreadID, OwnerUserID, UserID, Author, Body, IsApproved, AuditingStatus, UserHostAddress,
-        PropertyNames, PropertyValues)
-    VALUES (IFNULL(p_ParentID, 0), p_ThreadID, p_OwnerUserID, IFNULL(p_UserID, 0), IFNULL(p_Author, ''), IFNULL(p_Body, ''),
-        IFNULL(p_IsApproved, 1), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-    SET p_PostID = LAST_INSERT_ID();
-    UPDATE pribenix_Photos SET CommentCount = CommentCount + 1, LastRepliedDate = NOW(3) WHERE ThreadID = p_ThreadID;
-    IF p_UpdateSectionStatistics = 1 THEN
-        UPDATE pribenix_PhotoSections SET CommentCount = CommentCount + 1 WHERE OwnerUserID = p_OwnerUserID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComment_Delete(IN p_PostID INT)
-BEGIN
-    DECLARE v_ThreadID INT DEFAULT 0;
-    DECLARE v_OwnerUserID INT DEFAULT 0;
-    SELECT ThreadID, OwnerUserID INTO v_ThreadID, v_OwnerUserID FROM pribenix_PhotoComments WHERE PostID = p_PostID;
-    DELETE FROM pribenix_PhotoComments WHERE PostID = p_PostID;
-    UPDATE pribenix_Photos SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE ThreadID = v_ThreadID) WHERE ThreadID = v_ThreadID;
-    UPDATE pribenix_PhotoSections SET CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments WHERE OwnerUserID = v_OwnerUserID)
-        WHERE OwnerUserID = v_OwnerUserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComment_Approve(IN p_PostID INT, IN p_IsApproved INT)
-BEGIN
-    UPDATE pribenix_PhotoComments SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComment_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
-BEGIN
-    UPDATE pribenix_PhotoComments SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComment_Get(IN p_PostID INT, IN p_IsApprovedFilter TINYINT(1))
-BEGIN
-    SELECT * FROM pribenix_PhotoComments WHERE PostID = p_PostID AND (p_IsApprovedFilter = 0 OR IsApproved = 1);
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoComments_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    CALL pribenix_gallery_FillIDs(p_sqlPopulate);
-    SELECT P.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoComments P ON P.PostID = I.ItemID
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-    IF p_returnRecordCount = 1 THEN
-        CALL pribenix_gallery_Count(p_sqlCount);
-    END IF;
-END
-GO
-
--- 用户标签: 创建(传 p_UserID)、更新(只传 p_TagID, p_TagName)、删除(p_DeleteTag = 1); 不设 NOCOUNT, 调用方读受影响的行数
-CREATE PROCEDURE pribenix_PhotoUserTag_CreateUpdateDelete(INOUT p_TagID INT, IN p_UserID INT, IN p_TagName VARCHAR(64), IN p_DeleteTag TINYINT(1))
-BEGIN
-    IF p_DeleteTag = 1 THEN
-        DELETE FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID;
-        DELETE FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
-    ELSEIF p_UserID IS NOT NULL THEN
-        INSERT IGNORE INTO pribenix_PhotoUserTags (UserID, TagName) VALUES (p_UserID, p_TagName);
-        SELECT TagID INTO p_TagID FROM pribenix_PhotoUserTags WHERE UserID = p_UserID AND TagName = p_TagName;
-        INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (p_TagName);
-        UPDATE pribenix_PhotoSiteTags S SET UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
-            WHERE S.TagName = p_TagName;
-    ELSE
-        UPDATE pribenix_PhotoUserTags SET TagName = p_TagName WHERE TagID = p_TagID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoUserTags_GetByUserID(IN p_UserID INT)
-BEGIN
-    SELECT * FROM pribenix_PhotoUserTags WHERE UserID = p_UserID ORDER BY TagName;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoUserTags_GetByThreadID(IN p_ItemID INT)
-BEGIN
-    SELECT Tag.*, Item.ItemID FROM pribenix_PhotosInUserTags Item JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID
-        WHERE Item.ItemID = p_ItemID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotosInUserTag_Delete(IN p_ItemID INT)
-BEGIN
-    UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
-        WHERE TagID IN (SELECT TagID FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID) AND ItemCount > 0;
-    DELETE FROM pribenix_PhotosInUserTags WHERE ItemID = p_ItemID;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotosInUserTag_Update(IN p_ItemID INT, IN p_TagID INT)
-BEGIN
-    DECLARE v_TagName VARCHAR(64);
-    INSERT IGNORE INTO pribenix_PhotosInUserTags (ItemID, TagID) VALUES (p_ItemID, p_TagID);
-    UPDATE pribenix_PhotoUserTags SET ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags WHERE TagID = p_TagID) WHERE TagID = p_TagID;
-    SELECT TagName INTO v_TagName FROM pribenix_PhotoUserTags WHERE TagID = p_TagID;
-    INSERT IGNORE INTO pribenix_PhotoSiteTags (TagName) VALUES (v_TagName);
-    UPDATE pribenix_PhotoSiteTags S SET
-        ItemCount = (SELECT COUNT(*) FROM pribenix_PhotosInUserTags I JOIN pribenix_PhotoUserTags U ON U.TagID = I.TagID WHERE U.TagName = S.TagName),
-        UserCount = (SELECT COUNT(*) FROM pribenix_PhotoUserTags U WHERE U.TagName = S.TagName)
-        WHERE S.TagName = v_TagName;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSiteTag_Delete(IN p_TagName VARCHAR(64))
-BEGIN
-    DELETE FROM pribenix_PhotoSiteTags WHERE TagName = p_TagName;
-END
-GO
-
-CREATE PROCEDURE pribenix_PhotoSiteTags_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT, OUT p_TotalRecords INT)
-BEGIN
-    DROP TEMPORARY TABLE IF EXISTS tmp_GalleryNames;
-    CREATE TEMPORARY TABLE tmp_GalleryNames (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagName VARCHAR(64) NOT NULL);
-    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryNames (TagName) ', gallery_tsql_to_maria(p_SqlPopulate));
-    PREPARE gallery_stmt FROM @gallery_sql;
-    EXECUTE gallery_stmt;
-    DEALLOCATE PREPARE gallery_stmt;
-    SELECT COUNT(*) INTO p_TotalRecords FROM tmp_GalleryNames;
-    SELECT S.* FROM tmp_GalleryNames I JOIN pribenix_PhotoSiteTags S ON S.TagName = I.TagName
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-END
-GO
-
--- 相簿(用户分类)
-CREATE PROCEDURE pribenix_PhotoUserCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_UserID INT,
-    IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT, IN p_FeatureItemID INT)
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_PhotoUserCategories (UserID, CategoryName, Description, DisplayOrder, FeatureItemID)
-            VALUES (p_UserID, IFNULL(p_CategoryName, ''), IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), IFNULL(p_FeatureItemID, 0));
-        SET p_CategoryID = LAST_INSERT_ID();
+        INSERT IGNORE INTO pribenix_UserGuestbooks (GuestbookID, IsActive, EnableAnonymousPosting, PostCount, MostRecentPostDate, PropertyNames, PropertyValues)
+            VALUES (p_GuestbookID, IFNULL(p_IsActive, 0), IFNULL(p_EnableAnonymousPosting, 1), IFNULL(p_PostCount, 0),
+                NULLIF(p_MostRecentPostDate, '1753-01-01'), p_PropertyNames, p_PropertyValues);
     ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
-            DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
-            WHERE CategoryID = p_CategoryID;
-    ELSEIF p_Action = 3 THEN
-        UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
-        DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
+        UPDATE pribenix_UserGuestbooks SET IsActive = IFNULL(p_IsActive, 0), EnableAnonymousPosting = IFNULL(p_EnableAnonymousPosting, 1),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE GuestbookID = p_GuestbookID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_UserGuestbookPosts WHERE GuestbookID = p_GuestbookID;
+        DELETE FROM pribenix_UserGuestbooks WHERE GuestbookID = p_GuestbookID;
     END IF;
 END
 GO
 
-CREATE PROCEDURE pribenix_PhotoUserCategory_Get(IN p_CategoryID INT)
+CREATE PROCEDURE pribenix_UserGuestbook_Get(IN p_GuestbookID INT)
 BEGIN
-    SELECT * FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
+    SELECT * FROM pribenix_UserGuestbooks WHERE GuestbookID = p_GuestbookID;
 END
 GO
 
-CREATE PROCEDURE pribenix_PhotoUserCategories_Get(IN p_UserID INT)
+-- A post: created with its guestbook's post count and last post date and its parent's reply count; deleted likewise.
+CREATE PROCEDURE pribenix_UserGuestbookPost_CreateUpdateDelete(IN p_Action INT, INOUT p_PostID INT, IN p_ParentID INT, IN p_Depth INT,
+    IN p_ParentIDList VARCHAR(512), IN p_GuestbookID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsApproved TINYINT(1), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
-    SELECT * FROM pribenix_PhotoUserCategories WHERE UserID = p_UserID ORDER BY DisplayOrder, CategoryID;
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_GuestbookID INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_UserGuestbookPosts (ParentID, Depth, ParentIDList, GuestbookID, UserID, Author, Subject, Body, IsApproved,
+            AuditingStatus, UserHostAddress, PropertyNames, PropertyValues)
+            VALUES (IFNULL(p_ParentID, 0), IFNULL(p_Depth, 0), p_ParentIDList, p_GuestbookID, p_UserID, IFNULL(p_Author, ''),
+                IFNULL(p_Subject, ''), p_Body, IFNULL(p_IsApproved, 1), p_AuditingStatus, IFNULL(p_UserHostAddress, ''),
+                p_PropertyNames, p_PropertyValues);
+        SET p_PostID = LAST_INSERT_ID();
+        UPDATE pribenix_UserGuestbookPosts SET ChildCount = ChildCount + 1 WHERE PostID = IFNULL(p_ParentID, 0);
+        INSERT INTO pribenix_UserGuestbooks (GuestbookID, PostCount, MostRecentPostDate) VALUES (p_GuestbookID, 1, NOW(3))
+            ON DUPLICATE KEY UPDATE PostCount = PostCount + 1, MostRecentPostDate = NOW(3);
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID, GuestbookID INTO v_ParentID, v_GuestbookID FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+        DELETE FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+        IF ROW_COUNT() > 0 THEN
+            UPDATE pribenix_UserGuestbookPosts SET ChildCount = ChildCount - 1 WHERE PostID = v_ParentID AND ChildCount > 0;
+            UPDATE pribenix_UserGuestbooks SET PostCount = PostCount - 1 WHERE GuestbookID = v_GuestbookID AND PostCount > 0;
+        END IF;
+    END IF;
 END
 GO
 
--- 圈子推荐照片
-CREATE PROCEDURE pribenix_ClubCommendPhoto_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
-    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
-    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
+CREATE PROCEDURE pribenix_UserGuestbookPost_UpdateApprovalStatus(IN p_PostID INT, IN p_IsApproved TINYINT(1))
+BEGIN
+    UPDATE pribenix_UserGuestbookPosts SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbookPost_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_UserGuestbookPosts SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+-- Posts older than the given days go; the count of deleted posts is the result.
+CREATE PROCEDURE pribenix_UserGuestbookPosts_BatchDelete(IN p_beforeDays INT)
+BEGIN
+    DELETE FROM pribenix_UserGuestbookPosts WHERE PostDate < NOW(3) - INTERVAL p_beforeDays DAY;
+    SELECT ROW_COUNT();
+END
+GO
+
+CREATE PROCEDURE pribenix_UserGuestbookPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
+END
+GO
+
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
+CREATE PROCEDURE pribenix_UserGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
+    CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE guestbook_stmt FROM @guestbook_sql;
+    EXECUTE guestbook_stmt;
+    DEALLOCATE PREPARE guestbook_stmt;
+    SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_UserGuestbookPosts P ON P.PostID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
+        PREPARE guestbook_stmt FROM @guestbook_sql;
+        EXECUTE guestbook_stmt;
+        DEALLOCATE PREPARE guestbook_stmt;
+    END IF;
+END
+GO
+
+CREATE TABLE pribenix_ClubGuestbooks (
+    GuestbookID INT NOT NULL PRIMARY KEY,
+    IsActive TINYINT(1) NOT NULL DEFAULT 0,
+    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 1,
+    PostCount INT NOT NULL DEFAULT 0,
+    MostRecentPostDate DATETIME(3) NULL,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL
+)
+GO
+
+CREATE TABLE pribenix_ClubGuestbookPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ParentIDList VARCHAR(512) NULL,
+    GuestbookID INT NOT NULL,
+    UserID INT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NULL,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_ClubGuestbookPosts_GuestbookID (GuestbookID)
+)
+GO
+
+-- The guestbook of an owner (a club, ClubID): GuestbookID is the owner's ID. Action: 1 create, 2 update, 4 delete.
+CREATE PROCEDURE pribenix_ClubGuestbook_CreateUpdateDelete(IN p_GuestbookID INT, IN p_Action INT, IN p_IsActive TINYINT(1),
+    IN p_MostRecentPostDate DATETIME(3), IN p_EnableAnonymousPosting TINYINT(1), IN p_PostCount INT,
     IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
     IF p_Action = 1 THEN
-        INSERT INTO pribenix_ClubCommendPhotos (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
-            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
-        VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
-            IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
-            IFNULL(p_AuditingStatus, 40), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
-        SET p_CommendID = LAST_INSERT_ID();
+        INSERT IGNORE INTO pribenix_ClubGuestbooks (GuestbookID, IsActive, EnableAnonymousPosting, PostCount, MostRecentPostDate, PropertyNames, PropertyValues)
+            VALUES (p_GuestbookID, IFNULL(p_IsActive, 0), IFNULL(p_EnableAnonymousPosting, 1), IFNULL(p_PostCount, 0),
+                NULLIF(p_MostRecentPostDate, '1753-01-01'), p_PropertyNames, p_PropertyValues);
     ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_ClubCommendPhotos SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
-            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
-            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
-            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
-            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
-            WHERE CommendID = p_CommendID;
-    ELSEIF p_Action = 3 THEN
-        DELETE FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
+        UPDATE pribenix_ClubGuestbooks SET IsActive = IFNULL(p_IsActive, 0), EnableAnonymousPosting = IFNULL(p_EnableAnonymousPosting, 1),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE GuestbookID = p_GuestbookID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_ClubGuestbookPosts WHERE GuestbookID = p_GuestbookID;
+        DELETE FROM pribenix_ClubGuestbooks WHERE GuestbookID = p_GuestbookID;
     END IF;
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubCommendPhoto_Get(IN p_CommendID INT)
+CREATE PROCEDURE pribenix_ClubGuestbook_Get(IN p_GuestbookID INT)
 BEGIN
-    SELECT * FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
+    SELECT * FROM pribenix_ClubGuestbooks WHERE GuestbookID = p_GuestbookID;
 END
 GO
 
-CREATE PROCEDURE pribenix_ClubCommendPhotos_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT)
+-- A post: created with its guestbook's post count and last post date and its parent's reply count; deleted likewise.
+CREATE PROCEDURE pribenix_ClubGuestbookPost_CreateUpdateDelete(IN p_Action INT, INOUT p_PostID INT, IN p_ParentID INT, IN p_Depth INT,
+    IN p_ParentIDList VARCHAR(512), IN p_GuestbookID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsApproved TINYINT(1), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
-    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
-    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_ClubCommendPhotos T ON T.CommendID = I.ItemID
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_GuestbookID INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubGuestbookPosts (ParentID, Depth, ParentIDList, GuestbookID, UserID, Author, Subject, Body, IsApproved,
+            AuditingStatus, UserHostAddress, PropertyNames, PropertyValues)
+            VALUES (IFNULL(p_ParentID, 0), IFNULL(p_Depth, 0), p_ParentIDList, p_GuestbookID, p_UserID, IFNULL(p_Author, ''),
+                IFNULL(p_Subject, ''), p_Body, IFNULL(p_IsApproved, 1), p_AuditingStatus, IFNULL(p_UserHostAddress, ''),
+                p_PropertyNames, p_PropertyValues);
+        SET p_PostID = LAST_INSERT_ID();
+        UPDATE pribenix_ClubGuestbookPosts SET ChildCount = ChildCount + 1 WHERE PostID = IFNULL(p_ParentID, 0);
+        INSERT INTO pribenix_ClubGuestbooks (GuestbookID, PostCount, MostRecentPostDate) VALUES (p_GuestbookID, 1, NOW(3))
+            ON DUPLICATE KEY UPDATE PostCount = PostCount + 1, MostRecentPostDate = NOW(3);
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID, GuestbookID INTO v_ParentID, v_GuestbookID FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+        DELETE FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+        IF ROW_COUNT() > 0 THEN
+            UPDATE pribenix_ClubGuestbookPosts SET ChildCount = ChildCount - 1 WHERE PostID = v_ParentID AND ChildCount > 0;
+            UPDATE pribenix_ClubGuestbooks SET PostCount = PostCount - 1 WHERE GuestbookID = v_GuestbookID AND PostCount > 0;
+        END IF;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_UpdateApprovalStatus(IN p_PostID INT, IN p_IsApproved TINYINT(1))
+BEGIN
+    UPDATE pribenix_ClubGuestbookPosts SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_ClubGuestbookPosts SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
+END
+GO
+
+-- Posts older than the given days go; the count of deleted posts is the result.
+CREATE PROCEDURE pribenix_ClubGuestbookPosts_BatchDelete(IN p_beforeDays INT)
+BEGIN
+    DELETE FROM pribenix_ClubGuestbookPosts WHERE PostDate < NOW(3) - INTERVAL p_beforeDays DAY;
+    SELECT ROW_COUNT();
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubGuestbookPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
+END
+GO
+
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
+CREATE PROCEDURE pribenix_ClubGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
+    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
+BEGIN
+    DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
+    CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
+    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
+    PREPARE guestbook_stmt FROM @guestbook_sql;
+    EXECUTE guestbook_stmt;
+    DEALLOCATE PREPARE guestbook_stmt;
+    SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_ClubGuestbookPosts P ON P.PostID = I.ItemID
         WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
     IF p_returnRecordCount = 1 THEN
-        CALL pribenix_gallery_Count(p_sqlCount);
+        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
+        PREPARE guestbook_stmt FROM @guestbook_sql;
+        EXECUTE guestbook_stmt;
+        DEALLOCATE PREPARE guestbook_stmt;
     END IF;
 END
 GO
@@ -2826,328 +3123,5 @@ BEGIN
     DELETE FROM pribenix_MiniBlogThreads WHERE OwnerUserID = p_UserID OR UserID = p_UserID;
     UPDATE pribenix_MiniBlogThreads T SET ReplyCount = (SELECT COUNT(*) FROM pribenix_MiniBlogComments C WHERE C.ThreadID = T.ThreadID);
     DELETE FROM pribenix_MiniBlogSections WHERE OwnerUserID = p_UserID;
-END
-GO
--- ===== Issue 10: Gallery (the applications, user application settings and recommended items it reads) =====
--- 站点的应用: 停用的应用(IsEnabled = 0); 没有记录的应用是启用的
-CREATE TABLE pribenix_Applications (
-    ApplicationID INT NOT NULL PRIMARY KEY,
-    IsEnabled TINYINT(1) NOT NULL DEFAULT 1
-)
-GO
-
-CREATE PROCEDURE pribenix_Applications_GetDisabled()
-BEGIN
-    SELECT ApplicationID FROM pribenix_Applications WHERE IsEnabled = 0;
-END
-GO
-
--- 用户的应用设置(是否在个人空间中显示)
-CREATE TABLE pribenix_UserApplicationSettings (
-    UserID INT NOT NULL,
-    ApplicationID INT NOT NULL,
-    DisplayInUserDomain TINYINT(1) NOT NULL DEFAULT 1,
-    PRIMARY KEY (UserID, ApplicationID)
-)
-GO
-
-CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
-BEGIN
-    SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
-END
-GO
-
--- 站点推荐的内容(由数据库输入)
-CREATE TABLE pribenix_RecommendedItems (
-    RecommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ApplicationID INT NOT NULL,
-    CommendTypeID INT NOT NULL DEFAULT 0,
-    ItemID INT NOT NULL,
-    ItemName VARCHAR(512) NOT NULL DEFAULT '',
-    AuthorUserID INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
-GO
-
-CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_SortDescending TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    DECLARE v_Offset INT DEFAULT (p_PageIndex - 1) * p_PageSize;
-    SELECT * FROM pribenix_RecommendedItems
-        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID)
-        ORDER BY CASE WHEN p_SortDescending = 1 THEN DateCreated END DESC, CASE WHEN p_SortDescending = 0 THEN DateCreated END ASC, RecommendID
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_RecommendedItems
-        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
-END
-GO
-
--- ===== Issue 7: guestbooks (user and club) =====
-
-CREATE TABLE pribenix_UserGuestbooks (
-    GuestbookID INT NOT NULL PRIMARY KEY,
-    IsActive TINYINT(1) NOT NULL DEFAULT 0,
-    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 1,
-    PostCount INT NOT NULL DEFAULT 0,
-    MostRecentPostDate DATETIME(3) NULL,
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL
-)
-GO
-
-CREATE TABLE pribenix_UserGuestbookPosts (
-    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    Depth INT NOT NULL DEFAULT 0,
-    ChildCount INT NOT NULL DEFAULT 0,
-    ParentIDList VARCHAR(512) NULL,
-    GuestbookID INT NOT NULL,
-    UserID INT NULL,
-    Author VARCHAR(256) NOT NULL DEFAULT '',
-    Subject VARCHAR(512) NOT NULL DEFAULT '',
-    Body LONGTEXT NULL,
-    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
-    AuditingStatus INT NULL,
-    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    KEY IX_pribenix_UserGuestbookPosts_GuestbookID (GuestbookID)
-)
-GO
-
--- The guestbook of an owner (a user, UserID): GuestbookID is the owner's ID. Action: 1 create, 2 update, 4 delete.
-CREATE PROCEDURE pribenix_UserGuestbook_CreateUpdateDelete(IN p_GuestbookID INT, IN p_Action INT, IN p_IsActive TINYINT(1),
-    IN p_MostRecentPostDate DATETIME(3), IN p_EnableAnonymousPosting TINYINT(1), IN p_PostCount INT,
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT IGNORE INTO pribenix_UserGuestbooks (GuestbookID, IsActive, EnableAnonymousPosting, PostCount, MostRecentPostDate, PropertyNames, PropertyValues)
-            VALUES (p_GuestbookID, IFNULL(p_IsActive, 0), IFNULL(p_EnableAnonymousPosting, 1), IFNULL(p_PostCount, 0),
-                NULLIF(p_MostRecentPostDate, '1753-01-01'), p_PropertyNames, p_PropertyValues);
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_UserGuestbooks SET IsActive = IFNULL(p_IsActive, 0), EnableAnonymousPosting = IFNULL(p_EnableAnonymousPosting, 1),
-            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
-            WHERE GuestbookID = p_GuestbookID;
-    ELSEIF p_Action = 4 THEN
-        DELETE FROM pribenix_UserGuestbookPosts WHERE GuestbookID = p_GuestbookID;
-        DELETE FROM pribenix_UserGuestbooks WHERE GuestbookID = p_GuestbookID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_UserGuestbook_Get(IN p_GuestbookID INT)
-BEGIN
-    SELECT * FROM pribenix_UserGuestbooks WHERE GuestbookID = p_GuestbookID;
-END
-GO
-
--- A post: created with its guestbook's post count and last post date and its parent's reply count; deleted likewise.
-CREATE PROCEDURE pribenix_UserGuestbookPost_CreateUpdateDelete(IN p_Action INT, INOUT p_PostID INT, IN p_ParentID INT, IN p_Depth INT,
-    IN p_ParentIDList VARCHAR(512), IN p_GuestbookID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
-    IN p_Body LONGTEXT, IN p_IsApproved TINYINT(1), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_GuestbookID INT DEFAULT 0;
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_UserGuestbookPosts (ParentID, Depth, ParentIDList, GuestbookID, UserID, Author, Subject, Body, IsApproved,
-            AuditingStatus, UserHostAddress, PropertyNames, PropertyValues)
-            VALUES (IFNULL(p_ParentID, 0), IFNULL(p_Depth, 0), p_ParentIDList, p_GuestbookID, p_UserID, IFNULL(p_Author, ''),
-                IFNULL(p_Subject, ''), p_Body, IFNULL(p_IsApproved, 1), p_AuditingStatus, IFNULL(p_UserHostAddress, ''),
-                p_PropertyNames, p_PropertyValues);
-        SET p_PostID = LAST_INSERT_ID();
-        UPDATE pribenix_UserGuestbookPosts SET ChildCount = ChildCount + 1 WHERE PostID = IFNULL(p_ParentID, 0);
-        INSERT INTO pribenix_UserGuestbooks (GuestbookID, PostCount, MostRecentPostDate) VALUES (p_GuestbookID, 1, NOW(3))
-            ON DUPLICATE KEY UPDATE PostCount = PostCount + 1, MostRecentPostDate = NOW(3);
-    ELSEIF p_Action = 4 THEN
-        SELECT ParentID, GuestbookID INTO v_ParentID, v_GuestbookID FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
-        DELETE FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
-        IF ROW_COUNT() > 0 THEN
-            UPDATE pribenix_UserGuestbookPosts SET ChildCount = ChildCount - 1 WHERE PostID = v_ParentID AND ChildCount > 0;
-            UPDATE pribenix_UserGuestbooks SET PostCount = PostCount - 1 WHERE GuestbookID = v_GuestbookID AND PostCount > 0;
-        END IF;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_UserGuestbookPost_UpdateApprovalStatus(IN p_PostID INT, IN p_IsApproved TINYINT(1))
-BEGIN
-    UPDATE pribenix_UserGuestbookPosts SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
-END
-GO
-
-CREATE PROCEDURE pribenix_UserGuestbookPost_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
-BEGIN
-    UPDATE pribenix_UserGuestbookPosts SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
-END
-GO
-
--- Posts older than the given days go; the count of deleted posts is the result.
-CREATE PROCEDURE pribenix_UserGuestbookPosts_BatchDelete(IN p_beforeDays INT)
-BEGIN
-    DELETE FROM pribenix_UserGuestbookPosts WHERE PostDate < NOW(3) - INTERVAL p_beforeDays DAY;
-    SELECT ROW_COUNT();
-END
-GO
-
-CREATE PROCEDURE pribenix_UserGuestbookPost_Get(IN p_PostID INT)
-BEGIN
-    SELECT * FROM pribenix_UserGuestbookPosts WHERE PostID = p_PostID;
-END
-GO
-
--- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
-CREATE PROCEDURE pribenix_UserGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
-    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
-BEGIN
-    DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
-    CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
-    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
-    PREPARE guestbook_stmt FROM @guestbook_sql;
-    EXECUTE guestbook_stmt;
-    DEALLOCATE PREPARE guestbook_stmt;
-    SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_UserGuestbookPosts P ON P.PostID = I.ItemID
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-    IF p_returnRecordCount = 1 THEN
-        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
-        PREPARE guestbook_stmt FROM @guestbook_sql;
-        EXECUTE guestbook_stmt;
-        DEALLOCATE PREPARE guestbook_stmt;
-    END IF;
-END
-GO
-
-CREATE TABLE pribenix_ClubGuestbooks (
-    GuestbookID INT NOT NULL PRIMARY KEY,
-    IsActive TINYINT(1) NOT NULL DEFAULT 0,
-    EnableAnonymousPosting TINYINT(1) NOT NULL DEFAULT 1,
-    PostCount INT NOT NULL DEFAULT 0,
-    MostRecentPostDate DATETIME(3) NULL,
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL
-)
-GO
-
-CREATE TABLE pribenix_ClubGuestbookPosts (
-    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    Depth INT NOT NULL DEFAULT 0,
-    ChildCount INT NOT NULL DEFAULT 0,
-    ParentIDList VARCHAR(512) NULL,
-    GuestbookID INT NOT NULL,
-    UserID INT NULL,
-    Author VARCHAR(256) NOT NULL DEFAULT '',
-    Subject VARCHAR(512) NOT NULL DEFAULT '',
-    Body LONGTEXT NULL,
-    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
-    AuditingStatus INT NULL,
-    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
-    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    KEY IX_pribenix_ClubGuestbookPosts_GuestbookID (GuestbookID)
-)
-GO
-
--- The guestbook of an owner (a club, ClubID): GuestbookID is the owner's ID. Action: 1 create, 2 update, 4 delete.
-CREATE PROCEDURE pribenix_ClubGuestbook_CreateUpdateDelete(IN p_GuestbookID INT, IN p_Action INT, IN p_IsActive TINYINT(1),
-    IN p_MostRecentPostDate DATETIME(3), IN p_EnableAnonymousPosting TINYINT(1), IN p_PostCount INT,
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    IF p_Action = 1 THEN
-        INSERT IGNORE INTO pribenix_ClubGuestbooks (GuestbookID, IsActive, EnableAnonymousPosting, PostCount, MostRecentPostDate, PropertyNames, PropertyValues)
-            VALUES (p_GuestbookID, IFNULL(p_IsActive, 0), IFNULL(p_EnableAnonymousPosting, 1), IFNULL(p_PostCount, 0),
-                NULLIF(p_MostRecentPostDate, '1753-01-01'), p_PropertyNames, p_PropertyValues);
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_ClubGuestbooks SET IsActive = IFNULL(p_IsActive, 0), EnableAnonymousPosting = IFNULL(p_EnableAnonymousPosting, 1),
-            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
-            WHERE GuestbookID = p_GuestbookID;
-    ELSEIF p_Action = 4 THEN
-        DELETE FROM pribenix_ClubGuestbookPosts WHERE GuestbookID = p_GuestbookID;
-        DELETE FROM pribenix_ClubGuestbooks WHERE GuestbookID = p_GuestbookID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubGuestbook_Get(IN p_GuestbookID INT)
-BEGIN
-    SELECT * FROM pribenix_ClubGuestbooks WHERE GuestbookID = p_GuestbookID;
-END
-GO
-
--- A post: created with its guestbook's post count and last post date and its parent's reply count; deleted likewise.
-CREATE PROCEDURE pribenix_ClubGuestbookPost_CreateUpdateDelete(IN p_Action INT, INOUT p_PostID INT, IN p_ParentID INT, IN p_Depth INT,
-    IN p_ParentIDList VARCHAR(512), IN p_GuestbookID INT, IN p_UserID INT, IN p_Author VARCHAR(256), IN p_Subject VARCHAR(512),
-    IN p_Body LONGTEXT, IN p_IsApproved TINYINT(1), IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64),
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_GuestbookID INT DEFAULT 0;
-    IF p_Action = 1 THEN
-        INSERT INTO pribenix_ClubGuestbookPosts (ParentID, Depth, ParentIDList, GuestbookID, UserID, Author, Subject, Body, IsApproved,
-            AuditingStatus, UserHostAddress, PropertyNames, PropertyValues)
-            VALUES (IFNULL(p_ParentID, 0), IFNULL(p_Depth, 0), p_ParentIDList, p_GuestbookID, p_UserID, IFNULL(p_Author, ''),
-                IFNULL(p_Subject, ''), p_Body, IFNULL(p_IsApproved, 1), p_AuditingStatus, IFNULL(p_UserHostAddress, ''),
-                p_PropertyNames, p_PropertyValues);
-        SET p_PostID = LAST_INSERT_ID();
-        UPDATE pribenix_ClubGuestbookPosts SET ChildCount = ChildCount + 1 WHERE PostID = IFNULL(p_ParentID, 0);
-        INSERT INTO pribenix_ClubGuestbooks (GuestbookID, PostCount, MostRecentPostDate) VALUES (p_GuestbookID, 1, NOW(3))
-            ON DUPLICATE KEY UPDATE PostCount = PostCount + 1, MostRecentPostDate = NOW(3);
-    ELSEIF p_Action = 4 THEN
-        SELECT ParentID, GuestbookID INTO v_ParentID, v_GuestbookID FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
-        DELETE FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
-        IF ROW_COUNT() > 0 THEN
-            UPDATE pribenix_ClubGuestbookPosts SET ChildCount = ChildCount - 1 WHERE PostID = v_ParentID AND ChildCount > 0;
-            UPDATE pribenix_ClubGuestbooks SET PostCount = PostCount - 1 WHERE GuestbookID = v_GuestbookID AND PostCount > 0;
-        END IF;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubGuestbookPost_UpdateApprovalStatus(IN p_PostID INT, IN p_IsApproved TINYINT(1))
-BEGIN
-    UPDATE pribenix_ClubGuestbookPosts SET IsApproved = p_IsApproved WHERE PostID = p_PostID;
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubGuestbookPost_UpdateAuditingStatus(IN p_PostID INT, IN p_AuditingStatus INT)
-BEGIN
-    UPDATE pribenix_ClubGuestbookPosts SET AuditingStatus = p_AuditingStatus WHERE PostID = p_PostID;
-END
-GO
-
--- Posts older than the given days go; the count of deleted posts is the result.
-CREATE PROCEDURE pribenix_ClubGuestbookPosts_BatchDelete(IN p_beforeDays INT)
-BEGIN
-    DELETE FROM pribenix_ClubGuestbookPosts WHERE PostDate < NOW(3) - INTERVAL p_beforeDays DAY;
-    SELECT ROW_COUNT();
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubGuestbookPost_Get(IN p_PostID INT)
-BEGIN
-    SELECT * FROM pribenix_ClubGuestbookPosts WHERE PostID = p_PostID;
-END
-GO
-
--- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
-CREATE PROCEDURE pribenix_ClubGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
-    IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
-BEGIN
-    DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
-    CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
-    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
-    PREPARE guestbook_stmt FROM @guestbook_sql;
-    EXECUTE guestbook_stmt;
-    DEALLOCATE PREPARE guestbook_stmt;
-    SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_ClubGuestbookPosts P ON P.PostID = I.ItemID
-        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
-    IF p_returnRecordCount = 1 THEN
-        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
-        PREPARE guestbook_stmt FROM @guestbook_sql;
-        EXECUTE guestbook_stmt;
-        DEALLOCATE PREPARE guestbook_stmt;
-    END IF;
 END
 GO

@@ -60,6 +60,27 @@ INSERT INTO pribenix_Areas (AreaID, ParentID, Name, DisplayOrder) VALUES
     (320100, 320000, '南京市', 1), (320500, 320000, '苏州市', 2), (320200, 320000, '无锡市', 3)
 GO
 
+-- ===== Issue 9: Bookmark =====
+-- Bookmark (ApplicationID 114): its notice, activity and point items
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (114001, 'NewBookmarkComment', 114, '网摘新评论')
+GO
+
+INSERT INTO pribenix_ActivityItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (114001, 'NewUserBookmark', 114, '收藏网摘'),
+    (114002, 'NewBookmarkComment', 114, '评论网摘'),
+    (114003, 'NewBookmarkVote', 114, '支持网摘')
+GO
+
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('CreateUserBookmark', '收藏网摘', 2, 1, 0, 0),
+    ('DeleteUserBookmark', '删除网摘', -2, -1, 0, 0),
+    ('CreateBookmarkComment', '评论网摘', 1, 1, 0, 0),
+    ('DeleteBookmarkComment', '删除网摘评论', -1, -1, 0, 0),
+    ('VoteBookmark', '网摘被支持', 1, 0, 1, 0),
+    ('RecommendedBookmark', '网摘被推荐', 5, 2, 2, 0)
+GO
+
 -- ===== Issue 11: Blog =====
 -- NoticeItemKeys: NewBlogComment; UserPointItemKeys: RateBlogThread (ApplicationID Blog 111)
 INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
@@ -87,25 +108,4 @@ INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportP
     ('DeleteMiniBlogThread', '删除迷你博客', -2, -1, 0, 0),
     ('CreateMiniBlogComment', '评论迷你博客', 1, 0, 0, 0),
     ('DeleteMiniBlogComment', '删除迷你博客评论', -1, 0, 0, 0)
-GO
-
--- ===== Issue 9: Bookmark =====
--- Bookmark (ApplicationID 114): its notice, activity and point items
-INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
-    (114001, 'NewBookmarkComment', 114, '网摘新评论')
-GO
-
-INSERT INTO pribenix_ActivityItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
-    (114001, 'NewUserBookmark', 114, '收藏网摘'),
-    (114002, 'NewBookmarkComment', 114, '评论网摘'),
-    (114003, 'NewBookmarkVote', 114, '支持网摘')
-GO
-
-INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
-    ('CreateUserBookmark', '收藏网摘', 2, 1, 0, 0),
-    ('DeleteUserBookmark', '删除网摘', -2, -1, 0, 0),
-    ('CreateBookmarkComment', '评论网摘', 1, 1, 0, 0),
-    ('DeleteBookmarkComment', '删除网摘评论', -1, -1, 0, 0),
-    ('VoteBookmark', '网摘被支持', 1, 0, 1, 0),
-    ('RecommendedBookmark', '网摘被推荐', 5, 2, 2, 0)
 GO
