@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Http;
@@ -143,19 +145,35 @@ namespace DalroNia.Tests
         }
     
 
-        /// <summary>Job 7's rule (its club controller is not built yet): posts recommended to a club, made as input in
-        /// the database, are listed per club through BlogThreadClubCommendManager and removed one by one.</summary>
         [Fact]
-        public void ClubRecommendations_ListedPerClub_AndRemoved()
+        public void ClubBlog_ListsRecommendedPosts_ItsManagerRemovesOneAndSeveral()
         {
-            Scalar("insert into pribenix_ClubCommendBlogThreads (ThreadID, ClubID, Subject) values (901, 71, 'one'), (902, 71, 'two'), (903, 72, 'other'); select 0");
-            InProcessSite.Enter();
-            var manager = DalroNia.Blog.BlogThreadClubCommendManager.Instance();
-            var listed = manager.GetCommendedThreads(new DalroNia.Club.ClubApplicationCommendQuery { ClubID = 71 }, false);
-            Assert.Equal(new[] { "one", "two" }, listed.Records.Select(c => c.Subject).OrderBy(x => x));
-            manager.OperateThreadToClub(listed.Records.First(c => c.Subject == "two"), DalroNia.Common.DataProviderAction.Delete);
-            Assert.Equal(new[] { "one" }, manager.GetCommendedThreads(new DalroNia.Club.ClubApplicationCommendQuery { ClubID = 71 }, false).Records.Select(c => c.Subject));
-            Assert.Equal(1, System.Convert.ToInt32(Scalar("select count(*) from pribenix_ClubCommendBlogThreads where ClubID = 72")));
+            new WebClient(InstalledSite.BaseUrl).Register("clubblogger", "secret8");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'clubblogger'");
+            string api = InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx";
+            var threadIDs = new[] { "first pick", "second pick", "third pick" }.Select(subject => Regex.Match(
+                Call(api, "metaWeblog.newPost", S(userID.ToString()), S("clubblogger"), S("secret8"), PostStruct(subject, "body"), "<boolean>1</boolean>"),
+                "<string>(\\d+)</string>").Groups[1].Value).ToArray();
+            ClubDomainTests.Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, OwnerUserID) select 'Blog Club', 'blogclub', UserID from pribenix_Users where UserName = 'admin'");
+            ClubDomainTests.Sql("insert into pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID) select ClubID, 'Blog Club', 3 from pribenix_Clubs where DomainName = 'blogclub'");
+            int clubID = (int)Scalar("select ClubID from pribenix_Clubs where DomainName = 'blogclub'");
+            foreach (var id in threadIDs)
+                Scalar("insert into pribenix_ClubCommendBlogThreads (ThreadID, ClubID, Subject, Author, AuthorUserID, Commender, CommenderUserID) select ThreadID, "
+                    + clubID + ", Subject, Author, OwnerUserID, Author, OwnerUserID from pribenix_BlogThreads where ThreadID = " + id + "; select 0");
+            Func<string, string> commendID = id => Scalar("select CommendID from pribenix_ClubCommendBlogThreads where ThreadID = " + id).ToString();
+
+            string home = new WebClient(InstalledSite.BaseUrl).Get("c/blogclub/Blog");
+            Assert.Contains("first pick", home);
+            Assert.Contains("third pick", home);
+
+            var admin = new WebClient(InstalledSite.BaseUrl);
+            admin.SignIn("User/login.aspx", InstalledSite.AdminName, InstalledSite.AdminPassword);
+            Assert.Contains("second pick", admin.Get("c/blogclub/Blog/ManageCommendedBlogThreads"));
+            admin.Post("c/blogclub/Blog/DeleteCommendBlogThreadsItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID(threadIDs[0]) } });
+            Assert.DoesNotContain("first pick", admin.Html);
+            Assert.Contains("second pick", admin.Html);
+            admin.Post("c/blogclub/Blog/DeleteCommendBlogThreadsItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID(threadIDs[1]) + "," + commendID(threadIDs[2]) } });
+            Assert.Equal(0, System.Convert.ToInt32(Scalar("select count(*) from pribenix_ClubCommendBlogThreads where ClubID = " + clubID)));
         }
     }
 }

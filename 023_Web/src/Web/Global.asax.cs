@@ -62,6 +62,10 @@ namespace DalroNia.Web
             routes.MapRoute("ClubDomain_Bookmark_IIS6", "c/{clubDomainName}/Bookmark.aspx/{action}", new { controller = "ClubBookmark", action = "Home" });
             routes.MapRoute("Manage_Bookmark", "Manage/ManageBookmark.aspx/{action}", new { controller = "ManageBookmark", action = "ManageBookmarks" });
 
+            // Blog: 群组博客 ~/c/{clubDomainName}/Blog/...
+            routes.MapRoute("ClubDomain_Blog", "c/{clubDomainName}/Blog/{action}", new { controller = "ClubBlog", action = "Home" });
+            routes.MapRoute("ClubDomain_Blog_IIS6", "c/{clubDomainName}/Blog.aspx/{action}", new { controller = "ClubBlog", action = "Home" });
+
             // MiniBlog: 用户的迷你博客 ~/u/{userDomainName}/MiniBlog/..., 迷你博客后台管理
             routes.MapRoute("UserDomain_MiniBlog", "u/{userDomainName}/MiniBlog/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
             routes.MapRoute("UserDomain_MiniBlog_IIS6", "u/{userDomainName}/MiniBlog.aspx/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
