@@ -21,7 +21,7 @@ namespace DalroNia.Blog.Modules
             {
                 if (e.State == ObjectState.Create)
                 {
-                    BlogSectionConfiguration config = BlogSectionConfiguration.Instance();
+                    WeblogConfiguration config = WeblogConfiguration.Instance();
                     if (config.EnableAutoCreate)
                     {
                         BlogSection item = new BlogSection();
