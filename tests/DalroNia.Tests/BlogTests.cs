@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -82,6 +85,95 @@ namespace DalroNia.Tests
 
             Assert.Contains("<boolean>1</boolean>", Call(api, "blogger.deletePost", S(""), S(postID), S("mwuser"), S("secret2"), "<boolean>1</boolean>"));
             Assert.Equal(0, System.Convert.ToInt32(Scalar("select count(*) from pribenix_BlogThreads where ThreadID = " + postID)));
+        }
+    
+
+        [Fact]
+        public void UserDeletion_PurgesOrReassignsBlogContent_AndPurgesMiniBlog()
+        {
+            var site = new WebClient(InstalledSite.BaseUrl);
+            foreach (var name in new[] { "gone1", "gone2", "heir" })
+                site.Register(name, "secret6");
+            string api = InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx";
+            int gone1 = (int)Scalar("select UserID from pribenix_Users where UserName = 'gone1'");
+            int gone2 = (int)Scalar("select UserID from pribenix_Users where UserName = 'gone2'");
+            int heir = (int)Scalar("select UserID from pribenix_Users where UserName = 'heir'");
+            Call(api, "metaWeblog.newPost", S(gone1.ToString()), S("gone1"), S("secret6"), PostStruct("post of gone1", "body", "tag"), "<boolean>1</boolean>");
+            Call(api, "metaWeblog.newPost", S(gone2.ToString()), S("gone2"), S("secret6"), PostStruct("post of gone2", "body", "tag"), "<boolean>1</boolean>");
+            Assert.Equal(2, System.Convert.ToInt32(Scalar("select count(*) from pribenix_BlogThreads where OwnerUserID in (" + gone1 + ", " + gone2 + ")")));
+            Scalar("insert into pribenix_MiniBlogThreads (OwnerUserID, UserID, Body) values (" + gone1 + ", " + gone1 + ", 'mini'); select 0");
+
+            InProcessSite.Enter();
+            DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser(gone1, false), null);
+            DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser(gone2, false), "heir");
+
+            string count = "select count(*) from {0} where {1} = {2}";
+            Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_BlogThreads", "OwnerUserID", gone1))));
+            Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_BlogSections", "OwnerUserID", gone1))));
+            Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_MiniBlogThreads", "OwnerUserID", gone1))));
+            Assert.Equal(0, System.Convert.ToInt32(Scalar(string.Format(count, "pribenix_BlogThreads", "OwnerUserID", gone2))));
+            Assert.Equal("post of gone2", Scalar("select Subject from pribenix_BlogThreads where OwnerUserID = " + heir));
+        }
+    
+
+        [Fact]
+        public void Rss_OfPostsByTagAndOfComments_AndCommentUrlRedirects()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("rssuser", "secret7");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'rssuser'");
+            string api = InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx";
+            Call(api, "metaWeblog.newPost", S(userID.ToString()), S("rssuser"), S("secret7"), PostStruct("apple post", "a", "fruit"), "<boolean>1</boolean>");
+            string second = Call(api, "metaWeblog.newPost", S(userID.ToString()), S("rssuser"), S("secret7"), PostStruct("car post", "c", "car"), "<boolean>1</boolean>");
+            string threadID = Regex.Match(second, "<string>(\\d+)</string>").Groups[1].Value;
+            Scalar("insert into pribenix_BlogComments (ThreadID, OwnerUserID, UserID, Author, Body) values (" + threadID + ", " + userID + ", 0, 'guest', 'great car'); select 0");
+            int postID = (int)Scalar("select max(PostID) from pribenix_BlogComments");
+
+            var reader = new WebClient(InstalledSite.BaseUrl);
+            var all = System.Xml.Linq.XDocument.Parse(reader.Get("services/Blog/Rss.ashx?UserDomainName=rssuser"));
+            Assert.Equal(new[] { "car post", "apple post" }, all.Descendants("item").Select(i => (string)i.Element("title")));
+            var byTag = System.Xml.Linq.XDocument.Parse(reader.Get("services/Blog/Rss.ashx?UserDomainName=rssuser&TagName=fruit"));
+            Assert.Equal(new[] { "apple post" }, byTag.Descendants("item").Select(i => (string)i.Element("title")));
+            var comments = System.Xml.Linq.XDocument.Parse(reader.Get("services/Blog/CommentRss.ashx?UserDomainName=rssuser&ThreadID=" + threadID));
+            Assert.Equal(new[] { "great car" }, comments.Descendants("item").Select(i => (string)i.Element("description")));
+
+            using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                var response = client.GetAsync(InstalledSite.BaseUrl + "services/Blog/CommentUrl.ashx?ThreadID=" + threadID + "&anchorPostID=" + postID).Result;
+                Assert.Equal(301, (int)response.StatusCode);
+                Assert.EndsWith("/u/rssuser/Blog/ShowBlogThread/" + threadID + "?pageIndex=1#" + postID, response.Headers.Location.ToString());
+            }
+        }
+    
+
+        [Fact]
+        public void ClubBlog_ListsRecommendedPosts_ItsManagerRemovesOneAndSeveral()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("clubblogger", "secret8");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'clubblogger'");
+            string api = InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx";
+            var threadIDs = new[] { "first pick", "second pick", "third pick" }.Select(subject => Regex.Match(
+                Call(api, "metaWeblog.newPost", S(userID.ToString()), S("clubblogger"), S("secret8"), PostStruct(subject, "body"), "<boolean>1</boolean>"),
+                "<string>(\\d+)</string>").Groups[1].Value).ToArray();
+            ClubDomainTests.Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, OwnerUserID) select 'Blog Club', 'blogclub', UserID from pribenix_Users where UserName = 'admin'");
+            ClubDomainTests.Sql("insert into pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID) select ClubID, 'Blog Club', 3 from pribenix_Clubs where DomainName = 'blogclub'");
+            int clubID = (int)Scalar("select ClubID from pribenix_Clubs where DomainName = 'blogclub'");
+            foreach (var id in threadIDs)
+                Scalar("insert into pribenix_ClubCommendBlogThreads (ThreadID, ClubID, Subject, Author, AuthorUserID, Commender, CommenderUserID) select ThreadID, "
+                    + clubID + ", Subject, Author, OwnerUserID, Author, OwnerUserID from pribenix_BlogThreads where ThreadID = " + id + "; select 0");
+            Func<string, string> commendID = id => Scalar("select CommendID from pribenix_ClubCommendBlogThreads where ThreadID = " + id).ToString();
+
+            string home = new WebClient(InstalledSite.BaseUrl).Get("c/blogclub/Blog");
+            Assert.Contains("first pick", home);
+            Assert.Contains("third pick", home);
+
+            var admin = new WebClient(InstalledSite.BaseUrl);
+            admin.SignIn("User/login.aspx", InstalledSite.AdminName, InstalledSite.AdminPassword);
+            Assert.Contains("second pick", admin.Get("c/blogclub/Blog/ManageCommendedBlogThreads"));
+            admin.Post("c/blogclub/Blog/DeleteCommendBlogThreadsItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID(threadIDs[0]) } });
+            Assert.DoesNotContain("first pick", admin.Html);
+            Assert.Contains("second pick", admin.Html);
+            admin.Post("c/blogclub/Blog/DeleteCommendBlogThreadsItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID(threadIDs[1]) + "," + commendID(threadIDs[2]) } });
+            Assert.Equal(0, System.Convert.ToInt32(Scalar("select count(*) from pribenix_ClubCommendBlogThreads where ClubID = " + clubID)));
         }
     }
 }

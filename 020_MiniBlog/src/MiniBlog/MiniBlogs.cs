@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 
 using DalroNia.Configuration;
-using DalroNia.Storage;
 using DalroNia.Common;
-using DalroNia.Profile;
 using DalroNia.Caching;
 using DalroNia.Utils;
 
@@ -200,6 +198,7 @@ namespace DalroNia.MiniBlog
             if (comment.ThreadID > 0)
             {
                 CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", comment.OwnerUserID));
+                ClearThreadCache(comment.OwnerUserID, comment.ThreadID);
 
                 MiniBlogEvents.AfterMiniBlogCommentChange(comment, ObjectState.Create);
             }
@@ -243,6 +242,7 @@ namespace DalroNia.MiniBlog
             MiniBlogEvents.AfterMiniBlogCommentChange(comment, ObjectState.Delete);
 
             CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", comment.OwnerUserID));
+            ClearThreadCache(comment.OwnerUserID, comment.ThreadID);
         }
 
         /// <summary>

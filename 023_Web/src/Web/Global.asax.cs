@@ -64,6 +64,15 @@ namespace DalroNia.Web
 
             // Forum: 论坛频道的全文搜索（ForumSearchTypeSettings.SearchAtionUrl）
             routes.MapRoute("Channel_Forum_Search", "Forum/Search", new { controller = "ChannelForum", action = "Search" });
+
+            // Blog: 群组博客 ~/c/{clubDomainName}/Blog/...
+            routes.MapRoute("ClubDomain_Blog", "c/{clubDomainName}/Blog/{action}", new { controller = "ClubBlog", action = "Home" });
+            routes.MapRoute("ClubDomain_Blog_IIS6", "c/{clubDomainName}/Blog.aspx/{action}", new { controller = "ClubBlog", action = "Home" });
+
+            // MiniBlog: 用户的迷你博客 ~/u/{userDomainName}/MiniBlog/..., 迷你博客后台管理
+            routes.MapRoute("UserDomain_MiniBlog", "u/{userDomainName}/MiniBlog/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
+            routes.MapRoute("UserDomain_MiniBlog_IIS6", "u/{userDomainName}/MiniBlog.aspx/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
+            routes.MapRoute("Manage_MiniBlog", "Manage/ManageMiniBlog.aspx/{action}", new { controller = "ManageMiniBlog", action = "MiniBlogThreads" });
         }
 
         /// <summary>

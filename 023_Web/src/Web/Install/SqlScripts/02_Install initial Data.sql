@@ -86,3 +86,31 @@ GO
 INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
     (113001, 'NewForumPost', 113, '论坛贴子被回复')
 GO
+-- ===== Issue 11: Blog =====
+-- NoticeItemKeys: NewBlogComment; UserPointItemKeys: RateBlogThread (ApplicationID Blog 111)
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (1111, 'NewBlogComment', 111, '日志的新评论')
+GO
+
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('RateBlogThread', '为日志评分', 1, 0, 0, 0)
+GO
+
+-- ===== Issue 11: MiniBlog =====
+-- NoticeItemKeys: NewMiniBlogComment; ActivityItemKeys: NewMiniBlogThread, NewMiniBlogComment (ApplicationID MiniBlog 120)
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (1201, 'NewMiniBlogComment', 120, '迷你博客的新评论')
+GO
+
+INSERT INTO pribenix_ActivityItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (1201, 'NewMiniBlogThread', 120, '发表迷你博客'),
+    (1202, 'NewMiniBlogComment', 120, '评论迷你博客')
+GO
+
+-- UserPointItemKeys of the mini-blog
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('CreateMiniBlogThread', '发表迷你博客', 2, 1, 0, 0),
+    ('DeleteMiniBlogThread', '删除迷你博客', -2, -1, 0, 0),
+    ('CreateMiniBlogComment', '评论迷你博客', 1, 0, 0, 0),
+    ('DeleteMiniBlogComment', '删除迷你博客评论', -1, 0, 0, 0)
+GO
