@@ -6,6 +6,7 @@ using System.Web.Hosting;
 
 namespace DalroNia.Tests
 {
+    using File = System.IO.File;
     /// <summary>
     /// Lets a test call the web application's classes in the test process, as the site would:
     /// the application's paths point at the web root (so HostingEnvironment.MapPath and

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace DalroNia.Tests
 {
+    using File = System.IO.File;
     /// <summary>
     /// The site started by host/start (host/test starts it), installed once by its own install wizard
     /// over HTTP on an empty database, as a new user does it. Job tests of every application reuse it.

@@ -105,5 +105,28 @@ namespace DalroNia.Common
         {
             return WebUtils.ResolveUrl(url);
         }
+
+        /// <summary>
+        /// 两次发帖的最小间隔（秒）
+        /// </summary>
+        private const int PostIntervalInSeconds = 3;
+
+        /// <summary>
+        /// 检查发帖时间：同一用户（匿名用户按IP）两次发帖的间隔少于 PostIntervalInSeconds 秒时抛出异常
+        /// </summary>
+        public static void CheckPostDate()
+        {
+            HttpContext context = HttpContext.Current;
+            if (context == null)
+                return;
+
+            User user = GetCurrentUser();
+            string cacheKey = "Globals:LastPostDate:" + (user != null ? user.UserID.ToString() : WebUtils.IPAddress);
+            object lastPostDate = context.Cache[cacheKey];
+            if (lastPostDate != null && DateTime.Now < ((DateTime)lastPostDate).AddSeconds(PostIntervalInSeconds))
+                throw new PRIBENIXException(ExceptionType.DataIsInvalid, "发帖过于频繁，请稍后再试");
+
+            context.Cache.Insert(cacheKey, DateTime.Now, null, DateTime.Now.AddSeconds(PostIntervalInSeconds), System.Web.Caching.Cache.NoSlidingExpiration);
+        }
     }
 }

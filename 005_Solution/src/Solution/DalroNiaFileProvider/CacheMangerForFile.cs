@@ -1,8 +1,6 @@
 using System;
-using DalroNia.Caches;
 using DalroNia.Club;
 using DalroNia.Configuration;
-using DalroNia.Relations;
 
 namespace DalroNia.File
 {

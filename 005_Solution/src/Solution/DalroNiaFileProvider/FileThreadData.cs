@@ -1,9 +1,6 @@
 using System;
-using DalroNia.Caches;
 using DalroNia.Common;
 using DalroNia.Configuration;
-using DalroNia.Relations;
-using DalroNia.FullText;
 
 namespace DalroNia.File
 {

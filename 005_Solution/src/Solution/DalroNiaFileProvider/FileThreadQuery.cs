@@ -58,7 +58,7 @@ namespace DalroNia.File
         public Boolean IncludeSiteCategoryDescendant = true; 
 
         public Boolean OnlyPublic = true;
-        public Nullable<AuditingStatusesForDisplay> AuditingStatusForDisplay = new Nullable<AuditingStatusesForDisplay>( DalroNia.Configuration.SiteSettingsManager.GetSiteSettings().AuditingStatusesForPublicDisplay);
+        public Nullable<AuditingStatusesForDisplay> AuditingStatusForDisplay = new Nullable<AuditingStatusesForDisplay>( DalroNia.Common.SiteSettingsManager.GetSiteSettings().AuditingStatusesForPublicDisplay);
         public Boolean UnuserCategorizedOnly = false;
         /// <summary>
         /// UnsiteCategorizedOnly

@@ -5,6 +5,7 @@ using System.IO;
 
 namespace DalroNia.Web
 {
+    using File = System.IO.File;
     public class ThemeConfiguration
     {
         private string _name;

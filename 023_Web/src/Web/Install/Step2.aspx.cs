@@ -4,6 +4,7 @@ using System.Xml;
 
 namespace DalroNia.Web.Install
 {
+    using File = System.IO.File;
     public partial class Step2 : System.Web.UI.Page
     {
         protected void Page_Load(object sender, EventArgs e)

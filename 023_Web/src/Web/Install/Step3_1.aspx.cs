@@ -13,6 +13,7 @@ using System.IO;
 
 namespace DalroNia.Web.Install
 {
+    using File = System.IO.File;
     public partial class Step3_1 : System.Web.UI.Page
     {
         protected void Page_Load(object sender, EventArgs e)

@@ -13,6 +13,7 @@ using DalroNia.Utils;
 
 namespace DalroNia.Web.Install
 {
+    using File = System.IO.File;
     public partial class Step3_2_1 : System.Web.UI.Page
     {
         private string connectionString = string.Empty;

@@ -16,6 +16,7 @@ using System.Data.SqlClient;
  
 namespace DalroNia.Web.upgrade
 {
+    using File = System.IO.File;
     public class UpgradePageBase : System.Web.UI.Page
     {
         protected void ExecuteInFile(SqlConnection sqlCon, string pathToScriptFile)

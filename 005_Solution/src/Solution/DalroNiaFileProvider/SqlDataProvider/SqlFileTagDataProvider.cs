@@ -263,7 +263,7 @@ namespace DalroNia.File
                         break;
                 }
 
-                if (query.SortOrder == SortOrder.Descending)
+                if (query.SortOrder == Common.SortOrder.Descending)
                     sbOrderBy.Append(" desc");
 
                 // Combine 

@@ -209,8 +209,10 @@ GO
 
 -- ===== Issue 10: Gallery =====
 -- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
+
 -- 把 C# 拼出的 T-SQL 查询(SET Transaction Isolation Level ..., dbo., select Top n ...)改写为 MariaDB 语句
 CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
     DECLARE v_sql LONGTEXT;
     DECLARE v_top VARCHAR(64);
     SET v_sql = REGEXP_REPLACE(p_sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
@@ -219,19 +221,29 @@ CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINI
     SET v_top = REGEXP_SUBSTR(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
     IF v_top IS NOT NULL AND v_top <> '' THEN
         SET v_sql = CONCAT(REGEXP_REPLACE(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_top, '[0-9]+'));
+    END IF;
     RETURN v_sql;
+END
+GO
+
 CREATE TABLE pribenix_PhotoSections (
     OwnerUserID INT NOT NULL PRIMARY KEY,
     SectionName VARCHAR(512) NOT NULL DEFAULT '',
     Description VARCHAR(2000) NOT NULL DEFAULT '',
     IsActive TINYINT(1) NOT NULL DEFAULT 1,
     EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     MostRecentPostDate DATETIME(3) NULL,
     PhotoCount INT NOT NULL DEFAULT 0,
     CommentCount INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
     WeekHitTimes INT NOT NULL DEFAULT 0,
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT ''
+)
+GO
+
 CREATE TABLE pribenix_Photos (
     ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     OwnerUserID INT NOT NULL,
@@ -240,7 +252,9 @@ CREATE TABLE pribenix_Photos (
     Author VARCHAR(256) NOT NULL DEFAULT '',
     PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
     Password VARCHAR(64) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
     IsLocked TINYINT(1) NOT NULL DEFAULT 0,
     IsEssential TINYINT(1) NOT NULL DEFAULT 0,
     SpecialOrder INT NOT NULL DEFAULT 0,
@@ -254,11 +268,19 @@ CREATE TABLE pribenix_Photos (
     Body LONGTEXT NOT NULL DEFAULT '',
     UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
     FileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_Photos_OwnerUserID (OwnerUserID)
+)
+GO
+
 CREATE TABLE pribenix_PhotoComments (
     PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
     ThreadID INT NOT NULL,
     OwnerUserID INT NOT NULL,
     UserID INT NOT NULL DEFAULT 0,
@@ -271,25 +293,48 @@ CREATE TABLE pribenix_PhotoComments (
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_PhotoComments_ThreadID (ThreadID)
+)
+GO
+
 CREATE TABLE pribenix_PhotoUserTags (
     TagID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
     TagName VARCHAR(64) NOT NULL,
+    ItemCount INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     UNIQUE KEY IX_pribenix_PhotoUserTags_UserTag (UserID, TagName)
+)
+GO
+
 CREATE TABLE pribenix_PhotosInUserTags (
     ItemID INT NOT NULL,
     TagID INT NOT NULL,
     PRIMARY KEY (ItemID, TagID)
+)
+GO
+
 CREATE TABLE pribenix_PhotoSiteTags (
     TagName VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemCount INT NOT NULL DEFAULT 0,
     UserCount INT NOT NULL DEFAULT 0,
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
 )
+GO
+
 CREATE TABLE pribenix_PhotoUserCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
     ItemCount INT NOT NULL DEFAULT 0,
     MostRecentUpdateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     FeatureItemID INT NOT NULL DEFAULT 0,
     KEY IX_pribenix_PhotoUserCategories_UserID (UserID)
 )
+GO
+
 CREATE TABLE pribenix_PhotoMetaData (
     ThreadID INT NOT NULL,
     MetaKey VARCHAR(256) NOT NULL,
@@ -297,6 +342,8 @@ CREATE TABLE pribenix_PhotoMetaData (
     MetaValue LONGTEXT NOT NULL DEFAULT '',
     KEY IX_pribenix_PhotoMetaData_ThreadID (ThreadID)
 )
+GO
+
 CREATE TABLE pribenix_PhotoRatings (
     ThreadID INT NOT NULL,
     UserID INT NOT NULL,
@@ -305,9 +352,12 @@ CREATE TABLE pribenix_PhotoRatings (
     DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
     PRIMARY KEY (ThreadID, UserID)
 )
+GO
+
 CREATE TABLE pribenix_ClubCommendPhotos (
     CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ThreadID INT NOT NULL,
+    ClubID INT NOT NULL,
     Commender VARCHAR(256) NOT NULL DEFAULT '',
     CommenderUserID INT NOT NULL DEFAULT 0,
     Author VARCHAR(256) NOT NULL DEFAULT '',
@@ -321,49 +371,84 @@ CREATE TABLE pribenix_ClubCommendPhotos (
     PropertyNames LONGTEXT NOT NULL DEFAULT '',
     PropertyValues LONGTEXT NOT NULL DEFAULT ''
 )
+GO
+
 -- 相册: 创建(1)、更新(2)、删除(3)
 CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
     IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
         INSERT IGNORE INTO pribenix_PhotoSections (OwnerUserID, SectionName, Description, IsActive, EnableSearch, PropertyNames, PropertyValues)
             VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_Description, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1),
                 IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+    ELSEIF p_Action = 2 THEN
         UPDATE pribenix_PhotoSections SET SectionName = IFNULL(p_SectionName, ''), Description = IFNULL(p_Description, ''),
             IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
             PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
             WHERE OwnerUserID = p_OwnerUserID;
     ELSEIF p_Action = 3 THEN
         DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
+    END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_PhotoSection_Get(IN p_OwnerUserID VARCHAR(256))
+BEGIN
     SELECT * FROM pribenix_PhotoSections WHERE OwnerUserID = CAST(p_OwnerUserID AS SIGNED);
+END
+GO
+
 -- 按 C# 拼出的查询取一页的 ID, 存入临时表 tmp_GalleryIDs(RowNo 为排序序号)
 CREATE PROCEDURE pribenix_gallery_FillIDs(IN p_sqlPopulate LONGTEXT)
+BEGIN
     DROP TEMPORARY TABLE IF EXISTS tmp_GalleryIDs;
     CREATE TEMPORARY TABLE tmp_GalleryIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
     SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', gallery_tsql_to_maria(p_sqlPopulate));
     PREPARE gallery_stmt FROM @gallery_sql;
     EXECUTE gallery_stmt;
     DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
 -- 返回计数查询的结果(一行一列)
 CREATE PROCEDURE pribenix_gallery_Count(IN p_sqlCount LONGTEXT)
+BEGIN
     SET @gallery_sql = gallery_tsql_to_maria(p_sqlCount);
     PREPARE gallery_stmt FROM @gallery_sql;
     EXECUTE gallery_stmt;
     DEALLOCATE PREPARE gallery_stmt;
+END
+GO
+
 CREATE PROCEDURE pribenix_PhotoSections_Get(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1), IN p_SqlPopulate LONGTEXT,
     IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
     CALL pribenix_gallery_FillIDs(p_SqlPopulate);
     SELECT S.* FROM tmp_GalleryIDs I JOIN pribenix_PhotoSections S ON S.OwnerUserID = I.ItemID
         WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
     IF p_returnRecordCount = 1 THEN
         CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_PhotoSectionView_Add(IN p_ItemID INT, IN p_WebViewCount INT)
+BEGIN
     UPDATE pribenix_PhotoSections SET HitTimes = HitTimes + p_WebViewCount, WeekHitTimes = WeekHitTimes + p_WebViewCount
         WHERE OwnerUserID = p_ItemID;
+END
+GO
+
 CREATE PROCEDURE pribenix_PhotoView_Add(IN p_ItemID INT, IN p_RssViewCount INT, IN p_WebViewCount INT)
+BEGIN
     UPDATE pribenix_Photos SET HitTimes = HitTimes + IFNULL(p_WebViewCount, 0), RssViewTimes = RssViewTimes + IFNULL(p_RssViewCount, 0)
         WHERE ThreadID = p_ItemID;
+END
+GO
+
 -- 重新统计用户相册与相簿的照片数
 CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
+BEGIN
     UPDATE pribenix_PhotoSections S SET
         PhotoCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.OwnerUserID = S.OwnerUserID),
         CommentCount = (SELECT COUNT(*) FROM pribenix_PhotoComments C WHERE C.OwnerUserID = S.OwnerUserID),
@@ -372,11 +457,16 @@ CREATE PROCEDURE pribenix_gallery_UpdateCounts(IN p_OwnerUserID INT)
     UPDATE pribenix_PhotoUserCategories C SET
         ItemCount = (SELECT COUNT(*) FROM pribenix_Photos T WHERE T.UserCategoryID = C.CategoryID)
         WHERE C.UserID = p_OwnerUserID;
+END
+GO
+
 CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSectionStatistics TINYINT(1), INOUT p_ThreadID INT,
     IN p_OwnerUserID INT, IN p_UserCategoryID INT, IN p_SiteCategoryID INT, IN p_Author VARCHAR(256), IN p_IsPublic TINYINT(1),
     IN p_Password VARCHAR(64), IN p_AuditingStatus INT, IN p_IsLocked TINYINT(1), IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT,
     IN p_StickyDate DATETIME(3), IN p_Subject VARCHAR(512), IN p_Body LONGTEXT, IN p_ContentType VARCHAR(64), IN p_ContentSize INT,
     IN p_Height INT, IN p_Width INT, IN p_FileName VARCHAR(512), IN p_UserHostAddress VARCHAR(64),
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
     IF p_Action = 1 THEN
         INSERT INTO pribenix_Photos (OwnerUserID, UserCategoryID, SiteCategoryID, Author, IsPublic, Password, AuditingStatus, IsLocked,
             IsEssential, SpecialOrder, StickyDate, Subject, Body, ContentType, ContentSize, Height, Width, FileName, UserHostAddress,
@@ -387,6 +477,7 @@ CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSection
             IFNULL(p_Height, 0), IFNULL(p_Width, 0), IFNULL(p_FileName, ''), IFNULL(p_UserHostAddress, ''),
             IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
         SET p_ThreadID = LAST_INSERT_ID();
+    ELSE
         UPDATE pribenix_Photos SET OwnerUserID = p_OwnerUserID, UserCategoryID = IFNULL(p_UserCategoryID, 0),
             SiteCategoryID = IFNULL(p_SiteCategoryID, 0), Author = IFNULL(p_Author, ''), IsPublic = IFNULL(p_IsPublic, 1),
             Password = IFNULL(p_Password, ''), AuditingStatus = IFNULL(p_AuditingStatus, 40), IsLocked = IFNULL(p_IsLocked, 0),
@@ -396,17 +487,26 @@ CREATE PROCEDURE pribenix_Photo_CreateUpdate(IN p_Action INT, IN p_UpdateSection
             FileName = IFNULL(p_FileName, ''), UserHostAddress = IFNULL(p_UserHostAddress, ''),
             PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
             WHERE ThreadID = p_ThreadID;
+    END IF;
     IF p_UpdateSectionStatistics = 1 THEN
         CALL pribenix_gallery_UpdateCounts(p_OwnerUserID);
     END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_Photo_Get(IN p_ThreadID INT, IN p_IsPublicFilter TINYINT(1), IN p_IncludeTags TINYINT(1))
+BEGIN
     SELECT * FROM pribenix_Photos WHERE ThreadID = p_ThreadID AND (p_IsPublicFilter = 0 OR IsPublic = 1);
     IF p_IncludeTags = 1 THEN
         SELECT Tag.*, Item.ItemID, Item.ItemID AS ThreadID FROM pribenix_PhotosInUserTags Item
             JOIN pribenix_PhotoUserTags Tag ON Tag.TagID = Item.TagID WHERE Item.ItemID = p_ThreadID;
     END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
     IN p_PageIndex INT, IN p_PageSize INT, IN p_IncludeTags TINYINT(1))
+BEGIN
     CALL pribenix_gallery_FillIDs(p_sqlPopulate);
     DELETE FROM tmp_GalleryIDs WHERE RowNo <= p_PageIndex * p_PageSize OR RowNo > (p_PageIndex + 1) * p_PageSize;
     SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_Photos T ON T.ThreadID = I.ItemID ORDER BY I.RowNo;
@@ -418,17 +518,25 @@ CREATE PROCEDURE pribenix_Photos_Get(IN p_sqlPopulate LONGTEXT, IN p_sqlCount LO
     IF p_returnRecordCount = 1 THEN
         CALL pribenix_gallery_Count(p_sqlCount);
     END IF;
+END
+GO
+
 CREATE PROCEDURE pribenix_GetPreviousThreadCount_Get(IN p_sqlCount LONGTEXT)
+BEGIN
     CALL pribenix_gallery_Count(p_sqlCount);
+END
 GO
 
 -- 照片在(不分页)查询结果中的序号, 从 1 开始; 不在结果中时为 0
 CREATE PROCEDURE pribenix_Photo_GetSortOrder(IN p_ThreadID INT, IN p_sqlPopulate LONGTEXT)
+BEGIN
     CALL pribenix_gallery_FillIDs(p_sqlPopulate);
     SELECT CAST(IFNULL((SELECT MIN(RowNo) FROM tmp_GalleryIDs WHERE ItemID = p_ThreadID), 0) AS INT) AS SortOrder;
+END
 GO
 
 CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
+BEGIN
     DECLARE v_OwnerUserID INT;
     SELECT OwnerUserID INTO v_OwnerUserID FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
     UPDATE pribenix_PhotoUserTags SET ItemCount = ItemCount - 1
@@ -440,14 +548,19 @@ CREATE PROCEDURE pribenix_Photo_Delete(IN p_ThreadID INT)
     DELETE FROM pribenix_ClubCommendPhotos WHERE ThreadID = p_ThreadID;
     DELETE FROM pribenix_Photos WHERE ThreadID = p_ThreadID;
     CALL pribenix_gallery_UpdateCounts(v_OwnerUserID);
+END
 GO
 
 CREATE PROCEDURE pribenix_PhotoIDs_GetByOwnerID(IN p_OwnerUserID INT)
+BEGIN
     SELECT ThreadID FROM pribenix_Photos WHERE OwnerUserID = p_OwnerUserID;
+END
 GO
 
 CREATE PROCEDURE pribenix_Photo_UpdateAuditingStatus(IN p_ThreadID INT, IN p_AuditingStatus INT)
+BEGIN
     UPDATE pribenix_Photos SET AuditingStatus = p_AuditingStatus WHERE ThreadID = p_ThreadID;
+END
 GO
 
 CREATE PROCEDURE pribenix_Photo_UpdateSiteCategory(IN p_ThreadID INT, IN p_SiteCategoryID INT)
@@ -684,9 +797,11 @@ BEGIN
     IF p_Action = 1 THEN
         INSERT INTO pribenix_PhotoUserCategories (UserID, CategoryName, Description, DisplayOrder, FeatureItemID)
             VALUES (p_UserID, IFNULL(p_CategoryName, ''), IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), IFNULL(p_FeatureItemID, 0));
+        SET p_CategoryID = LAST_INSERT_ID();
     ELSEIF p_Action = 2 THEN
         UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
             DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
+            WHERE CategoryID = p_CategoryID;
     ELSEIF p_Action = 3 THEN
         UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
         DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
@@ -2073,263 +2188,124 @@ BEGIN
 END
 GO
 
--- ===== Issue 7: ApplicationSupport and Club =====
+-- ===== Issue 12: Event and File =====
+-- 审核状态的显示条件（AuditingStatusesForDisplay）：NULL/0/3 全部，10/20/30/40 等于该状态，1 未通过或待审核，
+-- 2 已回收，11 待审核及需再审核，19 通过或待审核，29 通过或需再审核
+CREATE FUNCTION pribenix_AuditingStatusMatches(p_Status INT, p_Display INT) RETURNS TINYINT(1) DETERMINISTIC
+BEGIN
+    RETURN CASE
+        WHEN p_Display IS NULL OR p_Display IN (0, 3) THEN 1
+        WHEN p_Display IN (10, 20, 30, 40) THEN p_Status = p_Display
+        WHEN p_Display = 1 THEN p_Status IN (10, 20)
+        WHEN p_Display = 2 THEN p_Status = 10
+        WHEN p_Display = 11 THEN p_Status IN (20, 30)
+        WHEN p_Display = 19 THEN p_Status >= 20
+        WHEN p_Display = 29 THEN p_Status >= 30
+        ELSE 1 END;
+END
+GO
 
--- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
-CREATE TABLE pribenix_SiteCategories (
-    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ParentID INT NOT NULL DEFAULT 0,
-    ApplicationID INT NOT NULL,
-    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
-    Description VARCHAR(512) NOT NULL DEFAULT '',
-    DisplayOrder INT NOT NULL DEFAULT 0,
-    Depth INT NOT NULL DEFAULT 0,
-    ChildCount INT NOT NULL DEFAULT 0,
-    ItemCount INT NOT NULL DEFAULT 0,
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
+-- 文件(File, ApplicationID 115): 用户的文件空间与文件
+CREATE TABLE pribenix_FileSections (
+    OwnerUserID INT NOT NULL PRIMARY KEY,
+    SectionName VARCHAR(256) NOT NULL DEFAULT '',
+    IsActive TINYINT(1) NOT NULL DEFAULT 1,
+    EnableSearch TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
 )
 GO
 
-CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
-    IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
-    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
-BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_Depth INT DEFAULT 0;
-    IF p_Action = 1 THEN
-        SET v_ParentID = IFNULL(p_ParentID, 0);
-        IF v_ParentID > 0 THEN
-            SELECT Depth + 1 INTO v_Depth FROM pribenix_SiteCategories WHERE CategoryID = v_ParentID;
-        END IF;
-        INSERT INTO pribenix_SiteCategories (ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, PropertyNames, PropertyValues)
-            VALUES (v_ParentID, p_ApplicationID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), v_Depth, p_PropertyNames, p_PropertyValues);
-        SET p_CategoryID = LAST_INSERT_ID();
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = v_ParentID;
-    ELSEIF p_Action = 2 THEN
-        UPDATE pribenix_SiteCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
-            DisplayOrder = IFNULL(p_DisplayOrder, 0), ItemCount = IFNULL(p_ItemCount, ItemCount),
-            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
-            WHERE CategoryID = p_CategoryID;
-    ELSEIF p_Action = 4 THEN
-        SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
-        DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-    END IF;
-END
-GO
-
--- Merge: the children and item count of the first category go to the second, then the first is deleted
--- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
-CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
-BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    DECLARE v_ChildCount INT DEFAULT 0;
-    DECLARE v_ItemCount INT DEFAULT 0;
-    SELECT ParentID, ChildCount, ItemCount INTO v_ParentID, v_ChildCount, v_ItemCount
-        FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE ParentID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + v_ChildCount, ItemCount = ItemCount + v_ItemCount
-        WHERE CategoryID = p_toCategoryID;
-    DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-END
-GO
-
--- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
-CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
-BEGIN
-    DECLARE v_ParentID INT DEFAULT 0;
-    SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
-    IF v_ParentID <> p_toCategoryID THEN
-        UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE CategoryID = p_fromCategoryID;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
-        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = p_toCategoryID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
-BEGIN
-    UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
-END
-GO
-
-CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
-BEGIN
-    SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
-        FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
-    SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
-END
-GO
-
--- Temporary attachments (uploaded before the item they belong to is saved)
-CREATE TABLE pribenix_TemporaryAttachments (
-    AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
-    UserID INT NOT NULL,
-    ApplicationID INT NOT NULL,
-    SectionID INT NOT NULL DEFAULT 0,
-    FileName VARCHAR(512) NOT NULL,
-    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
-    ContentType VARCHAR(64) NOT NULL DEFAULT '',
-    ContentSize INT NOT NULL DEFAULT 0,
-    Height INT NOT NULL DEFAULT 0,
-    Width INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
-)
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
-    IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
-BEGIN
-    INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
-        VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
-BEGIN
-    DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
-        ORDER BY DateCreated;
-END
-GO
-
-CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
-BEGIN
-    SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
-END
-GO
-
--- Clubs (made in the database: no screen creates one), their members and visits.
--- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
-CREATE TABLE pribenix_Clubs (
-    ClubID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ClubName VARCHAR(128) NOT NULL,
-    DomainName VARCHAR(64) NOT NULL,
-    OwnerUserID INT NOT NULL DEFAULT 0,
-    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
-    IsEnabled TINYINT(1) NOT NULL DEFAULT 1,
+CREATE TABLE pribenix_FileThreads (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerUserID INT NOT NULL,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    Tags VARCHAR(1024) NOT NULL DEFAULT '',
+    UserCategoryID INT NOT NULL DEFAULT 0,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    PrivacyStatus INT NOT NULL DEFAULT 30,
     AuditingStatus INT NOT NULL DEFAULT 40,
-    ForumGroupOption INT NOT NULL DEFAULT 0,
-    Points INT NOT NULL DEFAULT 0,
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastRepliedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    ContentSize BIGINT NOT NULL DEFAULT 0,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
     HitTimes INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PropertyNames LONGTEXT NULL,
-    PropertyValues LONGTEXT NULL,
-    UNIQUE KEY IX_pribenix_Clubs_DomainName (DomainName)
+    CommentCount INT NOT NULL DEFAULT 0,
+    DownloadCount INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_FileThreads_OwnerUserID (OwnerUserID)
 )
 GO
 
-CREATE TABLE pribenix_ClubMembers (
+CREATE TABLE pribenix_ClubCommendFileThreads (
+    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ClubID INT NOT NULL,
-    UserID INT NOT NULL,
-    MemberRole INT NOT NULL DEFAULT 1,
-    Status INT NOT NULL DEFAULT 1,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    LastVisitTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    PRIMARY KEY (ClubID, UserID)
+    ThreadID INT NOT NULL,
+    Commender VARCHAR(256) NOT NULL DEFAULT '',
+    CommenderUserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_ClubCommendFileThreads_ClubID (ClubID)
 )
 GO
 
-CREATE TABLE pribenix_ClubApplicationSettings (
-    ClubID INT NOT NULL,
-    ApplicationID INT NOT NULL,
-    DisplayInClubDomain TINYINT(1) NOT NULL DEFAULT 1,
-    DisplayNameInClubDomain VARCHAR(64) NOT NULL DEFAULT '',
-    ItemCount INT NOT NULL DEFAULT 0,
-    PRIMARY KEY (ClubID, ApplicationID)
-)
-GO
-
-CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
+CREATE PROCEDURE pribenix_FileSection_Create(IN p_OwnerUserID INT, IN p_SectionName VARCHAR(256), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1))
 BEGIN
-    IF p_ClubID > 0 THEN
-        SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
-    ELSE
-        SELECT * FROM pribenix_Clubs WHERE DomainName = p_DomainName;
-    END IF;
+    INSERT IGNORE INTO pribenix_FileSections (OwnerUserID, SectionName, IsActive, EnableSearch)
+        VALUES (p_OwnerUserID, IFNULL(p_SectionName, ''), IFNULL(p_IsActive, 1), IFNULL(p_EnableSearch, 1));
 END
 GO
 
--- Clubs of a query (owner, member, public, auditing status for display, name), by points; then the count.
--- An auditing status for display ending in 9 (19, 29) means "greater than", the others "equal to"; 0 means all.
-CREATE PROCEDURE pribenix_Clubs_Get(IN p_ClubOwnerUserID INT, IN p_ActorUserID INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatus INT,
-    IN p_ClubNameFilter VARCHAR(64), IN p_PageIndex INT, IN p_PageSize INT)
+CREATE PROCEDURE pribenix_FileThread_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT * FROM pribenix_FileThreads WHERE ThreadID = p_ThreadID;
+END
+GO
+
+-- SortBy: 1 置顶及上传日期, 2 评论数, 3 点击数, 4 上传日期, 5 下载数；SortOrder: 0 升序, 1 降序
+CREATE PROCEDURE pribenix_FileThreads_Get(IN p_OwnerUserID INT, IN p_OnlyPublic TINYINT(1), IN p_AuditingStatusForDisplay INT,
+    IN p_SortBy INT, IN p_SortOrder INT, IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
-    SELECT C.* FROM pribenix_Clubs C
-        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
-          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
-          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
-          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
-               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
-          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'))
-        ORDER BY C.Points DESC, C.ClubID DESC
+    SELECT * FROM pribenix_FileThreads
+        WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR OwnerUserID = p_OwnerUserID)
+            AND (IFNULL(p_OnlyPublic, 0) = 0 OR PrivacyStatus = 30)
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+        ORDER BY
+            CASE WHEN p_SortOrder = 1 THEN CASE p_SortBy WHEN 2 THEN CommentCount WHEN 3 THEN HitTimes WHEN 5 THEN DownloadCount ELSE 0 END END DESC,
+            CASE WHEN p_SortOrder = 0 THEN CASE p_SortBy WHEN 2 THEN CommentCount WHEN 3 THEN HitTimes WHEN 5 THEN DownloadCount ELSE 0 END END ASC,
+            CASE WHEN p_SortOrder = 1 THEN ThreadID END DESC,
+            CASE WHEN p_SortOrder = 0 THEN ThreadID END ASC
         LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_Clubs C
-        WHERE (p_ClubOwnerUserID <= 0 OR C.OwnerUserID = p_ClubOwnerUserID)
-          AND (p_ActorUserID <= 0 OR EXISTS (SELECT 1 FROM pribenix_ClubMembers M WHERE M.ClubID = C.ClubID AND M.UserID = p_ActorUserID AND M.Status = 1))
-          AND (p_IsPublic IS NULL OR C.IsPublic = p_IsPublic)
-          AND (IFNULL(p_AuditingStatus, 0) = 0 OR (p_AuditingStatus % 10 = 9 AND C.AuditingStatus > p_AuditingStatus)
-               OR (p_AuditingStatus % 10 <> 9 AND C.AuditingStatus = p_AuditingStatus))
-          AND (IFNULL(p_ClubNameFilter, '') = '' OR C.ClubName LIKE CONCAT('%', p_ClubNameFilter, '%'));
+    SELECT COUNT(*) FROM pribenix_FileThreads
+        WHERE (IFNULL(p_OwnerUserID, -1) <= 0 OR OwnerUserID = p_OwnerUserID)
+            AND (IFNULL(p_OnlyPublic, 0) = 0 OR PrivacyStatus = 30)
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay);
 END
 GO
 
--- A visit to a club's space: its hit count goes up, and a visiting member's last visit time is set.
-CREATE PROCEDURE pribenix_ClubVisit_Create(IN p_ClubID INT, IN p_VisitorUserID INT)
-BEGIN
-    UPDATE pribenix_Clubs SET HitTimes = HitTimes + 1 WHERE ClubID = p_ClubID;
-    IF p_VisitorUserID > 0 THEN
-        UPDATE pribenix_ClubMembers SET LastVisitTime = NOW(3) WHERE ClubID = p_ClubID AND UserID = p_VisitorUserID;
-    END IF;
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
-BEGIN
-    SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
+CREATE PROCEDURE pribenix_FileThreads_GetForAdmin(IN p_AuditingStatusForDisplay INT, IN p_UserID INT, IN p_Keywords VARCHAR(256),
+    IN p_PageSize INT, IN p_PageIndex INT)
 BEGIN
     DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
-    SELECT * FROM pribenix_ClubMembers
-        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
-        ORDER BY LastVisitTime DESC
+    SELECT * FROM pribenix_FileThreads
+        WHERE pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+            AND (IFNULL(p_UserID, -1) <= 0 OR OwnerUserID = p_UserID)
+            AND (IFNULL(p_Keywords, '') = '' OR Subject LIKE CONCAT('%', p_Keywords, '%'))
+        ORDER BY ThreadID DESC
         LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_ClubMembers
-        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole);
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
-BEGIN
-    SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
-END
-GO
-
-CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
-    IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
-BEGIN
-    INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
-        VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
-        ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
-            ItemCount = IFNULL(p_ItemCount, 0);
+    SELECT COUNT(*) FROM pribenix_FileThreads
+        WHERE pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+            AND (IFNULL(p_UserID, -1) <= 0 OR OwnerUserID = p_UserID)
+            AND (IFNULL(p_Keywords, '') = '' OR Subject LIKE CONCAT('%', p_Keywords, '%'));
 END
 GO

@@ -301,7 +301,7 @@ namespace DalroNia.File
                 }
 
 
-                if (query.SortOrder == SortOrder.Descending)
+                if (query.SortOrder == Common.SortOrder.Descending)
                 {
                     sbOrder.Append(" desc ");
                 }

@@ -4,14 +4,17 @@ using System.Text;
 using Lucene.Net.Analysis;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
+using Lucene.Net.Analysis.Core;
 using Lucene.Net.Search;
 using Lucene.Net.Store;
 using Lucene.Net.Util;
 using DalroNia.Common;
+using DalroNia.Application;
+using DalroNia.Configuration;
 using DalroNia.File;
 using DalroNia.Utils;
-using Version = Lucene.Net.Util.Version;
+using Version = Lucene.Net.Util.LuceneVersion;
 
 namespace DalroNia.LuceneSearch
 {
@@ -65,7 +68,7 @@ namespace DalroNia.LuceneSearch
             {
                 Term term = new Term(FileIndexFields.UserID, query.SearchScopeUserID.ToString());
                 Query q = new TermQuery(term);
-                filterQuery.Add(q, BooleanClause.Occur.MUST);
+                filterQuery.Add(q, Occur.MUST);
             }
 
             #region SiteCategoryID
@@ -74,8 +77,8 @@ namespace DalroNia.LuceneSearch
             {
                 if (query.IncludeSiteCategoryDescendant)
                 {
-                    QueryParser qp = new QueryParser(CurrentLuceneVersion, FileIndexFields.SiteCategoryID, new WhitespaceAnalyzer());
-                    List<SiteCategory> siteCategoryList = SiteCategories.Instance(ApplicationIDs.Instance().File()).GetAllChilds(query.SiteCategoryID, false);
+                    QueryParser qp = new QueryParser(CurrentLuceneVersion, FileIndexFields.SiteCategoryID, new WhitespaceAnalyzer(CurrentLuceneVersion));
+                    List<SiteCategory> siteCategoryList = SiteCategories.Instance(ApplicationIDs.Instance().File()).GetAllChilds(query.SiteCategoryID);
 
                     StringBuilder searchParameters = new StringBuilder();
                     searchParameters.Append(query.SiteCategoryID.ToString());
@@ -89,13 +92,13 @@ namespace DalroNia.LuceneSearch
 
                     Query q = qp.Parse(searchParameters.ToString());
 
-                    whereQuery.Add(q, BooleanClause.Occur.MUST);
+                    whereQuery.Add(q, Occur.MUST);
                 }
                 else
                 {
                     Term term = new Term(FileIndexFields.SiteCategoryID, query.SiteCategoryID.ToString());
                     Query q = new TermQuery(term);
-                    whereQuery.Add(q, BooleanClause.Occur.MUST);
+                    whereQuery.Add(q, Occur.MUST);
                 }
             }
 
@@ -106,7 +109,7 @@ namespace DalroNia.LuceneSearch
             {
                 Term term = new Term(FileIndexFields.PrivacyStatus, ((int)PrivacyStatuses.Public).ToString());
                 Query q = new TermQuery(term);
-                filterQuery.Add(q, BooleanClause.Occur.MUST);
+                filterQuery.Add(q, Occur.MUST);
             }
 
             #region Keyword Query
@@ -124,20 +127,20 @@ namespace DalroNia.LuceneSearch
                     string[] fieldNames = new string[] { FileIndexFields.Subject, FileIndexFields.Body, FileIndexFields.Tags, FileIndexFields.Author };
                     MultiFieldQueryParser queryParser = new MultiFieldQueryParser(CurrentLuceneVersion, fieldNames, GetChineseAnalyzerOfUnTokenized());
 
-                    queryParser.SetLowercaseExpandedTerms(true);
-                    queryParser.SetDefaultOperator(QueryParser.OR_OPERATOR);
+                    queryParser.LowercaseExpandedTerms = true;
+                    queryParser.DefaultOperator = QueryParser.OR_OPERATOR;
 
                     q = queryParser.Parse(segment);
-                    whereQuery.Add(q, BooleanClause.Occur.MUST);
+                    whereQuery.Add(q, Occur.MUST);
                 }
             }
 
             #endregion
 
             // Tags
-            if (!string.IsNullOrEmpty(query.TagName))
+            if (query.TagNames != null && query.TagNames.Length > 0)
             {
-                string[] segs = SegmentForPhraseQuery(query.TagName);
+                string[] segs = SegmentForPhraseQuery(string.Join(" ", query.TagNames));
                 if (segs != null && segs.Length > 0)
                 {
                     PhraseQuery q = new PhraseQuery();
@@ -145,8 +148,8 @@ namespace DalroNia.LuceneSearch
                     foreach (string s in segs)
                         q.Add(new Term(FileIndexFields.Tags, s));
 
-                    q.SetBoost((float)(Math.Pow(3, 5)));
-                    whereQuery.Add(q, BooleanClause.Occur.MUST);
+                    q.Boost = (float)(Math.Pow(3, 5));
+                    whereQuery.Add(q, Occur.MUST);
                 }
             }
 
@@ -157,8 +160,8 @@ namespace DalroNia.LuceneSearch
 
             SortField[] sortFields;
 
-            if (query.SortBy == FullTextQueryFileThreadSortBy.OrderByPostDate)
-                sortFields = new SortField[] { new SortField(FileIndexFields.ThreadID, SortField.INT, true) };
+            if (query.SortBy == FullTextQueryFileThreadsSortBy.LastUpdatedDate)
+                sortFields = new SortField[] { new SortField(FileIndexFields.ThreadID, SortFieldType.INT32, true) };
             else
                 sortFields = new SortField[] { SortField.FIELD_SCORE };
 
@@ -167,7 +170,7 @@ namespace DalroNia.LuceneSearch
 
             Filter filter = null;
 
-            if (filterQuery.Clauses().Count > 0)
+            if (filterQuery.Clauses.Count > 0)
                 filter = new QueryWrapperFilter(filterQuery);
 
 
@@ -290,7 +293,7 @@ namespace DalroNia.LuceneSearch
 
             field = new Field(FileIndexFields.Subject, thread.Subject.ToLower(), Field.Store.YES,
                                                                       Field.Index.ANALYZED, Field.TermVector.YES);
-            field.SetBoost(2f);
+            field.Boost = 2f;
             doc.Add(field);
 
             field = new Field(FileIndexFields.Body, HtmlUtils.StripAllTags(thread.GetBody(false).ToLower()), Field.Store.YES,
@@ -311,7 +314,7 @@ namespace DalroNia.LuceneSearch
                 foreach (string tag in thread.UserTags)
                 {
                     field = new Field(FileIndexFields.Tags, tag.ToLower(), Field.Store.YES, Field.Index.ANALYZED);
-                    field.SetBoost(2);
+                    field.Boost = 2;
                     doc.Add(field);
                 }
             }
@@ -325,7 +328,7 @@ namespace DalroNia.LuceneSearch
             doc.Add(field);
 
             field = new Field(FileIndexFields.PostDate,
-                                                  DateTools.DateToString(thread.PostDate, DateTools.Resolution.DAY),
+                                                  DateTools.DateToString(thread.PostDate, DateResolution.DAY),
                                                      Field.Store.YES, Field.Index.NOT_ANALYZED);
             doc.Add(field);
 

@@ -1,9 +1,5 @@
 using System.Xml.Linq;
-using DalroNia.Access;
 using DalroNia.Common;
-using DalroNia.Membership;
-using DalroNia.Service.Common;
-using DalroNia.Service.Membership;
 using DalroNia.Utils;
 
 namespace DalroNia.File.Modules
