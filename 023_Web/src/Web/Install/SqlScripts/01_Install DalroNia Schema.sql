@@ -517,6 +517,161 @@ BEGIN
     END IF;
     IF p_returnRecordCount = 1 THEN
         CALL pribenix_gallery_Count(p_sqlCount);
+-- ===== Issue 6: common services (notices, activities, points, areas) and the message center =====
+
+-- Notices: notice items (NoticeItemKeys) and the notices sent to users (NoticeProcessorFactory)
+CREATE TABLE pribenix_NoticeItems (
+    ItemID INT NOT NULL PRIMARY KEY,
+    ItemKey VARCHAR(64) NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    UNIQUE KEY IX_pribenix_NoticeItems_ItemKey (ItemKey)
+)
+GO
+
+CREATE TABLE pribenix_NoticeRecords (
+    NoticeRecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    NoticeItemID INT NOT NULL,
+    NoticeItemKey VARCHAR(64) NOT NULL DEFAULT '',
+    UserID INT NOT NULL,
+    Receiver VARCHAR(64) NOT NULL DEFAULT '',
+    LeadingActorUserID INT NOT NULL DEFAULT 0,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    LeadingActorUrl VARCHAR(512) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    RelativeItemUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    ProcessUrl VARCHAR(512) NOT NULL DEFAULT '',
+    IsRead TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_NoticeRecords_UserID (UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_NoticeItems_Get()
+BEGIN
+    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_NoticeItems ORDER BY ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_NoticeRecord_Create(IN p_ApplicationID INT, IN p_NoticeItemID INT, IN p_NoticeItemKey VARCHAR(64),
+    IN p_UserID INT, IN p_Receiver VARCHAR(64), IN p_LeadingActorUserID INT, IN p_LeadingActor VARCHAR(64), IN p_LeadingActorUrl VARCHAR(512),
+    IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_RelativeItemUrl VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_ProcessUrl VARCHAR(512))
+BEGIN
+    INSERT INTO pribenix_NoticeRecords (ApplicationID, NoticeItemID, NoticeItemKey, UserID, Receiver, LeadingActorUserID, LeadingActor,
+        LeadingActorUrl, RelativeItemID, RelativeItemName, RelativeItemUrl, Subject, Body, ProcessUrl)
+    VALUES (p_ApplicationID, p_NoticeItemID, p_NoticeItemKey, p_UserID, p_Receiver, p_LeadingActorUserID, p_LeadingActor,
+        p_LeadingActorUrl, p_RelativeItemID, p_RelativeItemName, p_RelativeItemUrl, p_Subject, p_Body, p_ProcessUrl);
+END
+GO
+
+-- How a user wants each notice item sent (no row: by private message, not by email)
+CREATE TABLE pribenix_UserNoticeSettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    UseEmail TINYINT(1) NOT NULL DEFAULT 0,
+    UsePrivateMessage TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserNoticeSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, UseEmail, UsePrivateMessage FROM pribenix_UserNoticeSettings WHERE UserID = p_UserID;
+END
+GO
+
+-- Activities: activity items (ActivityItemKeys), user activities, friend activities, items a user does not send to friends
+CREATE TABLE pribenix_ActivityItems (
+    ItemID INT NOT NULL PRIMARY KEY,
+    ItemKey VARCHAR(64) NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    UNIQUE KEY IX_pribenix_ActivityItems_ItemKey (ItemKey)
+)
+GO
+
+CREATE TABLE pribenix_UserActivities (
+    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ActivityItemID INT NOT NULL,
+    LeadingActorUserID INT NOT NULL,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserActivities_LeadingActorUserID (LeadingActorUserID)
+)
+GO
+
+CREATE TABLE pribenix_FriendActivities (
+    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ActivityItemID INT NOT NULL,
+    LeadingActorUserID INT NOT NULL,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_FriendActivities_UserID (UserID)
+)
+GO
+
+CREATE TABLE pribenix_UserActivityItemsOfNotSending (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_ActivityItems_Get()
+BEGIN
+    SELECT ItemID, ItemKey, ApplicationID, ItemName FROM pribenix_ActivityItems ORDER BY ItemID;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserActivity_Create(IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
+    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_UserActivities (ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
+    VALUES (p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
+END
+GO
+
+CREATE PROCEDURE pribenix_FriendActivity_Create(IN p_UserID INT, IN p_ApplicationID INT, IN p_ActivityItemID INT, IN p_LeadingActorUserID INT,
+    IN p_LeadingActor VARCHAR(64), IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), IN p_Subject VARCHAR(1024),
+    IN p_Body LONGTEXT, IN p_IsPublic TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_FriendActivities (UserID, ApplicationID, ActivityItemID, LeadingActorUserID, LeadingActor, RelativeItemID, RelativeItemName, Subject, Body, IsPublic)
+    VALUES (p_UserID, p_ApplicationID, p_ActivityItemID, p_LeadingActorUserID, p_LeadingActor, p_RelativeItemID, p_RelativeItemName, p_Subject, p_Body, p_IsPublic);
+END
+GO
+
+CREATE PROCEDURE pribenix_UserActivitySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey FROM pribenix_UserActivityItemsOfNotSending WHERE UserID = p_UserID;
+END
+GO
+
+-- The friends of a user (table pribenix_Friends (UserID, FriendUserID) comes with the friends' issue; no friends until it exists)
+CREATE PROCEDURE pribenix_Activity_GetFriendUserIDs(IN p_UserID INT)
+BEGIN
+    IF EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'pribenix_Friends') THEN
+        SELECT FriendUserID AS UserID FROM pribenix_Friends WHERE UserID = p_UserID;
+    ELSE
+        SELECT UserID FROM pribenix_Users WHERE 1 = 0;
     END IF;
 END
 GO
@@ -2084,6 +2239,442 @@ GO
 
 CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
 BEGIN
+-- Points: point item rules (UserPointItemKeys) and users' point records
+CREATE TABLE pribenix_UserPointItemRoles (
+    ItemKey VARCHAR(64) NOT NULL PRIMARY KEY,
+    ItemName VARCHAR(128) NOT NULL DEFAULT '',
+    BasicPoints INT NOT NULL DEFAULT 0,
+    ReportPoints INT NOT NULL DEFAULT 0,
+    CreditPoints INT NOT NULL DEFAULT 0,
+    TradePoints INT NOT NULL DEFAULT 0
+)
+GO
+
+CREATE TABLE pribenix_UserPointRecords (
+    RecordID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    UserID INT NOT NULL,
+    PointItemName VARCHAR(128) NOT NULL DEFAULT '',
+    PointCategory INT NOT NULL,
+    Points INT NOT NULL,
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_UserPointRecords_UserID (UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPointItemRoles_Get()
+BEGIN
+    SELECT ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints FROM pribenix_UserPointItemRoles;
+END
+GO
+
+CREATE PROCEDURE pribenix_UserPointRecord_Create(IN p_UserID INT, IN p_PointItemName VARCHAR(128), IN p_PointCategory INT,
+    IN p_Points INT, IN p_Description VARCHAR(512))
+BEGIN
+    INSERT INTO pribenix_UserPointRecords (UserID, PointItemName, PointCategory, Points, Description)
+    VALUES (p_UserID, p_PointItemName, p_PointCategory, p_Points, p_Description);
+END
+GO
+
+-- Areas: regions for the region drop-downs (AreaServices)
+CREATE TABLE pribenix_Areas (
+    AreaID INT NOT NULL PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    Name VARCHAR(64) NOT NULL,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_Areas_ParentID (ParentID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Areas_Get()
+BEGIN
+    SELECT AreaID, ParentID, Name FROM pribenix_Areas ORDER BY ParentID, DisplayOrder, AreaID;
+END
+GO
+
+-- Roles of an application (-1: all roles); person users by role and rank (mass messages)
+CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
+BEGIN
+    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE p_ApplicationID = -1 OR ApplicationID = p_ApplicationID ORDER BY RoleID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PersonUsers_Get(IN p_RoleID INT, IN p_Rank INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT u.UserID FROM pribenix_Users u
+        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
+          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID))
+        ORDER BY u.UserID LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_Users u
+        WHERE u.UserType = 1 AND (p_Rank <= 0 OR u.`Rank` = p_Rank)
+          AND (p_RoleID <= 0 OR EXISTS (SELECT 1 FROM pribenix_UsersInRoles ur WHERE ur.UserID = u.UserID AND ur.RoleID = p_RoleID));
+END
+GO
+
+-- Private messages: one thread per message, its posts, and each user's inbox and outbox
+CREATE TABLE pribenix_PrivateMessages (
+    ThreadID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    SenderUserID INT NOT NULL,
+    Sender VARCHAR(64) NOT NULL DEFAULT '',
+    ReceiverUserID INT NOT NULL,
+    Receiver VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    MessageType INT NOT NULL DEFAULT 1,
+    IsLocked TINYINT(1) NOT NULL DEFAULT 0,
+    CreateDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE TABLE pribenix_PrivateMessagePosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL,
+    ParentPostID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(256) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_PrivateMessagePosts_ThreadID (ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PrivateMessageInbox (
+    UserID INT NOT NULL,
+    ThreadID INT NOT NULL,
+    IsRead TINYINT(1) NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserID, ThreadID)
+)
+GO
+
+CREATE TABLE pribenix_PrivateMessageOutbox (
+    UserID INT NOT NULL,
+    ThreadID INT NOT NULL,
+    PRIMARY KEY (UserID, ThreadID)
+)
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_Create(IN p_SenderUserID INT, IN p_Sender VARCHAR(64), IN p_ReceiverUserID INT, IN p_Receiver VARCHAR(64),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_MessageType INT, IN p_IsLocked TINYINT(1), OUT p_ThreadID INT, OUT p_PostID INT)
+BEGIN
+    INSERT INTO pribenix_PrivateMessages (SenderUserID, Sender, ReceiverUserID, Receiver, Subject, Body, MessageType, IsLocked)
+        VALUES (p_SenderUserID, p_Sender, p_ReceiverUserID, p_Receiver, p_Subject, p_Body, p_MessageType, IFNULL(p_IsLocked, 0));
+    SET p_ThreadID = LAST_INSERT_ID();
+    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
+        VALUES (p_ThreadID, 0, p_SenderUserID, p_Sender, p_Subject, p_Body);
+    SET p_PostID = LAST_INSERT_ID();
+    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0);
+    INSERT INTO pribenix_PrivateMessageOutbox (UserID, ThreadID) VALUES (p_SenderUserID, p_ThreadID);
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessagePost_Create(IN p_ThreadID INT, IN p_ParentPostID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
+    IN p_Subject VARCHAR(256), IN p_Body LONGTEXT, IN p_ReceiverUserID INT, OUT p_PostID INT)
+BEGIN
+    INSERT INTO pribenix_PrivateMessagePosts (ThreadID, ParentPostID, UserID, Author, Subject, Body)
+        VALUES (p_ThreadID, p_ParentPostID, p_UserID, p_Author, p_Subject, p_Body);
+    SET p_PostID = LAST_INSERT_ID();
+    UPDATE pribenix_PrivateMessages SET LastModified = CURRENT_TIMESTAMP(3) WHERE ThreadID = p_ThreadID;
+    INSERT INTO pribenix_PrivateMessageInbox (UserID, ThreadID, IsRead) VALUES (p_ReceiverUserID, p_ThreadID, 0)
+        ON DUPLICATE KEY UPDATE IsRead = 0;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_Get(IN p_ThreadID INT)
+BEGIN
+    SELECT * FROM pribenix_PrivateMessages WHERE ThreadID = p_ThreadID;
+    SELECT * FROM pribenix_PrivateMessagePosts WHERE ThreadID = p_ThreadID ORDER BY PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessages_GetInbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT m.ThreadID, m.SenderUserID, m.Sender, m.Subject, b.IsRead, m.LastModified
+        FROM pribenix_PrivateMessageInbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
+        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessages_GetOutbox(IN p_UserID INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT m.ThreadID, m.ReceiverUserID, m.Receiver, m.Subject, m.LastModified
+        FROM pribenix_PrivateMessageOutbox b JOIN pribenix_PrivateMessages m ON m.ThreadID = b.ThreadID
+        WHERE b.UserID = p_UserID ORDER BY m.LastModified DESC, m.ThreadID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessages_GetNoReadCount(IN p_UserID INT, OUT p_NoReadCount INT)
+BEGIN
+    SELECT COUNT(*) INTO p_NoReadCount FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND IsRead = 0;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_SetReadFlag(IN p_UserID INT, IN p_ThreadID INT, IN p_IsRead TINYINT(1))
+BEGIN
+    UPDATE pribenix_PrivateMessageInbox SET IsRead = p_IsRead WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+END
+GO
+
+CREATE PROCEDURE pribenix_PrivateMessage_DeleteFromBox(IN p_UserID INT, IN p_ThreadID INT, IN p_IsInbox TINYINT(1))
+BEGIN
+    IF p_IsInbox THEN
+        DELETE FROM pribenix_PrivateMessageInbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+    ELSE
+        DELETE FROM pribenix_PrivateMessageOutbox WHERE UserID = p_UserID AND ThreadID = p_ThreadID;
+    END IF;
+END
+GO
+
+-- Impeach (abuse) reports
+CREATE TABLE pribenix_ImpeachReports (
+    ReportID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ReporterUserID INT NOT NULL DEFAULT 0,
+    Reporter VARCHAR(64) NOT NULL DEFAULT '',
+    OriginalUrl VARCHAR(512) NOT NULL DEFAULT '',
+    Remark VARCHAR(1024) NOT NULL DEFAULT '',
+    IsCompleted TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+-- p_CompletedFirst: -1 newest first; 1 completed reports first; 0 uncompleted reports first
+CREATE PROCEDURE pribenix_ImpeachReports_Get(IN p_CompletedFirst INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(p_PageIndex, 1) - 1) * p_PageSize;
+    SELECT * FROM pribenix_ImpeachReports
+        ORDER BY CASE WHEN p_CompletedFirst = 1 THEN -IsCompleted WHEN p_CompletedFirst = 0 THEN IsCompleted ELSE 0 END,
+            DateCreated DESC, ReportID DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) AS TotalRecords FROM pribenix_ImpeachReports;
+END
+GO
+
+CREATE PROCEDURE pribenix_ImpeachReport_Delete(IN p_ReportID INT)
+BEGIN
+    DELETE FROM pribenix_ImpeachReports WHERE ReportID = p_ReportID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsCompleted TINYINT(1))
+BEGIN
+    UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
+END
+GO
+
+-- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
+CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
+    RETURN LAST_INSERT_ID()
+GO
+
+-- Email queue (Emails.EnqueuEmail)
+CREATE TABLE pribenix_EmailQueue (
+    EmailID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    MailFrom VARCHAR(512) NOT NULL DEFAULT '',
+    MailTo LONGTEXT NOT NULL,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    IsBodyHtml TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE PROCEDURE pribenix_EmailQueue_Enqueue(IN p_MailFrom VARCHAR(512), IN p_MailTo LONGTEXT, IN p_Subject VARCHAR(512),
+    IN p_Body LONGTEXT, IN p_IsBodyHtml TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_EmailQueue (MailFrom, MailTo, Subject, Body, IsBodyHtml) VALUES (p_MailFrom, p_MailTo, p_Subject, p_Body, p_IsBodyHtml);
+END
+GO
+
+-- ===== Issue 7: ApplicationSupport and Club =====
+
+-- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
+CREATE TABLE pribenix_SiteCategories (
+    CategoryID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ParentID INT NOT NULL DEFAULT 0,
+    ApplicationID INT NOT NULL,
+    CategoryName VARCHAR(128) NOT NULL DEFAULT '',
+    Description VARCHAR(512) NOT NULL DEFAULT '',
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    Depth INT NOT NULL DEFAULT 0,
+    ChildCount INT NOT NULL DEFAULT 0,
+    ItemCount INT NOT NULL DEFAULT 0,
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    KEY IX_pribenix_SiteCategories_ApplicationID (ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_SiteCategory_CreateUpdateDelete(IN p_Action INT, INOUT p_CategoryID INT, IN p_ParentID INT, IN p_ItemCount INT,
+    IN p_ApplicationID INT, IN p_CategoryName VARCHAR(128), IN p_Description VARCHAR(512), IN p_DisplayOrder INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_Depth INT DEFAULT 0;
+    IF p_Action = 1 THEN
+        SET v_ParentID = IFNULL(p_ParentID, 0);
+        IF v_ParentID > 0 THEN
+            SELECT Depth + 1 INTO v_Depth FROM pribenix_SiteCategories WHERE CategoryID = v_ParentID;
+        END IF;
+        INSERT INTO pribenix_SiteCategories (ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, PropertyNames, PropertyValues)
+            VALUES (v_ParentID, p_ApplicationID, p_CategoryName, IFNULL(p_Description, ''), IFNULL(p_DisplayOrder, 0), v_Depth, p_PropertyNames, p_PropertyValues);
+        SET p_CategoryID = LAST_INSERT_ID();
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = v_ParentID;
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_SiteCategories SET CategoryName = p_CategoryName, Description = IFNULL(p_Description, ''),
+            DisplayOrder = IFNULL(p_DisplayOrder, 0), ItemCount = IFNULL(p_ItemCount, ItemCount),
+            PropertyNames = p_PropertyNames, PropertyValues = p_PropertyValues
+            WHERE CategoryID = p_CategoryID;
+    ELSEIF p_Action = 4 THEN
+        SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
+        DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_CategoryID;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+    END IF;
+END
+GO
+
+-- Merge: the children and item count of the first category go to the second, then the first is deleted
+-- (the applications' modules move their items on the BeforeSiteCategoryMerge event; the C# sets the depths).
+CREATE PROCEDURE pribenix_SiteCategory_Merge(IN p_fromCategoryID INT, IN p_toCategoryID INT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    DECLARE v_ChildCount INT DEFAULT 0;
+    DECLARE v_ItemCount INT DEFAULT 0;
+    SELECT ParentID, ChildCount, ItemCount INTO v_ParentID, v_ChildCount, v_ItemCount
+        FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE ParentID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + v_ChildCount, ItemCount = ItemCount + v_ItemCount
+        WHERE CategoryID = p_toCategoryID;
+    DELETE FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+END
+GO
+
+-- Move: the first category becomes a child of the second (0 = a root category); the C# sets the depths.
+CREATE PROCEDURE pribenix_SiteCategory_Move(IN p_fromCategoryID INT, IN p_toCategoryID INT)
+BEGIN
+    DECLARE v_ParentID INT DEFAULT 0;
+    SELECT ParentID INTO v_ParentID FROM pribenix_SiteCategories WHERE CategoryID = p_fromCategoryID;
+    IF v_ParentID <> p_toCategoryID THEN
+        UPDATE pribenix_SiteCategories SET ParentID = p_toCategoryID WHERE CategoryID = p_fromCategoryID;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount - 1 WHERE CategoryID = v_ParentID AND ChildCount > 0;
+        UPDATE pribenix_SiteCategories SET ChildCount = ChildCount + 1 WHERE CategoryID = p_toCategoryID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_SiteCategory_UpdateDepth(IN p_CategoryID INT, IN p_Depth INT)
+BEGIN
+    UPDATE pribenix_SiteCategories SET Depth = p_Depth WHERE CategoryID = p_CategoryID;
+END
+GO
+
+CREATE PROCEDURE pribenix_SiteCategories_Get(IN p_ApplicationID INT, OUT p_MaxDepth INT)
+BEGIN
+    SELECT CategoryID, ParentID, ApplicationID, CategoryName, Description, DisplayOrder, Depth, ChildCount, ItemCount, PropertyNames, PropertyValues
+        FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID ORDER BY DisplayOrder, CategoryID;
+    SELECT MAX(Depth) INTO p_MaxDepth FROM pribenix_SiteCategories WHERE ApplicationID = p_ApplicationID;
+END
+GO
+
+-- Temporary attachments (uploaded before the item they belong to is saved)
+CREATE TABLE pribenix_TemporaryAttachments (
+    AttachmentID CHAR(36) NOT NULL PRIMARY KEY,
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    SectionID INT NOT NULL DEFAULT 0,
+    FileName VARCHAR(512) NOT NULL,
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_TemporaryAttachments_User (UserID, ApplicationID, SectionID)
+)
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachment_Create(IN p_AttachmentID CHAR(36), IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT,
+    IN p_FileName VARCHAR(512), IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT)
+BEGIN
+    INSERT INTO pribenix_TemporaryAttachments (AttachmentID, UserID, ApplicationID, SectionID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width)
+        VALUES (p_AttachmentID, p_UserID, p_ApplicationID, p_SectionID, p_FileName, IFNULL(p_FriendlyFileName, ''), IFNULL(p_ContentType, ''), p_ContentSize, p_Height, p_Width);
+END
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachment_Delete(IN p_AttachmentID CHAR(36))
+BEGIN
+    DELETE FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachment_Get(IN p_AttachmentID CHAR(36))
+BEGIN
+    SELECT * FROM pribenix_TemporaryAttachments WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachments_Get(IN p_UserID INT, IN p_ApplicationID INT, IN p_SectionID INT)
+BEGIN
+    SELECT * FROM pribenix_TemporaryAttachments WHERE UserID = p_UserID AND ApplicationID = p_ApplicationID AND SectionID = p_SectionID
+        ORDER BY DateCreated;
+END
+GO
+
+CREATE PROCEDURE pribenix_TemporaryAttachments_GetBeforeDays(IN p_Days INT)
+BEGIN
+    SELECT * FROM pribenix_TemporaryAttachments WHERE DateCreated < NOW(3) - INTERVAL p_Days DAY;
+END
+GO
+
+-- Clubs (made in the database: no screen creates one), their members and visits.
+-- AuditingStatus: AuditingStatuses (20 pending, 40 approved); MemberRole: 1 member, 2 manager, 3 owner; Status: 1 approved.
+CREATE TABLE pribenix_Clubs (
+    ClubID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ClubName VARCHAR(128) NOT NULL,
+    DomainName VARCHAR(64) NOT NULL,
+    OwnerUserID INT NOT NULL DEFAULT 0,
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    IsEnabled TINYINT(1) NOT NULL DEFAULT 1,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    ForumGroupOption INT NOT NULL DEFAULT 0,
+    Points INT NOT NULL DEFAULT 0,
+    HitTimes INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NULL,
+    PropertyValues LONGTEXT NULL,
+    UNIQUE KEY IX_pribenix_Clubs_DomainName (DomainName)
+)
+GO
+
+CREATE TABLE pribenix_ClubMembers (
+    ClubID INT NOT NULL,
+    UserID INT NOT NULL,
+    MemberRole INT NOT NULL DEFAULT 1,
+    Status INT NOT NULL DEFAULT 1,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastVisitTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (ClubID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_ClubApplicationSettings (
+    ClubID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    DisplayInClubDomain TINYINT(1) NOT NULL DEFAULT 1,
+    DisplayNameInClubDomain VARCHAR(64) NOT NULL DEFAULT '',
+    ItemCount INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ClubID, ApplicationID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Club_Get(IN p_ClubID INT, IN p_DomainName VARCHAR(64))
+BEGIN
     IF p_ClubID > 0 THEN
         SELECT * FROM pribenix_Clubs WHERE ClubID = p_ClubID;
     ELSE
@@ -2307,5 +2898,39 @@ BEGIN
         WHERE pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
             AND (IFNULL(p_UserID, -1) <= 0 OR OwnerUserID = p_UserID)
             AND (IFNULL(p_Keywords, '') = '' OR Subject LIKE CONCAT('%', p_Keywords, '%'));
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubMember_Get(IN p_ClubID INT, IN p_UserID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubMembers WHERE ClubID = p_ClubID AND UserID = p_UserID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubMembers_Get(IN p_ClubID INT, IN p_Status INT, IN p_MemberRole INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT * FROM pribenix_ClubMembers
+        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole)
+        ORDER BY LastVisitTime DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_ClubMembers
+        WHERE ClubID = p_ClubID AND (p_Status IS NULL OR Status = p_Status) AND (p_MemberRole IS NULL OR MemberRole = p_MemberRole);
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubApplicationSettingss_Get(IN p_ClubID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubApplicationSettings WHERE ClubID = p_ClubID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubApplicationSettings_Update(IN p_ClubID INT, IN p_ApplicationID INT, IN p_DisplayInClubDomain TINYINT(1),
+    IN p_DisplayNameInClubDomain VARCHAR(64), IN p_ItemCount INT)
+BEGIN
+    INSERT INTO pribenix_ClubApplicationSettings (ClubID, ApplicationID, DisplayInClubDomain, DisplayNameInClubDomain, ItemCount)
+        VALUES (p_ClubID, p_ApplicationID, p_DisplayInClubDomain, IFNULL(p_DisplayNameInClubDomain, ''), IFNULL(p_ItemCount, 0))
+        ON DUPLICATE KEY UPDATE DisplayInClubDomain = p_DisplayInClubDomain, DisplayNameInClubDomain = IFNULL(p_DisplayNameInClubDomain, ''),
+            ItemCount = IFNULL(p_ItemCount, 0);
 END
 GO
