@@ -6,6 +6,7 @@ using Xunit;
 
 namespace DalroNia.Tests
 {
+    using File = System.IO.File;
     /// <summary>ConvertHandle.ashx: moves the attachments of a v3.1 site (old database oldConnection) into v3.2's storage layout.</summary>
     [Collection("Site")]
     public class ConvertHandleTests

@@ -19,6 +19,7 @@ using log4net;
 
 namespace DalroNia.Web.ConvertResource
 {
+    using File = System.IO.File;
     /// <summary>
     /// 将旧版本的资源文件转换到新的目录结构
     /// </summary>

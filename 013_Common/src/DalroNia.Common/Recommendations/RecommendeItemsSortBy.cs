@@ -5,10 +5,7 @@ namespace DalroNia.Common
     /// </summary>
     public enum RecommendeItemsSortBy
     {
-        /// <summary>
-        /// 推荐时间
-        /// </summary>
-        CommendDate = 0,
-        DateCreated = 0
+        DateCreated = 1,
+        CommendDate = 1
     }
 }
