@@ -1,5 +1,7 @@
 using System.Web;
 using DalroNia.Common;
+using DalroNia.Application;
+using DalroNia.Configuration;
 using System.Xml.Linq;
 
 namespace DalroNia.Event.Modules

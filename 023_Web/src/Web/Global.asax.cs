@@ -59,6 +59,11 @@ namespace DalroNia.Web
             routes.MapRoute("ClubDomain_Bookmark", "c/{clubDomainName}/Bookmark/{action}", new { controller = "ClubBookmark", action = "Home" });
             routes.MapRoute("ClubDomain_Bookmark_IIS6", "c/{clubDomainName}/Bookmark.aspx/{action}", new { controller = "ClubBookmark", action = "Home" });
             routes.MapRoute("Manage_Bookmark", "Manage/ManageBookmark.aspx/{action}", new { controller = "ManageBookmark", action = "ManageBookmarks" });
+
+            // Event: 活动后台管理; File: 群组文件 ~/c/{clubDomainName}/File/...
+            routes.MapRoute("Manage_Event", "Manage/ManageEvent.aspx/{action}", new { controller = "ManageEvent", action = "ManageEvents" });
+            routes.MapRoute("ClubDomain_File", "c/{clubDomainName}/File/{action}", new { controller = "ClubFile", action = "Home" });
+            routes.MapRoute("ClubDomain_File_IIS6", "c/{clubDomainName}/File.aspx/{action}", new { controller = "ClubFile", action = "Home" });
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DalroNia.Caching;
 using DalroNia.Common;
-using DalroNia.Service;
+using DalroNia.Configuration;
 using DalroNia.Utils;
 
 namespace DalroNia.Event

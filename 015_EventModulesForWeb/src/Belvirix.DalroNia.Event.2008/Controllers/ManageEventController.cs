@@ -9,6 +9,9 @@ using System.Web.Routing;
 using DalroNia.Common;
 using DalroNia.Common.Controllers;
 using DalroNia.Web;
+using DalroNia.Utils;
+using DalroNia.Configuration;
+using DalroNia.Application;
 
 
 namespace DalroNia.Event.Controllers
@@ -34,7 +37,7 @@ namespace DalroNia.Event.Controllers
             Dictionary<int, string> siteCategories = new Dictionary<int, string>();
             foreach (EventThread e in pds.Records)
             {
-                SiteCategory sc = SiteCategories.Instance(ApplicationIDs.Instance().Event()).Get(e.SiteCategoryID, true);
+                SiteCategory sc = SiteCategories.Instance(ApplicationIDs.Instance().Event()).Get(e.SiteCategoryID);
                 if (sc != null)
                     siteCategories[e.EventID] = sc.CategoryName;
                 else
@@ -354,7 +357,7 @@ namespace DalroNia.Event.Controllers
         [AcceptVerbs(HttpVerbs.Get)]
         public ActionResult DeleteEventPhotoComment(int commentID, string returnUrl)
         {
-            EventPost ep = EventPosts.GetEventPost(commentID, true);
+            EventPhotoComment ep = EventPhotoComments.GetEventPhotoComment(commentID, true);
 
             if (ep == null)
                 throw new ArgumentException(string.Format("commentID为{0}的照片评论不存在", commentID));
@@ -614,7 +617,7 @@ namespace DalroNia.Event.Controllers
             //添加总活动数统计
             manageableCount.Add(new ManageableCount() { Name = "总活动", Value = app.TotalCount });
 
-            return Json(manageableCount);
+            return Json(manageableCount, JsonRequestBehavior.AllowGet);
         }
 
         #endregion

@@ -18,8 +18,8 @@ namespace DalroNia.Event.Modules
                 eventPhotoComment.Author = DalroNia.Common.Formatter.FormatSingleLinePlainTextForStorage(eventPhotoComment.Author);
                 eventPhotoComment.Body = DalroNia.Common.Formatter.FormatMultiLinePlainTextForStorage(eventPhotoComment.Body, true);
 
-                if (DalroNia.Common.PRIBENIXConfig.Instance().EnableEmoticon)
-                    eventPhotoComment.Body = DalroNia.Common.EmotionManager.Instance().EmoticonTransforms(eventPhotoComment.Body);
+                if (DalroNia.Configuration.PRIBENIXConfig.Instance().EnableEmoticon)
+                    eventPhotoComment.Body = DalroNia.Common.Smilies.EmoticonTransforms(eventPhotoComment.Body);
             }
         }        
 

@@ -18,8 +18,8 @@ namespace DalroNia.Event.Modules
                 eventPhoto.FriendlyFileName = DalroNia.Common.Formatter.FormatSingleLinePlainTextForStorage(eventPhoto.FriendlyFileName);
                 eventPhoto.Description = DalroNia.Common.Formatter.FormatMultiLinePlainTextForStorage(eventPhoto.Description, true);
 
-                if (DalroNia.Common.PRIBENIXConfig.Instance().EnableEmoticon)
-                    eventPhoto.Description = DalroNia.Common.EmotionManager.Instance().EmoticonTransforms(eventPhoto.Description);
+                if (DalroNia.Configuration.PRIBENIXConfig.Instance().EnableEmoticon)
+                    eventPhoto.Description = DalroNia.Common.Smilies.EmoticonTransforms(eventPhoto.Description);
             }
         }        
 

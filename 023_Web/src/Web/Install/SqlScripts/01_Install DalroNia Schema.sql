@@ -2368,3 +2368,332 @@ BEGIN
             AND (IFNULL(p_Keywords, '') = '' OR Subject LIKE CONCAT('%', p_Keywords, '%'));
 END
 GO
+
+-- 站点的应用: 内容统计(目前统计活动 116、文件 115)与为用户安装应用
+CREATE PROCEDURE pribenix_Application_Get(IN p_ApplicationID INT)
+BEGIN
+    IF p_ApplicationID = 116 THEN
+        SELECT COUNT(*) AS TotalCount, IFNULL(SUM(DateCreated > NOW() - INTERVAL 1 DAY), 0) AS CountInPast24Hours FROM pribenix_EventThreads;
+    ELSEIF p_ApplicationID = 115 THEN
+        SELECT COUNT(*) AS TotalCount, IFNULL(SUM(PostDate > NOW() - INTERVAL 1 DAY), 0) AS CountInPast24Hours FROM pribenix_FileThreads;
+    ELSE
+        SELECT 0 AS TotalCount, 0 AS CountInPast24Hours;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_Application_Install(IN p_PresentAreaID INT, IN p_OwnerID INT, IN p_ApplicationID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_UserApplicationSettings (UserID, ApplicationID, DisplayInUserDomain) VALUES (p_OwnerID, p_ApplicationID, 1);
+END
+GO
+
+-- 活动(Event, ApplicationID 116): 活动、成员、照片、照片评论、留言（由数据库输入）
+CREATE TABLE pribenix_EventThreads (
+    EventID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    EventName VARCHAR(256) NOT NULL DEFAULT '',
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    ClubID INT NOT NULL DEFAULT 0,
+    SiteCategoryID INT NOT NULL DEFAULT 0,
+    AreaCode VARCHAR(32) NOT NULL DEFAULT '',
+    IsPublic TINYINT(1) NOT NULL DEFAULT 1,
+    IsOnlyAllowClubMemberSignUp TINYINT(1) NOT NULL DEFAULT 0,
+    IsAllowAnonymousUserSignUp TINYINT(1) NOT NULL DEFAULT 0,
+    AllowMemberInviteFriend TINYINT(1) NOT NULL DEFAULT 1,
+    AllowMemberUploadPhoto TINYINT(1) NOT NULL DEFAULT 1,
+    EventStatus INT NOT NULL DEFAULT 1,
+    LimitCount INT NOT NULL DEFAULT 0,
+    SurplusCount INT NOT NULL DEFAULT 0,
+    StartTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    EndTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    SignEndTime DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    Location VARCHAR(256) NOT NULL DEFAULT '',
+    PayDescription VARCHAR(512) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    MemberCount INT NOT NULL DEFAULT 0,
+    FavoriteCount INT NOT NULL DEFAULT 0,
+    FeaturedPhotoID INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    LastModified DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_EventThreads_ClubID (ClubID)
+)
+GO
+
+CREATE TABLE pribenix_EventMembers (
+    MemberID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    EventID INT NOT NULL,
+    UserID INT NOT NULL,
+    IsApproved TINYINT(1) NOT NULL DEFAULT 1,
+    IsManager TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    UNIQUE KEY IX_pribenix_EventMembers_EventUser (EventID, UserID)
+)
+GO
+
+CREATE TABLE pribenix_EventPhotos (
+    AttachmentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    EventID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize BIGINT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    Description VARCHAR(2000) NOT NULL DEFAULT '',
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_EventPhotos_EventID (EventID)
+)
+GO
+
+CREATE TABLE pribenix_EventPhotoComments (
+    CommentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    AttachmentID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_EventPhotoComments_AttachmentID (AttachmentID)
+)
+GO
+
+CREATE TABLE pribenix_EventPosts (
+    PostID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    EventID INT NOT NULL,
+    UserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(64) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL DEFAULT '',
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    UserHostAddress VARCHAR(64) NOT NULL DEFAULT '',
+    PostDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_EventPosts_EventID (EventID)
+)
+GO
+
+CREATE PROCEDURE pribenix_EventThread_Get(IN p_EventID INT)
+BEGIN
+    SELECT * FROM pribenix_EventThreads WHERE EventID = p_EventID;
+END
+GO
+
+-- 后台查询活动: 名称关键字、站点类别、地区、发起人、状态、审核状态；SortBy 0 发布时间, 1 编辑时间, 2 开始时间, 3 参加人数
+CREATE PROCEDURE pribenix_EventThreads_GetForSearch(IN p_Keyword VARCHAR(256), IN p_SiteCategoryID INT, IN p_AreaCode VARCHAR(32),
+    IN p_UserID INT, IN p_Status INT, IN p_IsPublic TINYINT(1), IN p_AuditingStatusForDisplay INT, IN p_SortBy INT, IN p_SortOrder INT,
+    IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT EventID FROM pribenix_EventThreads
+        WHERE (IFNULL(p_Keyword, '') = '' OR EventName LIKE CONCAT('%', p_Keyword, '%'))
+            AND (IFNULL(p_SiteCategoryID, -1) <= 0 OR SiteCategoryID = p_SiteCategoryID)
+            AND (IFNULL(p_AreaCode, '') = '' OR AreaCode LIKE CONCAT(p_AreaCode, '%'))
+            AND (IFNULL(p_UserID, -1) <= 0 OR UserID = p_UserID)
+            AND (IFNULL(p_Status, -1) <= 0 OR EventStatus = p_Status)
+            AND (p_IsPublic IS NULL OR IsPublic = p_IsPublic)
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+        ORDER BY
+            CASE WHEN p_SortOrder = 1 THEN CASE p_SortBy WHEN 1 THEN LastModified WHEN 2 THEN StartTime ELSE DateCreated END END DESC,
+            CASE WHEN p_SortOrder = 0 THEN CASE p_SortBy WHEN 1 THEN LastModified WHEN 2 THEN StartTime ELSE DateCreated END END ASC,
+            CASE WHEN p_SortBy = 3 AND p_SortOrder = 1 THEN MemberCount END DESC,
+            CASE WHEN p_SortBy = 3 AND p_SortOrder = 0 THEN MemberCount END ASC,
+            EventID DESC
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_EventThreads
+        WHERE (IFNULL(p_Keyword, '') = '' OR EventName LIKE CONCAT('%', p_Keyword, '%'))
+            AND (IFNULL(p_SiteCategoryID, -1) <= 0 OR SiteCategoryID = p_SiteCategoryID)
+            AND (IFNULL(p_AreaCode, '') = '' OR AreaCode LIKE CONCAT(p_AreaCode, '%'))
+            AND (IFNULL(p_UserID, -1) <= 0 OR UserID = p_UserID)
+            AND (IFNULL(p_Status, -1) <= 0 OR EventStatus = p_Status)
+            AND (p_IsPublic IS NULL OR IsPublic = p_IsPublic)
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay);
+END
+GO
+
+CREATE PROCEDURE pribenix_EventThreads_GetForClub(IN p_ClubID INT, IN p_AuditingStatusForDisplay INT, IN p_EventStatus INT,
+    IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT EventID FROM pribenix_EventThreads
+        WHERE ClubID = p_ClubID AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+            AND (p_EventStatus IS NULL OR EventStatus = p_EventStatus)
+        ORDER BY EventID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_EventThreads
+        WHERE ClubID = p_ClubID AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+            AND (p_EventStatus IS NULL OR EventStatus = p_EventStatus);
+END
+GO
+
+CREATE PROCEDURE pribenix_EventThreads_UpdateAuditingStatus(IN p_EventIDs LONGTEXT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_EventThreads SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(EventID, p_EventIDs);
+END
+GO
+
+-- 删除活动及其成员、照片（及照片评论）、留言
+CREATE PROCEDURE pribenix_EventThread_Delete(IN p_EventID INT)
+BEGIN
+    DELETE c FROM pribenix_EventPhotoComments c JOIN pribenix_EventPhotos p ON p.AttachmentID = c.AttachmentID WHERE p.EventID = p_EventID;
+    DELETE FROM pribenix_EventPhotos WHERE EventID = p_EventID;
+    DELETE FROM pribenix_EventPosts WHERE EventID = p_EventID;
+    DELETE FROM pribenix_EventMembers WHERE EventID = p_EventID;
+    DELETE FROM pribenix_EventThreads WHERE EventID = p_EventID;
+END
+GO
+
+CREATE PROCEDURE pribenix_EventThreads_UpdateSiteCategory(IN p_FromSiteCategoryID INT, IN p_ToSiteCategoryID INT)
+BEGIN
+    UPDATE pribenix_EventThreads SET SiteCategoryID = p_ToSiteCategoryID WHERE SiteCategoryID = p_FromSiteCategoryID;
+END
+GO
+
+-- 待处理数: 待审核(20)与需再审核(30)的活动、照片，待审核的照片评论与留言
+CREATE PROCEDURE pribenix_Event_GetManageableCounts()
+BEGIN
+    SELECT (SELECT COUNT(*) FROM pribenix_EventThreads WHERE AuditingStatus = 20) AS WaitingAudit,
+        (SELECT COUNT(*) FROM pribenix_EventThreads WHERE AuditingStatus = 30) AS ReAudit,
+        (SELECT COUNT(*) FROM pribenix_EventPhotos WHERE AuditingStatus = 20) AS WaitingPhotoAudit,
+        (SELECT COUNT(*) FROM pribenix_EventPhotos WHERE AuditingStatus = 30) AS EditeePhoto,
+        (SELECT COUNT(*) FROM pribenix_EventPhotoComments WHERE AuditingStatus = 20) AS WaitingPhotoCommentAudit,
+        (SELECT COUNT(*) FROM pribenix_EventPosts WHERE AuditingStatus = 20) AS WaitingPostAudit;
+END
+GO
+
+CREATE PROCEDURE pribenix_EventMember_Get(IN p_UserID INT, IN p_EventID INT)
+BEGIN
+    SELECT * FROM pribenix_EventMembers WHERE UserID = p_UserID AND EventID = p_EventID;
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhoto_Create(IN p_EventID INT, IN p_UserID INT, IN p_Author VARCHAR(64), IN p_FriendlyFileName VARCHAR(512),
+    IN p_FileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize BIGINT, IN p_Height INT, IN p_Width INT,
+    IN p_Description VARCHAR(2000), IN p_UserHostAddress VARCHAR(64), IN p_AuditingStatus INT, OUT p_AttachmentID INT)
+BEGIN
+    INSERT INTO pribenix_EventPhotos (EventID, UserID, Author, FriendlyFileName, FileName, ContentType, ContentSize, Height, Width,
+        Description, UserHostAddress, AuditingStatus)
+        VALUES (p_EventID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_FriendlyFileName, ''), IFNULL(p_FileName, ''), IFNULL(p_ContentType, ''),
+            IFNULL(p_ContentSize, 0), IFNULL(p_Height, 0), IFNULL(p_Width, 0), IFNULL(p_Description, ''), IFNULL(p_UserHostAddress, ''),
+            IFNULL(p_AuditingStatus, 40));
+    SET p_AttachmentID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhoto_Get(IN p_AttachmentID INT)
+BEGIN
+    SELECT * FROM pribenix_EventPhotos WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhotos_GetForAdmin(IN p_UserID INT, IN p_Keywords VARCHAR(256), IN p_AuditingStatusForDisplay INT,
+    IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT AttachmentID FROM pribenix_EventPhotos
+        WHERE (IFNULL(p_UserID, -1) <= 0 OR UserID = p_UserID)
+            AND (IFNULL(p_Keywords, '') = '' OR FriendlyFileName LIKE CONCAT('%', p_Keywords, '%') OR Description LIKE CONCAT('%', p_Keywords, '%'))
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+        ORDER BY AttachmentID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_EventPhotos
+        WHERE (IFNULL(p_UserID, -1) <= 0 OR UserID = p_UserID)
+            AND (IFNULL(p_Keywords, '') = '' OR FriendlyFileName LIKE CONCAT('%', p_Keywords, '%') OR Description LIKE CONCAT('%', p_Keywords, '%'))
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay);
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhotos_UpdateAuditingStatus(IN p_AttachmentIDs LONGTEXT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_EventPhotos SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(AttachmentID, p_AttachmentIDs);
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhoto_Delete(IN p_AttachmentID INT)
+BEGIN
+    DELETE FROM pribenix_EventPhotoComments WHERE AttachmentID = p_AttachmentID;
+    DELETE FROM pribenix_EventPhotos WHERE AttachmentID = p_AttachmentID;
+END
+GO
+
+-- 照片评论: 创建(Action 1)、更新(其他)
+CREATE PROCEDURE pribenix_EventPhotoComment_CreateUpdate(IN p_Action INT, IN p_AttachmentID INT, IN p_UserID INT, IN p_Author VARCHAR(64),
+    IN p_Body LONGTEXT, IN p_AuditingStatus INT, IN p_UserHostAddress VARCHAR(64), INOUT p_CommentID INT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_EventPhotoComments (AttachmentID, UserID, Author, Body, AuditingStatus, UserHostAddress)
+            VALUES (p_AttachmentID, p_UserID, IFNULL(p_Author, ''), IFNULL(p_Body, ''), IFNULL(p_AuditingStatus, 40), IFNULL(p_UserHostAddress, ''));
+        SET p_CommentID = LAST_INSERT_ID();
+    ELSE
+        UPDATE pribenix_EventPhotoComments SET Body = IFNULL(p_Body, ''), AuditingStatus = IFNULL(p_AuditingStatus, 40) WHERE CommentID = p_CommentID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhotoComments_UpdateAuditingStatus(IN p_CommentIDs LONGTEXT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_EventPhotoComments SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(CommentID, p_CommentIDs);
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhotoComment_Delete(IN p_CommentID INT, IN p_AttachmentID INT)
+BEGIN
+    DELETE FROM pribenix_EventPhotoComments WHERE CommentID = p_CommentID AND AttachmentID = p_AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhotoComment_Get(IN p_CommentID INT)
+BEGIN
+    SELECT * FROM pribenix_EventPhotoComments WHERE CommentID = p_CommentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPhotoComments_GetForAdmin(IN p_UserID INT, IN p_Keywords VARCHAR(256), IN p_AttachmentID INT,
+    IN p_AuditingStatusForDisplay INT, IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT CommentID FROM pribenix_EventPhotoComments
+        WHERE (IFNULL(p_UserID, -1) <= 0 OR UserID = p_UserID) AND (IFNULL(p_AttachmentID, -1) <= 0 OR AttachmentID = p_AttachmentID)
+            AND (IFNULL(p_Keywords, '') = '' OR Body LIKE CONCAT('%', p_Keywords, '%'))
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+        ORDER BY CommentID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_EventPhotoComments
+        WHERE (IFNULL(p_UserID, -1) <= 0 OR UserID = p_UserID) AND (IFNULL(p_AttachmentID, -1) <= 0 OR AttachmentID = p_AttachmentID)
+            AND (IFNULL(p_Keywords, '') = '' OR Body LIKE CONCAT('%', p_Keywords, '%'))
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay);
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPost_Get(IN p_PostID INT)
+BEGIN
+    SELECT * FROM pribenix_EventPosts WHERE PostID = p_PostID;
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPosts_GetForAdmin(IN p_UserID INT, IN p_Keywords VARCHAR(256), IN p_AuditingStatusForDisplay INT,
+    IN p_PageSize INT, IN p_PageIndex INT)
+BEGIN
+    DECLARE v_Offset BIGINT DEFAULT (GREATEST(IFNULL(p_PageIndex, 1), 1) - 1) * p_PageSize;
+    SELECT PostID FROM pribenix_EventPosts
+        WHERE (IFNULL(p_UserID, -1) <= 0 OR UserID = p_UserID) AND (IFNULL(p_Keywords, '') = '' OR Body LIKE CONCAT('%', p_Keywords, '%'))
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay)
+        ORDER BY PostID DESC LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_EventPosts
+        WHERE (IFNULL(p_UserID, -1) <= 0 OR UserID = p_UserID) AND (IFNULL(p_Keywords, '') = '' OR Body LIKE CONCAT('%', p_Keywords, '%'))
+            AND pribenix_AuditingStatusMatches(AuditingStatus, p_AuditingStatusForDisplay);
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPosts_UpdateAuditingStatus(IN p_PostIDs LONGTEXT, IN p_AuditingStatus INT)
+BEGIN
+    UPDATE pribenix_EventPosts SET AuditingStatus = p_AuditingStatus WHERE FIND_IN_SET(PostID, p_PostIDs);
+END
+GO
+
+CREATE PROCEDURE pribenix_EventPost_Delete(IN p_PostID INT)
+BEGIN
+    DELETE FROM pribenix_EventPosts WHERE PostID = p_PostID;
+END
+GO
