@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using DalroNia.Caching;
 using DalroNia.Club;
 using DalroNia.Common;
+using DalroNia.Configuration;
 
 
 namespace DalroNia.Event

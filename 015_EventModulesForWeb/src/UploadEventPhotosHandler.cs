@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Web;
 using DalroNia.Common;
+using DalroNia.Configuration;
+using DalroNia.Application;
 using DalroNia.Utils;
 
 
@@ -60,7 +62,7 @@ namespace DalroNia.Event.Handlers
             bool isUploadFailed = true;
             //文件名为空且文件大小小于设置的大小
             if (string.IsNullOrEmpty(fileName)
-                && fileSize <= (((AttachmentManager)EventAttachmentManager.Instance()).Settings.MaxAttachmentSize * 1024))
+                || fileSize > (((AttachmentManager)EventAttachmentManager.Instance()).Settings.MaxAttachmentSize * 1024))
             {
                 context.Return404();
                 return;

@@ -80,7 +80,7 @@ namespace DalroNia.Tests
             admin.Post(Path + "DeleteEventPhotoComments", new Dictionary<string, string> { { "CheckBoxGroup", Sql("select max(CommentID) from pribenix_EventPhotoComments").ToString() } });
             admin.Post(Path + "DeleteEventPhotos", new Dictionary<string, string> { { "CheckBoxGroup", photo } });
             admin.Get(Path + "DeleteEventPhoto?attachmentID=" + Sql("select max(AttachmentID) from pribenix_EventPhotos where EventID = " + eventID));
-            Assert.Equal(0, (int)Sql("select (select count(*) from pribenix_EventPosts) + (select count(*) from pribenix_EventPhotoComments) + (select count(*) from pribenix_EventPhotos)"));
+            Assert.Equal(0, (int)Sql("select (select count(*) from pribenix_EventPosts where EventID = " + eventID + ") + (select count(*) from pribenix_EventPhotoComments where AttachmentID = " + photo + ") + (select count(*) from pribenix_EventPhotos where EventID = " + eventID + ")"));
         }
     }
 }

@@ -26,7 +26,7 @@ namespace DalroNia.Tests
                     begin
                         select RoleID, RoleName from pribenix_Roles where RoleName like concat(p_Prefix, '%') order by RoleID;
                         select UserName from pribenix_Users;
-                        select count(*) into p_TotalRecords from pribenix_Roles;
+                        select count(*) into p_TotalRecords from pribenix_Roles where RoleName in ('RegisteredUsers', 'Administrators', 'ContentAdministrators');
                         set p_Echo = p_Prefix;
                     end", connection).ExecuteNonQuery();
 
@@ -61,7 +61,7 @@ namespace DalroNia.Tests
                 SqlException e = Assert.Throws<SqlException>(() => missing.ExecuteNonQuery());
                 Assert.Equal(2812, e.Number);
 
-                Assert.Equal(3, (int)new SqlCommand("select count(*) from pribenix_Roles", connection).ExecuteScalar());
+                Assert.Equal(3, (int)new SqlCommand("select count(*) from pribenix_Roles where RoleName in ('RegisteredUsers', 'Administrators', 'ContentAdministrators')", connection).ExecuteScalar());
             }
         }
     }

@@ -121,6 +121,15 @@ namespace DalroNia.Club
 
         #region 引发事件
 
+        /// <summary>
+        /// 引发群组创建/修改/删除之前的事件（删除群组时各应用的模块删除群组的内容）
+        /// </summary>
+        public void ExecuteBeforeClubChange(Club club, ObjectState state)
+        {
+            ClubEventHandler handler = Events[EventKey_BeforeClubChange] as ClubEventHandler;
+            if (handler != null) handler(club, new GlobalEventArgs(state, ApplicationIDs.Instance().Club()));
+        }
+
         internal void ExecuteBeforeApplicationCommend(ClubApplicationCommend commend, GlobalEventArgs e)
         {
             ClubApplicationCommendEventHandler handler = Events[EventKey_BeforeApplicationCommend] as ClubApplicationCommendEventHandler;

@@ -5,11 +5,12 @@ using System.Web.Caching;
 namespace DalroNia.Caching
 {
     /// <summary>
-    /// 缓存仓库：以 ASP.NET 缓存保存对象，按 CachingExpirationTypes 决定期限
+    /// 缓存仓库：以 ASP.NET 缓存保存对象，按过期类型决定保存时长；
+    /// 标记为删除的对象保留在缓存中（避免再次从数据库读取）
     /// </summary>
     public static class CacheRepository
     {
-        private const string KeyPrefix = "CacheRepository:";
+        private const string Prefix = "CacheRepository:";
 
         private static Cache Cache
         {
@@ -17,44 +18,30 @@ namespace DalroNia.Caching
         }
 
         /// <summary>
-        /// 获取缓存项，不存在时返回null
+        /// 获取缓存项，不存在时返回null（isRealTime 为 true 时也从缓存读取：缓存随对象变化而更新）
         /// </summary>
-        /// <param name="key">缓存键</param>
-        /// <param name="isRealTime">是否需要实时数据（单服务器时与非实时相同）</param>
         public static object Get(string key, bool isRealTime)
         {
-            return Cache.Get(KeyPrefix + key);
+            return Cache.Get(Prefix + key);
         }
 
         /// <summary>
-        /// 添加缓存项（已存在时不替换；null 不缓存）
+        /// 添加缓存项（值为null时不添加）
         /// </summary>
         public static void Add(string key, object value, CachingExpirationTypes expirationType)
         {
-            if (value == null || Cache.Get(KeyPrefix + key) != null)
+            if (value == null)
                 return;
-            Insert(key, value, expirationType);
+            Cache.Insert(Prefix + key, value, null, GetAbsoluteExpiration(expirationType), Cache.NoSlidingExpiration);
         }
 
         /// <summary>
-        /// 添加或替换缓存项（null 时移除）
+        /// 添加或替换缓存项
         /// </summary>
         public static void AddOrReplace(string key, object value, CachingExpirationTypes expirationType)
         {
-            if (value == null)
-            {
-                Remove(key);
-                return;
-            }
-            Insert(key, value, expirationType);
-        }
-
-        /// <summary>
-        /// 标记删除：以已删除的对象替换缓存项（对象的 IsDeletedInDataBase 已设为 true）
-        /// </summary>
-        public static void MarkDeletion(string key, object value, CachingExpirationTypes expirationType)
-        {
-            AddOrReplace(key, value, expirationType);
+            Remove(key);
+            Add(key, value, expirationType);
         }
 
         /// <summary>
@@ -62,34 +49,27 @@ namespace DalroNia.Caching
         /// </summary>
         public static void Remove(string key)
         {
-            Cache.Remove(KeyPrefix + key);
+            Cache.Remove(Prefix + key);
         }
 
-        private static void Insert(string key, object value, CachingExpirationTypes expirationType)
+        /// <summary>
+        /// 标记删除：以已标记删除的对象替换缓存项
+        /// </summary>
+        public static void MarkDeletion(string key, object value, CachingExpirationTypes expirationType)
         {
-            Cache.Insert(KeyPrefix + key, value, null, DateTime.Now.Add(GetDuration(expirationType)), Cache.NoSlidingExpiration);
+            AddOrReplace(key, value, expirationType);
         }
 
-        private static TimeSpan GetDuration(CachingExpirationTypes expirationType)
+        private static DateTime GetAbsoluteExpiration(CachingExpirationTypes expirationType)
         {
             switch (expirationType)
             {
-                case CachingExpirationTypes.Immediate:
-                    return TimeSpan.FromSeconds(1);
-                case CachingExpirationTypes.Short:
-                    return TimeSpan.FromMinutes(1);
-                case CachingExpirationTypes.NotSoShort:
-                    return TimeSpan.FromMinutes(3);
-                case CachingExpirationTypes.Normal:
-                    return TimeSpan.FromMinutes(5);
-                case CachingExpirationTypes.UserObject:
-                    return TimeSpan.FromMinutes(10);
+                case CachingExpirationTypes.UntilServerRestarts:
+                    return Cache.NoAbsoluteExpiration;
                 case CachingExpirationTypes.RelativelyStable:
-                    return TimeSpan.FromMinutes(30);
-                case CachingExpirationTypes.Within1Hour:
-                    return TimeSpan.FromHours(1);
+                    return DateTime.Now.AddMinutes(30);
                 default:
-                    return TimeSpan.FromHours(12);
+                    return DateTime.Now.AddMinutes(10);
             }
         }
     }

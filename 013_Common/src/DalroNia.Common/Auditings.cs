@@ -24,33 +24,29 @@ namespace DalroNia.Common
         }
 
         /// <summary>
-        /// 审核状态是否在应用公开显示的范围内
+        /// 审核状态是否在应用公开显示的范围内（站点设置的公开显示审核状态）
         /// </summary>
         public static bool IsInAllowScope(AuditingStatuses auditingStatus, int applicationID)
         {
-            int status = (int)auditingStatus;
-            switch (Applications.GetApplication(applicationID).AuditingStatusForPublicDisplay)
-            {
-                case AuditingStatusesForDisplay.All:
-                    return true;
-                case AuditingStatusesForDisplay.PassedOrPendingApproval:
-                    return status >= (int)AuditingStatuses.Pending;
-                case AuditingStatusesForDisplay.AllAllowedEx:
-                    return status >= (int)AuditingStatuses.Edited;
-                default:
-                    return auditingStatus == AuditingStatuses.Passed;
-            }
+            int scope = (int)SiteSettingsManager.GetSiteSettings().AuditingStatusesForPublicDisplay;
+            if (scope == 0)
+                return true;
+            if (scope % 10 == 9)
+                return (int)auditingStatus > scope;
+            return (int)auditingStatus == scope;
         }
 
         /// <summary>
-        /// 审核状态变化引起的积分变化：由未通过变为通过时增加，由通过变为未通过时扣除，否则为null
+        /// 审核状态变化引起的积分变化方向：由不可见变为可见时增加，由可见变为不可见时扣除，否则为null
         /// </summary>
         public static UserPointDirection? ResolvePointChangeStatus(AuditingStatuses oldStatus, AuditingStatuses newStatus)
         {
-            if (oldStatus != AuditingStatuses.Passed && newStatus == AuditingStatuses.Passed)
-                return UserPointDirection.Increment;
-            if (oldStatus == AuditingStatuses.Passed && newStatus != AuditingStatuses.Passed)
-                return UserPointDirection.Reduction;
+            bool wasVisible = oldStatus >= AuditingStatuses.DisplayInTimeLine;
+            bool isVisible = newStatus >= AuditingStatuses.DisplayInTimeLine;
+            if (!wasVisible && isVisible)
+                return UserPointDirection.Increase;
+            if (wasVisible && !isVisible)
+                return UserPointDirection.Deduction;
             return null;
         }
     }

@@ -18,6 +18,31 @@ namespace DalroNia.Application
 
         public abstract string CacheKeyPrefix { get; }
 
+        /// <summary>
+        /// 附件所属的应用（临时附件按应用保存）
+        /// </summary>
+        public virtual int ApplicationID { get { return 0; } }
+
+        /// <summary>
+        /// 存储提供者名称
+        /// </summary>
+        public virtual string StorageProviderName { get { return CacheKeyPrefix; } }
+
+        /// <summary>
+        /// 创建临时附件：内容发布前上传的附件，发布后由各应用转为内容的附件
+        /// </summary>
+        public virtual void CreateTemporaryAttachment(Attachment attachment, Stream contentStream)
+        {
+            TemporaryAttachment temporaryAttachment = new TemporaryAttachment();
+            temporaryAttachment.ApplicationID = ApplicationID;
+            temporaryAttachment.UserID = attachment.UserID;
+            temporaryAttachment.FileName = attachment.FileName ?? attachment.FriendlyFileName;
+            temporaryAttachment.FriendlyFileName = attachment.FriendlyFileName;
+            temporaryAttachment.ContentType = attachment.ContentType;
+            temporaryAttachment.ContentSize = attachment.ContentSize;
+            TemporaryAttachments.CreateTemporaryAttachment(temporaryAttachment, contentStream);
+        }
+
         public virtual void CreateAttachment(Attachment attachment, Stream contentStream, bool enableWatermark)
         {
             if (contentStream == null) return;

@@ -3,7 +3,7 @@ using System;
 namespace DalroNia.Common
 {
     /// <summary>
-    /// 日志记录器（交给 log4net）
+    /// 日志记录器（写入 log4net）
     /// </summary>
     public class Logger
     {

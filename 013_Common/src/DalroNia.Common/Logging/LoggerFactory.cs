@@ -1,12 +1,12 @@
 namespace DalroNia.Common
 {
     /// <summary>
-    /// 日志记录器工厂
+    /// 获取日志记录器
     /// </summary>
     public static class LoggerFactory
     {
         /// <summary>
-        /// 获取平台的日志记录器
+        /// 平台的日志记录器
         /// </summary>
         public static Logger GetLogger()
         {

@@ -184,5 +184,10 @@ namespace DalroNia.Common
         /// 动态中的链接是否在新窗口打开
         /// </summary>
         public bool OpenNewWindowInUserActivity { get; set; }
+
+        /// <summary>
+        /// 是否允许匿名用户发帖（如活动留言）
+        /// </summary>
+        public bool EnableAnonymousPosting { get; set; }
     }
 }

@@ -16,6 +16,54 @@ namespace DalroNia.Event
         }
 
         /// <summary>
+        /// 活动照片的审核项
+        /// </summary>
+        public static string EventPhoto(this AuditingItemKeys auditingItemKeys)
+        {
+            return "EventPhoto";
+        }
+
+        /// <summary>
+        /// 上传活动照片的权限
+        /// </summary>
+        public static string UploadEventPhoto(this PermissionItemKeys permissionItemKeys)
+        {
+            return "UploadEventPhoto";
+        }
+
+        /// <summary>
+        /// 邀请好友参加活动的权限
+        /// </summary>
+        public static string InviteFriendJoinEvent(this PermissionItemKeys permissionItemKeys)
+        {
+            return "InviteFriendJoinEvent";
+        }
+
+        /// <summary>
+        /// 发表活动留言的权限
+        /// </summary>
+        public static string CreateEventPost(this PermissionItemKeys permissionItemKeys)
+        {
+            return "CreateEventPost";
+        }
+
+        /// <summary>
+        /// 活动成员的角色
+        /// </summary>
+        public static string EventMember(this UserRoleNames userRoleNames)
+        {
+            return "EventMember";
+        }
+
+        /// <summary>
+        /// 活动经理的角色
+        /// </summary>
+        public static string EventManager(this UserRoleNames userRoleNames)
+        {
+            return "EventManager";
+        }
+
+        /// <summary>
         /// 活动照片评论的审核项
         /// </summary>
         public static string EventPhotoComment(this AuditingItemKeys auditingItemKeys)

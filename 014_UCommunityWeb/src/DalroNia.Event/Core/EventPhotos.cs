@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using DalroNia.Configuration;
 using DalroNia.Common;
 
 namespace DalroNia.Event
@@ -8,6 +10,27 @@ namespace DalroNia.Event
     /// </summary>
     public static class EventPhotos
     {
+        /// <summary>
+        /// 上传活动照片（需审核时为待审核）
+        /// </summary>
+        public static void CreateEventPhoto(EventPhoto photo, Stream contentStream)
+        {
+            UserPointDirection? userPointDirection = null;
+            if (Auditings.NeedAuditing(photo.UserID, AuditingItemKeys.Instance().EventPhoto(), AuditingStrictDegrees.Stricter))
+                photo.AuditingStatus = AuditingStatuses.Pending;
+            else
+            {
+                photo.AuditingStatus = AuditingStatuses.Passed;
+                userPointDirection = UserPointDirection.Increment;
+            }
+
+            EventEvents.BeforeEventPhotoChange(photo, ObjectState.Create);
+            EventAttachmentManager.Instance().CreateEventPhoto(photo, contentStream);
+            EventEvents.AfterEventPhotoChange(photo, ObjectState.Create);
+            if (userPointDirection != null)
+                EventEvents.AfterPointChangeOfEventPhoto(photo, ObjectState.Create, (UserPointDirection)userPointDirection);
+        }
+
         /// <summary>
         /// 获取活动照片
         /// </summary>
@@ -59,6 +82,7 @@ namespace DalroNia.Event
                 return;
             EventEvents.BeforeEventPhotoChange(photo, ObjectState.Delete);
             EventDataProvider.Instance().DeleteEventPhoto(attachmentID);
+            EventAttachmentManager.Instance().DeleteEventPhotoFile(photo);
             EventEvents.AfterEventPhotoChange(photo, ObjectState.Delete);
             if (photo.AuditingStatus == AuditingStatuses.Passed)
                 EventEvents.AfterPointChangeOfEventPhoto(photo, ObjectState.Delete, UserPointDirection.Reduction);

@@ -1,12 +1,13 @@
-using System.Xml.Linq;
+using System.Xml;
 using DalroNia.Common;
+using DalroNia.Configuration;
 
 
 namespace DalroNia.Event.Modules
 {
     public class AutoInstallEventApplication : IGlobalModule
     {
-        public void Init(GlobalEventManager pa, XElement node)
+        public void Init(GlobalEventManager pa, XmlNode node)
         {
             pa.AfterUserChange += new UserEventHandler(pa_PostUserUpdate);
         }
@@ -15,7 +16,7 @@ namespace DalroNia.Event.Modules
         {
             if (user != null && e.State == ObjectState.Create)
             {
-                if (MVC.EventConfiguration.Instance().EnableAutoCreate)
+                if (EventConfiguration.Instance().EnableAutoCreate)
                 {
                     Applications.InstallApplication(user.UserType == UserTypes.User ? PresentAreaIDs.Instance().UserDomain() : PresentAreaIDs.Instance().CompanyUserDomain(), user.UserID, ApplicationIDs.Instance().Event());
                 }

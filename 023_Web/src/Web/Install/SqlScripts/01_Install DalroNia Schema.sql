@@ -2697,3 +2697,19 @@ BEGIN
     DELETE FROM pribenix_EventPosts WHERE PostID = p_PostID;
 END
 GO
+
+-- 角色在各应用中的权限(AllowType: 0 未设置, 1 允许, 2 拒绝)
+CREATE TABLE pribenix_PermissionItemsInUserRoles (
+    RoleID INT NOT NULL,
+    ApplicationID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    AllowType INT NOT NULL DEFAULT 1,
+    PRIMARY KEY (RoleID, ApplicationID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_PermissionItemsInUserRole_Get(IN p_RoleID INT, IN p_ApplicationID INT)
+BEGIN
+    SELECT ItemKey, AllowType FROM pribenix_PermissionItemsInUserRoles WHERE RoleID = p_RoleID AND ApplicationID = p_ApplicationID;
+END
+GO

@@ -59,3 +59,22 @@ INSERT INTO pribenix_Areas (AreaID, ParentID, Name, DisplayOrder) VALUES
     (330100, 330000, '杭州市', 1), (330200, 330000, '宁波市', 2), (330300, 330000, '温州市', 3),
     (320100, 320000, '南京市', 1), (320500, 320000, '苏州市', 2), (320200, 320000, '无锡市', 3)
 GO
+
+-- ===== Issue 12: Event and File =====
+-- 活动的角色(匿名用户、活动成员、活动经理、活动发起人)及其权限: 成员可上传照片、发表留言、邀请好友
+INSERT INTO pribenix_Roles (ApplicationID, RoleName, FriendlyRoleName, Description, IsBuiltIn) VALUES
+    (1, 'Anonymous', '匿名用户', '未登录的访问者', 1),
+    (116, 'EventMember', '活动成员', '参加活动的用户', 1),
+    (116, 'EventManager', '活动经理', '管理活动的成员', 1),
+    (1, 'Owner', '拥有者', '内容的发起人', 1)
+GO
+
+INSERT INTO pribenix_PermissionItemsInUserRoles (RoleID, ApplicationID, ItemKey, AllowType)
+    SELECT r.RoleID, 116, k.ItemKey, 1 FROM pribenix_Roles r
+        JOIN (SELECT 'UploadEventPhoto' AS ItemKey UNION ALL SELECT 'CreateEventPost' UNION ALL SELECT 'InviteFriendJoinEvent') k
+        WHERE r.RoleName IN ('EventMember', 'EventManager', 'Owner')
+GO
+
+INSERT INTO pribenix_PermissionItemsInUserRoles (RoleID, ApplicationID, ItemKey, AllowType)
+    SELECT RoleID, 116, 'CreateEventPost', 1 FROM pribenix_Roles WHERE RoleName = 'RegisteredUsers'
+GO

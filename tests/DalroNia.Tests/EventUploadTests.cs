@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Web;
+using System.Web.Hosting;
+using DalroNia.Common;
+using DalroNia.Event.Handlers;
+using Xunit;
+
+namespace DalroNia.Tests
+{
+    /// <summary>
+    /// UploadEventPhotosHandler. The user token it reads is encrypted with the site's machine key, which only the
+    /// site's own process holds, so the handler runs in the test process (InProcessSite) on a posted multipart request.
+    /// </summary>
+    [Collection("Site")]
+    public class EventUploadTests
+    {
+        public EventUploadTests(InstalledSite site)
+        {
+        }
+
+        private static object Sql(string sql)
+        {
+            return MessageCenterTests.Scalar(sql);
+        }
+
+        /// <summary>A multipart POST to the handler, as the upload control sends it.</summary>
+        private class UploadRequest : SimpleWorkerRequest
+        {
+            private const string Boundary = "----pribenix12";
+            private readonly byte[] body;
+
+            public UploadRequest(Dictionary<string, string> fields, string fileName, byte[] content, TextWriter output)
+                : base("Services/Event/UploadEventPhotos.ashx", string.Empty, output)
+            {
+                var stream = new MemoryStream();
+                foreach (var field in fields)
+                    Write(stream, "--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+                Write(stream, "--" + Boundary + "\r\nContent-Disposition: form-data; name=\"Filedata\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+                stream.Write(content, 0, content.Length);
+                Write(stream, "\r\n--" + Boundary + "--\r\n");
+                body = stream.ToArray();
+            }
+
+            private static void Write(Stream stream, string text)
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(text);
+                stream.Write(bytes, 0, bytes.Length);
+            }
+
+            public override string GetHttpVerbName() { return "POST"; }
+            public override byte[] GetPreloadedEntityBody() { return body; }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+            public override int ReadEntityBody(byte[] buffer, int size) { return 0; }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderContentType)
+                    return "multipart/form-data; boundary=" + Boundary;
+                if (index == HeaderContentLength)
+                    return body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+        }
+
+        private static HttpContext Upload(string userID, string eventID, string fileName)
+        {
+            InProcessSite.Enter();
+            var fields = new Dictionary<string, string> { { "currentUserID", EncryptManager.EncryptTokenForInviteFriend(userID) }, { "associateID", eventID } };
+            byte[] png = System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
+            var context = new HttpContext(new UploadRequest(fields, fileName, png, new StringWriter()));
+            HttpContext.Current = context;
+            new UploadEventPhotosHandler().ProcessRequest(context);
+            return context;
+        }
+
+        [Fact]
+        public void Member_UploadsEventPhotos_ExtensionAndMembershipChecked()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("hiker", "secret8");
+            new WebClient(InstalledSite.BaseUrl).Register("stranger", "secret9");
+            string hiker = Sql("select UserID from pribenix_Users where UserName = 'hiker'").ToString();
+            string stranger = Sql("select UserID from pribenix_Users where UserName = 'stranger'").ToString();
+            Sql("insert into pribenix_EventThreads (EventName, UserID, Author) values ('登山', 1, 'admin')");
+            string eventID = Sql("select max(EventID) from pribenix_EventThreads").ToString();
+            Sql("insert into pribenix_EventMembers (EventID, UserID) values (" + eventID + ", " + hiker + ")");
+
+            Assert.Equal(200, Upload(hiker, eventID, "summit.png").Response.StatusCode);
+            Upload(hiker, eventID, "virus.exe");
+            Assert.Equal(404, Upload(stranger, eventID, "intruder.png").Response.StatusCode);
+
+            Assert.Equal("summit.png", Sql("select group_concat(FriendlyFileName) from pribenix_EventPhotos where EventID = " + eventID));
+            Assert.True(Directory.GetFiles(Path.Combine(InProcessSite.WebRoot, "Uploads", "Event"), "*.png", SearchOption.AllDirectories).Length > 0);
+            Assert.Contains("summit.png", MessageCenterTests.Admin().Get("Manage/ManageEvent.aspx/ManageEventPhotos?auditingStatusForDisplay=All"));
+        }
+    }
+}
