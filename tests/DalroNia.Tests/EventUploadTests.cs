@@ -3,7 +3,10 @@ using System.IO;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
+using DalroNia.Application;
+using DalroNia.Club;
 using DalroNia.Common;
+using DalroNia.Event;
 using DalroNia.Event.Handlers;
 using Xunit;
 
@@ -93,6 +96,35 @@ namespace DalroNia.Tests
             Assert.Equal("summit.png", Sql("select group_concat(FriendlyFileName) from pribenix_EventPhotos where EventID = " + eventID));
             Assert.True(Directory.GetFiles(Path.Combine(InProcessSite.WebRoot, "Uploads", "Event"), "*.png", SearchOption.AllDirectories).Length > 0);
             Assert.Contains("summit.png", MessageCenterTests.Admin().Get("Manage/ManageEvent.aspx/ManageEventPhotos?auditingStatusForDisplay=All"));
+        }
+
+        [Fact]
+        public void EventModules_FormatBeforeAChange_JoinTemporaryPhotos_InstallForNewUsers_MoveOnMerge_DeleteWithTheClub()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("planner", "secret10");
+            string planner = Sql("select UserID from pribenix_Users where UserName = 'planner'").ToString();
+            Assert.Equal(1, (int)Sql("select count(*) from pribenix_UserApplicationSettings where ApplicationID = 116 and UserID = " + planner));
+
+            InProcessSite.Enter();
+            var thread = new EventThread { EventName = "<b>野餐</b>\r\n", Location = "公园", PayDescription = "AA", BodyForDataTransmission = "<p>带水</p><script>x()</script>" };
+            EventEventManager.Instance().ExecuteBeforEventChangeEvents(thread, ObjectState.Update);
+            Assert.DoesNotContain("<b>", thread.EventName);
+            Assert.DoesNotContain("script", thread.BodyForDataTransmission);
+
+            Upload(planner, "0", "before.png");
+            Sql("insert into pribenix_EventThreads (EventName, UserID, Author, ClubID, SiteCategoryID) values ('野餐', " + planner + ", 'planner', 77, 0)");
+            string eventID = Sql("select max(EventID) from pribenix_EventThreads").ToString();
+            EventEventManager.Instance().ExecuteAfterEventChangeEvents(EventThreads.GetEvent(int.Parse(eventID), true), ObjectState.Create);
+            Assert.Equal("before.png", Sql("select group_concat(FriendlyFileName) from pribenix_EventPhotos where EventID = " + eventID));
+
+            Sql("insert into pribenix_SiteCategories (ApplicationID, CategoryName) values (116, '户外'), (116, '运动')");
+            int from = (int)Sql("select CategoryID from pribenix_SiteCategories where CategoryName = '户外'"), to = from + 1;
+            Sql("update pribenix_EventThreads set SiteCategoryID = " + from + " where EventID = " + eventID);
+            SiteCategories.Instance(116).Merge(from, to);
+            Assert.Equal(to, (int)Sql("select SiteCategoryID from pribenix_EventThreads where EventID = " + eventID));
+
+            ClubEventManager.Instance().ExecuteBeforeClubChange(new Club.Club { ClubID = 77 }, ObjectState.Delete);
+            Assert.Equal(0, (int)Sql("select (select count(*) from pribenix_EventThreads where ClubID = 77) + (select count(*) from pribenix_EventPhotos where EventID = " + eventID + ")"));
         }
     }
 }
