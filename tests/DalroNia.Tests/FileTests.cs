@@ -47,5 +47,36 @@ namespace DalroNia.Tests
             Assert.Equal(2, budget.TotalRecords);
             Assert.Contains("budget", budget.Records[0].Summary);
         }
+
+        [Fact]
+        public void ClubFilePages_ShowRecommendedAndSiteFiles_AndTheManagerRemovesRecommendations()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("clubfan", "secret11");
+            var owner = new WebClient(InstalledSite.BaseUrl);
+            owner.Register("clubboss", "secret12");
+            MessageCenterTests.Scalar("insert into pribenix_Clubs (ClubName, DomainName, OwnerUserID) select 'File Club', 'fileclub', UserID from pribenix_Users where UserName = 'clubboss'");
+            MessageCenterTests.Scalar("insert into pribenix_ClubMembers (ClubID, UserID, MemberRole) select c.ClubID, u.UserID, 1 from pribenix_Clubs c, pribenix_Users u where c.DomainName = 'fileclub' and u.UserName = 'clubfan'");
+            MessageCenterTests.Scalar("insert into pribenix_FileThreads (OwnerUserID, Author, Subject) values (1, 'admin', '课程表'), (1, 'admin', '通讯录'), (1, 'admin', '章程')");
+            MessageCenterTests.Scalar("insert into pribenix_ClubCommendFileThreads (ClubID, ThreadID, Commender, CommenderUserID, Subject) "
+                + "select c.ClubID, t.ThreadID, u.UserName, u.UserID, t.Subject from pribenix_Clubs c, pribenix_FileThreads t, pribenix_Users u "
+                + "where c.DomainName = 'fileclub' and ((t.Subject in ('课程表', '通讯录') and u.UserName = 'clubfan') or (t.Subject = '章程' and u.UserName = 'clubboss'))");
+
+            var fan = new WebClient(InstalledSite.BaseUrl);
+            fan.SignIn("User/login.aspx", "clubfan", "secret11");
+            string home = fan.Get("c/fileclub/File");
+            Assert.Contains("章程", home.Substring(home.IndexOf("commendedFiles")));
+            Assert.Contains("通讯录", home.Substring(home.IndexOf("siteFiles")));
+            string mine = home.Substring(home.IndexOf("myCommendedFiles"));
+            Assert.Contains("课程表", mine);
+            Assert.DoesNotContain("章程", mine);
+
+            owner.SignIn("User/login.aspx", "clubboss", "secret12");
+            string ids = MessageCenterTests.Scalar("select group_concat(CommendID order by CommendID) from pribenix_ClubCommendFileThreads").ToString();
+            Assert.Contains("课程表", owner.Get("c/fileclub/File/ManageCommendedFiles"));
+            owner.Post("c/fileclub/File/DeleteCommendFileItems", new System.Collections.Generic.Dictionary<string, string> { { "commendItemsCheckBoxGroup", ids.Split(',')[0] } });
+            Assert.Equal(2, (int)MessageCenterTests.Scalar("select count(*) from pribenix_ClubCommendFileThreads"));
+            owner.Post("c/fileclub/File/DeleteCommendFileItems", new System.Collections.Generic.Dictionary<string, string> { { "commendItemsCheckBoxGroup", ids.Substring(ids.IndexOf(',') + 1) } });
+            Assert.Equal(0, (int)MessageCenterTests.Scalar("select count(*) from pribenix_ClubCommendFileThreads"));
+        }
     }
 }

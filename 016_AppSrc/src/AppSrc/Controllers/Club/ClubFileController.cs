@@ -8,6 +8,7 @@ using ClubApp = DalroNia.Club;
 using DalroNia.Configuration;
 using DalroNia.Club;
 using DalroNia.Web;
+using DalroNia.Utils;
 using DalroNia.File;
 
 namespace DalroNia.File.Controllers
