@@ -1,5 +1,6 @@
 using System.Web.Configuration;
 using DalroNia.Common;
+using DalroNia.Configuration;
 using DalroNia.Event;
 using DalroNia.Framework;
 using DalroNia.Web;

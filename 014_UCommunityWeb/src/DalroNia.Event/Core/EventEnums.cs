@@ -65,4 +65,25 @@ namespace DalroNia.Event
         WaitingPhotoCommentAudit,
         WaitingPostAudit
     }
+
+    /// <summary>
+    /// 活动的付费方式
+    /// </summary>
+    public enum PayType
+    {
+        /// <summary>
+        /// 免费
+        /// </summary>
+        Free = 0,
+
+        /// <summary>
+        /// AA制
+        /// </summary>
+        AA = 1,
+
+        /// <summary>
+        /// 收费
+        /// </summary>
+        Charge = 2
+    }
 }

@@ -2757,3 +2757,67 @@ BEGIN
     END IF;
 END
 GO
+
+CREATE TABLE pribenix_ClubCommendedEvents (
+    CommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ClubID INT NOT NULL,
+    ThreadID INT NOT NULL,
+    Commender VARCHAR(256) NOT NULL DEFAULT '',
+    CommenderUserID INT NOT NULL DEFAULT 0,
+    Author VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    Subject VARCHAR(512) NOT NULL DEFAULT '',
+    IsEssential TINYINT(1) NOT NULL DEFAULT 0,
+    SpecialOrder INT NOT NULL DEFAULT 0,
+    ClubApplicationCommendStatus INT NOT NULL DEFAULT 0,
+    AuditingStatus INT NOT NULL DEFAULT 40,
+    CommendedDate DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PropertyNames LONGTEXT NOT NULL DEFAULT '',
+    PropertyValues LONGTEXT NOT NULL DEFAULT '',
+    KEY IX_pribenix_ClubCommendedEvents_ClubID (ClubID)
+)
+GO
+
+-- 圈子推荐的活动（按文件的写法）: 创建(1)、更新(2)、删除(4)
+CREATE PROCEDURE pribenix_ClubCommendEvent_CreateUpdateDelete(IN p_Action INT, INOUT p_CommendID INT, IN p_ThreadID INT, IN p_ClubID INT,
+    IN p_Commender VARCHAR(256), IN p_CommenderUserID INT, IN p_Author VARCHAR(256), IN p_AuthorUserID INT, IN p_Subject VARCHAR(512),
+    IN p_IsEssential TINYINT(1), IN p_SpecialOrder INT, IN p_ClubApplicationCommendStatus INT, IN p_AuditingStatus INT,
+    IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
+BEGIN
+    IF p_Action = 1 THEN
+        INSERT INTO pribenix_ClubCommendedEvents (ThreadID, ClubID, Commender, CommenderUserID, Author, AuthorUserID, Subject, IsEssential,
+            SpecialOrder, ClubApplicationCommendStatus, AuditingStatus, PropertyNames, PropertyValues)
+        VALUES (p_ThreadID, p_ClubID, IFNULL(p_Commender, ''), IFNULL(p_CommenderUserID, 0), IFNULL(p_Author, ''), IFNULL(p_AuthorUserID, 0),
+            IFNULL(p_Subject, ''), IFNULL(p_IsEssential, 0), IFNULL(p_SpecialOrder, 0), IFNULL(p_ClubApplicationCommendStatus, 0),
+            IFNULL(p_AuditingStatus, 40), IFNULL(p_PropertyNames, ''), IFNULL(p_PropertyValues, ''));
+        SET p_CommendID = LAST_INSERT_ID();
+    ELSEIF p_Action = 2 THEN
+        UPDATE pribenix_ClubCommendedEvents SET ThreadID = p_ThreadID, ClubID = p_ClubID, Commender = IFNULL(p_Commender, ''),
+            CommenderUserID = IFNULL(p_CommenderUserID, 0), Author = IFNULL(p_Author, ''), AuthorUserID = IFNULL(p_AuthorUserID, 0),
+            Subject = IFNULL(p_Subject, ''), IsEssential = IFNULL(p_IsEssential, 0), SpecialOrder = IFNULL(p_SpecialOrder, 0),
+            ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
+            PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
+            WHERE CommendID = p_CommendID;
+    ELSEIF p_Action = 4 THEN
+        DELETE FROM pribenix_ClubCommendedEvents WHERE CommendID = p_CommendID;
+    END IF;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendEvent_Get(IN p_CommendID INT)
+BEGIN
+    SELECT * FROM pribenix_ClubCommendedEvents WHERE CommendID = p_CommendID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubCommendEvents_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    CALL pribenix_gallery_FillIDs(p_SqlPopulate);
+    SELECT T.* FROM tmp_GalleryIDs I JOIN pribenix_ClubCommendedEvents T ON T.CommendID = I.ItemID
+        WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
+    IF p_returnRecordCount = 1 THEN
+        CALL pribenix_gallery_Count(p_sqlCount);
+    END IF;
+END
+GO

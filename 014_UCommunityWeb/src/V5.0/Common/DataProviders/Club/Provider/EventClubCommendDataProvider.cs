@@ -168,7 +168,7 @@ namespace DalroNia.Event
                     }
                     else
                     {
-                        sbPopulate.AppendFormat(" Top {0} ", (query.PageSize * (query.PageIndex + 1)));
+                        sbPopulate.AppendFormat(" Top {0} ", (query.PageSize * query.PageIndex));
                     }
                 }
                 else
@@ -177,8 +177,8 @@ namespace DalroNia.Event
                     returnRecordCount = false;//不检查返回记录条数
                 }
 
-                sbCount.Append(" COUNT (T.CommnetID) ");
-                sbPopulate.Append(" T.CommnetID ");
+                sbCount.Append(" COUNT (T.CommendID) ");
+                sbPopulate.Append(" T.CommendID ");
 
                 StringBuilder sbSearcher = new StringBuilder();
 
@@ -224,7 +224,7 @@ namespace DalroNia.Event
                 if (query.AuditingStatus != null)
                 {
                     sbWhere.AppendFormat(
-                            " AND T.Status = {0}",
+                            " AND T.AuditingStatus = {0}",
                             (int)query.AuditingStatus.Value
                             );
                 }
@@ -293,7 +293,7 @@ namespace DalroNia.Event
                 sqlCommand.Parameters.Add("@SqlPopulate", SqlDbType.NText).Value = sbPopulate.ToString();
                 sqlCommand.Parameters.Add("@sqlCount", SqlDbType.NText).Value = sbCount.ToString();
                 sqlCommand.Parameters.Add("@returnRecordCount", SqlDbType.Bit).Value = returnRecordCount;
-                sqlCommand.Parameters.Add("@PageIndex", SqlDbType.Int).Value = query.PageIndex;
+                sqlCommand.Parameters.Add("@PageIndex", SqlDbType.Int).Value = query.PageIndex - 1;
                 sqlCommand.Parameters.Add("@PageSize", SqlDbType.Int).Value = query.PageSize;
 
                 PagingDataSet<ClubApplicationCommend> pagedDataSource = new PagingDataSet<ClubApplicationCommend>();
