@@ -38,6 +38,8 @@ namespace DalroNia.Web
             routes.MapRoute("Manage_Home", "Manage/Default.aspx", new { controller = "Manage", action = "Home" });
             routes.MapRoute("Manage", "Manage/Manage.aspx/{action}", new { controller = "Manage", action = "Home" });
 
+            routes.MapRoute("ClubDomain_ShowClubWithClubID_IIS6", "c/ShowClubWithClubID/{clubID}.aspx", new { controller = "ClubDomain", action = "ShowClubWithClubID" });
+            routes.MapRoute("ClubDomain_ShowClubWithClubID", "c/ShowClubWithClubID/{clubID}", new { controller = "ClubDomain", action = "ShowClubWithClubID" });
             // Gallery: 用户相册 ~/u/{userDomainName}/Photo/..., 相册频道 ~/Photo/..., 相册后台管理
             routes.MapRoute("UserDomain_Photo", "u/{userDomainName}/Photo/{action}/{threadID}", new { controller = "Photo", action = "Home", threadID = UrlParameter.Optional });
             routes.MapRoute("UserDomain_Photo_IIS6", "u/{userDomainName}/Photo.aspx/{action}/{threadID}", new { controller = "Photo", action = "Home", threadID = UrlParameter.Optional });
