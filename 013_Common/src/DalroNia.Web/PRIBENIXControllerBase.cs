@@ -19,14 +19,14 @@ namespace DalroNia.Web
         public ThemeCategories ThemeCategory { get; set; }
 
         /// <summary>
-        /// 当前登录用户，未登录时为null
+        /// 当前登录用户，未登录时为匿名用户（IsAnonymous）
         /// </summary>
         protected User CurrentUser
         {
             get
             {
                 if (currentUser == null)
-                    currentUser = Globals.GetCurrentUser();
+                    currentUser = Globals.GetCurrentUser() ?? Users.GetAnonymousUser();
                 return currentUser;
             }
         }
