@@ -29,6 +29,15 @@ namespace DalroNia.Tests
 
         public HttpStatusCode Status { get; private set; }
 
+        /// <summary>Sends this Referer header with the requests that follow (pages that redirect back to the referrer).</summary>
+        public string Referer
+        {
+            set { client.DefaultRequestHeaders.Referrer = new Uri(client.BaseAddress, value); }
+        }
+
+        /// <summary>Content-Type of the last page received.</summary>
+        public string ContentType { get; private set; }
+
         public string Get(string url)
         {
             return Receive(client.GetAsync(url).Result);
@@ -95,6 +104,7 @@ namespace DalroNia.Tests
         {
             Url = response.RequestMessage.RequestUri;
             Status = response.StatusCode;
+            ContentType = response.Content.Headers.ContentType == null ? null : response.Content.Headers.ContentType.ToString();
             Html = response.Content.ReadAsStringAsync().Result;
             return Html;
         }

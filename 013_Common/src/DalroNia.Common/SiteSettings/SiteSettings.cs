@@ -181,7 +181,7 @@ namespace DalroNia.Common
         public bool EnableCensorship { get; set; } = true;
 
         /// <summary>
-        /// 动态中的链接是否在新窗口打开
+        /// 用户动态中的链接是否在新窗口打开
         /// </summary>
         public bool OpenNewWindowInUserActivity { get; set; }
     }

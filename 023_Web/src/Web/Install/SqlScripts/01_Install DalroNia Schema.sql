@@ -1463,7 +1463,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 8: full-text search index queue =====
+-- ===== Issue 8: full-text search index queue, friends =====
 -- Items waiting for the index tasks: SearchTypeCode is a search type settings CODE or a FullTextSearchTypes value
 CREATE TABLE pribenix_ItemsForIndex (
     ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -1491,6 +1491,33 @@ GO
 CREATE PROCEDURE pribenix_ItemsForIndex_Get(IN p_SearchTypeCode VARCHAR(32), IN p_Count INT)
 BEGIN
     SELECT ItemID, SearchTypeCode, DataAction FROM pribenix_ItemsForIndex WHERE SearchTypeCode = p_SearchTypeCode ORDER BY ID LIMIT p_Count;
+END
+GO
+
+-- Friends: each friendship is a row per direction (UserID has FriendUserID as a friend)
+CREATE TABLE pribenix_Friends (
+    UserID INT NOT NULL,
+    FriendUserID INT NOT NULL,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    PRIMARY KEY (UserID, FriendUserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_Friends_GetFriendUserIDs(IN p_UserID INT)
+BEGIN
+    SELECT FriendUserID FROM pribenix_Friends WHERE UserID = p_UserID ORDER BY DateCreated;
+END
+GO
+
+-- Users reached from p_UserID through at most p_MaxDepth friendships, nearest first
+CREATE PROCEDURE pribenix_Friends_GetConnectPaths(IN p_UserID INT, IN p_MaxDepth INT)
+BEGIN
+    WITH RECURSIVE Paths (ToUserID, Depth) AS (
+        SELECT FriendUserID, 1 FROM pribenix_Friends WHERE UserID = p_UserID
+        UNION
+        SELECT F.FriendUserID, P.Depth + 1 FROM Paths P INNER JOIN pribenix_Friends F ON F.UserID = P.ToUserID WHERE P.Depth < p_MaxDepth
+    )
+    SELECT ToUserID FROM Paths WHERE ToUserID <> p_UserID GROUP BY ToUserID ORDER BY MIN(Depth), ToUserID;
 END
 GO
 
@@ -1543,6 +1570,22 @@ BEGIN
         LeadingActorUrl, RelativeItemID, RelativeItemName, RelativeItemUrl, Subject, Body, ProcessUrl)
     VALUES (p_ApplicationID, p_NoticeItemID, p_NoticeItemKey, p_UserID, p_Receiver, p_LeadingActorUserID, p_LeadingActor,
         p_LeadingActorUrl, p_RelativeItemID, p_RelativeItemName, p_RelativeItemUrl, p_Subject, p_Body, p_ProcessUrl);
+END
+GO
+
+-- How a user wants each notice item sent (no row: by private message, not by email)
+CREATE TABLE pribenix_UserNoticeSettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    UseEmail TINYINT(1) NOT NULL DEFAULT 0,
+    UsePrivateMessage TINYINT(1) NOT NULL DEFAULT 1,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserNoticeSettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, UseEmail, UsePrivateMessage FROM pribenix_UserNoticeSettings WHERE UserID = p_UserID;
 END
 GO
 
@@ -1690,10 +1733,10 @@ BEGIN
 END
 GO
 
--- Roles of an application; person users by role and rank (mass messages)
+-- Roles of an application (-1: all roles); person users by role and rank (mass messages)
 CREATE PROCEDURE pribenix_Roles_Get(IN p_ApplicationID INT)
 BEGIN
-    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE ApplicationID = p_ApplicationID ORDER BY RoleID;
+    SELECT RoleID, ApplicationID, RoleName, FriendlyRoleName, Description FROM pribenix_Roles WHERE p_ApplicationID = -1 OR ApplicationID = p_ApplicationID ORDER BY RoleID;
 END
 GO
 
@@ -1863,6 +1906,11 @@ CREATE PROCEDURE pribenix_ImpeachReport_UpdateStatus(IN p_ReportID INT, IN p_IsC
 BEGIN
     UPDATE pribenix_ImpeachReports SET IsCompleted = p_IsCompleted WHERE ReportID = p_ReportID;
 END
+GO
+
+-- T-SQL's SCOPE_IDENTITY(), which text batches of ConvertHandle.ashx use after an INSERT
+CREATE FUNCTION SCOPE_IDENTITY() RETURNS INT
+    RETURN LAST_INSERT_ID()
 GO
 
 -- Email queue (Emails.EnqueuEmail)
@@ -2174,27 +2222,71 @@ BEGIN
 END
 GO
 
--- 站点推荐的内容(由数据库输入)
+
+-- ===== Issue 9: Bookmark (site recommendations) =====
+-- Site recommendations (RecommendedItems): items of the applications recommended by the site
 CREATE TABLE pribenix_RecommendedItems (
-    RecommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    RecommendedItemID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ApplicationID INT NOT NULL,
     CommendTypeID INT NOT NULL DEFAULT 0,
     ItemID INT NOT NULL,
-    ItemName VARCHAR(512) NOT NULL DEFAULT '',
+    ItemName VARCHAR(256) NOT NULL DEFAULT '',
     AuthorUserID INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_RecommendedItems_App (ApplicationID, CommendTypeID)
 )
 GO
 
-CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_SortDescending TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT)
+-- RS1 one page of the recommendations (newest first, p_ApplicationID/p_CommendTypeID 0 = all); RS2 their count
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_PageIndex INT, IN p_PageSize INT)
 BEGIN
-    DECLARE v_Offset INT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    DECLARE v_Offset INT DEFAULT IFNULL(p_PageIndex, 0) * IFNULL(p_PageSize, 20);
+    DECLARE v_Size INT DEFAULT IFNULL(p_PageSize, 20);
     SELECT * FROM pribenix_RecommendedItems
-        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID)
-        ORDER BY CASE WHEN p_SortDescending = 1 THEN DateCreated END DESC, CASE WHEN p_SortDescending = 0 THEN DateCreated END ASC, RecommendID
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_RecommendedItems
-        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
+        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
+    SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
+        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
+
+-- Privacy settings of users (Privacys.Validate): PrivacyLevel 0 everyone, 1 signed-in users, 2 only the user; an item without a row is public.
+CREATE TABLE pribenix_UserPrivacySettings (
+    UserID INT NOT NULL,
+    ItemKey VARCHAR(64) NOT NULL,
+    PrivacyLevel INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (UserID, ItemKey)
+)
+GO
+
+CREATE PROCEDURE pribenix_UserPrivacySettings_Get(IN p_UserID INT)
+BEGIN
+    SELECT ItemKey, PrivacyLevel FROM pribenix_UserPrivacySettings WHERE UserID = p_UserID;
+END
+GO
+
+-- Forum section groups, as far as the club space needs them (ClubDomainViewPage sends a club without a group of the
+-- club domain, PresentAreaID 3, to its channel group): owner to group, and one group.
+CREATE TABLE pribenix_ForumSectionGroups (
+    GroupID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    OwnerID INT NOT NULL DEFAULT 0,
+    GroupName VARCHAR(128) NOT NULL DEFAULT '',
+    PresentAreaID INT NOT NULL,
+    ThreadCount INT NOT NULL DEFAULT 0,
+    PostCount INT NOT NULL DEFAULT 0,
+    DisplayOrder INT NOT NULL DEFAULT 0,
+    KEY IX_pribenix_ForumSectionGroups_Owner (PresentAreaID, OwnerID)
+)
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroups_GetOwnerIDs(IN p_PresentAreaID INT)
+BEGIN
+    SELECT OwnerID, GroupID FROM pribenix_ForumSectionGroups WHERE PresentAreaID = p_PresentAreaID;
+END
+GO
+
+CREATE PROCEDURE pribenix_ForumSectionGroup_Get(IN p_GroupID INT)
+BEGIN
+    SELECT * FROM pribenix_ForumSectionGroups WHERE GroupID = p_GroupID;
 END
 GO
