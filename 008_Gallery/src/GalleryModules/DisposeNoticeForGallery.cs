@@ -26,7 +26,7 @@ namespace DalroNia.Gallery.Modules
                     return;
 
                 UserNoticeSettings signNotifyUserNoticeSettings = Notices.GetUserNoticeSettings(photo.OwnerUserID);
-                string key = NoticeItemKeys.Instance().InviteFriend();
+                string key = NoticeItemKeys.Instance().NewPhotoComment();
                 if (signNotifyUserNoticeSettings.IsAllowedNoticeUseEmail(key) || signNotifyUserNoticeSettings.IsAllowedNoticeUsePrivateMessage(key))
                 {
                     User receiver = Users.GetUser(photo.OwnerUserID);

@@ -80,3 +80,14 @@ INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportP
     ('VoteBookmark', '网摘被支持', 1, 0, 1, 0),
     ('RecommendedBookmark', '网摘被推荐', 5, 2, 2, 0)
 GO
+
+-- ===== Issue 10: Gallery =====
+-- Gallery (ApplicationID 112): its notice and point items
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (112001, 'NewPhotoComment', 112, '照片新评论')
+GO
+
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('RateGalleryThread', '对图片进行星级评价', 1, 1, 0, 0),
+    ('RecommendedGalleryThread', '图片被推荐', 5, 5, 1, 0)
+GO

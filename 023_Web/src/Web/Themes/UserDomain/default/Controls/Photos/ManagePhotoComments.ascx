@@ -14,7 +14,7 @@
     <tr>
         <td><input type="checkbox" name="PhotoCommentsCheckBoxGroup" value="<%= c.PostID %>" /></td>
         <td><%= Html.Encode(c.Author) %></td><td class="commentBody"><%= c.Body %></td><td><%= c.IsApproved ? "已批准" : "未批准" %></td>
-        <td><a href="<%= Url.Action("ApproveThePhotoComment", "Photo", new { userDomainName = u, threadID = c.ThreadID, postID = c.PostID }) %>">批准</a>
+        <td><a href="<%= Url.Action("SetPhotoCommentApproveStatus", "Photo", new { userDomainName = u, threadID = c.ThreadID, postID = c.PostID, isApproved = true }) %>">批准</a>
             <a href="<%= Url.Action("SetPhotoCommentApproveStatus", "Photo", new { userDomainName = u, threadID = c.ThreadID, postID = c.PostID, isApproved = false }) %>">取消批准</a>
             <a href="<%= Url.Action("DeletePhotoComment", "Photo", new { userDomainName = u, threadID = c.ThreadID, postID = c.PostID }) %>">删除</a></td>
     </tr>

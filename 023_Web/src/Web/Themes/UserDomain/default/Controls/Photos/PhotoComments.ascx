@@ -5,6 +5,7 @@
 <% string u = (string)ViewContext.RouteData.Values["userDomainName"]; %>
 <% int threadID = (int)ViewData["threadID"]; User cu = ViewData["currentUser"] as User; %>
 <h3>评论</h3>
+<% if (TempData["StatusMessageContent"] != null) { %><p class="status"><%= Html.Encode(TempData["StatusMessageContent"]) %></p><% } %>
 <ul id="comments">
 <% foreach (PhotoComment c in Model.Records) { %>
     <li><%= Html.Encode(c.Author) %>: <span class="commentBody"><%= c.Body %></span> (<%= c.PostDate %>)
