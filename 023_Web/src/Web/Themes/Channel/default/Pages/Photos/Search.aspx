@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage<DalroNia.LuceneSearch.SearchResultDataSet<DalroNia.Gallery.Photo>>" %>
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage<DalroNia.Common.SearchResultDataSet<DalroNia.Gallery.Photo>>" %>
 <%@ Import Namespace="DalroNia.Common" %>
 <%@ Import Namespace="DalroNia.Configuration" %>
 <%@ Import Namespace="DalroNia.Gallery" %>
