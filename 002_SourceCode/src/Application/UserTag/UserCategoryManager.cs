@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using DalroNia.Caching;
 using DalroNia.Common;
+using DalroNia.Configuration;
 
 namespace DalroNia.Application
 {
@@ -8,6 +10,8 @@ namespace DalroNia.Application
     /// </summary>
     public abstract class UserCategoryManager
     {
+        private static readonly PRIBENIXCacheManager CacheManager = PRIBENIXCacheManagerFactory.GetCacheManager(CacheManagerNames.Instance().ApplicationService());
+
         #region Properties
 
         /// <summary>
@@ -27,7 +31,15 @@ namespace DalroNia.Application
         /// </summary>
         public UserCategory GetUserCategory(int categoryID)
         {
-            return DataProvider.GetUserCategory(categoryID);
+            string key = CacheKeyPrefix + "UserCategory:" + categoryID;
+            UserCategory category = CacheManager.Get(key) as UserCategory;
+            if (category == null)
+            {
+                category = DataProvider.GetUserCategory(categoryID);
+                if (category != null)
+                    CacheManager.Add(key, category, PRIBENIXCacheManager.CachingExpirationType.SingleObject);
+            }
+            return category;
         }
 
         /// <summary>
@@ -52,6 +64,7 @@ namespace DalroNia.Application
         public void UpdateUserCategory(UserCategory userCategory)
         {
             DataProvider.CreateUpdateUserCategory(userCategory, DataProviderAction.Update);
+            CacheManager.Remove(CacheKeyPrefix + "UserCategory:" + userCategory.CategoryID);
         }
 
         /// <summary>
@@ -61,7 +74,10 @@ namespace DalroNia.Application
         {
             UserCategory category = GetUserCategory(categoryID);
             if (category != null && category.UserID == userID)
+            {
                 DataProvider.DeleteUserCategory(categoryID);
+                CacheManager.Remove(CacheKeyPrefix + "UserCategory:" + categoryID);
+            }
         }
     }
 }
