@@ -373,7 +373,7 @@ CREATE TABLE pribenix_ClubCommendPhotos (
 )
 GO
 
--- 相册: 创建(1)、更新(2)、删除(3)
+-- 相册: 创建(1)、更新(2)、删除(4)
 CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
     IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
@@ -386,7 +386,7 @@ BEGIN
             IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
             PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
             WHERE OwnerUserID = p_OwnerUserID;
-    ELSEIF p_Action = 3 THEN
+    ELSEIF p_Action = 4 THEN
         DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
     END IF;
 END
@@ -802,7 +802,7 @@ BEGIN
         UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
             DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
             WHERE CategoryID = p_CategoryID;
-    ELSEIF p_Action = 3 THEN
+    ELSEIF p_Action = 4 THEN
         UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
         DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
     END IF;
@@ -841,7 +841,7 @@ BEGIN
             ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
             PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
             WHERE CommendID = p_CommendID;
-    ELSEIF p_Action = 3 THEN
+    ELSEIF p_Action = 4 THEN
         DELETE FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
     END IF;
 END
