@@ -5,7 +5,10 @@ namespace DalroNia.Common
     /// </summary>
     public enum RecommendeItemsSortBy
     {
-        DateCreated = 1,
-        CommendDate = 1
+        /// <summary>
+        /// 推荐时间
+        /// </summary>
+        CommendDate = 0,
+        DateCreated = 0
     }
 }

@@ -75,10 +75,5 @@ namespace DalroNia.Common
         /// 用户各应用的设置（按ApplicationID）
         /// </summary>
         public abstract System.Collections.Generic.Dictionary<int, UserApplicationSetting> GetUserApplicationSettings(int userID);
-
-        /// <summary>
-        /// 站点推荐的内容
-        /// </summary>
-        public abstract PagingDataSet<RecommendedItem> GetRecommendedItems(RecommendedItemQuery query);
     }
 }

@@ -1846,6 +1846,33 @@ BEGIN
 END
 GO
 
+-- ===== Issue 9: Bookmark (site recommendations) =====
+-- Site recommendations (RecommendedItems): items of the applications recommended by the site
+CREATE TABLE pribenix_RecommendedItems (
+    RecommendedItemID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    CommendTypeID INT NOT NULL DEFAULT 0,
+    ItemID INT NOT NULL,
+    ItemName VARCHAR(256) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_RecommendedItems_App (ApplicationID, CommendTypeID)
+)
+GO
+
+-- RS1 one page of the recommendations (newest first, p_ApplicationID/p_CommendTypeID 0 = all); RS2 their count
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset INT DEFAULT IFNULL(p_PageIndex, 0) * IFNULL(p_PageSize, 20);
+    DECLARE v_Size INT DEFAULT IFNULL(p_PageSize, 20);
+    SELECT * FROM pribenix_RecommendedItems
+        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
+    SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
+        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
+END
+GO
+
 -- ===== Issue 10: Gallery =====
 -- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
 
@@ -2012,7 +2039,7 @@ CREATE TABLE pribenix_ClubCommendPhotos (
 )
 GO
 
--- 相册: 创建(1)、更新(2)、删除(3)
+-- 相册: 创建(1)、更新(2)、删除(4)
 CREATE PROCEDURE pribenix_PhotoSection_CreateUpdateDelete(IN p_Action INT, IN p_OwnerUserID INT, IN p_SectionName VARCHAR(512),
     IN p_Description VARCHAR(2000), IN p_IsActive TINYINT(1), IN p_EnableSearch TINYINT(1), IN p_PropertyNames LONGTEXT, IN p_PropertyValues LONGTEXT)
 BEGIN
@@ -2025,7 +2052,7 @@ BEGIN
             IsActive = IFNULL(p_IsActive, 1), EnableSearch = IFNULL(p_EnableSearch, 1),
             PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
             WHERE OwnerUserID = p_OwnerUserID;
-    ELSEIF p_Action = 3 THEN
+    ELSEIF p_Action = 4 THEN
         DELETE FROM pribenix_PhotoSections WHERE OwnerUserID = p_OwnerUserID;
     END IF;
 END
@@ -2441,7 +2468,7 @@ BEGIN
         UPDATE pribenix_PhotoUserCategories SET CategoryName = IFNULL(p_CategoryName, ''), Description = IFNULL(p_Description, ''),
             DisplayOrder = IFNULL(p_DisplayOrder, 0), FeatureItemID = IFNULL(p_FeatureItemID, 0), MostRecentUpdateDate = NOW(3)
             WHERE CategoryID = p_CategoryID;
-    ELSEIF p_Action = 3 THEN
+    ELSEIF p_Action = 4 THEN
         UPDATE pribenix_Photos SET UserCategoryID = 0 WHERE UserCategoryID = p_CategoryID;
         DELETE FROM pribenix_PhotoUserCategories WHERE CategoryID = p_CategoryID;
     END IF;
@@ -2480,7 +2507,7 @@ BEGIN
             ClubApplicationCommendStatus = IFNULL(p_ClubApplicationCommendStatus, 0), AuditingStatus = IFNULL(p_AuditingStatus, 40),
             PropertyNames = IFNULL(p_PropertyNames, ''), PropertyValues = IFNULL(p_PropertyValues, '')
             WHERE CommendID = p_CommendID;
-    ELSEIF p_Action = 3 THEN
+    ELSEIF p_Action = 4 THEN
         DELETE FROM pribenix_ClubCommendPhotos WHERE CommendID = p_CommendID;
     END IF;
 END
@@ -2530,31 +2557,6 @@ GO
 CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
 BEGIN
     SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
-END
-GO
-
--- 站点推荐的内容(由数据库输入)
-CREATE TABLE pribenix_RecommendedItems (
-    RecommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ApplicationID INT NOT NULL,
-    CommendTypeID INT NOT NULL DEFAULT 0,
-    ItemID INT NOT NULL,
-    ItemName VARCHAR(512) NOT NULL DEFAULT '',
-    AuthorUserID INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
-)
-GO
-
-CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_SortDescending TINYINT(1),
-    IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    DECLARE v_Offset INT DEFAULT (p_PageIndex - 1) * p_PageSize;
-    SELECT * FROM pribenix_RecommendedItems
-        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID)
-        ORDER BY CASE WHEN p_SortDescending = 1 THEN DateCreated END DESC, CASE WHEN p_SortDescending = 0 THEN DateCreated END ASC, RecommendID
-        LIMIT v_Offset, p_PageSize;
-    SELECT COUNT(*) FROM pribenix_RecommendedItems
-        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
 END
 GO
 

@@ -60,6 +60,38 @@ INSERT INTO pribenix_Areas (AreaID, ParentID, Name, DisplayOrder) VALUES
     (320100, 320000, '南京市', 1), (320500, 320000, '苏州市', 2), (320200, 320000, '无锡市', 3)
 GO
 
+-- ===== Issue 9: Bookmark =====
+-- Bookmark (ApplicationID 114): its notice, activity and point items
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (114001, 'NewBookmarkComment', 114, '网摘新评论')
+GO
+
+INSERT INTO pribenix_ActivityItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (114001, 'NewUserBookmark', 114, '收藏网摘'),
+    (114002, 'NewBookmarkComment', 114, '评论网摘'),
+    (114003, 'NewBookmarkVote', 114, '支持网摘')
+GO
+
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('CreateUserBookmark', '收藏网摘', 2, 1, 0, 0),
+    ('DeleteUserBookmark', '删除网摘', -2, -1, 0, 0),
+    ('CreateBookmarkComment', '评论网摘', 1, 1, 0, 0),
+    ('DeleteBookmarkComment', '删除网摘评论', -1, -1, 0, 0),
+    ('VoteBookmark', '网摘被支持', 1, 0, 1, 0),
+    ('RecommendedBookmark', '网摘被推荐', 5, 2, 2, 0)
+GO
+
+-- ===== Issue 10: Gallery =====
+-- Gallery (ApplicationID 112): its notice and point items
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (112001, 'NewPhotoComment', 112, '照片新评论')
+GO
+
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('RateGalleryThread', '对图片进行星级评价', 1, 1, 0, 0),
+    ('RecommendedGalleryThread', '图片被推荐', 5, 5, 1, 0)
+GO
+
 -- ===== Issue 12: Event and File =====
 -- 活动的角色(匿名用户、活动成员、活动经理、活动发起人)及其权限: 成员可上传照片、发表留言、邀请好友
 INSERT INTO pribenix_Roles (ApplicationID, RoleName, FriendlyRoleName, Description, IsBuiltIn) VALUES
