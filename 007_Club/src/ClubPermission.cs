@@ -1,51 +1,52 @@
 using System.Web;
+
 using DalroNia.Common;
 using DalroNia.Configuration;
 
 namespace DalroNia.Club
 {
     /// <summary>
-    /// 圈子中的权限
+    /// 群组的权限：浏览群组（公开群组所有人可浏览，不公开的只有成员可浏览）和管理推荐到群组的内容（群组管理者）。
+    /// 内容管理员拥有全部权限
     /// </summary>
     public static class ClubPermission
     {
         /// <summary>
-        /// 用户在圈子中是否有某项权限：内容管理员及圈子管理者有全部权限，其余需为圈子成员
+        /// 检查用户对群组的权限：没有权限时匿名用户转到登录页，登录用户转到错误页，并返回false
         /// </summary>
-        public static bool Validate(string clubDomainName, User user, string permissionItemKey)
+        /// <param name="club">群组</param>
+        /// <param name="user">当前用户（匿名时为null或匿名用户）</param>
+        /// <param name="permissionItemKey">权限项（PermissionItemKeys）</param>
+        /// <param name="httpContext">当前请求</param>
+        /// <param name="loginUrl">登录页地址</param>
+        public static bool AccessCheck(Club club, User user, string permissionItemKey, HttpContextBase httpContext, string loginUrl)
         {
-            Club club = Clubs.GetClub(clubDomainName, true);
-            if (club == null || user == null)
-                return false;
-            if (user.IsContentAdministrator || ClubMembers.HasClubManagerPermission(club.ClubID, user))
+            if (Validate(club, user, permissionItemKey))
                 return true;
-            return ClubMembers.IsClubMember(club.ClubID, user.UserID);
+
+            if (user == null || user.IsAnonymous)
+                httpContext.Response.Redirect(loginUrl, false);
+            else
+                httpContext.Response.Redirect(SiteUrls.Instance().Error(ResourceManager.GetString("Exception_" + (int)ExceptionType.NoPermission, Globals.GetCurrentUserLanguage())), false);
+            return false;
         }
 
         /// <summary>
-        /// 检查用户在圈子中的权限：浏览公开圈子不需成员身份；其余权限按 Validate（管理推荐内容需为圈子管理者）。
-        /// 没有权限时，匿名用户转到登录页，其他用户转到无权访问的错误页；返回是否有权限
+        /// 用户是否有群组的权限
         /// </summary>
-        public static bool AccessCheck(Club club, User user, string permissionItemKey, HttpContextBase context, string loginUrl)
+        private static bool Validate(Club club, User user, string permissionItemKey)
         {
-            bool allowed;
             if (club == null)
-                allowed = false;
-            else if (permissionItemKey == PermissionItemKeys.Instance().ViewClub())
-                allowed = club.IsPublic || Validate(club.DomainName, user, permissionItemKey);
-            else if (permissionItemKey == PermissionItemKeys.Instance().ManageCommendedItemOfClub())
-                allowed = user != null && (user.IsContentAdministrator || ClubMembers.HasClubManagerPermission(club.ClubID, user));
-            else
-                allowed = Validate(club.DomainName, user, permissionItemKey);
+                return false;
+            bool signedIn = user != null && !user.IsAnonymous;
+            if (signedIn && user.IsContentAdministrator)
+                return true;
 
-            if (!allowed)
-            {
-                if (user == null || user.UserID <= 0)
-                    context.Response.Redirect(loginUrl, false);
-                else
-                    throw new PRIBENIXException(ExceptionType.NoPermission, "没有访问该圈子的权限");
-            }
-            return allowed;
+            if (permissionItemKey == PermissionItemKeys.Instance().ViewClub())
+                return club.IsPublic || (signedIn && (ClubMembers.IsClubMember(club.ClubID, user.UserID) || ClubMembers.HasClubManagerPermission(club.ClubID, user)));
+            if (permissionItemKey == PermissionItemKeys.Instance().ManageCommendedItemOfClub())
+                return signedIn && ClubMembers.HasClubManagerPermission(club.ClubID, user);
+            return false;
         }
     }
 }

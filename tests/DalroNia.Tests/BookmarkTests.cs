@@ -9,12 +9,14 @@ namespace DalroNia.Tests
     {
         private static bool categoriesMade;
 
-        /// <summary>Bookmark's site categories are input made in the database (issue 7's screens make none); made before any page caches them.</summary>
+        /// <summary>Bookmark's site categories and the site's recommendations are input made in the database (no screen makes them); made before any page caches them.</summary>
         public BookmarkTests(InstalledSite site)
         {
             if (categoriesMade)
                 return;
             Scalar("insert into pribenix_SiteCategories (CategoryID, ParentID, ApplicationID, CategoryName) values (11401, 0, 114, '技术'), (11402, 11401, 114, '编程'), (11403, 0, 114, '生活')");
+            NewUser("bm_rec").Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/rec", "频道推荐", ""));
+            Scalar("insert into pribenix_RecommendedItems (ApplicationID, CommendTypeID, ItemID, ItemName) select 114, 114001, BookmarkID, '编辑推荐的网摘' from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/rec'");
             categoriesMade = true;
         }
 
@@ -61,7 +63,7 @@ namespace DalroNia.Tests
 
             alice.Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/a2", "示例二", "频道"));
             Shows("添加网摘成功", alice.Html);
-            Shows("示例二", alice.Get("Bookmark"));
+            Shows("示例二", alice.Get("Bookmark?sortBy=CreateDate"));
 
             string bookmarkID = Scalar("select BookmarkID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/a2'").ToString();
             var bob = NewUser("bm_bob");
@@ -117,7 +119,6 @@ namespace DalroNia.Tests
             form["bookmarkSiteCategoryDDL"] = "11402";
             erin.Post("Bookmark/CreateBookmarkByRightClick", form);
             string id = Scalar("select BookmarkID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/e1'").ToString();
-            Scalar("insert into pribenix_RecommendedItems (ApplicationID, CommendTypeID, ItemID, ItemName) values (114, 114001, " + id + ", '编辑推荐的网摘')");
 
             var visitor = new WebClient(InstalledSite.BaseUrl);
             string home = visitor.Get("Bookmark");
@@ -127,7 +128,7 @@ namespace DalroNia.Tests
             Shows("浏览标签", visitor.Get("Bookmark/BookmarkTagMap"));
             Shows("频道浏览", visitor.Get("Bookmark/ListBookmarksByTag?tagName=" + System.Uri.EscapeDataString("浏览标签")));
             Shows("频道浏览", visitor.Get("Bookmark/ListBookmarksByCategory?categoryID=11402"));
-            Shows("频道浏览", visitor.Get("Bookmark/ListCommendBookmarks"));
+            Shows("频道推荐", visitor.Get("Bookmark/ListCommendBookmarks"));
             string show = visitor.Get("Bookmark/B-" + id);
             Shows("bm_erin", show);
             Shows("评论", show);
@@ -165,12 +166,15 @@ namespace DalroNia.Tests
             Shows("你已经成功添加评论", hal.Html);
             Shows("写得好", hal.Get("Bookmark/B-" + id));
             Assert.Equal(1L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_UserActivities where ActivityItemID = 114002 and LeadingActor = 'bm_hal'")));
+            Assert.Equal(1L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_PrivateMessageInbox I join pribenix_Users U on U.UserID = I.UserID where U.UserName = 'bm_gus'")));
             hal.Post("Bookmark/CreateBookmarkComment?bookmarkID=" + id + "&pageIndex=1", new Dictionary<string, string> { { "textComment", "" } });
             Assert.Equal(1, (int)Scalar("select CommentCount from pribenix_Bookmarks where BookmarkID = " + id));
 
             var visitor = new WebClient(InstalledSite.BaseUrl);
             visitor.Post("Bookmark/CreateBookmarkComment?bookmarkID=" + id + "&pageIndex=1", new Dictionary<string, string> { { "textComment", "匿名" }, { "verifyCode", "1234" } });
             Shows("验证码填写不正确", visitor.Html);
+            visitor.Get("Services/VerifyCodeImage.ashx?codeLength=4&fontSize=12&enableChaos=false");
+            Assert.Equal("image/png", visitor.ContentType);
 
             string commentID = Scalar("select CommentID from pribenix_BookmarkComments where Body = '写得好'").ToString();
             Scalar("update pribenix_BookmarkComments set AuditingStatus = 20 where CommentID = " + commentID);
@@ -184,15 +188,22 @@ namespace DalroNia.Tests
         [Fact]
         public void FullTextSearch_InTheChannel_AndInOneUsersBookmarks()
         {
+            // a word of this run only (the index folder outlives the test database); consonants, so no stemming
+            var random = new System.Random();
+            string word = "qz";
+            for (int i = 0; i < 8; i++)
+                word += "bcdfghjklmnpqrtvwz"[random.Next(18)];
+            word += "x";
             var ivy = NewUser("bm_ivy");
-            ivy.Post("u/bm_ivy/Bookmark/CreateUpdateBookmark", Form("http://example.com/i1", "全文检索入门 Python", ""));
-            NewUser("bm_jay").Post("u/bm_jay/Bookmark/CreateUpdateBookmark", Form("http://example.com/j1", "Python Guide", ""));
+            ivy.Post("u/bm_ivy/Bookmark/CreateUpdateBookmark", Form("http://example.com/i1", "全文检索入门 " + word, ""));
+            NewUser("bm_jay").Post("u/bm_jay/Bookmark/CreateUpdateBookmark", Form("http://example.com/j1", word + " Guide", ""));
             var visitor = new WebClient(InstalledSite.BaseUrl);
-            for (int i = 0; i < 40 && !visitor.Get("Bookmark/Search?Keyword=python").Contains("Guide"); i++)
+            for (int i = 0; i < 40 && !(visitor.Get("Bookmark/Search?Keyword=" + word).Contains("Guide") && visitor.Html.Contains("入门")); i++)
                 System.Threading.Thread.Sleep(1000);
             Shows("Guide", visitor.Html);
             Shows("入门", visitor.Get("Bookmark/Search?Keyword=" + System.Uri.EscapeDataString("检索")));
-            ivy.Post("u/bm_ivy/Bookmark/Search", new Dictionary<string, string> { { "Keyword", "python" } });
+            for (int i = 0; i < 20 && !ivy.Post("u/bm_ivy/Bookmark/Search", new Dictionary<string, string> { { "Keyword", word } }).Contains("入门"); i++)
+                System.Threading.Thread.Sleep(1000);
             Shows("入门", ivy.Html);
             Assert.DoesNotContain("Guide", ivy.Html);
         }
@@ -238,6 +249,51 @@ namespace DalroNia.Tests
             admin.Get(Path + "DeleteBookmark?bookmarkID=" + two);
             admin.Post(Path + "DeleteBookmarks", new Dictionary<string, string> { { "bookmarkCheckBoxGroup", one } });
             Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_Bookmarks where BookmarkID in (" + one + "," + two + ")")) + System.Convert.ToInt64(Scalar("select count(*) from pribenix_BookmarkComments where CommentID = " + comment)));
+
+            // merging two site categories moves their bookmarks (UpdateBookmarkSiteCategoryForMerge on BeforeSiteCategoryMerge)
+            var form = Form("http://example.com/l3", "合并", "");
+            form["bookmarkSiteCategoryDDL"] = "11403";
+            lee.Post("Bookmark/CreateBookmarkByRightClick", form);
+            InProcessSite.Enter();
+            DalroNia.Application.SiteCategories.Instance(114).Merge(11403, 11401);
+            Assert.Equal(11401, (int)Scalar("select SiteCategoryID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/l3'"));
+        }
+
+        [Fact]
+        public void DeletingAUser_DeletesOrReassignsTheirBookmarks_ThroughTheRegisteredModule()
+        {
+            NewUser("bm_mia").Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/m1", "转给别人", ""));
+            NewUser("bm_ned").Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/n1", "删掉的", ""));
+            InProcessSite.Enter();
+            DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser("bm_mia"), "bm_ned");
+            Assert.Equal("bm_ned", Scalar("select Author from pribenix_UserBookmarks where Title = '转给别人'"));
+            DalroNia.Common.GlobalEventManager.Instance().ExecuteUserDelete(DalroNia.Common.Users.GetUser("bm_ned"), null);
+            Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_Bookmarks where BookmarkUrl in ('http://example.com/m1', 'http://example.com/n1')")));
+        }
+
+        [Fact]
+        public void User_RecommendsABookmarkToTheirClub_TheClubListsIt_TheManagerRemovesIt()
+        {
+            var oli = NewUser("bm_oli");
+            ClubDomainTests.Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, OwnerUserID) select 'Bookmark Club', 'bmclub', UserID from pribenix_Users where UserName = 'admin'");
+            ClubDomainTests.Sql("insert into pribenix_ForumSectionGroups (OwnerID, GroupName, PresentAreaID) select ClubID, 'Bookmark Club', 3 from pribenix_Clubs where DomainName = 'bmclub'");
+            ClubDomainTests.Sql("insert into pribenix_ClubMembers (ClubID, UserID, MemberRole) select c.ClubID, u.UserID, 1 from pribenix_Clubs c, pribenix_Users u where c.DomainName = 'bmclub' and u.UserName = 'bm_oli'");
+            string clubID = Scalar("select ClubID from pribenix_Clubs where DomainName = 'bmclub'").ToString();
+            oli.Post("Bookmark/CreateBookmarkByRightClick", Form("http://example.com/o1", "推荐给群组", ""));
+            string id = Scalar("select BookmarkID from pribenix_Bookmarks where BookmarkUrl = 'http://example.com/o1'").ToString();
+
+            Shows("Bookmark Club", oli.Get("Bookmark/Control_RecommendToMyClub?bookmarkID=" + id));
+            oli.Post("Bookmark/RecommendBookmarkToMyClub?bookmarkID=" + id, new Dictionary<string, string> { { "clubCommendCheckBox", clubID } });
+            Shows("推荐给群组", new WebClient(InstalledSite.BaseUrl).Get("c/bmclub/Bookmark"));
+            Shows("推荐给群组", oli.Get("c/bmclub/Bookmark/MyRecommendedBookmarks"));
+
+            var admin = new WebClient(InstalledSite.BaseUrl);
+            admin.SignIn("User/login.aspx", InstalledSite.AdminName, InstalledSite.AdminPassword);
+            string commendID = Scalar("select CommendID from pribenix_ClubCommendBookmarks where ThreadID = " + id).ToString();
+            Shows("推荐给群组", admin.Get("c/bmclub/Bookmark/ManageCommendedBookmarks"));
+            admin.Post("c/bmclub/Bookmark/DeleteCommendBookmarkItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID } });
+            Assert.DoesNotContain("推荐给群组", admin.Html);
+            Assert.Equal(0L, System.Convert.ToInt64(Scalar("select count(*) from pribenix_ClubCommendBookmarks where ThreadID = " + id)));
         }
     }
 }

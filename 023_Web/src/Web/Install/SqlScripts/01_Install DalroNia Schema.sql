@@ -1846,33 +1846,6 @@ BEGIN
 END
 GO
 
--- ===== Issue 9: Bookmark (site recommendations) =====
--- Site recommendations (RecommendedItems): items of the applications recommended by the site
-CREATE TABLE pribenix_RecommendedItems (
-    RecommendedItemID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    ApplicationID INT NOT NULL,
-    CommendTypeID INT NOT NULL DEFAULT 0,
-    ItemID INT NOT NULL,
-    ItemName VARCHAR(256) NOT NULL DEFAULT '',
-    AuthorUserID INT NOT NULL DEFAULT 0,
-    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
-    KEY IX_pribenix_RecommendedItems_App (ApplicationID, CommendTypeID)
-)
-GO
-
--- RS1 one page of the recommendations (newest first, p_ApplicationID/p_CommendTypeID 0 = all); RS2 their count
-CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_PageIndex INT, IN p_PageSize INT)
-BEGIN
-    DECLARE v_Offset INT DEFAULT IFNULL(p_PageIndex, 0) * IFNULL(p_PageSize, 20);
-    DECLARE v_Size INT DEFAULT IFNULL(p_PageSize, 20);
-    SELECT * FROM pribenix_RecommendedItems
-        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID)
-        ORDER BY DateCreated DESC, RecommendedItemID DESC LIMIT v_Offset, v_Size;
-    SELECT CAST(COUNT(*) AS INT) FROM pribenix_RecommendedItems
-        WHERE (IFNULL(p_ApplicationID, 0) = 0 OR ApplicationID = p_ApplicationID) AND (IFNULL(p_CommendTypeID, 0) = 0 OR CommendTypeID = p_CommendTypeID);
-END
-GO
-
 -- ===== Issue 10: Gallery =====
 -- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
 
@@ -2557,6 +2530,31 @@ GO
 CREATE PROCEDURE pribenix_UserApplicationSettings_Get(IN p_UserID INT)
 BEGIN
     SELECT UserID, ApplicationID, DisplayInUserDomain FROM pribenix_UserApplicationSettings WHERE UserID = p_UserID;
+END
+GO
+
+-- 站点推荐的内容(由数据库输入)
+CREATE TABLE pribenix_RecommendedItems (
+    RecommendID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    CommendTypeID INT NOT NULL DEFAULT 0,
+    ItemID INT NOT NULL,
+    ItemName VARCHAR(512) NOT NULL DEFAULT '',
+    AuthorUserID INT NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3)
+)
+GO
+
+CREATE PROCEDURE pribenix_RecommendedItems_Get(IN p_ApplicationID INT, IN p_CommendTypeID INT, IN p_SortDescending TINYINT(1),
+    IN p_PageIndex INT, IN p_PageSize INT)
+BEGIN
+    DECLARE v_Offset INT DEFAULT (p_PageIndex - 1) * p_PageSize;
+    SELECT * FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID)
+        ORDER BY CASE WHEN p_SortDescending = 1 THEN DateCreated END DESC, CASE WHEN p_SortDescending = 0 THEN DateCreated END ASC, RecommendID
+        LIMIT v_Offset, p_PageSize;
+    SELECT COUNT(*) FROM pribenix_RecommendedItems
+        WHERE (p_ApplicationID <= 0 OR ApplicationID = p_ApplicationID) AND (p_CommendTypeID <= 0 OR CommendTypeID = p_CommendTypeID);
 END
 GO
 
