@@ -37,6 +37,9 @@ namespace DalroNia.Tests
             Assert.Contains(InstalledSite.AdminName + " (ClubOwner)", admin.Html);
             Assert.Equal(hitsBefore + 1, (int)Sql("select HitTimes from pribenix_Clubs where DomainName = 'club7'"));
             Assert.Equal(0, (int)Sql("select count(*) from pribenix_ClubMembers m join pribenix_Clubs c on c.ClubID = m.ClubID where c.DomainName = 'club7' and m.LastVisitTime < '2002-01-01'"));
+
+            admin.Get("c/ShowClubWithClubID/" + (int)Sql("select ClubID from pribenix_Clubs where DomainName = 'club7'"));
+            Assert.Equal("/c/club7", admin.Url.AbsolutePath);
         }
 
         [Fact]
@@ -48,6 +51,23 @@ namespace DalroNia.Tests
             var browser = new WebClient(InstalledSite.BaseUrl);
             browser.Get("c/clubpending");
             Assert.Equal("/ShowExceptionMessage/2", browser.Url.AbsolutePath);
+        }
+
+        [Fact]
+        public void PrivateClub_SendsVisitorsToSignIn_AndSignedInNonMembersToTheErrorPage()
+        {
+            Sql("insert ignore into pribenix_Clubs (ClubName, DomainName, IsPublic) values ('Club Private', 'clubprivate', 0)");
+            Sql("insert into pribenix_ForumSectionGroups (OwnerID, PresentAreaID) select c.ClubID, 3 from pribenix_Clubs c where c.DomainName = 'clubprivate' and not exists (select 1 from pribenix_ForumSectionGroups g where g.OwnerID = c.ClubID and g.PresentAreaID = 3)");
+
+            var browser = new WebClient(InstalledSite.BaseUrl);
+            browser.Get("c/clubprivate");
+            Assert.Equal("/User/login.aspx", browser.Url.AbsolutePath);
+
+            browser.Register("outsider7", "secret7");
+            browser.SignIn("User/login.aspx", "outsider7", "secret7");
+            browser.Get("c/clubprivate");
+            Assert.StartsWith("/ShowExceptionMessage/", browser.Url.AbsolutePath);
+            Assert.DoesNotContain("Club Private", browser.Html);
         }
 
         [Fact]
