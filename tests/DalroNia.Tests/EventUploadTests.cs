@@ -126,5 +126,28 @@ namespace DalroNia.Tests
             ClubEventManager.Instance().ExecuteBeforeClubChange(new Club.Club { ClubID = 77 }, ObjectState.Delete);
             Assert.Equal(0, (int)Sql("select (select count(*) from pribenix_EventThreads where ClubID = 77) + (select count(*) from pribenix_EventPhotos where EventID = " + eventID + ")"));
         }
+
+        [Fact]
+        public void UploadPermission_MembersOnlyWhenTheEventAllows_ManagersOwnerAndAdministratorsAlways()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("rower", "secret13");
+            new WebClient(InstalledSite.BaseUrl).Register("captain", "secret14");
+            string rower = Sql("select UserID from pribenix_Users where UserName = 'rower'").ToString();
+            string captain = Sql("select UserID from pribenix_Users where UserName = 'captain'").ToString();
+            Sql("insert into pribenix_EventThreads (EventName, UserID, Author, AllowMemberUploadPhoto, IsPublic) values ('划船', " + captain + ", 'captain', 0, 0)");
+            int eventID = (int)Sql("select max(EventID) from pribenix_EventThreads");
+            Sql("insert into pribenix_EventMembers (EventID, UserID) values (" + eventID + ", " + rower + ")");
+
+            InProcessSite.Enter();
+            string upload = DalroNia.Configuration.PermissionItemKeys.Instance().UploadEventPhoto();
+            EventThread thread = EventThreads.GetEvent(eventID, true);
+            Assert.False(EventPermission.Validate(thread, Users.GetUser(int.Parse(rower), false), upload));
+            Assert.True(EventPermission.Validate(thread, Users.GetUser(int.Parse(captain), false), upload));
+            Assert.True(EventPermission.Validate(thread, Users.GetUser(InstalledSite.AdminName), upload));
+            Assert.False(EventPermission.Validate(thread, null, upload));
+
+            Sql("update pribenix_EventMembers set IsManager = 1 where EventID = " + eventID);
+            Assert.True(EventPermission.Validate(EventThreads.GetEvent(eventID, true), Users.GetUser(int.Parse(rower), false), upload));
+        }
     }
 }
