@@ -17,6 +17,8 @@ using Xunit;
 
 namespace DalroNia.Tests
 {
+    using File = System.IO.File;
+
     /// <summary>
     /// Forum jobs. Sections, threads and posts are input made in the database (no first-commit screen writes them):
     /// the tests insert them with SQL, then drive the site's handlers over HTTP.

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace DalroNia.Tests
 {
+    using File = System.IO.File;
     /// <summary>~/Services/TempAttachment.ashx streams a temporary attachment stored under Uploads/TemporaryAttachments.</summary>
     [Collection("Site")]
     public class TemporaryAttachmentTests

@@ -1,33 +1,68 @@
 namespace DalroNia.Caching
 {
     /// <summary>
-    /// CacheRepository 的缓存过期类型（按数据变化的频率划分）
+    /// CacheRepository 的缓存期限类型
     /// </summary>
     public enum CachingExpirationTypes
     {
         /// <summary>
-        /// 直到服务器重启
+        /// 立即过期（约1秒）
         /// </summary>
-        UntilServerRestarts,
+        Immediate,
 
         /// <summary>
-        /// 直到数据库中的对象变化
+        /// 短期（约1分钟）
         /// </summary>
-        UntilDataBaseNodification,
+        Short,
 
         /// <summary>
-        /// 直到对象更新
+        /// 不太短（约3分钟）
+        /// </summary>
+        NotSoShort,
+
+        /// <summary>
+        /// 一般（约5分钟）
+        /// </summary>
+        Normal,
+
+        /// <summary>
+        /// 用户对象（约10分钟）
+        /// </summary>
+        UserObject,
+
+        /// <summary>
+        /// 相对稳定（约30分钟）
+        /// </summary>
+        RelativelyStable,
+
+        /// <summary>
+        /// 一小时内
+        /// </summary>
+        Within1Hour,
+
+        /// <summary>
+        /// 直到对象更新（数据变化时由代码移除或替换）
         /// </summary>
         UntilObjectUpdate,
 
         /// <summary>
-        /// 直到所有者变化
+        /// 直到拥有者变化
         /// </summary>
         UntilOwnerIsChanged,
 
         /// <summary>
-        /// 相对稳定的数据
+        /// 直到变化
         /// </summary>
-        RelativelyStable
+        UntilChanged,
+
+        /// <summary>
+        /// 直到数据库通知
+        /// </summary>
+        UntilDataBaseNodification,
+
+        /// <summary>
+        /// 直到服务器重启
+        /// </summary>
+        UntilServerRestarts
     }
 }

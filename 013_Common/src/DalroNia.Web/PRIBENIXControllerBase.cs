@@ -19,7 +19,7 @@ namespace DalroNia.Web
         public ThemeCategories ThemeCategory { get; set; }
 
         /// <summary>
-        /// 当前登录用户，未登录时为匿名用户
+        /// 当前登录用户，未登录时为匿名用户（IsAnonymous）
         /// </summary>
         protected User CurrentUser
         {

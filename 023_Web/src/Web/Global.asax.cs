@@ -40,15 +40,15 @@ namespace DalroNia.Web
 
             routes.MapRoute("ClubDomain_ShowClubWithClubID_IIS6", "c/ShowClubWithClubID/{clubID}.aspx", new { controller = "ClubDomain", action = "ShowClubWithClubID" });
             routes.MapRoute("ClubDomain_ShowClubWithClubID", "c/ShowClubWithClubID/{clubID}", new { controller = "ClubDomain", action = "ShowClubWithClubID" });
-            routes.MapRoute("ClubDomain_Home_IIS6", "c/{clubDomainName}.aspx", new { controller = "ClubDomain", action = "Home" });
-            routes.MapRoute("ClubDomain_Home", "c/{clubDomainName}", new { controller = "ClubDomain", action = "Home" });
-
             // Gallery: 用户相册 ~/u/{userDomainName}/Photo/..., 相册频道 ~/Photo/..., 相册后台管理
             routes.MapRoute("UserDomain_Photo", "u/{userDomainName}/Photo/{action}/{threadID}", new { controller = "Photo", action = "Home", threadID = UrlParameter.Optional });
             routes.MapRoute("UserDomain_Photo_IIS6", "u/{userDomainName}/Photo.aspx/{action}/{threadID}", new { controller = "Photo", action = "Home", threadID = UrlParameter.Optional });
             routes.MapRoute("Channel_Photo", "Photo/{action}", new { controller = "ChannelPhoto", action = "Home" });
             routes.MapRoute("Channel_Photo_IIS6", "Photo.aspx/{action}", new { controller = "ChannelPhoto", action = "Home" });
             routes.MapRoute("Manage_Gallery", "Manage/Gallery.aspx/{action}", new { controller = "ManageGallery", action = "ListGalleries" });
+
+            routes.MapRoute("ClubDomain_Home_IIS6", "c/{clubDomainName}.aspx", new { controller = "ClubDomain", action = "Home" });
+            routes.MapRoute("ClubDomain_Home", "c/{clubDomainName}", new { controller = "ClubDomain", action = "Home" });
             routes.MapRoute("ManageMessage", "Manage/ManageMessage.aspx/{action}", new { controller = "ManageMessage", action = "MessageInBox" });
 
             // Bookmark: 用户网摘 ~/u/{userDomainName}/Bookmark/..., 网摘频道 ~/Bookmark/...（书签 ~/Bookmark/B-{bookmarkID}）, 群组网摘 ~/c/{clubDomainName}/Bookmark/..., 网摘后台管理
@@ -73,6 +73,10 @@ namespace DalroNia.Web
             routes.MapRoute("UserDomain_MiniBlog", "u/{userDomainName}/MiniBlog/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
             routes.MapRoute("UserDomain_MiniBlog_IIS6", "u/{userDomainName}/MiniBlog.aspx/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
             routes.MapRoute("Manage_MiniBlog", "Manage/ManageMiniBlog.aspx/{action}", new { controller = "ManageMiniBlog", action = "MiniBlogThreads" });
+            // Event: 活动后台管理; File: 群组文件 ~/c/{clubDomainName}/File/...
+            routes.MapRoute("Manage_Event", "Manage/ManageEvent.aspx/{action}", new { controller = "ManageEvent", action = "ManageEvents" });
+            routes.MapRoute("ClubDomain_File", "c/{clubDomainName}/File/{action}", new { controller = "ClubFile", action = "Home" });
+            routes.MapRoute("ClubDomain_File_IIS6", "c/{clubDomainName}/File.aspx/{action}", new { controller = "ClubFile", action = "Home" });
         }
 
         /// <summary>

@@ -221,7 +221,7 @@ namespace DalroNia.Common
         public bool EnableCensorship { get; set; } = true;
 
         /// <summary>
-        /// 动态中的链接是否在新窗口打开
+        /// 用户动态中的链接是否在新窗口打开
         /// </summary>
         public bool OpenNewWindowInUserActivity { get; set; }
 
@@ -229,5 +229,10 @@ namespace DalroNia.Common
         /// 站点标识（RSS 项的 guid 以它开头）
         /// </summary>
         public string SiteKey { get; set; } = "PRIBENIX";
+
+        /// <summary>
+        /// 是否允许匿名用户发帖（如活动留言）
+        /// </summary>
+        public bool EnableAnonymousPosting { get; set; }
     }
 }

@@ -114,3 +114,32 @@ INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportP
     ('CreateMiniBlogComment', '评论迷你博客', 1, 0, 0, 0),
     ('DeleteMiniBlogComment', '删除迷你博客评论', -1, 0, 0, 0)
 GO
+-- ===== Issue 10: Gallery =====
+-- Gallery (ApplicationID 112): its notice and point items
+INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (112001, 'NewPhotoComment', 112, '照片新评论')
+GO
+
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('RateGalleryThread', '对图片进行星级评价', 1, 1, 0, 0),
+    ('RecommendedGalleryThread', '图片被推荐', 5, 5, 1, 0)
+GO
+
+-- ===== Issue 12: Event and File =====
+-- 活动的角色(匿名用户、活动成员、活动经理、活动发起人)及其权限: 成员可上传照片、发表留言、邀请好友
+INSERT INTO pribenix_Roles (ApplicationID, RoleName, FriendlyRoleName, Description, IsBuiltIn) VALUES
+    (1, 'Anonymous', '匿名用户', '未登录的访问者', 1),
+    (116, 'EventMember', '活动成员', '参加活动的用户', 1),
+    (116, 'EventManager', '活动经理', '管理活动的成员', 1),
+    (1, 'Owner', '拥有者', '内容的发起人', 1)
+GO
+
+INSERT INTO pribenix_PermissionItemsInUserRoles (RoleID, ApplicationID, ItemKey, AllowType)
+    SELECT r.RoleID, 116, k.ItemKey, 1 FROM pribenix_Roles r
+        JOIN (SELECT 'UploadEventPhoto' AS ItemKey UNION ALL SELECT 'CreateEventPost' UNION ALL SELECT 'InviteFriendJoinEvent') k
+        WHERE r.RoleName IN ('EventMember', 'EventManager', 'Owner')
+GO
+
+INSERT INTO pribenix_PermissionItemsInUserRoles (RoleID, ApplicationID, ItemKey, AllowType)
+    SELECT RoleID, 116, 'CreateEventPost', 1 FROM pribenix_Roles WHERE RoleName = 'RegisteredUsers'
+GO
