@@ -1899,7 +1899,7 @@ namespace DalroNia.Gallery.Controllers
             string query = Request.Params.GetString("tag", string.Empty);
             Int32 pageCount = 20;
 
-            JsonResult json = new JsonResult();
+            JsonResult json = new JsonResult { JsonRequestBehavior = JsonRequestBehavior.AllowGet };
 
             if (!string.IsNullOrEmpty(query))
             {
