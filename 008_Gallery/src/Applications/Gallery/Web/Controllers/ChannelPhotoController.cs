@@ -367,7 +367,7 @@ namespace DalroNia.Gallery.Controllers
                 photos = new List<Photo>();
             }
 
-            var userCategories = PhotoCategoryManager.Instance().GetUserCategories(currentUser.UserID);
+            var userCategories = PhotoCategoryManager.Instance().GetUserCategories(currentUser == null ? 0 : currentUser.UserID);
 
             ViewData["userCategories"] = userCategories;
 
