@@ -175,5 +175,33 @@ namespace DalroNia.Tests
             admin.Post("c/blogclub/Blog/DeleteCommendBlogThreadsItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID(threadIDs[1]) + "," + commendID(threadIDs[2]) } });
             Assert.Equal(0, System.Convert.ToInt32(Scalar("select count(*) from pribenix_ClubCommendBlogThreads where ClubID = " + clubID)));
         }
+
+        [Fact]
+        public void Channel_ListsByCategoryAndTag_Ranks_Recommends_AndSearchesChineseAndEnglish()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("channeluser", "secret9");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'channeluser'");
+            string api = InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx";
+            string created = Call(api, "metaWeblog.newPost", S(userID.ToString()), S("channeluser"), S("secret9"), PostStruct("频道日志 zebra", "长城 walking on the wall", "风景"), "<boolean>1</boolean>");
+            string threadID = Regex.Match(created, "<string>(\\d+)</string>").Groups[1].Value;
+            Scalar("insert into pribenix_RecommendedItems (ApplicationID, CommendTypeID, ItemID, ItemName) values (111, 111001, " + threadID + ", '推荐的频道日志'); select 0");
+
+            var web = new WebClient(InstalledSite.BaseUrl);
+            Assert.Contains("推荐的频道日志", web.Get("Blog"));
+            Assert.Contains("频道日志 zebra", web.Get("Blog/ListBlogThreadsByTag?tagName=" + Uri.EscapeDataString("风景")));
+            Assert.Contains("风景", web.Get("Blog/BlogTagMap"));
+            Assert.Contains("channeluser的博客", web.Get("Blog/BlogRanks"));
+            Assert.Contains("频道日志 zebra", web.Get("Blog/BlogThreadRanks?categoryID=0"));
+
+            string english = "", chinese = "";
+            for (int i = 0; i < 30 && !(english.Contains("data-thread-id=\"" + threadID + "\"") && chinese.Contains("data-thread-id=\"" + threadID + "\"")); i++)
+            {
+                System.Threading.Thread.Sleep(1000);
+                english = web.Get("Blog/Search?Keyword=zebra");
+                chinese = web.Get("Blog/Search?Keyword=" + Uri.EscapeDataString("长城"));
+            }
+            Assert.Contains("data-thread-id=\"" + threadID + "\"", english);
+            Assert.Contains("data-thread-id=\"" + threadID + "\"", chinese);
+        }
     }
 }

@@ -107,6 +107,14 @@ namespace DalroNia.Common
         }
 
         /// <summary>
+        /// 文件处理程序（上传、下载）的完整URL；文件存储与主站在同一站点
+        /// </summary>
+        public static string GetFullUrlInFileHandlerSite(string storageProviderName, string url)
+        {
+            return WebUtils.FullPath(url);
+        }
+
+        /// <summary>
         /// 请求的来源是否允许（防盗链）：无来源或来源为本站
         /// </summary>
         public static bool IsAllowableReferrer(HttpRequest request)

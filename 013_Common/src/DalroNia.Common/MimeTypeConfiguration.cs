@@ -27,5 +27,19 @@ namespace DalroNia.Common
                 return mimeType;
             return "application/octet-stream";
         }
+
+        /// <summary>
+        /// 图片文件的扩展名（小写，不含“.”）
+        /// </summary>
+        public static IList<string> GetImageExtensions()
+        {
+            List<string> extensions = new List<string>();
+            foreach (KeyValuePair<string, string> item in mimeTypes)
+            {
+                if (item.Value.StartsWith("image/"))
+                    extensions.Add(item.Key.TrimStart('.'));
+            }
+            return extensions;
+        }
     }
 }

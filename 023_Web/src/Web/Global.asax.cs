@@ -73,6 +73,10 @@ namespace DalroNia.Web
             routes.MapRoute("UserDomain_MiniBlog", "u/{userDomainName}/MiniBlog/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
             routes.MapRoute("UserDomain_MiniBlog_IIS6", "u/{userDomainName}/MiniBlog.aspx/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
             routes.MapRoute("Manage_MiniBlog", "Manage/ManageMiniBlog.aspx/{action}", new { controller = "ManageMiniBlog", action = "MiniBlogThreads" });
+
+            // Blog: 博客频道 ~/Blog/...
+            routes.MapRoute("Channel_Blog", "Blog/{action}", new { controller = "ChannelBlog", action = "Home" });
+            routes.MapRoute("Channel_Blog_IIS6", "Blog.aspx/{action}", new { controller = "ChannelBlog", action = "Home" });
         }
 
         /// <summary>

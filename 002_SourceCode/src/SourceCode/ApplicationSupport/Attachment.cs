@@ -11,6 +11,26 @@ namespace DalroNia.Application
     [Serializable]
     public class Attachment : AttachmentBase
     {
+        public Attachment()
+        {
+        }
+
+        /// <summary>
+        /// 以存储名称及文件名创建附件
+        /// </summary>
+        public Attachment(string storageProviderName, string fileName)
+        {
+            FileName = fileName;
+        }
+
+        /// <summary>
+        /// 以上传的文件创建附件
+        /// </summary>
+        public Attachment(System.Web.HttpPostedFileBase postedFile)
+            : base(postedFile)
+        {
+        }
+
         /// <summary>
         /// 附件ID
         /// </summary>

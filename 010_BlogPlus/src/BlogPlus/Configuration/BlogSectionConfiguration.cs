@@ -43,6 +43,16 @@ namespace DalroNia.Blog
             get { return commentsPerPage; }
         }
 
+        private BlogAttachmentSettings blogAttachmentSettings = new BlogAttachmentSettings();
+
+        /// <summary>
+        /// 日志附件的设置（Weblog/AttachmentSettings 节点，BlogAttachmentManager 使用）
+        /// </summary>
+        public BlogAttachmentSettings BlogAttachmentSettings
+        {
+            get { return blogAttachmentSettings; }
+        }
+
         #endregion
 
         protected override void Initialize(XmlNode node)
@@ -50,6 +60,8 @@ namespace DalroNia.Blog
             base.Initialize(node);
             if (node == null || node.Attributes == null)
                 return;
+            if (node.SelectSingleNode("AttachmentSettings") != null)
+                blogAttachmentSettings = DalroNia.Utils.Serializer.ConvertToObject(node.SelectSingleNode("AttachmentSettings"), typeof(BlogAttachmentSettings)) as BlogAttachmentSettings;
             if (node.Attributes["threadsPerPage"] != null)
                 int.TryParse(node.Attributes["threadsPerPage"].Value, out threadsPerPage);
             if (node.Attributes["commentsPerPage"] != null)

@@ -96,6 +96,10 @@ namespace DalroNia.Blog
     public enum FullTextQueryBlogThreadsSortBy
     {        
         Relevance,
-        LastUpdatedDate
+        LastUpdatedDate,
+
+        // 其它文件使用的名称：同义的名称取同一个值
+        DateCreated = LastUpdatedDate,
+        ModifiedDate = LastUpdatedDate
     }
 }

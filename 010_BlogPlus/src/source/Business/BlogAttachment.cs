@@ -4,7 +4,7 @@ using System.Web;
 
 namespace DalroNia.Blog {
 	[Serializable]
-	public class BlogAttachment : DalroNia.Common.Attachment {
+	public class BlogAttachment : DalroNia.Application.Attachment {
 		private bool isCreatedByAdministrator = false;
 		public BlogAttachment(string storageProviderName, string fileName)
 			: base(storageProviderName, fileName) {

@@ -80,6 +80,7 @@ namespace DalroNia.Blog
         public string Body
         {
             get { return GetBody(false); }
+            set { body = value; }
         }
 
         private List<UserTag> tags = null;
@@ -104,6 +105,7 @@ namespace DalroNia.Blog
         public bool IsPublic
         {
             get { return PrivacyStatus == PrivacyStatuses.Public; }
+            set { if (value) PrivacyStatus = PrivacyStatuses.Public; }
         }
 
         private User owner = null;

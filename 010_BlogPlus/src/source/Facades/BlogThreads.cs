@@ -196,6 +196,7 @@ namespace DalroNia.Blog
         public static void Rate(Rating rating)
         {
             BlogDataProvider.Instance().Rate(rating);
+            ApplicationSupportEvents.Rate(rating, DalroNia.Configuration.ApplicationIDs.Instance().Blog());
         }
 
         /// <summary>

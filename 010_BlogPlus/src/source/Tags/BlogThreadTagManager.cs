@@ -77,5 +77,26 @@ namespace DalroNia.Blog
             }
             UpdateUserTagsOfItem(itemID, tagIDs);
         }
+
+        /// <summary>
+        /// 前 topNumber 个站点标签（标签云）：标签名 -> (级别 1-5，按使用次数，标签)
+        /// </summary>
+        public Dictionary<string, KeyValuePair<int, SiteTag>> GetTopSiteTagsSortBy(SiteTagsSortBy sortBy, int topNumber)
+        {
+            SiteTagQuery query = new SiteTagQuery();
+            query.SortBy = sortBy;
+            query.PageSize = topNumber;
+            List<SiteTag> tags = new List<SiteTag>(GetSiteTags(query).Records);
+            int maxCount = 1;
+            foreach (SiteTag tag in tags)
+                maxCount = Math.Max(maxCount, tag.ItemCount);
+            Dictionary<string, KeyValuePair<int, SiteTag>> result = new Dictionary<string, KeyValuePair<int, SiteTag>>();
+            foreach (SiteTag tag in tags)
+            {
+                if (!result.ContainsKey(tag.TagName))
+                    result.Add(tag.TagName, new KeyValuePair<int, SiteTag>(1 + tag.ItemCount * 4 / maxCount, tag));
+            }
+            return result;
+        }
     }
 }

@@ -5,8 +5,10 @@ namespace DalroNia.Blog.Controllers
     using System.Text;
     using System.Web.Mvc;
     using System.Web.Routing;
+    using DalroNia.Application;
     using DalroNia.Common;
     using DalroNia.Common.Controllers;
+    using DalroNia.Configuration;
     using DalroNia.Utils;
     using DalroNia.Web;
 
@@ -387,7 +389,7 @@ namespace DalroNia.Blog.Controllers
                                                              Globals.SiteName));
 
             BreadCrumb.AddBreadCrumbItem(base.GetResourceString("Title_TagMap", this.BlogApplicationID), string.Empty);
-            Dictionary<string, KeyValuePair<int, SiteTag>> siteTags = UserTagManager.Instance(UserTagItemKeys.Instance().BlogThread()).GetTopSiteTagsSortBy(SiteTagsSortBy.StatByMonth, 300);
+            Dictionary<string, KeyValuePair<int, SiteTag>> siteTags = BlogThreadTagManager.Instance().GetTopSiteTagsSortBy(SiteTagsSortBy.StatByMonth, 300);
             return this.View("Pages/Blogs/BlogTagMap.aspx", "Masters/Blog.master", siteTags);
         }
         #endregion
@@ -396,7 +398,7 @@ namespace DalroNia.Blog.Controllers
         [ActionOutputCache(ActionOutputCacheAttribute.CachingExpirationType.Static)]
         public ActionResult Control_ListBlogSiteTags(int pageSize, SiteTagsSortBy? sortBy)
         {
-            Dictionary<string, KeyValuePair<int, SiteTag>> result = UserTagManager.Instance(UserTagItemKeys.Instance().BlogThread()).GetTopSiteTagsSortBy(sortBy ?? SiteTagsSortBy.StatByMonth, pageSize);
+            Dictionary<string, KeyValuePair<int, SiteTag>> result = BlogThreadTagManager.Instance().GetTopSiteTagsSortBy(sortBy ?? SiteTagsSortBy.StatByMonth, pageSize);
             return this.PartialView("Controls/Blogs/ListBlogSiteTags.ascx", result);
         }
         #endregion
@@ -417,7 +419,7 @@ namespace DalroNia.Blog.Controllers
                 return result;
             }
 
-            if (base.CurrentUser != null && blogThreadID > 0 && blogRatingValue > 0)
+            if (!base.CurrentUser.IsAnonymous && blogThreadID > 0 && blogRatingValue > 0)
             {
                 BlogThreads.Rate(new Rating()
                 {
@@ -445,7 +447,7 @@ namespace DalroNia.Blog.Controllers
         [AcceptVerbs(HttpVerbs.Get)]
         public ActionResult Control_UploadBlogAttachment(int? threadID, bool? isImage, string queueCompleteCallback)
         {
-            if (base.CurrentUser == null)
+            if (base.CurrentUser.IsAnonymous)
                 return new EmptyResult();
 
             UploadAttachmentSettings settings = new UploadAttachmentSettings();
@@ -477,7 +479,7 @@ namespace DalroNia.Blog.Controllers
         #region UserContentSelector_UpdateBlogAttachments
         public ActionResult UserContentSelector_UpdateBlogAttachments(int? threadID, bool isImage)
         {
-            if (base.CurrentUser == null)
+            if (base.CurrentUser.IsAnonymous)
                 return new EmptyResult();
 
             return base.PartialView("Controls/Blogs/UserContentSelector_UpdateBlogAttachments.ascx");
@@ -494,7 +496,7 @@ namespace DalroNia.Blog.Controllers
                 return RedirectToAction("Control_ManageThreadAttachments", new RouteValueDictionary() { { "threadID", 0 }, { "isImage", isImage } });
             }
 
-            if (base.CurrentUser == null)
+            if (base.CurrentUser.IsAnonymous)
             {
                 TempData["StatusMessageData"] = new StatusMessageData(StatusMessageType.Error, "请先登录");
                 return RedirectToAction("Control_ManageThreadAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });

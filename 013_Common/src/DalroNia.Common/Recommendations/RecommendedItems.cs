@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DalroNia.Caching;
 using DalroNia.Configuration;
 
@@ -24,6 +25,19 @@ namespace DalroNia.Common
                 CacheManager.Add(key, data, PRIBENIXCacheManager.CachingExpirationType.UsualObjectCollection);
             }
             return data;
+        }
+
+        /// <summary>
+        /// 获取应用最新推荐的前 topNumber 项（commendTypeID 为空时不限推荐类别）
+        /// </summary>
+        public static IList<RecommendedItem> GetTopRecommendedItems(int applicationID, int? commendTypeID, int topNumber)
+        {
+            RecommendedItemQuery query = new RecommendedItemQuery();
+            query.ApplicationID = applicationID;
+            query.CommendTypeID = commendTypeID ?? -1;
+            query.PageIndex = 1;
+            query.PageSize = topNumber;
+            return GetRecommendedItems(query).Records;
         }
     }
 }

@@ -270,6 +270,27 @@ namespace DalroNia.Common
             return settings;
         }
 
+        public override RecommendationType GetRecommendationType(int typeID)
+        {
+            using (SqlConnection connection = new SqlConnection(connectionString))
+            {
+                SqlCommand command = new SqlCommand(databaseOwner + ".pribenix_RecommendationType_Get", connection);
+                command.CommandType = CommandType.StoredProcedure;
+                command.Parameters.Add("@TypeID", SqlDbType.Int).Value = typeID;
+                connection.Open();
+                using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
+                {
+                    if (!dr.Read())
+                        return null;
+                    RecommendationType type = new RecommendationType();
+                    type.TypeID = Convert.ToInt32(dr["TypeID"]);
+                    type.ApplicationID = Convert.ToInt32(dr["ApplicationID"]);
+                    type.Name = Convert.ToString(dr["Name"]);
+                    return type;
+                }
+            }
+        }
+
         public override PagingDataSet<RecommendedItem> GetRecommendedItems(RecommendedItemQuery query)
         {
             PagingDataSet<RecommendedItem> items = new PagingDataSet<RecommendedItem>();

@@ -80,5 +80,10 @@ namespace DalroNia.Common
         /// 站点推荐的内容
         /// </summary>
         public abstract PagingDataSet<RecommendedItem> GetRecommendedItems(RecommendedItemQuery query);
+
+        /// <summary>
+        /// 站点推荐的类别
+        /// </summary>
+        public abstract RecommendationType GetRecommendationType(int typeID);
     }
 }

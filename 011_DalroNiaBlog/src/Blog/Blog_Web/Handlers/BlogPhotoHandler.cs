@@ -4,6 +4,8 @@ using DalroNia.Common;
 using DalroNia.Utils;
 using DalroNia.Web;
 using DalroNia.Common.Handlers;
+using DalroNia.Configuration;
+using DalroNia.Application;
 
 namespace DalroNia.Blog.Handlers
 {

@@ -1,7 +1,7 @@
 using System.Xml.Linq;
 using DalroNia.Common;
 using DalroNia.Blog;
-using DalroNia.Framework.WCF;
+using DalroNia.Configuration;
 using DalroNia.Blog.Advanced.WCF;
 
 namespace DalroNia.Blog.Modules

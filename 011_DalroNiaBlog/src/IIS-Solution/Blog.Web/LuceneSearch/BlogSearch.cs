@@ -8,12 +8,16 @@ using Lucene.Net.Analysis.Standard;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
 using Lucene.Net.Search;
-using Lucene.Net.QueryParsers;
-using Lucene.Net.Highlight;
+using Lucene.Net.QueryParsers.Classic;
+using Lucene.Net.Search.Highlight;
+using Lucene.Net.Analysis.Core;
+using Lucene.Net.Store;
+using Lucene.Net.Util;
 using DalroNia.LuceneSearch.Analysis;
 using DalroNia.Common;
 using DalroNia.Application;
 using DalroNia.Blog;
+using DalroNia.Configuration;
 namespace DalroNia.LuceneSearch
 {
     public static class BlogSearch
@@ -34,13 +38,13 @@ namespace DalroNia.LuceneSearch
 
             Term term = new Term(PostIndexFields.ApplicationID, DalroNia.Configuration.ApplicationIDs.Instance().Blog().ToString());
             Query siteQuery = new TermQuery(term);
-            bQuery.Add(siteQuery, BooleanClause.Occur.MUST);
+            bQuery.Add(siteQuery, Occur.MUST);
             //博文的搜索只支持单个用户名搜索
             if (query.UserID > 0)
             {
                 Term userTerm = new Term(PostIndexFields.UserID, query.UserID.ToString());
                 Query userQuery = new TermQuery(userTerm);
-                bQuery.Add(userQuery, BooleanClause.Occur.MUST);
+                bQuery.Add(userQuery, Occur.MUST);
             }
 
             //站点分类ID
@@ -48,8 +52,8 @@ namespace DalroNia.LuceneSearch
             {
                 if (query.IncludeSiteCategoryDescendant)
                 {
-                    QueryParser parser = new QueryParser(PostIndexFields.SiteCategoryID, new WhitespaceAnalyzer());
-                    List<SiteCategory> childs = SiteCategories.Instance(DalroNia.Configuration.ApplicationIDs.Instance().Blog()).GetAllChilds(query.SiteCategoryID);
+                    QueryParser parser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.SiteCategoryID, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
+                    List<SiteCategory> childs = SiteCategories.Instance(DalroNia.Configuration.ApplicationIDs.Instance().Blog()).GetAllChilds(query.SiteCategoryID, false);
                     StringBuilder siteCategoryIDs = new StringBuilder();
                     siteCategoryIDs.Append(query.SiteCategoryID.ToString());
                     if (childs != null)
@@ -60,14 +64,14 @@ namespace DalroNia.LuceneSearch
                         }
                     }
                     Query siteCategoryIDsQuery = parser.Parse(siteCategoryIDs.ToString());
-                    bQuery.Add(siteCategoryIDsQuery, BooleanClause.Occur.MUST);
+                    bQuery.Add(siteCategoryIDsQuery, Occur.MUST);
                 }
                 else
                 {
                     //只搜索指定的所属站点分类，不进查找子分类内容
                     Term blogCategoryTerm = new Term(PostIndexFields.SiteCategoryID, query.SiteCategoryID.ToString());
                     Query blogCategoryQuery = new TermQuery(blogCategoryTerm);
-                    bQuery.Add(blogCategoryQuery, BooleanClause.Occur.MUST);
+                    bQuery.Add(blogCategoryQuery, Occur.MUST);
                 }
             }
 
@@ -76,7 +80,7 @@ namespace DalroNia.LuceneSearch
             {
                 Term publicTerm = new Term(PostIndexFields.IsPublic, "true");
                 Query publicQuery = new TermQuery(publicTerm);
-                bQuery.Add(publicQuery, BooleanClause.Occur.MUST);
+                bQuery.Add(publicQuery, Occur.MUST);
             }
 
             //搜索关键字
@@ -95,11 +99,11 @@ namespace DalroNia.LuceneSearch
                     , PostIndexFields.Author                    
                     };
 
-                    MultiFieldQueryParser parser = new MultiFieldQueryParser(searchFields, new ThesaurusAnalyzer());
+                    MultiFieldQueryParser parser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, searchFields, new ThesaurusAnalyzer());
                     //以小写匹配进行扩展匹配，因为在建立索引时使用的是discontinuous analyzer（21:28 2007-10-11）
-                    parser.SetLowercaseExpandedTerms(true);
+                    parser.LowercaseExpandedTerms = true;
                     //以or匹配
-                    parser.SetDefaultOperator(QueryParser.OR_OPERATOR);
+                    parser.DefaultOperator = QueryParser.OR_OPERATOR;
 
                     //引操作符是否支持扩展符“*”时，也以它来完成所谓的前端精确匹配
                     if (StringUtilsForLucene.StartsWithLetterOrDigit(query.Keyword))
@@ -107,7 +111,7 @@ namespace DalroNia.LuceneSearch
                     else
                         queryKeyword = parser.Parse(query.Keyword);
 
-                    bQuery.Add(queryKeyword, BooleanClause.Occur.MUST);
+                    bQuery.Add(queryKeyword, Occur.MUST);
 
                 }
             }
@@ -119,8 +123,8 @@ namespace DalroNia.LuceneSearch
 
                 if (!string.IsNullOrEmpty(tagKeywords))
                 {
-                    QueryParser tagParser = new QueryParser(PostIndexFields.TagKeywords, new ThesaurusAnalyzer());
-                    bQuery.Add(tagParser.Parse(tagKeywords), BooleanClause.Occur.MUST);
+                    QueryParser tagParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.TagKeywords, new ThesaurusAnalyzer());
+                    bQuery.Add(tagParser.Parse(tagKeywords), Occur.MUST);
                 }
             }
 
@@ -130,39 +134,40 @@ namespace DalroNia.LuceneSearch
                 query.Author = StringUtilsForLucene.LuceneKeywordsScrubber(query.Author);
                 if (!string.IsNullOrEmpty(query.Author))
                 {
-                    QueryParser authorParser = new QueryParser(PostIndexFields.Author, new WhitespaceAnalyzer());
-                    bQuery.Add(authorParser.Parse(query.Author), BooleanClause.Occur.MUST);
+                    QueryParser authorParser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.Author, new WhitespaceAnalyzer(LuceneVersion.LUCENE_48));
+                    bQuery.Add(authorParser.Parse(query.Author), Occur.MUST);
                 }
             }
 
-            IndexSearcher searcher = new IndexSearcher(SearchConfiguration.Instance().PostIndexDirectory);
+            IndexSearcher searcher = new IndexSearcher(DirectoryReader.Open(FSDirectory.Open(new DirectoryInfo(SearchConfiguration.Instance().PostIndexDirectory))));
 
             //排序依据
-            Hits hits;
+            TopDocs hits;
+            int topCount = Math.Max(1, query.PageIndex * query.PageSize);
 
             //表示按字段进行排序,可以设定是否升序排列
             if (query.SortBy != FullTextQueryBlogThreadsSortBy.Relevance)
             {
-                Sort sort = new Sort(PostIndexFields.LastUpdatedDate, true);
+                Sort sort = new Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
                 //按日期排序
                 if (query.SortBy == FullTextQueryBlogThreadsSortBy.ModifiedDate)
-                    sort = new Sort(PostIndexFields.LastUpdatedDate, true);
+                    sort = new Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
 
-                hits = searcher.Search(bQuery, sort);
+                hits = searcher.Search(bQuery, null, topCount, sort);
             }
             else
             {
-                hits = searcher.Search(bQuery);
+                hits = searcher.Search(bQuery, topCount);
             }
 
             SearchResultDataSet<BlogThread> result = new SearchResultDataSet<BlogThread>();
             int start = (query.PageIndex - 1) * query.PageSize;
             int end = start + query.PageSize;
-            if (end > hits.Length())
-                end = hits.Length();
+            if (end > hits.ScoreDocs.Length)
+                end = hits.ScoreDocs.Length;
 
             Highlighter highlighter = null;
-            Analyzer analyzer = new StandardAnalyzer();
+            Analyzer analyzer = new StandardAnalyzer(LuceneVersion.LUCENE_48);
             //设置摘要highlight
             if (!string.IsNullOrEmpty(query.Keyword))
             {
@@ -170,21 +175,21 @@ namespace DalroNia.LuceneSearch
                     , PostIndexFields.Body
                     };
 
-                MultiFieldQueryParser multiFieldParser = new MultiFieldQueryParser(fields, analyzer);
+                MultiFieldQueryParser multiFieldParser = new MultiFieldQueryParser(LuceneVersion.LUCENE_48, fields, analyzer);
                 Query multiFieldQuery = multiFieldParser.Parse(query.Keyword);
 
-                QueryParser parser = new QueryParser(PostIndexFields.Body, new ThesaurusAnalyzer());
+                QueryParser parser = new QueryParser(LuceneVersion.LUCENE_48, PostIndexFields.Body, new ThesaurusAnalyzer());
 
                 highlighter = new Highlighter(new SimpleHTMLFormatter("<font color=\"#c60a00\">", "</font>"), new QueryScorer(multiFieldQuery));
 
-                highlighter.SetTextFragmenter(new SimpleFragmenter(50));
+                highlighter.TextFragmenter = new SimpleFragmenter(50);
             }
 
             //创建搜索的结果集
             for (int i = start; i < end; i++)
             {
                 //根据索引里面保存的doc id获得索引文档
-                Document doc = hits.Doc(i);
+                Document doc = searcher.Doc(hits.ScoreDocs[i].Doc);
 
                 // store the information in a serachResult object
                 BlogThread item = ConvertDocumentToBlogThread(doc);
@@ -193,7 +198,7 @@ namespace DalroNia.LuceneSearch
                 if (!string.IsNullOrEmpty(query.Keyword))
                 {
                     string body = item.Body;
-                    TokenStream tokenStream = analyzer.TokenStream(PostIndexFields.Body, new StringReader(body));
+                    TokenStream tokenStream = analyzer.GetTokenStream(PostIndexFields.Body, new StringReader(body));
 
                     string bodyFragment = null;
                     //内容的长度大于一定的长度才进行摘要内容的生成
@@ -211,7 +216,7 @@ namespace DalroNia.LuceneSearch
 
                     //标题
                     string subject = item.Subject;
-                    tokenStream = analyzer.TokenStream(PostIndexFields.Subject, new StringReader(subject));
+                    tokenStream = analyzer.GetTokenStream(PostIndexFields.Subject, new StringReader(subject));
                     string subjectFragment = highlighter.GetBestFragments(tokenStream, subject, MaxNumFragmentsRequired, FragmentSeparator);
                     if (!string.IsNullOrEmpty(subjectFragment))
                         item.Subject = subjectFragment;
@@ -219,9 +224,9 @@ namespace DalroNia.LuceneSearch
                 result.Records.Add(item);
             }
 
-            searcher.Close();
+            searcher.IndexReader.Dispose();
 
-            result.TotalRecords = hits.Length();//hits.Length是未分页之前的真实结果数
+            result.TotalRecords = hits.TotalHits;//hits.Length是未分页之前的真实结果数
             DateTime endTime = DateTime.Now;
             result.SearchDuration = ((endTime.Ticks - startTime.Ticks) / 10000000.0f);
 

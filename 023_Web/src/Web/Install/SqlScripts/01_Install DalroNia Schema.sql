@@ -4111,3 +4111,96 @@ BEGIN
     DELETE FROM pribenix_MiniBlogSections WHERE OwnerUserID = p_UserID;
 END
 GO
+
+-- ===== Issue 11: Blog channel =====
+
+-- 站点推荐的类别（由数据库输入）
+CREATE TABLE pribenix_RecommendationTypes (
+    TypeID INT NOT NULL PRIMARY KEY,
+    ApplicationID INT NOT NULL,
+    Name VARCHAR(128) NOT NULL DEFAULT ''
+)
+GO
+
+CREATE PROCEDURE pribenix_RecommendationType_Get(IN p_TypeID INT)
+BEGIN
+    SELECT TypeID, ApplicationID, Name FROM pribenix_RecommendationTypes WHERE TypeID = p_TypeID;
+END
+GO
+
+-- 日志附件：ThreadID 为0的是临时附件（日志创建后归入日志）
+CREATE TABLE pribenix_BlogAttachments (
+    AttachmentID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ThreadID INT NOT NULL DEFAULT 0,
+    OwnerID INT NOT NULL DEFAULT 0,
+    UserID INT NOT NULL DEFAULT 0,
+    FileName VARCHAR(512) NOT NULL DEFAULT '',
+    FriendlyFileName VARCHAR(512) NOT NULL DEFAULT '',
+    ContentType VARCHAR(64) NOT NULL DEFAULT '',
+    ContentSize INT NOT NULL DEFAULT 0,
+    Height INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 0,
+    IsRemote TINYINT(1) NOT NULL DEFAULT 0,
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_BlogAttachments_ThreadID (ThreadID),
+    KEY IX_pribenix_BlogAttachments_OwnerID (OwnerID)
+)
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachment_Create(OUT p_AttachmentID INT, IN p_ThreadID INT, IN p_OwnerID INT, IN p_UserID INT, IN p_FileName VARCHAR(512),
+    IN p_FriendlyFileName VARCHAR(512), IN p_ContentType VARCHAR(64), IN p_ContentSize INT, IN p_Height INT, IN p_Width INT, IN p_IsRemote TINYINT(1))
+BEGIN
+    INSERT INTO pribenix_BlogAttachments (ThreadID, OwnerID, UserID, FileName, FriendlyFileName, ContentType, ContentSize, Height, Width, IsRemote)
+        VALUES (p_ThreadID, p_OwnerID, p_UserID, p_FileName, p_FriendlyFileName, p_ContentType, p_ContentSize, p_Height, p_Width, p_IsRemote);
+    SET p_AttachmentID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachment_Delete(IN p_ID INT)
+BEGIN
+    DELETE FROM pribenix_BlogAttachments WHERE AttachmentID = p_ID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachments_DeleteByThreadID(IN p_ID INT)
+BEGIN
+    DELETE FROM pribenix_BlogAttachments WHERE ThreadID = p_ID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachments_DeleteByOwnerID(IN p_ID INT)
+BEGIN
+    SELECT DISTINCT ThreadID FROM pribenix_BlogAttachments WHERE OwnerID = p_ID;
+    DELETE FROM pribenix_BlogAttachments WHERE OwnerID = p_ID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachment_Get(IN p_ID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogAttachments WHERE AttachmentID = p_ID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachments_GetByThreadID(IN p_ID INT)
+BEGIN
+    SELECT * FROM pribenix_BlogAttachments WHERE ThreadID = p_ID ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachmentIDs_GetByOwnerID(IN p_ID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_BlogAttachments WHERE OwnerID = p_ID ORDER BY AttachmentID DESC;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachmentIDs_GetTemporary(IN p_ID INT)
+BEGIN
+    SELECT AttachmentID FROM pribenix_BlogAttachments WHERE OwnerID = p_ID AND ThreadID = 0 ORDER BY AttachmentID;
+END
+GO
+
+CREATE PROCEDURE pribenix_BlogAttachment_UpdateThreadID(IN p_ID INT, IN p_ThreadID INT)
+BEGIN
+    UPDATE pribenix_BlogAttachments SET ThreadID = p_ThreadID WHERE AttachmentID = p_ID;
+END
+GO

@@ -1,0 +1,11 @@
+<%@ Page Language="C#" Inherits="System.Web.Mvc.ViewPage<System.Collections.Generic.Dictionary<string, System.Collections.Generic.KeyValuePair<int, DalroNia.Application.SiteTag>>>" %>
+<%@ Import Namespace="DalroNia.Common" %>
+<%@ Import Namespace="DalroNia.Blog" %>
+<%@ Import Namespace="DalroNia.Configuration" %>
+<%@ Import Namespace="DalroNia.Application" %>
+<asp:Content ContentPlaceHolderID="Main" runat="server">
+    <h1>标签地图</h1>
+    <% foreach (var item in Model) { %>
+        <a class="tag-level-<%= item.Value.Key %>" href="<%= Url.Action("ListBlogThreadsByTag", "ChannelBlog", new { tagName = item.Key }) %>"><%= Html.Encode(item.Key) %></a> (<%= item.Value.Value.ItemCount %>)
+    <% } %>
+</asp:Content>
