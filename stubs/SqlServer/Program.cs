@@ -600,13 +600,14 @@ public sealed class Session(TcpClient client, int spid) : TdsWriter(client.GetSt
     }
 
     /// <summary>Text batch rewrite (outside literals): [x] -> `x`, drop dbo., TOP n -> LIMIT n,
-    /// drop SET NOCOUNT, GETDATE() -> NOW(3).</summary>
+    /// drop SET NOCOUNT, GETDATE() -> NOW(3), drop the table hint WITH (NOLOCK).</summary>
     static string Rewrite(string s)
     {
         s = Regex.Replace(s, @"(?<!\w)(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
         s = Regex.Replace(s, "\\[([^\\[\\]\u0001\u0002]*)\\]", "`$1`");
         s = Regex.Replace(s, @"\bSET\s+NOCOUNT\s+(ON|OFF)\b\s*;?", "", RegexOptions.IgnoreCase);
         s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "NOW(3)", RegexOptions.IgnoreCase);
+        s = Regex.Replace(s, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", RegexOptions.IgnoreCase);
         for (Match m; (m = TopRx.Match(s)).Success;)
         {
             s = s.Remove(m.Index, m.Length).Insert(m.Index, m.Groups[1].Value + " ");

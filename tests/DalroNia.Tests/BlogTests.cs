@@ -203,5 +203,23 @@ namespace DalroNia.Tests
             Assert.Contains("data-thread-id=\"" + threadID + "\"", english);
             Assert.Contains("data-thread-id=\"" + threadID + "\"", chinese);
         }
+
+        [Fact]
+        public void Rating_APost_EarnsPoints_AndListsTheRatingUsers()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("rateauthor", "secret10");
+            int authorID = (int)Scalar("select UserID from pribenix_Users where UserName = 'rateauthor'");
+            string threadID = Regex.Match(Call(InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx", "metaWeblog.newPost", S(authorID.ToString()), S("rateauthor"), S("secret10"),
+                PostStruct("rate me", "body"), "<boolean>1</boolean>"), "<string>(\\d+)</string>").Groups[1].Value;
+            var rater = new WebClient(InstalledSite.BaseUrl);
+            rater.Register("blograter", "secret11");
+            rater.SignIn("User/login.aspx", "blograter", "secret11");
+            int raterID = (int)Scalar("select UserID from pribenix_Users where UserName = 'blograter'");
+
+            Assert.DoesNotContain("data-user-id", rater.Get("Blog/Control_ListRatingUsers?itemID=" + threadID));
+            rater.Get("Blog/Rate?itemID=" + threadID + "&value=4");
+            Assert.Contains("data-user-id=\"" + raterID + "\"", rater.Get("Blog/Control_ListRatingUsers?itemID=" + threadID));
+            Assert.Equal(1, System.Convert.ToInt32(Scalar("select coalesce(sum(Points), 0) from pribenix_UserPointRecords where UserID = " + raterID + " and PointItemName = '为日志评分'")));
+        }
     }
 }
