@@ -221,5 +221,38 @@ namespace DalroNia.Tests
             Assert.Contains("data-user-id=\"" + raterID + "\"", rater.Get("Blog/Control_ListRatingUsers?itemID=" + threadID));
             Assert.Equal(1, System.Convert.ToInt32(Scalar("select coalesce(sum(Points), 0) from pribenix_UserPointRecords where UserID = " + raterID + " and PointItemName = '为日志评分'")));
         }
+
+        [Fact]
+        public void EditorAttachments_UploadListPickDelete_PhotoServed_TemporaryJoinTheNewPost()
+        {
+            var user = new WebClient(InstalledSite.BaseUrl);
+            user.Register("attachuser", "secret12");
+            user.SignIn("User/login.aspx", "attachuser", "secret12");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'attachuser'");
+            string form = user.Get("Blog/Control_UploadBlogAttachment?isImage=true");
+            Assert.Contains("*.jpg;", form);
+            var fields = new Dictionary<string, string> { { "currentUserID", System.Net.WebUtility.HtmlDecode(Regex.Match(form, "name=\"currentUserID\" value=\"([^\"]+)\"").Groups[1].Value) }, { "associateID", "0" } };
+            byte[] picture;
+            using (var bitmap = new System.Drawing.Bitmap(40, 30))
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                picture = stream.ToArray();
+            }
+            Assert.Equal("{ok:true}", user.PostFile("Services/Blog/UploadAttachments.ashx", fields, "Filedata", "pic.png", picture));
+            Assert.Equal("{ok:true}", user.PostFile("Services/Blog/UploadAttachments.ashx", fields, "Filedata", "notes.txt", Encoding.UTF8.GetBytes("notes")));
+
+            string list = user.Get("Blog/UserContentSelector_ListBlogAttachments");
+            string pictureID = Regex.Match(list, "data-attachment-id=\"(\\d+)\" data-thread-id=\"0\">\\s*pic.png").Groups[1].Value;
+            string notesID = Regex.Match(list, "data-attachment-id=\"(\\d+)\" data-thread-id=\"0\">\\s*notes.txt").Groups[1].Value;
+            Assert.Contains("BlogPhoto.ashx?AttachmentID=" + pictureID, user.Get("Blog/UserContentSelector_UpdateBlogAttachments?isImage=true"));
+            Assert.Equal(picture, user.GetBytes("Services/Blog/BlogPhoto.ashx?AttachmentID=" + pictureID + "&PhotoType=Original"));
+
+            Assert.DoesNotContain("data-attachment-id=\"" + notesID + "\"", user.Get("Blog/DeleteBlogAttachment?attachmentID=" + notesID));
+            string threadID = Regex.Match(Call(InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx", "metaWeblog.newPost", S(userID.ToString()), S("attachuser"), S("secret12"),
+                PostStruct("with picture", "body"), "<boolean>1</boolean>"), "<string>(\\d+)</string>").Groups[1].Value;
+            Assert.Contains("data-attachment-id=\"" + pictureID + "\" data-thread-id=\"" + threadID + "\"", user.Get("Blog/UserContentSelector_ListBlogAttachments"));
+            Assert.Equal(picture, user.GetBytes("Services/Blog/BlogPhoto.ashx?AttachmentID=" + pictureID + "&PhotoType=Original"));
+        }
     }
 }

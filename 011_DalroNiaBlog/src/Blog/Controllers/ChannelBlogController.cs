@@ -493,13 +493,13 @@ namespace DalroNia.Blog.Controllers
             if (attach == null)
             {
                 TempData["StatusMessageData"] = new StatusMessageData(StatusMessageType.Error, "找不到附件");
-                return RedirectToAction("Control_ManageThreadAttachments", new RouteValueDictionary() { { "threadID", 0 }, { "isImage", isImage } });
+                return RedirectToAction("UserContentSelector_ListBlogAttachments", new RouteValueDictionary() { { "threadID", 0 }, { "isImage", isImage } });
             }
 
             if (base.CurrentUser.IsAnonymous)
             {
                 TempData["StatusMessageData"] = new StatusMessageData(StatusMessageType.Error, "请先登录");
-                return RedirectToAction("Control_ManageThreadAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
+                return RedirectToAction("UserContentSelector_ListBlogAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
             }
 
             if (attach.AssociateID > 0)
@@ -508,7 +508,7 @@ namespace DalroNia.Blog.Controllers
                 if (thread == null)
                 {
                     TempData["StatusMessageData"] = new StatusMessageData(StatusMessageType.Error, "找不到附件所属的文章");
-                    return RedirectToAction("Control_ManageThreadAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
+                    return RedirectToAction("UserContentSelector_ListBlogAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
                 }
             }
 
@@ -516,18 +516,18 @@ namespace DalroNia.Blog.Controllers
             if (user == null)
             {
                 TempData["StatusMessageData"] = new StatusMessageData(StatusMessageType.Error, "找不到附件的上传者");
-                return RedirectToAction("Control_ManageThreadAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
+                return RedirectToAction("UserContentSelector_ListBlogAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
             }
 
             if (base.CurrentUser.UserID != attach.UserID && !base.CurrentUser.IsContentAdministrator)
             {
                 TempData["StatusMessageData"] = new StatusMessageData(StatusMessageType.Error, "没有权限，只有上传者和网站管理员才能删除附件");
-                return RedirectToAction("Control_ManageThreadAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
+                return RedirectToAction("UserContentSelector_ListBlogAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
             }
 
             BlogAttachmentManager.Instance().DeleteAttachment(attachmentID);
             TempData["StatusMessageData"] = new StatusMessageData(StatusMessageType.Success, "删除成功");
-            return RedirectToAction("Control_ManageThreadAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
+            return RedirectToAction("UserContentSelector_ListBlogAttachments", new RouteValueDictionary() { { "threadID", attach.AssociateID }, { "isImage", isImage } });
         }
         #endregion
 
