@@ -185,9 +185,11 @@ namespace DalroNia.Tests
             string created = Call(api, "metaWeblog.newPost", S(userID.ToString()), S("channeluser"), S("secret9"), PostStruct("频道日志 zebra", "长城 walking on the wall", "风景"), "<boolean>1</boolean>");
             string threadID = Regex.Match(created, "<string>(\\d+)</string>").Groups[1].Value;
             Scalar("insert into pribenix_RecommendedItems (ApplicationID, CommendTypeID, ItemID, ItemName) values (111, 111001, " + threadID + ", '推荐的频道日志'); select 0");
+            Scalar("insert into pribenix_SiteCategories (CategoryID, ParentID, ApplicationID, CategoryName) values (11101, 0, 111, '游记'); update pribenix_BlogThreads set SiteCategoryID = 11101 where ThreadID = " + threadID + "; select 0");
 
             var web = new WebClient(InstalledSite.BaseUrl);
             Assert.Contains("推荐的频道日志", web.Get("Blog"));
+            Assert.Contains("频道日志 zebra", web.Get("Blog/ListBlogThreadsByCategory?categoryID=11101"));
             Assert.Contains("频道日志 zebra", web.Get("Blog/ListBlogThreadsByTag?tagName=" + Uri.EscapeDataString("风景")));
             Assert.Contains("风景", web.Get("Blog/BlogTagMap"));
             Assert.Contains("channeluser的博客", web.Get("Blog/BlogRanks"));
