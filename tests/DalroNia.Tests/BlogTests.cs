@@ -175,5 +175,86 @@ namespace DalroNia.Tests
             admin.Post("c/blogclub/Blog/DeleteCommendBlogThreadsItems", new Dictionary<string, string> { { "commendItemsCheckBoxGroup", commendID(threadIDs[1]) + "," + commendID(threadIDs[2]) } });
             Assert.Equal(0, System.Convert.ToInt32(Scalar("select count(*) from pribenix_ClubCommendBlogThreads where ClubID = " + clubID)));
         }
+
+        [Fact]
+        public void Channel_ListsByCategoryAndTag_Ranks_Recommends_AndSearchesChineseAndEnglish()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("channeluser", "secret9");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'channeluser'");
+            string api = InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx";
+            string created = Call(api, "metaWeblog.newPost", S(userID.ToString()), S("channeluser"), S("secret9"), PostStruct("频道日志 zebra", "长城 walking on the wall", "风景"), "<boolean>1</boolean>");
+            string threadID = Regex.Match(created, "<string>(\\d+)</string>").Groups[1].Value;
+            Scalar("insert into pribenix_RecommendedItems (ApplicationID, CommendTypeID, ItemID, ItemName) values (111, 111001, " + threadID + ", '推荐的频道日志'); select 0");
+            Scalar("insert into pribenix_SiteCategories (CategoryID, ParentID, ApplicationID, CategoryName) values (11101, 0, 111, '游记'); update pribenix_BlogThreads set SiteCategoryID = 11101 where ThreadID = " + threadID + "; select 0");
+
+            var web = new WebClient(InstalledSite.BaseUrl);
+            Assert.Contains("推荐的频道日志", web.Get("Blog"));
+            Assert.Contains("频道日志 zebra", web.Get("Blog/ListBlogThreadsByCategory?categoryID=11101"));
+            Assert.Contains("频道日志 zebra", web.Get("Blog/ListBlogThreadsByTag?tagName=" + Uri.EscapeDataString("风景")));
+            Assert.Contains("风景", web.Get("Blog/BlogTagMap"));
+            Assert.Contains("channeluser的博客", web.Get("Blog/BlogRanks"));
+            Assert.Contains("频道日志 zebra", web.Get("Blog/BlogThreadRanks?categoryID=0"));
+
+            string english = "", chinese = "";
+            for (int i = 0; i < 30 && !(english.Contains("data-thread-id=\"" + threadID + "\"") && chinese.Contains("data-thread-id=\"" + threadID + "\"")); i++)
+            {
+                System.Threading.Thread.Sleep(1000);
+                english = web.Get("Blog/Search?Keyword=zebra");
+                chinese = web.Get("Blog/Search?Keyword=" + Uri.EscapeDataString("长城"));
+            }
+            Assert.Contains("data-thread-id=\"" + threadID + "\"", english);
+            Assert.Contains("data-thread-id=\"" + threadID + "\"", chinese);
+        }
+
+        [Fact]
+        public void Rating_APost_EarnsPoints_AndListsTheRatingUsers()
+        {
+            new WebClient(InstalledSite.BaseUrl).Register("rateauthor", "secret10");
+            int authorID = (int)Scalar("select UserID from pribenix_Users where UserName = 'rateauthor'");
+            string threadID = Regex.Match(Call(InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx", "metaWeblog.newPost", S(authorID.ToString()), S("rateauthor"), S("secret10"),
+                PostStruct("rate me", "body"), "<boolean>1</boolean>"), "<string>(\\d+)</string>").Groups[1].Value;
+            var rater = new WebClient(InstalledSite.BaseUrl);
+            rater.Register("blograter", "secret11");
+            rater.SignIn("User/login.aspx", "blograter", "secret11");
+            int raterID = (int)Scalar("select UserID from pribenix_Users where UserName = 'blograter'");
+
+            Assert.DoesNotContain("data-user-id", rater.Get("Blog/Control_ListRatingUsers?itemID=" + threadID));
+            rater.Get("Blog/Rate?itemID=" + threadID + "&value=4");
+            Assert.Contains("data-user-id=\"" + raterID + "\"", rater.Get("Blog/Control_ListRatingUsers?itemID=" + threadID));
+            Assert.Equal(1, System.Convert.ToInt32(Scalar("select coalesce(sum(Points), 0) from pribenix_UserPointRecords where UserID = " + raterID + " and PointItemName = '为日志评分'")));
+        }
+
+        [Fact]
+        public void EditorAttachments_UploadListPickDelete_PhotoServed_TemporaryJoinTheNewPost()
+        {
+            var user = new WebClient(InstalledSite.BaseUrl);
+            user.Register("attachuser", "secret12");
+            user.SignIn("User/login.aspx", "attachuser", "secret12");
+            int userID = (int)Scalar("select UserID from pribenix_Users where UserName = 'attachuser'");
+            string form = user.Get("Blog/Control_UploadBlogAttachment?isImage=true");
+            Assert.Contains("*.jpg;", form);
+            var fields = new Dictionary<string, string> { { "currentUserID", System.Net.WebUtility.HtmlDecode(Regex.Match(form, "name=\"currentUserID\" value=\"([^\"]+)\"").Groups[1].Value) }, { "associateID", "0" } };
+            byte[] picture;
+            using (var bitmap = new System.Drawing.Bitmap(40, 30))
+            using (var stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                picture = stream.ToArray();
+            }
+            Assert.Equal("{ok:true}", user.PostFile("Services/Blog/UploadAttachments.ashx", fields, "Filedata", "pic.png", picture));
+            Assert.Equal("{ok:true}", user.PostFile("Services/Blog/UploadAttachments.ashx", fields, "Filedata", "notes.txt", Encoding.UTF8.GetBytes("notes")));
+
+            string list = user.Get("Blog/UserContentSelector_ListBlogAttachments");
+            string pictureID = Regex.Match(list, "data-attachment-id=\"(\\d+)\" data-thread-id=\"0\">\\s*pic.png").Groups[1].Value;
+            string notesID = Regex.Match(list, "data-attachment-id=\"(\\d+)\" data-thread-id=\"0\">\\s*notes.txt").Groups[1].Value;
+            Assert.Contains("BlogPhoto.ashx?AttachmentID=" + pictureID, user.Get("Blog/UserContentSelector_UpdateBlogAttachments?isImage=true"));
+            Assert.Equal(picture, user.GetBytes("Services/Blog/BlogPhoto.ashx?AttachmentID=" + pictureID + "&PhotoType=Original"));
+
+            Assert.DoesNotContain("data-attachment-id=\"" + notesID + "\"", user.Get("Blog/DeleteBlogAttachment?attachmentID=" + notesID));
+            string threadID = Regex.Match(Call(InstalledSite.BaseUrl + "services/Blog/MetaWeblog.ashx", "metaWeblog.newPost", S(userID.ToString()), S("attachuser"), S("secret12"),
+                PostStruct("with picture", "body"), "<boolean>1</boolean>"), "<string>(\\d+)</string>").Groups[1].Value;
+            Assert.Contains("data-attachment-id=\"" + pictureID + "\" data-thread-id=\"" + threadID + "\"", user.Get("Blog/UserContentSelector_ListBlogAttachments"));
+            Assert.Equal(picture, user.GetBytes("Services/Blog/BlogPhoto.ashx?AttachmentID=" + pictureID + "&PhotoType=Original"));
+        }
     }
 }

@@ -73,10 +73,15 @@ namespace DalroNia.Web
             routes.MapRoute("UserDomain_MiniBlog", "u/{userDomainName}/MiniBlog/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
             routes.MapRoute("UserDomain_MiniBlog_IIS6", "u/{userDomainName}/MiniBlog.aspx/{action}", new { controller = "MiniBlog", action = "ListMyMiniBlogThreads" });
             routes.MapRoute("Manage_MiniBlog", "Manage/ManageMiniBlog.aspx/{action}", new { controller = "ManageMiniBlog", action = "MiniBlogThreads" });
+
             // Event: 活动后台管理; File: 群组文件 ~/c/{clubDomainName}/File/...
             routes.MapRoute("Manage_Event", "Manage/ManageEvent.aspx/{action}", new { controller = "ManageEvent", action = "ManageEvents" });
             routes.MapRoute("ClubDomain_File", "c/{clubDomainName}/File/{action}", new { controller = "ClubFile", action = "Home" });
             routes.MapRoute("ClubDomain_File_IIS6", "c/{clubDomainName}/File.aspx/{action}", new { controller = "ClubFile", action = "Home" });
+
+            // Blog: 博客频道 ~/Blog/...
+            routes.MapRoute("Channel_Blog", "Blog/{action}", new { controller = "ChannelBlog", action = "Home" });
+            routes.MapRoute("Channel_Blog_IIS6", "Blog.aspx/{action}", new { controller = "ChannelBlog", action = "Home" });
         }
 
         /// <summary>
