@@ -44,6 +44,9 @@ namespace DalroNia.Tests
                 master.Open();
                 new SqlCommand("drop database if exists [" + DatabaseName + "]", master).ExecuteNonQuery();
             }
+            // The indexes of an earlier test database would answer with items the new one lacks.
+            foreach (string index in Directory.GetDirectories(Path.Combine(Root(), "023_Web", "src", "Web", "IndexFiles")))
+                Directory.Delete(index, true);
 
             var browser = new WebClient(BaseUrl);
             browser.Get("Install/Install.aspx");

@@ -207,6 +207,28 @@ BEGIN
 END
 GO
 
+-- T-SQL that the C# data providers build and pass to paging procedures, rewritten for MariaDB:
+-- no isolation level or (nolock) hints, no dbo. owner, [x] names quoted, COUNT (x) as COUNT(x),
+-- and select Top n as a LIMIT n (T-SQL aliases are case-insensitive: Bookmark's tag subqueries alias
+-- pribenix_BookmarkUserTags as u and write U.TagID)
+CREATE FUNCTION tsql_to_maria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
+BEGIN
+    DECLARE v_Sql LONGTEXT;
+    DECLARE v_Top VARCHAR(64);
+    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)with\\s*\\(\\s*nolock\\s*\\)', ' ');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '\\[([A-Za-z0-9_]+)\\]', '`\\1`');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)\\bCOUNT\\s+\\(', 'COUNT(');
+    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?-i)\\bU\\.TagID', 'u.TagID');
+    SET v_Top = REGEXP_SUBSTR(v_Sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
+    IF v_Top IS NOT NULL AND v_Top <> '' THEN
+        SET v_Sql = CONCAT(REGEXP_REPLACE(v_Sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_Top, '[0-9]+'));
+    END IF;
+    RETURN v_Sql;
+END
+GO
+
 -- ===== Issue 8: full-text search index queue, friends =====
 -- Items waiting for the index tasks: SearchTypeCode is a search type settings CODE or a FullTextSearchTypes value
 CREATE TABLE pribenix_ItemsForIndex (
@@ -981,22 +1003,6 @@ GO
 -- ===== Issue 10: Gallery =====
 -- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
 
--- 把 C# 拼出的 T-SQL 查询(SET Transaction Isolation Level ..., dbo., select Top n ...)改写为 MariaDB 语句
-CREATE FUNCTION gallery_tsql_to_maria(p_sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
-BEGIN
-    DECLARE v_sql LONGTEXT;
-    DECLARE v_top VARCHAR(64);
-    SET v_sql = REGEXP_REPLACE(p_sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
-    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bdbo\\.', '');
-    SET v_sql = REGEXP_REPLACE(v_sql, '(?i)\\bcount\\s+\\(', 'count(');
-    SET v_top = REGEXP_SUBSTR(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
-    IF v_top IS NOT NULL AND v_top <> '' THEN
-        SET v_sql = CONCAT(REGEXP_REPLACE(v_sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_top, '[0-9]+'));
-    END IF;
-    RETURN v_sql;
-END
-GO
-
 CREATE TABLE pribenix_PhotoSections (
     OwnerUserID INT NOT NULL PRIMARY KEY,
     SectionName VARCHAR(512) NOT NULL DEFAULT '',
@@ -1174,7 +1180,7 @@ CREATE PROCEDURE pribenix_gallery_FillIDs(IN p_sqlPopulate LONGTEXT)
 BEGIN
     DROP TEMPORARY TABLE IF EXISTS tmp_GalleryIDs;
     CREATE TEMPORARY TABLE tmp_GalleryIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
-    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', gallery_tsql_to_maria(p_sqlPopulate));
+    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryIDs (ItemID) ', tsql_to_maria(p_sqlPopulate));
     PREPARE gallery_stmt FROM @gallery_sql;
     EXECUTE gallery_stmt;
     DEALLOCATE PREPARE gallery_stmt;
@@ -1184,7 +1190,7 @@ GO
 -- 返回计数查询的结果(一行一列)
 CREATE PROCEDURE pribenix_gallery_Count(IN p_sqlCount LONGTEXT)
 BEGIN
-    SET @gallery_sql = gallery_tsql_to_maria(p_sqlCount);
+    SET @gallery_sql = tsql_to_maria(p_sqlCount);
     PREPARE gallery_stmt FROM @gallery_sql;
     EXECUTE gallery_stmt;
     DEALLOCATE PREPARE gallery_stmt;
@@ -1551,7 +1557,7 @@ CREATE PROCEDURE pribenix_PhotoSiteTags_Get(IN p_SqlPopulate LONGTEXT, IN p_Page
 BEGIN
     DROP TEMPORARY TABLE IF EXISTS tmp_GalleryNames;
     CREATE TEMPORARY TABLE tmp_GalleryNames (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagName VARCHAR(64) NOT NULL);
-    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryNames (TagName) ', gallery_tsql_to_maria(p_SqlPopulate));
+    SET @gallery_sql = CONCAT('INSERT INTO tmp_GalleryNames (TagName) ', tsql_to_maria(p_SqlPopulate));
     PREPARE gallery_stmt FROM @gallery_sql;
     EXECUTE gallery_stmt;
     DEALLOCATE PREPARE gallery_stmt;
@@ -1764,32 +1770,13 @@ CREATE TABLE pribenix_ClubCommendBookmarks (
 )
 GO
 
--- The T-SQL that the Bookmark providers build for their paging procedures (SET Transaction Isolation
--- Level ..., dbo., select Top N ..., COUNT (x), U.TagID) rewritten for MariaDB
-CREATE FUNCTION pribenix_Bookmark_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
-BEGIN
-    DECLARE v_Sql LONGTEXT;
-    DECLARE v_Top VARCHAR(16) DEFAULT NULL;
-    SET v_Sql = REGEXP_REPLACE(p_Sql, '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', '');
-    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
-    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)\\bCOUNT\\s+\\(', 'COUNT(');
-    -- T-SQL names are case-insensitive: the tag subqueries alias pribenix_BookmarkUserTags as u and write U.TagID
-    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?-i)\\bU\\.TagID', 'u.TagID');
-    IF v_Sql REGEXP '(?i)^\\s*select\\s+top\\s+[0-9]+' THEN
-        SET v_Top = REGEXP_REPLACE(v_Sql, '(?is)^\\s*select\\s+top\\s+([0-9]+).*$', '\\1');
-        SET v_Sql = CONCAT(REGEXP_REPLACE(v_Sql, '(?i)^\\s*select\\s+top\\s+[0-9]+', 'SELECT '), ' LIMIT ', v_Top);
-    END IF;
-    RETURN v_Sql;
-END
-GO
-
 -- Runs the populate SQL into the temporary table pribenix_tmp_PageIDs (RowNo in key order)
 -- and keeps the rows of page p_PageIndex (0-based) of p_PageSize
 CREATE PROCEDURE pribenix_Bookmark_PageIDs(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT)
 BEGIN
     DROP TEMPORARY TABLE IF EXISTS pribenix_tmp_PageIDs;
     CREATE TEMPORARY TABLE pribenix_tmp_PageIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ID VARCHAR(128) NOT NULL);
-    SET @pribenix_bm_sql = CONCAT('INSERT INTO pribenix_tmp_PageIDs (ID) ', pribenix_Bookmark_ToMaria(p_SqlPopulate));
+    SET @pribenix_bm_sql = CONCAT('INSERT INTO pribenix_tmp_PageIDs (ID) ', tsql_to_maria(p_SqlPopulate));
     PREPARE pribenix_bm_stmt FROM @pribenix_bm_sql;
     EXECUTE pribenix_bm_stmt;
     DEALLOCATE PREPARE pribenix_bm_stmt;
@@ -1801,7 +1788,7 @@ GO
 CREATE PROCEDURE pribenix_Bookmark_PageCount(IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
 BEGIN
     IF p_returnRecordCount = 1 THEN
-        SET @pribenix_bm_sql = pribenix_Bookmark_ToMaria(p_sqlCount);
+        SET @pribenix_bm_sql = tsql_to_maria(p_sqlCount);
         PREPARE pribenix_bm_stmt FROM @pribenix_bm_sql;
         EXECUTE pribenix_bm_stmt;
         DEALLOCATE PREPARE pribenix_bm_stmt;
@@ -2403,20 +2390,20 @@ BEGIN
 END
 GO
 
--- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by tsql_to_maria (issue 10).
 CREATE PROCEDURE pribenix_UserGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
     IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
 BEGIN
     DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
     CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
-    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
+    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', tsql_to_maria(p_SqlPopulate));
     PREPARE guestbook_stmt FROM @guestbook_sql;
     EXECUTE guestbook_stmt;
     DEALLOCATE PREPARE guestbook_stmt;
     SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_UserGuestbookPosts P ON P.PostID = I.ItemID
         WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
     IF p_returnRecordCount = 1 THEN
-        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
+        SET @guestbook_sql = tsql_to_maria(p_sqlCount);
         PREPARE guestbook_stmt FROM @guestbook_sql;
         EXECUTE guestbook_stmt;
         DEALLOCATE PREPARE guestbook_stmt;
@@ -2537,20 +2524,20 @@ BEGIN
 END
 GO
 
--- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by gallery_tsql_to_maria (issue 10).
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by tsql_to_maria (issue 10).
 CREATE PROCEDURE pribenix_ClubGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
     IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
 BEGIN
     DROP TEMPORARY TABLE IF EXISTS tmp_GuestbookPostIDs;
     CREATE TEMPORARY TABLE tmp_GuestbookPostIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, ItemID INT NOT NULL);
-    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', gallery_tsql_to_maria(p_SqlPopulate));
+    SET @guestbook_sql = CONCAT('INSERT INTO tmp_GuestbookPostIDs (ItemID) ', tsql_to_maria(p_SqlPopulate));
     PREPARE guestbook_stmt FROM @guestbook_sql;
     EXECUTE guestbook_stmt;
     DEALLOCATE PREPARE guestbook_stmt;
     SELECT P.* FROM tmp_GuestbookPostIDs I JOIN pribenix_ClubGuestbookPosts P ON P.PostID = I.ItemID
         WHERE I.RowNo > p_PageIndex * p_PageSize AND I.RowNo <= (p_PageIndex + 1) * p_PageSize ORDER BY I.RowNo;
     IF p_returnRecordCount = 1 THEN
-        SET @guestbook_sql = gallery_tsql_to_maria(p_sqlCount);
+        SET @guestbook_sql = tsql_to_maria(p_sqlCount);
         PREPARE guestbook_stmt FROM @guestbook_sql;
         EXECUTE guestbook_stmt;
         DEALLOCATE PREPARE guestbook_stmt;
@@ -2561,24 +2548,13 @@ GO
 -- ===== Issue 11: Blog =====
 -- 博客(Blog, ApplicationID 111): 用户博客、日志、评论、日志标签、评分、足迹、日志类型
 
--- 把 C# 拼出的 T-SQL 片段(dbo.、with (nolock)、[x])改写为 MariaDB 语句
-CREATE FUNCTION pribenix_Blog_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
-BEGIN
-    DECLARE v_Sql LONGTEXT;
-    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)with\\s*\\(\\s*nolock\\s*\\)', ' ');
-    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)(\\[dbo\\]|\\bdbo)\\.', '');
-    SET v_Sql = REGEXP_REPLACE(v_Sql, '\\[([A-Za-z0-9_]+)\\]', '`\\1`');
-    RETURN v_Sql;
-END
-GO
-
 -- 通用分页: 取第 p_PageIndex(从0开始)页的 p_SelectFields 列, 至多 p_MaxRecords 条; 总数在 p_TotalRecords
 CREATE PROCEDURE pribenix_Common_GetPagingRecords(IN p_PageIndex INT, IN p_PageSize INT, IN p_FromClause VARCHAR(1024), IN p_SelectFields VARCHAR(512),
     IN p_WhereClause VARCHAR(4000), IN p_SortField VARCHAR(256), IN p_SortFieldIsDesc TINYINT(1), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
     OUT p_TotalRecords INT, OUT p_ReverseOrder TINYINT(1))
 BEGIN
-    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
-        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
+    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', tsql_to_maria(p_FromClause),
+        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', tsql_to_maria(p_WhereClause))));
     DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
     DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
     SET p_ReverseOrder = 0;
@@ -2590,7 +2566,7 @@ BEGIN
         DEALLOCATE PREPARE pribenix_blog_stmt;
         SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
     END IF;
-    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From, ' ORDER BY ', pribenix_Blog_ToMaria(p_SortField), IF(p_SortFieldIsDesc = 1, ' DESC', ''),
+    SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From, ' ORDER BY ', tsql_to_maria(p_SortField), IF(p_SortFieldIsDesc = 1, ' DESC', ''),
         ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
     PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
     EXECUTE pribenix_blog_stmt;
@@ -2603,8 +2579,8 @@ CREATE PROCEDURE pribenix_common_GetPagingRecordsWithNotIn(IN p_PageIndex INT, I
     IN p_WhereClause VARCHAR(4000), IN p_OrderByClause VARCHAR(256), IN p_UniqueField VARCHAR(512), IN p_ReturnRecordCount TINYINT(1), IN p_MaxRecords INT,
     OUT p_TotalRecords INT)
 BEGIN
-    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', pribenix_Blog_ToMaria(p_FromClause),
-        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', pribenix_Blog_ToMaria(p_WhereClause))));
+    DECLARE v_From LONGTEXT DEFAULT CONCAT(' FROM ', tsql_to_maria(p_FromClause),
+        IF(IFNULL(TRIM(p_WhereClause), '') = '', '', CONCAT(' WHERE ', tsql_to_maria(p_WhereClause))));
     DECLARE v_Max INT DEFAULT IF(IFNULL(p_MaxRecords, 0) > 0, p_MaxRecords, 2147483647);
     DECLARE v_Offset INT DEFAULT GREATEST(IFNULL(p_PageIndex, 0), 0) * p_PageSize;
     SET p_TotalRecords = 0;
@@ -2616,7 +2592,7 @@ BEGIN
         SET p_TotalRecords = LEAST(@pribenix_blog_count, v_Max);
     END IF;
     SET @pribenix_blog_sql = CONCAT('SELECT ', p_SelectFields, v_From,
-        IF(IFNULL(TRIM(p_OrderByClause), '') = '', '', CONCAT(' ORDER BY ', pribenix_Blog_ToMaria(p_OrderByClause))),
+        IF(IFNULL(TRIM(p_OrderByClause), '') = '', '', CONCAT(' ORDER BY ', tsql_to_maria(p_OrderByClause))),
         ' LIMIT ', v_Offset, ',', GREATEST(LEAST(p_PageSize, v_Max - v_Offset), 0));
     PREPARE pribenix_blog_stmt FROM @pribenix_blog_sql;
     EXECUTE pribenix_blog_stmt;
@@ -3815,21 +3791,6 @@ BEGIN
 END
 GO
 
--- 把 C# 拼出的 T-SQL（SET Transaction Isolation Level ..., dbo., select Top n ...）改写为 MariaDB 语句
-CREATE FUNCTION pribenix_News_ToMaria(p_Sql LONGTEXT) RETURNS LONGTEXT DETERMINISTIC
-BEGIN
-    DECLARE v_Sql LONGTEXT;
-    DECLARE v_Top VARCHAR(64);
-    SET v_Sql = REGEXP_REPLACE(IFNULL(p_Sql, ''), '(?i)SET\\s+Transaction\\s+Isolation\\s+Level\\s+Read\\s+UNCOMMITTED', ' ');
-    SET v_Sql = REGEXP_REPLACE(v_Sql, '(?i)\\bdbo\\.', '');
-    SET v_Top = REGEXP_SUBSTR(v_Sql, '(?i)\\bselect\\s+top\\s+[0-9]+');
-    IF v_Top IS NOT NULL AND v_Top <> '' THEN
-        SET v_Sql = CONCAT(REGEXP_REPLACE(v_Sql, '(?i)\\bselect\\s+top\\s+[0-9]+', 'select '), ' LIMIT ', REGEXP_SUBSTR(v_Top, '[0-9]+'));
-    END IF;
-    RETURN v_Sql;
-END
-GO
-
 -- 新闻标签：@Action 0 创建（TagID 输出）、1 更新、2 删除
 CREATE PROCEDURE pribenix_NewsTag_CreateUpdateDelete(IN p_Action INT, INOUT p_TagID INT, IN p_TagName VARCHAR(64), IN p_UserID INT, IN p_Author VARCHAR(64))
 BEGIN
@@ -3868,7 +3829,7 @@ CREATE PROCEDURE pribenix_NewsTags_Get(IN p_SqlPopulate LONGTEXT, IN p_sqlCount 
 BEGIN
     DROP TEMPORARY TABLE IF EXISTS tmp_NewsTagIDs;
     CREATE TEMPORARY TABLE tmp_NewsTagIDs (RowNo INT NOT NULL AUTO_INCREMENT PRIMARY KEY, TagID INT NOT NULL);
-    SET @pribenix_news_sql = CONCAT('INSERT INTO tmp_NewsTagIDs (TagID) ', pribenix_News_ToMaria(p_SqlPopulate));
+    SET @pribenix_news_sql = CONCAT('INSERT INTO tmp_NewsTagIDs (TagID) ', tsql_to_maria(p_SqlPopulate));
     PREPARE pribenix_news_stmt FROM @pribenix_news_sql;
     EXECUTE pribenix_news_stmt;
     DEALLOCATE PREPARE pribenix_news_stmt;
@@ -3876,7 +3837,7 @@ BEGIN
         WHERE I.RowNo > IFNULL(p_PageIndex, 0) * p_PageSize AND I.RowNo <= (IFNULL(p_PageIndex, 0) + 1) * p_PageSize
         ORDER BY I.RowNo;
     IF IFNULL(p_returnRecordCount, 0) = 1 THEN
-        SET @pribenix_news_sql = pribenix_News_ToMaria(p_sqlCount);
+        SET @pribenix_news_sql = tsql_to_maria(p_sqlCount);
         PREPARE pribenix_news_stmt FROM @pribenix_news_sql;
         EXECUTE pribenix_news_stmt;
         DEALLOCATE PREPARE pribenix_news_stmt;
