@@ -49,6 +49,20 @@ namespace DalroNia.Club
 
         #endregion
 
+        #region 群组动态
+
+        /// <summary>
+        /// 创建群组动态，返回新动态的ID
+        /// </summary>
+        public abstract int CreateClubActivity(ClubActivity activity);
+
+        /// <summary>
+        /// 把群组动态发给各接收者
+        /// </summary>
+        public abstract void SendClubActivityToMembers(int activityID, int applicationID, List<int> receiverUserIDs);
+
+        #endregion
+
         #region 群组的应用设置
 
         public abstract void UpdateClubApplicationSettingss(List<ClubApplicationSettings> clubApplicationSettings);

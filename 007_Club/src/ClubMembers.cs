@@ -16,6 +16,14 @@ namespace DalroNia.Club
         }
 
         /// <summary>
+        /// 获取群组的成员（状态、角色为null时不限；成员总是从数据库读取）
+        /// </summary>
+        public static PagingDataSet<ClubMember> GetMembers(int clubID, ClubMemberStatuses? status, ClubMemberRoles? memberRole, int pageSize, int pageIndex, bool isCacheable)
+        {
+            return GetMembers(clubID, status, memberRole, pageSize, pageIndex);
+        }
+
+        /// <summary>
         /// 是否为群组已批准的成员
         /// </summary>
         public static bool IsClubMember(int clubID, int userID)

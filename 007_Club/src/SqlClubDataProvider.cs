@@ -161,6 +161,46 @@ namespace DalroNia.Club
 
         #endregion
 
+        #region 群组动态
+
+        public override int CreateClubActivity(ClubActivity activity)
+        {
+            using (SqlConnection connection = GetSqlConnection())
+            {
+                SqlCommand command = CreateCommand(connection, "pribenix_ClubActivity_Create");
+                command.Parameters.Add("@ApplicationID", SqlDbType.Int).Value = activity.ApplicationID;
+                command.Parameters.Add("@ClubID", SqlDbType.Int).Value = activity.ClubID;
+                command.Parameters.Add("@LeadingActorUserID", SqlDbType.Int).Value = activity.LeadingActorUserID;
+                command.Parameters.Add("@LeadingActor", SqlDbType.NVarChar, 64).Value = activity.LeadingActor ?? string.Empty;
+                command.Parameters.Add("@Subject", SqlDbType.NVarChar, 1024).Value = activity.Subject ?? string.Empty;
+                command.Parameters.Add("@Body", SqlDbType.NText).Value = activity.Body ?? string.Empty;
+                command.Parameters.Add("@RelativeItemID", SqlDbType.Int).Value = activity.RelativeItemID;
+                command.Parameters.Add("@RelativeItemName", SqlDbType.NVarChar, 512).Value = activity.RelativeItemName ?? string.Empty;
+                command.Parameters.Add("@ActivityID", SqlDbType.Int).Direction = ParameterDirection.Output;
+                connection.Open();
+                command.ExecuteNonQuery();
+                return Convert.ToInt32(command.Parameters["@ActivityID"].Value);
+            }
+        }
+
+        public override void SendClubActivityToMembers(int activityID, int applicationID, List<int> receiverUserIDs)
+        {
+            using (SqlConnection connection = GetSqlConnection())
+            {
+                connection.Open();
+                foreach (int receiverUserID in receiverUserIDs)
+                {
+                    SqlCommand command = CreateCommand(connection, "pribenix_ClubActivity_SendToMember");
+                    command.Parameters.Add("@ActivityID", SqlDbType.Int).Value = activityID;
+                    command.Parameters.Add("@ApplicationID", SqlDbType.Int).Value = applicationID;
+                    command.Parameters.Add("@UserID", SqlDbType.Int).Value = receiverUserID;
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        #endregion
+
         #region 群组的应用设置
 
         public override void UpdateClubApplicationSettingss(List<ClubApplicationSettings> clubApplicationSettings)

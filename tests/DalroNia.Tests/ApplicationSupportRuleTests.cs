@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using DalroNia.Application;
 using DalroNia.Club;
 using DalroNia.Common;
@@ -91,6 +92,31 @@ namespace DalroNia.Tests
                 ClubEventManager.Instance().AfterApplicationCommend -= handler;
             }
             Assert.Equal(new[] { (int)ObjectState.Create, (int)ObjectState.Create }, states);
+        }
+
+        [Fact]
+        public void RecommendedClub_EarnsItsAuthorThePoints()
+        {
+            ClubDomainTests.Sql("insert ignore into pribenix_Users (UserName, DisplayName) values ('clubauthor', 'Club Author')");
+            int authorID = (int)ClubDomainTests.Sql("select UserID from pribenix_Users where UserName = 'clubauthor'");
+            GlobalEventManager manager = GlobalEventManager.Instance();
+            SiteSettings settings = SiteSettingsManager.GetSiteSettingsForAdmin();
+            settings.EnablePoints = true;
+            SiteSettingsManager.Save(settings);
+            try
+            {
+                new DalroNia.Club.Modules.DisposePointForReCommendedClub().Init(manager, null);
+                var events = (System.ComponentModel.EventHandlerList)typeof(GlobalEventManager).GetField("Events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+                object key = typeof(GlobalEventManager).GetField("EventKey_RecommendedItemChange", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                ((RecommendedItemEventHandler)events[key])(new RecommendedItem { ItemName = "推荐的群组", AuthorUserID = authorID },
+                    new GlobalEventArgs(ObjectState.Create, DalroNia.Configuration.ApplicationIDs.Instance().Club()));
+            }
+            finally
+            {
+                settings.EnablePoints = false;
+                SiteSettingsManager.Save(settings);
+            }
+            Assert.NotEqual(0L, System.Convert.ToInt64(ClubDomainTests.Sql("select count(*) from pribenix_UserPointRecords where UserID = " + authorID)));
         }
 
         [Fact]

@@ -114,8 +114,12 @@ namespace DalroNia.Tests
             Upload(planner, "0", "before.png");
             Sql("insert into pribenix_EventThreads (EventName, UserID, Author, ClubID, SiteCategoryID) values ('野餐', " + planner + ", 'planner', 77, 0)");
             string eventID = Sql("select max(EventID) from pribenix_EventThreads").ToString();
+            Sql("insert into pribenix_ClubMembers (ClubID, UserID, MemberRole) values (77, " + planner + ", 1)");
             EventEventManager.Instance().ExecuteAfterEventChangeEvents(EventThreads.GetEvent(int.Parse(eventID), true), ObjectState.Create);
             Assert.Equal("before.png", Sql("select group_concat(FriendlyFileName) from pribenix_EventPhotos where EventID = " + eventID));
+            // activities after the change: the planner's own, and the club's sent to its members
+            Assert.Equal(1, (int)Sql("select count(*) from pribenix_UserActivities where ActivityItemID = 116001 and LeadingActorUserID = " + planner + " and RelativeItemID = " + eventID));
+            Assert.Equal(1, (int)Sql("select count(*) from pribenix_ClubActivities A join pribenix_ClubActivitiesOfMembers M on M.ActivityID = A.ActivityID where A.ClubID = 77 and A.RelativeItemID = " + eventID + " and M.UserID = " + planner));
 
             Sql("insert into pribenix_SiteCategories (ApplicationID, CategoryName) values (116, '户外'), (116, '运动')");
             int from = (int)Sql("select CategoryID from pribenix_SiteCategories where CategoryName = '户外'"), to = from + 1;

@@ -192,7 +192,7 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void Job4_Modules_TemporaryAttachmentsJoinPost_UserDeletion_ClubForum()
+        public void Job4_Modules_TemporaryAttachmentsJoinPost_ActivitiesRecorded_UserDeletion_ClubForum()
         {
             int userID, otherID;
             WebClient browser = NewUser("forummod", out userID);
@@ -204,6 +204,9 @@ namespace DalroNia.Tests
             ForumPost reply = ForumPosts.CreatePost(new ForumPost { ParentID = ids[2], ThreadID = ids[1], SectionID = ids[0], UserID = userID, Author = "forummod", Subject = "回复", Body = "回复正文" });
             Assert.True(reply.PostID > 0);
             Assert.Equal(reply.PostID, Scalar("select PostID from pribenix_ForumAttachments where FriendlyFileName = 'later.txt' and UserID = " + userID));
+            Assert.Equal(1, Scalar("select count(*) from pribenix_UserActivities where ActivityItemID = 113002 and LeadingActorUserID = " + userID + " and RelativeItemID = " + reply.PostID));
+            // a new user gets the forum application
+            Assert.Equal(1, Scalar("select count(*) from pribenix_UserApplicationSettings where ApplicationID = 113 and UserID = " + userID));
 
             // a reply by another user notifies the author of the post it answers
             int replierID;
@@ -221,6 +224,16 @@ namespace DalroNia.Tests
             var club = new Club.Club { ClubID = 7001, ClubName = "论坛圈子", ForumGroupOption = ForumGroupOptions.None };
             RaiseClubChange("EventKey_AfterClubChange", club, ObjectState.Create);
             Assert.Equal(1, Scalar("select count(*) from pribenix_ForumSections S join pribenix_ForumSectionGroups G on G.GroupID = S.GroupID where G.OwnerID = 7001 and G.PresentAreaID = 3 and S.SectionName = '默认版块'"));
+
+            // a new thread in the club's forum is a club activity sent to the club's members
+            Sql("insert into pribenix_Clubs (ClubID, ClubName, DomainName, OwnerUserID) values (7001, '论坛圈子', 'forumclub', " + replierID + ")");
+            Sql("insert into pribenix_ClubMembers (ClubID, UserID, MemberRole) values (7001, " + replierID + ", 1)");
+            int clubThread = Convert.ToInt32(Sql("insert into pribenix_ForumThreads (SectionID, GroupID, UserID, Author, Subject) select S.SectionID, S.GroupID, "
+                + replierID + ", 'forumreply', '圈子主题' from pribenix_ForumSections S join pribenix_ForumSectionGroups G on G.GroupID = S.GroupID where G.OwnerID = 7001"));
+            Sql("update pribenix_ForumThreads set PostID = " + Sql("insert into pribenix_ForumPosts (ThreadID, SectionID, UserID, Author, Subject, Body) select ThreadID, SectionID, UserID, Author, Subject, '正文' from pribenix_ForumThreads where ThreadID = " + clubThread) + " where ThreadID = " + clubThread);
+            ForumEvents.AfterForumThreadChange(ForumThreads.GetThread(clubThread, true), ObjectState.Create);
+            Assert.Equal(1, Scalar("select count(*) from pribenix_ClubActivities A join pribenix_ClubActivitiesOfMembers M on M.ActivityID = A.ActivityID where A.ClubID = 7001 and A.RelativeItemID = " + clubThread + " and M.UserID = " + replierID));
+            Sql("delete from pribenix_Clubs where ClubID = 7001");
             RaiseClubChange("EventKey_BeforeClubChange", club, ObjectState.Delete);
             Assert.Equal(0, Scalar("select count(*) from pribenix_ForumSectionGroups where OwnerID = 7001"));
             Assert.Equal(0, Scalar("select count(*) from pribenix_ForumSections where SectionName = '默认版块'"));

@@ -6,6 +6,7 @@ using DalroNia.Club;
 using System.Xml.Linq;
 using DalroNia.Utils;
 using DalroNia.Web;
+using DalroNia.Configuration;
 
 namespace DalroNia.Event.Modules
 {
@@ -41,7 +42,7 @@ namespace DalroNia.Event.Modules
                 User user = Users.GetUser(eventPhotoComment.UserID);
                 if (user == null) return;
 
-                EventPhoto photo = EventPhotos.GetEventPhoto(eventPhotoComment.AttachmentID);
+                EventPhoto photo = EventPhotos.GetEventPhoto(eventPhotoComment.AttachmentID, false);
                 if (photo == null) return;
 
                 EventThread eventThread = EventThreads.GetEvent(photo.EventID);

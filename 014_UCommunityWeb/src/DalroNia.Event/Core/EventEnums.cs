@@ -86,4 +86,25 @@ namespace DalroNia.Event
         /// </summary>
         Charge = 2
     }
+
+    /// <summary>
+    /// 活动照片的尺寸
+    /// </summary>
+    public enum EventPhotoTypes
+    {
+        /// <summary>
+        /// 缩略图
+        /// </summary>
+        Thumbnail = 0,
+
+        /// <summary>
+        /// 中等尺寸
+        /// </summary>
+        Medium = 1,
+
+        /// <summary>
+        /// 原图
+        /// </summary>
+        Original = 2
+    }
 }

@@ -70,5 +70,46 @@ namespace DalroNia.Event
         {
             return "EventPhotoComment";
         }
+    
+
+        /// <summary>
+        /// 动态项：发起活动
+        /// </summary>
+        public static string NewEventThread(this ActivityItemKeys activityItemKeys)
+        {
+            return "NewEventThread";
+        }
+
+        /// <summary>
+        /// 动态项：发表活动留言
+        /// </summary>
+        public static string NewEventPost(this ActivityItemKeys activityItemKeys)
+        {
+            return "NewEventPost";
+        }
+
+        /// <summary>
+        /// 动态项：参加活动
+        /// </summary>
+        public static string NewEventMember(this ActivityItemKeys activityItemKeys)
+        {
+            return "NewEventMember";
+        }
+
+        /// <summary>
+        /// 动态项：上传活动照片
+        /// </summary>
+        public static string NewEventPhoto(this ActivityItemKeys activityItemKeys)
+        {
+            return "NewEventPhoto";
+        }
+
+        /// <summary>
+        /// 动态项：评论活动照片
+        /// </summary>
+        public static string NewEventPhotoComment(this ActivityItemKeys activityItemKeys)
+        {
+            return "NewEventPhotoComment";
+        }
     }
 }

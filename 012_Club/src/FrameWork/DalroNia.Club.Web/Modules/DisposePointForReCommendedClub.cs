@@ -2,13 +2,14 @@ namespace DalroNia.Club.Modules
 {
     using System.Collections.Generic;
     using System.Text;
-    using System.Xml.Linq;
+    using System.Xml;
 
     using DalroNia.Common;
+    using DalroNia.Configuration;
 
-    public class DisposePointForReCommendedClub : IServiceModule
+    public class DisposePointForReCommendedClub : IGlobalModule
     {
-        public void Init(ServiceEventManager gem, XElement node)
+        public void Init(GlobalEventManager gem, XmlNode node)
         {
             if (SiteSettingsManager.GetSiteSettings().EnablePoints)
             {

@@ -1,6 +1,7 @@
 using System.Web;
 using DalroNia.Common;
 using System.Xml;
+using DalroNia.Configuration;
 
 namespace DalroNia.Forum.Modules
 {

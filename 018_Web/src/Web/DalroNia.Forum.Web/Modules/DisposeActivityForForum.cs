@@ -7,6 +7,7 @@ namespace DalroNia.Forum.Modules
     using DalroNia.Common;
     using DalroNia.Utils;
     using DalroNia.Web;
+    using DalroNia.Configuration;
 
     public class DisposeActivityForForum : IForumModule
     {

@@ -4685,3 +4685,44 @@ BEGIN
     END IF;
 END
 GO
+
+-- ===== Follow-ups: club activities =====
+-- Club activities (ClubActivities.CreateClubActivity) and the members each one is sent to (ClubActivities.SendToClubMembers)
+CREATE TABLE pribenix_ClubActivities (
+    ActivityID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    ClubID INT NOT NULL,
+    LeadingActorUserID INT NOT NULL,
+    LeadingActor VARCHAR(64) NOT NULL DEFAULT '',
+    Subject VARCHAR(1024) NOT NULL DEFAULT '',
+    Body LONGTEXT NOT NULL,
+    RelativeItemID INT NOT NULL DEFAULT 0,
+    RelativeItemName VARCHAR(512) NOT NULL DEFAULT '',
+    DateCreated DATETIME(3) NOT NULL DEFAULT CURRENT_TIMESTAMP(3),
+    KEY IX_pribenix_ClubActivities_ClubID (ClubID)
+)
+GO
+
+CREATE TABLE pribenix_ClubActivitiesOfMembers (
+    ActivityID INT NOT NULL,
+    UserID INT NOT NULL,
+    ApplicationID INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (ActivityID, UserID),
+    KEY IX_pribenix_ClubActivitiesOfMembers_UserID (UserID)
+)
+GO
+
+CREATE PROCEDURE pribenix_ClubActivity_Create(IN p_ApplicationID INT, IN p_ClubID INT, IN p_LeadingActorUserID INT, IN p_LeadingActor VARCHAR(64),
+    IN p_Subject VARCHAR(1024), IN p_Body LONGTEXT, IN p_RelativeItemID INT, IN p_RelativeItemName VARCHAR(512), OUT p_ActivityID INT)
+BEGIN
+    INSERT INTO pribenix_ClubActivities (ApplicationID, ClubID, LeadingActorUserID, LeadingActor, Subject, Body, RelativeItemID, RelativeItemName)
+        VALUES (p_ApplicationID, p_ClubID, p_LeadingActorUserID, p_LeadingActor, p_Subject, p_Body, p_RelativeItemID, p_RelativeItemName);
+    SET p_ActivityID = LAST_INSERT_ID();
+END
+GO
+
+CREATE PROCEDURE pribenix_ClubActivity_SendToMember(IN p_ActivityID INT, IN p_ApplicationID INT, IN p_UserID INT)
+BEGIN
+    INSERT IGNORE INTO pribenix_ClubActivitiesOfMembers (ActivityID, UserID, ApplicationID) VALUES (p_ActivityID, p_UserID, p_ApplicationID);
+END
+GO

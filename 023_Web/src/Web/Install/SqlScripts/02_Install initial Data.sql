@@ -143,3 +143,20 @@ GO
 INSERT INTO pribenix_PermissionItemsInUserRoles (RoleID, ApplicationID, ItemKey, AllowType)
     SELECT RoleID, 116, 'CreateEventPost', 1 FROM pribenix_Roles WHERE RoleName = 'RegisteredUsers'
 GO
+
+-- ===== Follow-ups: club activities =====
+-- ActivityItemKeys of the forum (113) and the event (116) that DisposeActivityForForum and DisposeActivityForEvent read
+INSERT INTO pribenix_ActivityItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
+    (113001, 'NewForumThread', 113, '发布论坛主题'),
+    (113002, 'NewForumPost', 113, '回复论坛主题'),
+    (116001, 'NewEventThread', 116, '发起活动'),
+    (116002, 'NewEventPost', 116, '发表活动留言'),
+    (116003, 'NewEventMember', 116, '参加活动'),
+    (116004, 'NewEventPhoto', 116, '上传活动照片'),
+    (116005, 'NewEventPhotoComment', 116, '评论活动照片')
+GO
+
+-- UserPointItemKeys: RecommendedClub (DisposePointForReCommendedClub)
+INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportPoints, CreditPoints, TradePoints) VALUES
+    ('RecommendedClub', '群组被推荐', 5, 2, 2, 0)
+GO
