@@ -14,6 +14,6 @@
     <% Html.RenderAction("Control_GalleryMenu", "Photo", new { userDomainName = u }); %>
     <h1>全部相簿</h1>
     <% Html.RenderAction("Control_ListAllPhotoCategories", "Photo", new { userDomainName = u }); %>
-    <% Html.RenderAction("Control_NewPhotoUserCategory", "Photo", new { userDomainName = u }); %>
+    <% User cu = Globals.GetCurrentUser(); if (cu != null && (cu.UserID == ((User)ViewData["currentDomainUser"]).UserID || cu.IsContentAdministrator)) Html.RenderAction("Control_NewPhotoUserCategory", "Photo", new { userDomainName = u }); %>
 </body>
 </html>
