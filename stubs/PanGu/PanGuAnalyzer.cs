@@ -1,5 +1,5 @@
 // PanGu 替代品：盘古分词（PanGu，中文分词与高亮组件）没有可用的程序包，
-// 此处只提供本产品代码调用到的成员，分词交给 Lucene.Net.Analysis.SmartCn（4.8.0-beta00017）完成。
+// 此处只提供本产品代码调用到的成员，分词交给 Lucene.Net.Analysis.SmartCn（4.8.0-beta00017）的 HMMChineseTokenizer 完成。
 using System.IO;
 using Lucene.Net.Analysis.Cn.Smart;
 using Lucene.Net.Analysis.Core;
@@ -8,7 +8,7 @@ using Lucene.Net.Util;
 namespace Lucene.Net.Analysis.PanGu
 {
     /// <summary>
-    /// 盘古中文分析器：分词交给 SmartCn 的 SmartChineseAnalyzer；
+    /// 盘古中文分析器：分词交给 SmartCn 的 HMMChineseTokenizer，英文如盘古一样只转小写、不做词干还原；
     /// originalResult 为 true 时不分词（整段文本作为一个小写的词条）
     /// </summary>
     public class PanGuAnalyzer : AnalyzerWrapper
@@ -32,7 +32,7 @@ namespace Lucene.Net.Analysis.PanGu
             if (originalResult)
                 analyzer = new UnTokenizedAnalyzer();
             else
-                analyzer = new SmartChineseAnalyzer(LuceneVersion.LUCENE_48);
+                analyzer = new SegmentedAnalyzer();
         }
 
         protected override Analyzer GetWrappedAnalyzer(string fieldName)
@@ -45,6 +45,19 @@ namespace Lucene.Net.Analysis.PanGu
             if (disposing)
                 analyzer.Dispose();
             base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// 分词：SmartCn 的 HMMChineseTokenizer 切分，转为小写，去掉 SmartCn 的停用词（标点）
+        /// </summary>
+        private class SegmentedAnalyzer : Analyzer
+        {
+            protected override TokenStreamComponents CreateComponents(string fieldName, TextReader reader)
+            {
+                Tokenizer tokenizer = new HMMChineseTokenizer(reader);
+                TokenStream result = new LowerCaseFilter(LuceneVersion.LUCENE_48, tokenizer);
+                return new TokenStreamComponents(tokenizer, new StopFilter(LuceneVersion.LUCENE_48, result, SmartChineseAnalyzer.DefaultStopSet));
+            }
         }
 
         /// <summary>

@@ -204,6 +204,7 @@ namespace DalroNia.Tests
             }
             Assert.Contains("data-thread-id=\"" + threadID + "\"", english);
             Assert.Contains("data-thread-id=\"" + threadID + "\"", chinese);
+            Assert.Contains("data-thread-id=\"" + threadID + "\"", web.Get("Blog/Search?Keyword=walking"));
         }
 
         [Fact]
