@@ -49,6 +49,10 @@ namespace DalroNia.Tests
             Assert.True(PostIndexServer.Update(new List<PostSearchItem> { Item(302, "北京的书签") }));
             provider.DeleteItemsForIndex(queued);
             Assert.Empty(provider.GetItemsForIndex(FullTextSearchTypes.Bookmark, 1000));
+            // the real task takes a batch whose bookmarks are all gone off the queue too
+            provider.CreateUpdateDeleteItemForIndex(new ItemForIndex { ItemID = 303, SearchType = FullTextSearchTypes.Bookmark, DataAction = ObjectState.Create }, DataProviderAction.Create);
+            new BookmarkIndexTask().Execute(new System.Xml.XmlDocument().CreateElement("add"));
+            Assert.Empty(provider.GetItemsForIndex(FullTextSearchTypes.Bookmark, 1000));
 
             Assert.Equal(new[] { "25-301" }, Find("上海"));
             Assert.Equal(new[] { "25-302" }, Find("北京"));

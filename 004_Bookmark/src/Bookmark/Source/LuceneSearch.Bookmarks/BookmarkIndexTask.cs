@@ -46,7 +46,7 @@ namespace DalroNia.LuceneSearch
 
             IList<PostSearchItem> postSearchItemsForCreate = new List<PostSearchItem>();
             foreach (ItemForIndex itemForIndex in createItemForIndex) {
-                PostSearchItem postSearchItem = PopulatePostSearchItemFromItemForIndex(itemForIndex); if (postSearchItem != null) postSearchItemsForCreate.Add(postSearchItem);
+                postSearchItemsForCreate.Add(PopulatePostSearchItemFromItemForIndex(itemForIndex));
             }
 
             if (PostIndexServer.Insert(postSearchItemsForCreate)) {
@@ -61,7 +61,7 @@ namespace DalroNia.LuceneSearch
 
             IList<PostSearchItem> postSearchItemsForUpdate = new List<PostSearchItem>();
             foreach (ItemForIndex itemForIndex in updateItemForIndex) {
-                PostSearchItem postSearchItem = PopulatePostSearchItemFromItemForIndex(itemForIndex); if (postSearchItem != null) postSearchItemsForUpdate.Add(postSearchItem);
+                postSearchItemsForUpdate.Add(PopulatePostSearchItemFromItemForIndex(itemForIndex));
             }
 
             if (PostIndexServer.Update(postSearchItemsForUpdate)) {
