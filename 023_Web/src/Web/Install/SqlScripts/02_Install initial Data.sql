@@ -18,9 +18,9 @@ GO
 
 -- ===== Issue 6: common services (notices, activities, points, areas) =====
 
--- Site settings: the administrator's address, the sender of mass email (the wizard does not ask for it); other settings keep their defaults
+-- Site settings: the administrator's address, the sender of mass email (the wizard does not ask for it), and points on; other settings keep their defaults
 INSERT IGNORE INTO pribenix_SiteSettings (SettingsID, SettingsXML) VALUES
-    (1, '<?xml version="1.0" encoding="utf-16"?><SiteSettings><AdminEmailAddress>admin@localhost</AdminEmailAddress></SiteSettings>')
+    (1, '<?xml version="1.0" encoding="utf-16"?><SiteSettings><AdminEmailAddress>admin@localhost</AdminEmailAddress><EnablePoints>true</EnablePoints></SiteSettings>')
 GO
 
 -- NoticeItemKeys: NewPrivateMessage, NewGuestBookPost (ApplicationIDs: User 1, Friend 2)
