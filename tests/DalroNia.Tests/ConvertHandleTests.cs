@@ -66,7 +66,7 @@ namespace DalroNia.Tests
             MessageCenterTests.Scalar("insert into pribenix_EventThreads (EventID) values (31); insert into pribenix_EventPhotos (AttachmentID, EventID, FileName) values (51, 31, 'e.png')");
 
             if (Directory.Exists(uploads))
-                foreach (string dir in new[] { "OldResources", "Forum", "Gallery", "File", "Event", "LinkImages/User", "LinkImages/Site", "Avatars", "Club" })
+                foreach (string dir in new[] { "OldResources", "ForumAttachments", "Gallery", "File", "Event", "LinkImages/User", "LinkImages/Site", "Avatars", "Club" })
                     if (Directory.Exists(Path.Combine(uploads, dir)))
                         Directory.Delete(Path.Combine(uploads, dir), true);
             OldFile("Forum/50/322301/f.png");
@@ -100,7 +100,7 @@ namespace DalroNia.Tests
             Assert.Contains("总共2个,完成2个,失败0个", admin.Get("ConvertHandle.ashx?restype=link"));
             Assert.Contains("博客附件转换没有完成", admin.Get("ConvertHandle.ashx?restype=blog"));
 
-            Moved("Forum/000/000/322/301/f.png");
+            Moved("ForumAttachments/000/000/322/301/f.png");
             Moved("Gallery/000/000/000/021/p.png");
             Moved("File/000/000/000/022/d.png");
             Moved("Event/000/000/000/031/l.png");
