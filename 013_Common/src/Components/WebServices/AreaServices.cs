@@ -37,7 +37,7 @@ namespace DalroNia.Common.WebServices
 
             StringBuilder sb = new StringBuilder();
             XmlWriterSettings settings = new XmlWriterSettings();
-            settings.OmitXmlDeclaration = false;
+            settings.OmitXmlDeclaration = true;
             settings.Indent = false;
 
             using (XmlWriter writer = XmlWriter.Create(sb, settings))
