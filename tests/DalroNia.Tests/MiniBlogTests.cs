@@ -55,6 +55,14 @@ namespace DalroNia.Tests
             var admin = new WebClient(InstalledSite.BaseUrl);
             admin.Post("Manage/Manage.aspx/ManageLogin", new Dictionary<string, string> { { "userName", InstalledSite.AdminName }, { "password", InstalledSite.AdminPassword }, { "returnUrl", "/Manage/Default.aspx" } });
             Assert.Contains("今天", admin.Get("Manage/ManageMiniBlog.aspx/MiniBlogThreads"));
+            string againID = Regex.Match(friend.Post("u/mbowner/MiniBlog/CreateMiniBlogComment?threadID=" + threadID, new Dictionary<string, string> { { "miniBlogCommentBody", "again 再评" } }), "id=\"comment-(\\d+)\"").Groups[1].Value;
+            const string Comments = "Manage/ManageMiniBlog.aspx/MiniBlogComments";
+            Assert.Contains("again 再评", admin.Get(Comments + "?status=Success"));
+            Assert.Contains("again 再评", admin.Get(Comments));
+            admin.Post("Manage/ManageMiniBlog.aspx/UpdateThreadorCommentStatus?returnUrl=/" + Comments + "&ActionCate=Comments", new Dictionary<string, string> { { "CheckBoxGroup", againID }, { "auditingStatus", "Fail" } });
+            Assert.DoesNotContain("again 再评", admin.Get(Comments + "?status=Success"));
+            admin.Post("Manage/ManageMiniBlog.aspx/DeleteBlogThreadsOrComments?returnUrl=/" + Comments + "&DelCate=Comments", new Dictionary<string, string> { { "CheckBoxGroup", againID } });
+            Assert.DoesNotContain("again 再评", admin.Get(Comments));
             admin.Post("Manage/ManageMiniBlog.aspx/UpdateThreadorCommentStatus?returnUrl=/Manage/ManageMiniBlog.aspx/MiniBlogThreads&ActionCate=Threads", new Dictionary<string, string> { { "CheckBoxGroup", threadID.ToString() }, { "auditingStatus", "Pending" } });
             Assert.Equal(20, Scalar("select AuditingStatus from pribenix_MiniBlogThreads where ThreadID = " + threadID));
 

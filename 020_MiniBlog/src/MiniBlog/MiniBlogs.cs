@@ -198,6 +198,7 @@ namespace DalroNia.MiniBlog
             if (comment.ThreadID > 0)
             {
                 CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", comment.OwnerUserID));
+                CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", -1));
                 ClearThreadCache(comment.OwnerUserID, comment.ThreadID);
 
                 MiniBlogEvents.AfterMiniBlogCommentChange(comment, ObjectState.Create);
@@ -242,6 +243,7 @@ namespace DalroNia.MiniBlog
             MiniBlogEvents.AfterMiniBlogCommentChange(comment, ObjectState.Delete);
 
             CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", comment.OwnerUserID));
+            CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", -1));
             ClearThreadCache(comment.OwnerUserID, comment.ThreadID);
         }
 
@@ -253,6 +255,7 @@ namespace DalroNia.MiniBlog
         public static void UpdateCommentAuditingStatuses(List<int> commentIDs, AuditingStatuses auditingStatus)
         {
             MiniBlogDataProvider.Instance().UpdateCommentAuditingStatuses(commentIDs, auditingStatus);
+            CacheManager.RemoveItemsByStartsWith("MiniBlogComments::");
         }
 
 
