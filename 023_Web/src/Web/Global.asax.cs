@@ -62,9 +62,6 @@ namespace DalroNia.Web
             routes.MapRoute("ClubDomain_Bookmark_IIS6", "c/{clubDomainName}/Bookmark.aspx/{action}", new { controller = "ClubBookmark", action = "Home" });
             routes.MapRoute("Manage_Bookmark", "Manage/ManageBookmark.aspx/{action}", new { controller = "ManageBookmark", action = "ManageBookmarks" });
 
-            // Forum: 论坛频道的全文搜索（ForumSearchTypeSettings.SearchAtionUrl）
-            routes.MapRoute("Channel_Forum_Search", "Forum/Search", new { controller = "ChannelForum", action = "Search" });
-
             // Blog: 群组博客 ~/c/{clubDomainName}/Blog/...
             routes.MapRoute("ClubDomain_Blog", "c/{clubDomainName}/Blog/{action}", new { controller = "ClubBlog", action = "Home" });
             routes.MapRoute("ClubDomain_Blog_IIS6", "c/{clubDomainName}/Blog.aspx/{action}", new { controller = "ClubBlog", action = "Home" });
