@@ -19,7 +19,7 @@
     <p>共 <span id="totalRecords"><%= Model.TotalRecords %></span> 张</p>
 <ul>
 <% foreach (Photo p in Model.Records) { if (p == null) continue; %>
-    <li><a href="<%= SiteUrls.Instance().ShowPicture(Users.GetUser(p.OwnerUserID).UserName, p.ThreadID) %>"><img src="<%= SiteUrls.Instance().PictureUrl(p.ThreadID, GalleryImageType.Thumbnail) %>" alt="<%= Html.Encode(p.Subject) %>" /></a> <span class="subject"><%= p.Subject %></span> (<%= Html.Encode(p.Author) %>)</li>
+    <li><a href="<%= SiteUrls.Instance().ShowPicture(Users.GetUser(p.OwnerUserID).UserName, p.ThreadID) %>"><img src="<%= SiteUrls.Instance().PictureUrl(p.ThreadID, GalleryImageType.Thumbnail) %>" alt="<%= Html.Encode(DalroNia.Utils.HtmlUtils.StripHtmlXmlTags(p.Subject)) %>" /></a> <span class="subject"><%= p.Subject %></span> (<%= Html.Encode(p.Author) %>)</li>
 <% } %>
 </ul>
     <% } %>
