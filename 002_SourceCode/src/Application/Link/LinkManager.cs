@@ -167,6 +167,9 @@ namespace DalroNia.Application
             {
                 link = DataProvider.GetLink(linkID);
 
+                if (link == null)
+                    return null;
+
                 if (link.LinkType == LinkTypes.Image)
                 {
                     if (!String.IsNullOrEmpty(link.ImageUrl))
