@@ -150,6 +150,7 @@ namespace DalroNia.Application
             foreach (int associateID in associateIDs)
             {
                 FileStorageProvider.Instance().DeleteDirectory(MakeDirectory(associateID));
+                CacheManager.Remove(string.Format("{0}_AttachmentsOfAssociateID:{1}", CacheKeyPrefix, associateID));
             }
         }
 
