@@ -108,7 +108,10 @@ namespace DalroNia.Application
             //遍历读取所有的记录
             while ((curValue = sr.ReadLine()) != null)
             {
-                fieldValues.Add(curValue.Replace("\"", ""));
+                string nextLine;
+                while (curValue.Split('"').Length % 2 == 0 && (nextLine = sr.ReadLine()) != null)
+                    curValue += "\r\n" + nextLine;
+                fieldValues.Add(curValue);
             }
 
             //如果与CSV格式不符合规则，那么返回一个空的集合
@@ -121,7 +124,7 @@ namespace DalroNia.Application
             //一次提取每一行的所有数据，根据FieldNames所定义来生成一个Contact对象并添加到列表中
             for (int i = 0; i < fieldValues.Count; i++)
             {
-                string[] row = ((string)fieldValues[i]).Split(separators);
+                string[] row = SplitCSVLine((string)fieldValues[i]);
                 Contact c = PopulateContactFromArray(names, row);
                 contacts.Add(c);
             }
@@ -201,45 +204,45 @@ namespace DalroNia.Application
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.New_DisplayName_Lastname]))
                     sbFields.Append("\"").Append("").Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.New_DisplayName_Firstname]))
-                    sbFields.Append("\"").Append(contacts[i].DisplayName).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].DisplayName)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.Nickname]))
-                    sbFields.Append("\"").Append(contacts[i].Nickname).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].Nickname)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.Birthday]))
-                    sbFields.Append("\"").Append(contacts[i].Birthday).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].Birthday)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.PersonEmail]))
-                    sbFields.Append("\"").Append(contacts[i].PersonEmail).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].PersonEmail)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.Mobile]))
-                    sbFields.Append("\"").Append(contacts[i].Mobile).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].Mobile)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.HomeTel]))
-                    sbFields.Append("\"").Append(contacts[i].HomeTel).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].HomeTel)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.HomeFax]))
-                    sbFields.Append("\"").Append(contacts[i].HomeFax).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].HomeFax)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.New_PersonArea_City]))
-                    sbFields.Append("\"").Append(contacts[i].PersonArea).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].PersonArea)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.PersonAddress]))
-                    sbFields.Append("\"").Append(contacts[i].PersonAddress).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].PersonAddress)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.PersonPostcode]))
-                    sbFields.Append("\"").Append(contacts[i].PersonPostcode).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].PersonPostcode)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.PersonWebAddress]))
-                    sbFields.Append("\"").Append(contacts[i].PersonWebAddress).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].PersonWebAddress)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.Title]))
-                    sbFields.Append("\"").Append(contacts[i].Title).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].Title)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.CompanyName]))
-                    sbFields.Append("\"").Append(contacts[i].CompanyName).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].CompanyName)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.WorkTel]))
-                    sbFields.Append("\"").Append(contacts[i].WorkTel).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].WorkTel)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.CompanyFax]))
-                    sbFields.Append("\"").Append(contacts[i].CompanyFax).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].CompanyFax)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.New_CompanyArea_City]))
-                    sbFields.Append("\"").Append(contacts[i].CompanyArea).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].CompanyArea)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.CompanyAddress]))
-                    sbFields.Append("\"").Append(contacts[i].CompanyAddress).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].CompanyAddress)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.CompanyPostcode]))
-                    sbFields.Append("\"").Append(contacts[i].CompanyPostcode).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].CompanyPostcode)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.CompanyWebAddress]))
-                    sbFields.Append("\"").Append(contacts[i].CompanyWebAddress).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].CompanyWebAddress)).Append("\"").Append(",");
                 if (!string.IsNullOrEmpty(itemMapping[ContactItemMappedCSV.Remark]))
-                    sbFields.Append("\"").Append(contacts[i].Remark).Append("\"").Append(",");
+                    sbFields.Append("\"").Append(EscapeCSV(contacts[i].Remark)).Append("\"").Append(",");
 
                 if (sbFields.Length > 0)
                     sbFields.Remove(sbFields.Length - 1, 1);
@@ -252,6 +255,41 @@ namespace DalroNia.Application
             StreamWriter sw = new StreamWriter(outStream, Encoding.Default);
             sw.Write(sb.ToString());
             sw.Flush();
+        }
+
+        private static string EscapeCSV(string value)
+        {
+            return value == null ? null : value.Replace("\"", "\"\"");
+        }
+
+        private static string[] SplitCSVLine(string line)
+        {
+            List<string> values = new List<string>();
+            StringBuilder current = new StringBuilder();
+            bool inQuotes = false;
+            for (int i = 0; i < line.Length; i++)
+            {
+                char ch = line[i];
+                if (ch == '"')
+                {
+                    if (inQuotes && i + 1 < line.Length && line[i + 1] == '"')
+                    {
+                        current.Append('"');
+                        i++;
+                    }
+                    else
+                        inQuotes = !inQuotes;
+                }
+                else if (!inQuotes && Array.IndexOf(separators, ch) >= 0)
+                {
+                    values.Add(current.ToString());
+                    current.Length = 0;
+                }
+                else
+                    current.Append(ch);
+            }
+            values.Add(current.ToString());
+            return values.ToArray();
         }
 
 
