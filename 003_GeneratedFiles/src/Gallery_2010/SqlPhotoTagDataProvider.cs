@@ -240,13 +240,8 @@ namespace DalroNia.Gallery
 
                 StringBuilder select = new StringBuilder(" select ");
                 //分页
-                if (query.EnablePaging)
-                    select.AppendFormat(" Top {0} ", query.PageSize);
-                else
-                {
-                    if (query.MaxRecords > 0)
-                        select.AppendFormat(" Top {0} ", query.MaxRecords);
-                }
+                if (query.MaxRecords > 0)
+                    select.AppendFormat(" Top {0} ", query.MaxRecords);
                 //字段
                 select.Append(" S.TagName ");
 
