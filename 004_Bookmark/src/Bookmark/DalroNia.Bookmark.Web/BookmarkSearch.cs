@@ -149,7 +149,7 @@ namespace DalroNia.LuceneSearch
             {
                 Sort sort = new Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
                 if (query.SortBy == FullTextSearchBookmarkSortBy.NewlyCreated)
-                    sort = new Sort(new SortField(PostIndexFields.LastUpdatedDate, SortFieldType.STRING, true));
+                    sort = new Sort(new SortField(PostIndexFields.PostDate, SortFieldType.STRING, true));
 
                 hits = searcher.Search(searchQuery, null, Math.Max(1, searcher.IndexReader.MaxDoc), sort);
 
