@@ -232,6 +232,9 @@ namespace DalroNia.Bookmark.Controllers
         {
             Club club = this.GetCurrentClub(clubDomainName);
 
+            if (!ClubPermission.AccessCheck(club, this.CurrentUser, PermissionItemKeys.Instance().ManageCommendedItemOfClub(), this.HttpContext, SiteUrls.Instance().Login(true)))
+                return new EmptyResult();
+
             string commendItems = Request.Form.GetString("commendItemsCheckBoxGroup", string.Empty);
             if (!string.IsNullOrEmpty(commendItems))
             {
@@ -241,7 +244,7 @@ namespace DalroNia.Bookmark.Controllers
                     if (!string.IsNullOrEmpty(item))
                     {
                         ClubApplicationCommend clubApplicationCommend = BookmarkClubCommendManager.Instance().GetCommendedThread(Convert.ToInt32(item));
-                        if (clubApplicationCommend != null)
+                        if (clubApplicationCommend != null && clubApplicationCommend.ClubID == club.ClubID)
                             BookmarkClubCommendManager.Instance().OperateThreadToClub(clubApplicationCommend, DataProviderAction.Delete);
                     }
                 }
