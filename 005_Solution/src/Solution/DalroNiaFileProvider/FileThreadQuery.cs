@@ -17,8 +17,8 @@ namespace DalroNia.File
         {
             get
             {
-                String cacheKey = "FileThreads::OwnerUserID:{0}-SiteCategoryID{1}-IncludeSiteCategoryDescendant{2}-UserCategoryID:{3}-OnlyPublic:{4}-AuditingStatusForDisplay:{5}-UncategorizedOnly:{6}-TagName:{7}-SubjectKeywords:{8}-PI:{9}-PS:{10}-SO:{11}-SB:{12}-IP:{13}-MaxRecords:{14}-IncludeTags:{15}";
-                return String.Format(cacheKey, OwnerUserID,SiteCategoryID,IncludeSiteCategoryDescendant, UserCategoryID, OnlyPublic, AuditingStatusForDisplay.ToString(), UnuserCategorizedOnly, TagName, SubjectKeywords, PageIndex, PageSize, (Int32)SortOrder, (Int32)SortBy, EnablePaging, MaxRecords, IncludeTags);
+                String cacheKey = "FileThreads::OwnerUserID:{0}-SiteCategoryID{1}-IncludeSiteCategoryDescendant{2}-UserCategoryID:{3}-OnlyPublic:{4}-AuditingStatusForDisplay:{5}-UncategorizedOnly:{6}-TagName:{7}-SubjectKeywords:{8}-PI:{9}-PS:{10}-SO:{11}-SB:{12}-IP:{13}-MaxRecords:{14}-IncludeTags:{15}-UnsiteCategorizedOnly:{16}";
+                return String.Format(cacheKey, OwnerUserID,SiteCategoryID,IncludeSiteCategoryDescendant, UserCategoryID, OnlyPublic, AuditingStatusForDisplay.ToString(), UnuserCategorizedOnly, TagName, SubjectKeywords, PageIndex, PageSize, (Int32)SortOrder, (Int32)SortBy, EnablePaging, MaxRecords, IncludeTags, UnsiteCategorizedOnly);
             }
         }
 
