@@ -229,9 +229,7 @@ namespace DalroNia.File
 
                 StringBuilder sqlPopulate = new StringBuilder("SET Transaction Isolation Level Read UNCOMMITTED ");
                 StringBuilder sbSelect = new StringBuilder(" select ");
-                if (query.EnablePaging)
-                    sbSelect.AppendFormat(" Top {0} ", query.PageSize);
-                else if (query.MaxRecords > 0)
+                if (query.MaxRecords > 0)
                     sbSelect.AppendFormat(" Top {0} ", query.MaxRecords);
 
                 sbSelect.Append(" S.TagName ");
@@ -250,7 +248,7 @@ namespace DalroNia.File
                 switch (query.SortBy)
                 {
                     case SiteTagsSortBy.DateCreated:
-                        sbOrderBy.Append(" S.ItemCount ");
+                        sbOrderBy.Append(" S.DateCreated ");
                         break;
                     case SiteTagsSortBy.UserCount:
                         sbOrderBy.Append(" S.UserCount ");
