@@ -81,6 +81,9 @@ namespace DalroNia.Club
             ClubEvents.SetClubApplicationCommendSpaceail(entity, eventArgs);
 
             DataProvider.OperateApplicationThreadToClub(entity, DataProviderAction.Update);
+            CacheManager.Remove(ClubCommendCacheKey(entity.CommendID));
+            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, entity.ClubID));
+            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, 0));
         }
 
         /// <summary>
@@ -96,6 +99,9 @@ namespace DalroNia.Club
             ClubEvents.SetClubApplicationCommendSpaceail(entity, eventArgs);
 
             DataProvider.OperateApplicationThreadToClub(entity, DataProviderAction.Update);
+            CacheManager.Remove(ClubCommendCacheKey(entity.CommendID));
+            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, entity.ClubID));
+            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, 0));
         }
 
         /// <summary>
