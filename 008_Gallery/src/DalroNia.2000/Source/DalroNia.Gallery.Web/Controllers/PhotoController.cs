@@ -230,6 +230,8 @@ namespace DalroNia.Gallery.Controllers
             Photo currentPhoto = Photos.GetPhoto(threadID, true, false, true);
             if (currentPhoto == null)
                 throw new ArgumentException(string.Format("{0}图片不存在", threadID));
+            if (!currentPhoto.IsPublic && !IsUserDomainOwner(userDomainName) && !CurrentUser.IsContentAdministrator)
+                throw new PRIBENIXException(ExceptionType.PostIsProtected, string.Format("图片\"{0}\"拒绝访问", currentPhoto.Subject));
             GalleryImageType displaySize = GalleryImageType.TinyView;
             if (galleryImageType.HasValue)
                 displaySize = galleryImageType.Value;
@@ -424,6 +426,9 @@ namespace DalroNia.Gallery.Controllers
             if (currentPhoto == null)
                 throw new ArgumentException(string.Format("{0}图片不存在", threadID));
 
+            if (!currentPhoto.IsPublic && !IsUserDomainOwner(userDomainName) && !CurrentUser.IsContentAdministrator)
+                throw new PRIBENIXException(ExceptionType.PostIsProtected, string.Format("图片\"{0}\"拒绝访问", currentPhoto.Subject));
+
             List<Tag> exifTags = Photos.GetExifTags(threadID);
             ViewData["currentPhoto"] = currentPhoto;
             return View("Pages/Photos/ShowPhotoExif.aspx", exifTags);
@@ -560,10 +565,10 @@ namespace DalroNia.Gallery.Controllers
                         s.AppendFormat(",new SlideshowElement('{0}',{1},'{2}','{3}','{4}','{5}','{6}')",
                             WebUtils.FullPath(SiteUrls.Instance().PictureUrl(item.ThreadID, GalleryImageType.FullView)),
                             i,
-                            HtmlUtils.StripAllTags(item.Subject, false),
-                            HtmlUtils.StripAllTags(item.Body, false),
+                            EncodeJsString(HtmlUtils.StripAllTags(item.Subject, false)),
+                            EncodeJsString(HtmlUtils.StripAllTags(item.Body, false)),
                             Url.Action("ShowPhoto", "Photo", new { userDomainName = userDomainName, threadID = item.ThreadID }),
-                            HtmlUtils.StripAllTags(item.Subject, false),
+                            EncodeJsString(HtmlUtils.StripAllTags(item.Subject, false)),
                             WebUtils.FullPath(SiteUrls.Instance().PictureUrl(item.ThreadID, GalleryImageType.TinyView))
                             );
                     }
@@ -572,10 +577,10 @@ namespace DalroNia.Gallery.Controllers
                         s.AppendFormat("new SlideshowElement('{0}',{1},'{2}','{3}','{4}','{5}','{6}')",
                            WebUtils.FullPath(SiteUrls.Instance().PictureUrl(item.ThreadID, GalleryImageType.FullView)),
                            i,
-                           HtmlUtils.StripAllTags(item.Subject, false),
-                           HtmlUtils.StripAllTags(item.Body, false),
+                           EncodeJsString(HtmlUtils.StripAllTags(item.Subject, false)),
+                           EncodeJsString(HtmlUtils.StripAllTags(item.Body, false)),
                            Url.Action("ShowPhoto", "Photo", new { userDomainName = userDomainName, threadID = item.ThreadID }),
-                           HtmlUtils.StripAllTags(item.Subject, false),
+                           EncodeJsString(HtmlUtils.StripAllTags(item.Subject, false)),
                             WebUtils.FullPath(SiteUrls.Instance().PictureUrl(item.ThreadID, GalleryImageType.TinyView))
                            );
                     }
@@ -1070,6 +1075,7 @@ namespace DalroNia.Gallery.Controllers
             {
                 throw new ArgumentException(string.Format("图片：{0}不属于任何相簿", threadID));
             }
+            ValidateItemOwner(photo.OwnerUserID);
             photo.UserCategory.FeaturedItemID = photo.ThreadID;
             PhotoCategoryManager.Instance().UpdateUserCategory(photo.UserCategory);
 
@@ -1391,7 +1397,7 @@ namespace DalroNia.Gallery.Controllers
             return View("Pages/Photos/ManagePhotoComments.aspx");
         }
 
-        [AcceptVerbs(HttpVerbs.Post)]
+        [AcceptVerbs(HttpVerbs.Post), UserDomainAuthorize(RequireOwnerOrAdministrator = true)]
         public ActionResult ManagePhotoCommentsByApprovalStatus(string userDomainName, int? pageIndex)
         {
             this.SetPageTitle(userDomainName, "管理图片评论");
@@ -2097,7 +2103,7 @@ namespace DalroNia.Gallery.Controllers
             StringBuilder s = new StringBuilder();
 
             s.AppendFormat("<select onchange=\"photosSortOnChange(this.options[this.options.selectedIndex].value,{2})\" name=\"{0}\" id=\"{0}\" class=\"{1}\">",
-                controlName, controlName,cssClass, handleUrl);
+                controlName, cssClass, handleUrl);
             s.AppendFormat("<option value=\"{0}\">发布日期 (降序)</option> ", PhotoSortBy.CreatedDate.ToString() + "_" + SortOrder.Descending.ToString());
             s.AppendFormat("<option value=\"{0}\">发布日期 (升序)</option> ", PhotoSortBy.CreatedDate.ToString() + "_" + SortOrder.Ascending.ToString());
 
@@ -2142,6 +2148,13 @@ namespace DalroNia.Gallery.Controllers
 
             return s.ToString();
         }        
+
+        private static string EncodeJsString(string value)
+        {
+            if (string.IsNullOrEmpty(value)) return string.Empty;
+            return value.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"")
+                .Replace("\r", "\\r").Replace("\n", "\\n").Replace("<", "\\x3C").Replace(">", "\\x3E");
+        }
 
         private PhotoSection GetPhotoSection(string userDomainName)
         {
