@@ -57,7 +57,8 @@ namespace DalroNia.Gallery.Handlers
 
                   post.OwnerUserID = Convert.ToInt32(context.Request["associateID"]);
                  List<int> tagIDs = new List<int>();
-                  if (post.OwnerUserID > 0 && Users.GetUser(post.OwnerUserID)!=null)
+                  isOK = post.OwnerUserID > 0 && Users.GetUser(post.OwnerUserID) != null;
+                  if (isOK)
                   {
                       post.Author = Users.GetUser(post.OwnerUserID).DisplayName;
                       post.SiteCategoryID = Convert.ToInt32(context.Request["photoSiteCategoryDDL"]);
@@ -132,8 +133,8 @@ namespace DalroNia.Gallery.Handlers
             }
              
 
-            context.Response.StatusCode = 200;
-            context.Response.Write("ok");
+            context.Response.StatusCode = isOK ? 200 : 400;
+            context.Response.Write(isOK ? "ok" : "error");
             context.Response.End();
 
         }
