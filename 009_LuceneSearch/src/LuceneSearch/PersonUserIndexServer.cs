@@ -624,13 +624,19 @@ namespace DalroNia.LuceneSearch
             Field field = new Field(PersonUserIndexFields.UserID, pu.UserID.ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.UserName, pu.UserName, Field.Store.YES, Field.Index.NOT_ANALYZED);
+            field = new Field(PersonUserIndexFields.UserName, pu.UserName, Field.Store.YES, Field.Index.NO);
+            d.Add(field);
+            field = new Field(PersonUserIndexFields.UserName, pu.UserName.ToLower(), Field.Store.NO, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.CommonName, pu.CommonName, Field.Store.YES, Field.Index.NOT_ANALYZED);
+            field = new Field(PersonUserIndexFields.CommonName, pu.CommonName, Field.Store.YES, Field.Index.NO);
+            d.Add(field);
+            field = new Field(PersonUserIndexFields.CommonName, pu.CommonName.ToLower(), Field.Store.NO, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
-            field = new Field(PersonUserIndexFields.NickName, pu.NickName, Field.Store.YES, Field.Index.NOT_ANALYZED);
+            field = new Field(PersonUserIndexFields.NickName, pu.NickName, Field.Store.YES, Field.Index.NO);
+            d.Add(field);
+            field = new Field(PersonUserIndexFields.NickName, pu.NickName.ToLower(), Field.Store.NO, Field.Index.NOT_ANALYZED);
             d.Add(field);
 
             field = new Field(PersonUserIndexFields.Gender, ((int)pu.Gender).ToString(), Field.Store.YES, Field.Index.NOT_ANALYZED);
