@@ -33,6 +33,8 @@ namespace DalroNia.LuceneSearch.Analysis.Thesaurus
         {
             TreeNode current = root;
             char[] chs = word.ToCharArray();
+            if (chs.Length > 0)
+                map[chs[0]] = true;
             for (int i = 0; i < chs.Length; i++)
             {
                 TreeNode node = new TreeNode();
