@@ -29,7 +29,7 @@ namespace DalroNia.Blog.Handlers
         {
             get
             {
-                return BlogSections.GetSection(BlogOwner.UserID, false);
+                return BlogOwner == null ? null : BlogSections.GetSection(BlogOwner.UserID, false);
             }
         }
 
@@ -48,9 +48,9 @@ namespace DalroNia.Blog.Handlers
             get
             {
                 if (ThreadID > 0)
-                    return string.Format("Rss_BlogComments:{0}:ThreadID:{1}", BlogOwner.UserID, ThreadID);
+                    return string.Format("Rss_BlogComments:{0}:ThreadID:{1}", BlogOwner == null ? 0 : BlogOwner.UserID, ThreadID);
                 else
-                    return string.Format("Rss_BlogComments:{0}:MostRecent", BlogOwner.UserID);
+                    return string.Format("Rss_BlogComments:{0}:MostRecent", BlogOwner == null ? 0 : BlogOwner.UserID);
             }
         }
 
