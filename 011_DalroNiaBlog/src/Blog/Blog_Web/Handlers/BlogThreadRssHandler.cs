@@ -29,7 +29,7 @@ namespace DalroNia.Blog.Handlers
         {
             get
             {
-                return BlogSections.GetSection(BlogOwner.UserID, false);
+                return BlogOwner == null ? null : BlogSections.GetSection(BlogOwner.UserID, false);
             }
         }
 
@@ -48,9 +48,9 @@ namespace DalroNia.Blog.Handlers
             get
             {
                 if (!string.IsNullOrEmpty(TagName))
-                    return string.Format("Rss_BlogThreads:{0}:TagName:{1}", BlogOwner.UserID, TagName);
+                    return string.Format("Rss_BlogThreads:{0}:TagName:{1}", BlogOwner == null ? 0 : BlogOwner.UserID, TagName);
                 else
-                    return string.Format("Rss_BlogThreads:{0}", BlogOwner.UserID);
+                    return string.Format("Rss_BlogThreads:{0}", BlogOwner == null ? 0 : BlogOwner.UserID);
             }
         }
 
