@@ -15,12 +15,12 @@ namespace DalroNia.LuceneSearch
         {
             if (blogThread != null && (e.State == ObjectState.New || e.State == ObjectState.Update || e.State == ObjectState.Delete))
             {
-                if (blogThread.PrivacyStatus == PrivacyStatuses.Public)
+                if (blogThread.PrivacyStatus == PrivacyStatuses.Public || e.State == ObjectState.Update)
                 {
                     ItemForIndex item = new ItemForIndex();
                     item.ItemID = blogThread.ThreadID;
                     item.SearchTypeCode = BlogSearchTypeSettings.CODE;
-                    item.DataAction = e.State;
+                    item.DataAction = blogThread.PrivacyStatus == PrivacyStatuses.Public ? e.State : ObjectState.Delete;
 
                     SearchDataProvider.Instance().CreateUpdateDeleteItemForIndex(item, DataProviderAction.None);
                 }
