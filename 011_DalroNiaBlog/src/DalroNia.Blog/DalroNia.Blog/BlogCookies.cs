@@ -22,7 +22,7 @@ namespace DalroNia.Blog
                 string authorizedIDs = EncryptManager.DecryptTokenForInviteFriend(userCookieObject.Cookie[AuthorizedBlogThreadCookieKey]);
 
                 userCookieObject.Cookie[AuthorizedBlogThreadCookieKey] = EncryptManager.EncryptTokenForInviteFriend(
-                        String.Format("{0}{1}{2},{3}", authorizedIDs, BlogCookieContentSeparator, threadID.ToString(), password));
+                        String.Format("{0}{1}{2},{3}", authorizedIDs, BlogCookieContentSeparator, threadID.ToString(), Uri.EscapeDataString(password ?? String.Empty)));
 
                 userCookieObject.WriteCookie();
             }
@@ -52,7 +52,7 @@ namespace DalroNia.Blog
                             Int32.TryParse(kv[0], out temp);
 
                             if(temp > 0)
-                                ls[temp] = kv[1];
+                                ls[temp] = Uri.UnescapeDataString(kv[1]);
                         }
                     }
 
