@@ -35,7 +35,7 @@ namespace DalroNia.Blog.Handlers
             if (associateID > 0)
             {
                 thread = BlogThreads.GetThread(associateID, null, false);
-                if (thread == null)
+                if (thread == null || (thread.OwnerUserID != user.UserID && !user.IsContentAdministrator))
                 {
                     WebUtils.Return404(context);
                     return;
@@ -87,6 +87,11 @@ namespace DalroNia.Blog.Handlers
                 {
                     BlogAttachmentManager.Instance().CreateTemporaryAttachment(attachment, file.InputStream);
                 }
+            }
+            else
+            {
+                WebUtils.Return404(context);
+                return;
             }
 
             context.Response.StatusCode = 200;
