@@ -71,7 +71,7 @@ namespace DalroNia.Blog.Modules
                     , PRIBENIXHtmlHelper.Instance().UserDisplayNameLink(blogComment.UserID, blogComment.Author, true)
                     , GetBlogCommentSubjectWithHyperlink(thread, blogComment));
 
-                record.RelativeItemUrl = SiteUrls.Instance().ShowBlogThread(receiver.UserName, thread, blogComment.PostID);
+                record.RelativeItemUrl = SiteUrls.Instance().ShowBlogThread(thread.Owner.UserName, thread, blogComment.PostID);
                 record.Body = blogComment.Body;
 
                 NoticeProcessorFactory.Instance().ProcessNotice(record);
