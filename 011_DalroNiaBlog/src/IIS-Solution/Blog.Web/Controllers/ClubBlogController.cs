@@ -190,7 +190,7 @@ namespace DalroNia.Blog.Controllers
                         if (!string.IsNullOrEmpty(id))
                         {
                             ClubApplicationCommend blogCommends = BlogThreadClubCommendManager.Instance().GetCommendedThread(Convert.ToInt32(id));
-                            if (blogCommends != null)
+                            if (blogCommends != null && blogCommends.ClubID == club.ClubID)
                                 BlogThreadClubCommendManager.Instance().OperateThreadToClub(blogCommends, DataProviderAction.Delete);
                         }
                     }
@@ -245,6 +245,11 @@ namespace DalroNia.Blog.Controllers
                 query.PageSize = pageSize.Value;
             else
                 query.PageSize = 20;
+
+            if (pageIndex != null && pageIndex > 0)
+                query.PageIndex = pageIndex.Value;
+            else
+                query.PageIndex = 1;
 
             query.AuditingStatus = AuditingStatuses.Approved;
             query.SortBy = ClubApplicationCommendSortBy.CommendStickyDate;
