@@ -57,7 +57,10 @@ namespace DalroNia.Common.Controllers
                 if (!currentUser.IsContentAdministrator)
                 {
                     if (!Applications.IsEnabled(ApplicationID))
+                    {
                         filterContext.Result = new RedirectResult(SiteUrls.Instance().Error(ResourceManager.GetString("Title_ApplicationNotEnabled", Globals.GetCurrentUserLanguage())));
+                        return;
+                    }
                 }
 
                 //判断是否安装
