@@ -212,7 +212,7 @@ namespace DalroNia.LuceneSearch
         {
             var sb = new StringBuilder();
             var wordInfos = SegmentToWordInfos(keywords);
-            var maxRank = wordInfos.Max(n => n.Rank);
+            var maxRank = wordInfos.Where(n => n != null).Select(n => n.Rank).DefaultIfEmpty().Max();
 
             foreach (var wordInfo in wordInfos)
             {
@@ -320,7 +320,7 @@ namespace DalroNia.LuceneSearch
                 return false;
 
             bool result = false;
-            lock (delLockObject)
+            lock (insertLockObject)
             {
                 IndexWriter indexWriter = null;
                 try
