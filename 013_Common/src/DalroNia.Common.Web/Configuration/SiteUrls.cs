@@ -426,17 +426,17 @@ namespace DalroNia.Configuration
         public string UserChangePassword(User user)
         {
             if (IISVersion >= 7)
-                return WebUtils.ResolveUrl(String.Format("u/{0}/Settings/ChangePassword", user.UserName));
+                return WebUtils.ResolveUrl(String.Format("~/u/{0}/Settings/ChangePassword", user.UserName));
             else
-                return WebUtils.ResolveUrl(String.Format("u/{0}/Settings.aspx/ChangePassword", user.UserName));
+                return WebUtils.ResolveUrl(String.Format("~/u/{0}/Settings.aspx/ChangePassword", user.UserName));
         }
 
         public string UserEditProfile(User user)
         {
             if (IISVersion >= 7)
-                return WebUtils.ResolveUrl(String.Format("u/{0}/Settings", user.UserName));
+                return WebUtils.ResolveUrl(String.Format("~/u/{0}/Settings", user.UserName));
             else
-                return WebUtils.ResolveUrl(String.Format("u/{0}/Settings.aspx", user.UserName));
+                return WebUtils.ResolveUrl(String.Format("~/u/{0}/Settings.aspx", user.UserName));
         }
         public string UserDomainHome(User user)
         {
