@@ -66,7 +66,8 @@ namespace DalroNia.Common
         /// </summary>
         public string GetDirectlyUrl(string directory, string fileName, DateTime lastModified)
         {
-            string url = VirtualPathUtility.ToAbsolute(rootPath + "/" + Path.Combine(directory, fileName).Replace('\\', '/'));
+            string relativePath = Path.Combine(directory, fileName).Replace('\\', '/');
+            string url = VirtualPathUtility.ToAbsolute(string.IsNullOrEmpty(rootPath) ? relativePath : rootPath + "/" + relativePath);
             return lastModified == DateTime.MinValue ? url : url + "?lm=" + lastModified.Ticks;
         }
 
