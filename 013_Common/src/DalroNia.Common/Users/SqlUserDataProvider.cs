@@ -302,7 +302,7 @@ namespace DalroNia.Common
                 command.Parameters.Add("@CommendTypeID", SqlDbType.Int).Value = query.CommendTypeID;
                 command.Parameters.Add("@SortDescending", SqlDbType.Bit).Value = query.SortOrder == SortOrder.Descending;
                 command.Parameters.Add("@PageIndex", SqlDbType.Int).Value = query.EnablePaging ? query.PageIndex : 1;
-                command.Parameters.Add("@PageSize", SqlDbType.Int).Value = query.PageSize;
+                command.Parameters.Add("@PageSize", SqlDbType.Int).Value = query.EnablePaging ? query.PageSize : int.MaxValue;
                 connection.Open();
                 using (SqlDataReader dr = command.ExecuteReader(CommandBehavior.CloseConnection))
                 {
