@@ -95,7 +95,7 @@ namespace DalroNia.Tasks
                 }
                 catch (Exception ex)
                 {
-                    log4net.LogManager.GetLogger(typeof(TaskManager)).Error("Task " + node.Attributes["name"].Value + " failed", ex);
+                    log4net.LogManager.GetLogger(typeof(TaskManager)).Error("Task " + (node.Attributes["name"] != null ? node.Attributes["name"].Value : string.Empty) + " failed", ex);
                 }
                 finally
                 {
