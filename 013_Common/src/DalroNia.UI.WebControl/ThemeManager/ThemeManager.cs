@@ -42,12 +42,14 @@ namespace DalroNia.Web
         {
             string skinKey = themeName + "|" + viewName;
             string viewPath = null;
-            SkinDictionary.TryGetValue(skinKey, out viewPath);
+            lock (SkinDictionary)
+                SkinDictionary.TryGetValue(skinKey, out viewPath);
             if (viewPath == null)
             {
                 viewPath = WalkThemes(themeName, viewName);
                 if(viewPath!=null)
-                    SkinDictionary[skinKey] = viewPath;
+                    lock (SkinDictionary)
+                        SkinDictionary[skinKey] = viewPath;
                 else
                     throw new PRIBENIXException(ExceptionType.ViewNotFound, String.Format("The Skin {0} could not be found", viewName));
             }
@@ -113,11 +115,13 @@ namespace DalroNia.Web
         {
             ThemeConfiguration themeConfig = null;
 
-            ThemeConfigurationDictionary.TryGetValue(name, out themeConfig);
+            lock (ThemeConfigurationDictionary)
+                ThemeConfigurationDictionary.TryGetValue(name, out themeConfig);
             if (themeConfig == null)
             {
                 themeConfig = ThemeConfiguration.Create(name, this.ThemeLocation);
-                ThemeConfigurationDictionary[name] = themeConfig;
+                lock (ThemeConfigurationDictionary)
+                    ThemeConfigurationDictionary[name] = themeConfig;
             }
 
             return themeConfig;
