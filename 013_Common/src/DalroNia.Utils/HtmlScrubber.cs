@@ -8,7 +8,7 @@ namespace DalroNia.Utils
     public static class HtmlScrubber
     {
         private static readonly Regex DangerousElements = new Regex(@"<(script|style|iframe|frame|frameset|object|embed|applet|form|meta|link)\b[^>]*>.*?</\1\s*>|<(script|style|iframe|frame|frameset|object|embed|applet|form|meta|link)\b[^>]*/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-        private static readonly Regex EventAttributes = new Regex(@"\s+on[a-z]+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", RegexOptions.IgnoreCase);
+        private static readonly Regex EventAttributes = new Regex(@"[\s/]+on[a-z]+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]+)", RegexOptions.IgnoreCase);
         private static readonly Regex ScriptUrls = new Regex(@"(href|src)\s*=\s*([""']?)\s*(javascript|vbscript):", RegexOptions.IgnoreCase);
 
         /// <summary>
@@ -24,7 +24,13 @@ namespace DalroNia.Utils
 
             if (filterScripts)
             {
-                html = DangerousElements.Replace(html, string.Empty);
+                string previous;
+                do
+                {
+                    previous = html;
+                    html = DangerousElements.Replace(html, string.Empty);
+                }
+                while (html != previous);
                 html = EventAttributes.Replace(html, string.Empty);
                 html = ScriptUrls.Replace(html, "$1=$2#");
             }
