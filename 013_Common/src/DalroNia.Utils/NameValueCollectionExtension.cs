@@ -80,6 +80,10 @@ namespace DalroNia.Utils
             {
                 return defaultValue;
             }
+            catch (OverflowException)
+            {
+                return defaultValue;
+            }
         }
     }
 }
