@@ -77,9 +77,9 @@ namespace DalroNia.Event.Handlers
 
             if (isUploadFailed)
             {
-                string extName = fileName.Substring(fileName.LastIndexOf(".") + 1);
+                string extName = fileName.LastIndexOf(".") < 0 ? string.Empty : fileName.Substring(fileName.LastIndexOf(".") + 1);
                 string allowExtnames = ((AttachmentManager)EventAttachmentManager.Instance()).Settings.Extensions;
-                if (!allowExtnames.ToLower().Contains(extName.ToLower()))
+                if (extName.Length == 0 || !allowExtnames.ToLower().Split(new char[] { ',', ';', '|', ' ' }, StringSplitOptions.RemoveEmptyEntries).Any(e => e.Trim().TrimStart('.') == extName.ToLower()))
                 {
                     isUploadFailed = false;
                 }
@@ -106,6 +106,11 @@ namespace DalroNia.Event.Handlers
                     ((AttachmentManager)EventAttachmentManager.Instance()).CreateTemporaryAttachment(attachment, file.InputStream);
 
 
+            }
+            else
+            {
+                context.Return404();
+                return;
             }
             //返回一个JSON字符串
             context.Response.StatusCode = 200;
