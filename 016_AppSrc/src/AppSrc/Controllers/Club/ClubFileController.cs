@@ -146,7 +146,7 @@ namespace DalroNia.File.Controllers
                     if (!string.IsNullOrEmpty(commendId))
                     {
                         ClubApplicationCommend commend = FileClubCommendManager.Instance().GetCommendedThread(Convert.ToInt32(commendId));
-                        if (commend != null)
+                        if (commend != null && commend.ClubID == club.ClubID)
                             FileClubCommendManager.Instance().OperateThreadToClub(commend, DataProviderAction.Delete);
                     }
                 }
