@@ -260,7 +260,7 @@ namespace DalroNia.Forum
             List<ForumSection> gSections = CacheRepository.Get(groupSectionCacheKey, true) as List<ForumSection>;
             if (gSections != null)
             {
-                gSections.RemoveAll(n => n.SectionID == fromSectionID);
+                gSections.RemoveAll(n => n.SectionID == fromSectionID || n.GroupID != fromGroupID);
                 int _maxDepth = gSections.Count > 0 ? gSections.Select(n => n.Depth).Max() : 0;
                 OrganizeForCalculateChilds(ref gSections, _maxDepth);
                 CacheRepository.AddOrReplace(groupSectionCacheKey, gSections, CachingExpirationTypes.UntilServerRestarts);
@@ -270,9 +270,11 @@ namespace DalroNia.Forum
 
             if (fromGroupID != toGroupID)
             {
+                CacheRepository.Remove(GetCacheKey_SectionsOfGroup(toGroupID));
                 CacheRepository.Remove(GetCacheKey_RootSections(toGroupID));
                 CacheRepository.Remove(GetCacheKey_ForumSections_Indented_IsActive(toGroupID, toSection.IsActive));
             }
+            CacheRepository.Remove(GetCacheKey_SectionIDToGroupIDLookupTable());
             #endregion
         }
 
@@ -285,6 +287,7 @@ namespace DalroNia.Forum
         {
             ForumSection fromSection = GetSection(fromSectionID, true);
 
+            int fromGroupID = fromSection.GroupID;
             ForumDataProvider.Instance().MoveSection(fromSectionID, toSectionID);
 
             ForumSection toSection = null;
@@ -333,6 +336,19 @@ namespace DalroNia.Forum
                 child.GroupID = fromSection.GroupID;
                 RecursiveUpdateDepthAndParentIDListAndGroupID(child);
             }
+
+            #region Set Cache
+            CacheRepository.Remove(GetCacheKey_SectionsOfGroup(fromGroupID));
+            CacheRepository.Remove(GetCacheKey_RootSections(fromGroupID));
+            CacheRepository.Remove(GetCacheKey_ForumSections_Indented_IsActive(fromGroupID, fromSection.IsActive));
+            if (fromGroupID != fromSection.GroupID)
+            {
+                CacheRepository.Remove(GetCacheKey_SectionsOfGroup(fromSection.GroupID));
+                CacheRepository.Remove(GetCacheKey_RootSections(fromSection.GroupID));
+                CacheRepository.Remove(GetCacheKey_ForumSections_Indented_IsActive(fromSection.GroupID, fromSection.IsActive));
+                CacheRepository.Remove(GetCacheKey_SectionIDToGroupIDLookupTable());
+            }
+            #endregion
         }
 
         private static void RecursiveUpdateDepthAndParentIDListAndGroupID(ForumSection parentSection)
@@ -523,6 +539,21 @@ namespace DalroNia.Forum
             {
                 currentSection = section;
                 dicDepths[currentSection.Depth][currentSection.SectionID] = currentSection;
+            }
+
+            foreach (ForumSection section in sections)
+            {
+                foreach (ForumSection child in section.Childs)
+                {
+                    section.CumulateThreadCount -= child.ThreadCount;
+                    section.CumulatePostCount -= child.PostCount;
+                    section.CumulateChildCount -= child.ChildCount;
+                }
+            }
+            foreach (ForumSection section in sections)
+            {
+                section.Childs.Clear();
+                section.ActivedChilds.Clear();
             }
 
             for (int currentDepth = maxDepth; currentDepth > 0; currentDepth--)
