@@ -98,7 +98,7 @@ namespace DalroNia.Forum
 
         private static SqlParameter Text(string name, string value)
         {
-            return new SqlParameter(name, SqlDbType.NVarChar, 4000) { Value = value == null ? (object)DBNull.Value : value };
+            return new SqlParameter(name, SqlDbType.NVarChar) { Value = value == null ? (object)DBNull.Value : value };
         }
 
         private static SqlParameter NText(string name, string value)
