@@ -77,7 +77,10 @@ namespace DalroNia.Forum
                     postIDs = CacheRepository.Get(cacheKey, true) as BlockPagingID;
                     if (postIDs != null)
                     {
-                        postIDs.Add(post.PostID);
+                        if (cacheKey == GetCacheKey_PostIDsOfThread(resultPost.ThreadID, null, true) || cacheKey == GetCacheKey_PostIDsOfThread(resultPost.ThreadID, post.UserID, true))
+                            postIDs.InsertIntoFirst(resultPost.PostID);
+                        else
+                            postIDs.Add(resultPost.PostID);
                         CacheRepository.AddOrReplace(cacheKey, postIDs, CachingExpirationTypes.UntilObjectUpdate);
                     }
                 }
