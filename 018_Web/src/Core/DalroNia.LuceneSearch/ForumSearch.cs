@@ -134,7 +134,7 @@ namespace DalroNia.LuceneSearch
                 hits = indexSearch.Search(booleanQuery, sort);
             }
             else
-                hits = indexSearch.Search(booleanQuery);
+                hits = indexSearch.Search(booleanQuery, new Sort(PostIndexFields.PostDate, true));
 
             SearchResultDataSet<PostSearchItem> result = new SearchResultDataSet<PostSearchItem>();
             int start = (query.PageIndex - 1) * query.PageSize;
