@@ -3,6 +3,7 @@ using System.Linq;
 using System.Web;
 using DalroNia.Utils;
 using DalroNia.Common;
+using DalroNia.Configuration;
 
 namespace DalroNia.Forum.Handlers
 {
@@ -40,6 +41,11 @@ namespace DalroNia.Forum.Handlers
             {
                 post = ForumPosts.GetPost(postID, false);
                 if (post == null)
+                {
+                    WebUtils.Return404(context);
+                    return;
+                }
+                if (post.UserID != user.UserID && !ForumPermission.Validate(ForumSections.GetSection(post.SectionID, false), user, PermissionItemKeys.Instance().EditForumPost()))
                 {
                     WebUtils.Return404(context);
                     return;
@@ -89,6 +95,11 @@ namespace DalroNia.Forum.Handlers
                     attachment.OwnerID = ownerID;
                     ForumAttachmentManager.Instance().CreateTemporaryAttachment(attachment, file.InputStream);
                 }
+            }
+            else
+            {
+                WebUtils.Return404(context);
+                return;
             }
             context.Response.StatusCode = 200;
             context.Response.Write("{ok:true}");
