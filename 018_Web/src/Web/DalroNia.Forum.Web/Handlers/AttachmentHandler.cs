@@ -64,9 +64,9 @@ namespace DalroNia.Forum.Handlers
                         return;
                     }
 
-                    if (attachment.Price > 0 && !ForumAttachmentManager.Instance().IsPayOut(attachment.AttachmentID, user.UserID))
+                    if (attachment.Price > 0 && (user == null || !ForumAttachmentManager.Instance().IsPayOut(attachment.AttachmentID, user.UserID)))
                     {
-                        if(attachment.UserID != user.UserID && !ForumPermission.Validate(section, user, PermissionItemKeys.Instance().EditForumPost()))
+                        if(user == null || (attachment.UserID != user.UserID && !ForumPermission.Validate(section, user, PermissionItemKeys.Instance().EditForumPost())))
                         {
                             WebUtils.Return404(context);
                             return;
