@@ -61,8 +61,8 @@ namespace DalroNia.Forum.Modules
                     if (setting.IsAllowedInActivityItemsOfSending(activityItemKey))
                     {
                         Common.FriendActivity friendActivity = new Common.FriendActivity();
-                        activity.ApplicationID = activityItem.ApplicationID;
-                        activity.ActivityItemID = activityItem.ItemID;
+                        friendActivity.ApplicationID = activityItem.ApplicationID;
+                        friendActivity.ActivityItemID = activityItem.ItemID;
                         friendActivity.LeadingActorUserID = leader.UserID;
                         friendActivity.LeadingActor = leader.DisplayName;
                         friendActivity.Subject = activity.Subject;
@@ -116,8 +116,8 @@ namespace DalroNia.Forum.Modules
                 if (setting.IsAllowedInActivityItemsOfSending(activityItemKey))
                 {
                     Common.FriendActivity friendActivity = new Common.FriendActivity();
-                    activity.ApplicationID = activityItem.ApplicationID;
-                    activity.ActivityItemID = activityItem.ItemID;
+                    friendActivity.ApplicationID = activityItem.ApplicationID;
+                    friendActivity.ActivityItemID = activityItem.ItemID;
                     friendActivity.LeadingActorUserID = leader.UserID;
                     friendActivity.LeadingActor = leader.DisplayName;
                     friendActivity.Subject = activity.Subject;
@@ -221,7 +221,9 @@ namespace DalroNia.Forum.Modules
                 if (DalroNia.Common.Applications.IsEnabled(DalroNia.Club.ApplicationIDsExtensions.Club(ApplicationIDs.Instance())))
                 {
                     DalroNia.Club.Club club = DalroNia.Club.Clubs.GetClub(group.OwnerID, false);
-                    if (child != null)
+                    if (club == null)
+                        sectionUrl = string.Empty;
+                    else if (child != null)
                         sectionUrl = SiteUrls.Instance().ShowForumThreadGotoLastPostInClub(club.DomainName, forumThread.ThreadID, child.PostID);
                     else
                         sectionUrl = SiteUrls.Instance().ShowForumThreadInClub(club.DomainName, forumThread.ThreadID);
