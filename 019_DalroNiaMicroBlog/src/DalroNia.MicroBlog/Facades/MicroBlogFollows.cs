@@ -44,6 +44,10 @@ namespace DalroNia.MicroBlog
                     CacheRepository.AddOrReplace(cacheKey, blockPagingIDs, CachingExpirationTypes.Short);
                 }
 
+                cacheKey = GetCacheKey_AllSimpleFollows(follow.UserID);
+                if (CacheRepository.Get(cacheKey, true) is List<MicroBlogSimpleFollow>)
+                    CacheRepository.AddOrReplace(cacheKey, MicroBlogDataProvider.Instance().GetSimpleFollows(follow.UserID, true), CachingExpirationTypes.UntilChanged);
+
                 #endregion
 
                 #endregion
@@ -79,6 +83,14 @@ namespace DalroNia.MicroBlog
                         dic.Remove(follow.ItemID);
                         CacheRepository.AddOrReplace(cacheKey, dic, CachingExpirationTypes.Short);
                     }
+                }
+
+                cacheKey = GetCacheKey_AllSimpleFollows(follow.UserID);
+                List<MicroBlogSimpleFollow> cachedSimpleFollows = CacheRepository.Get(cacheKey, true) as List<MicroBlogSimpleFollow>;
+                if (cachedSimpleFollows != null)
+                {
+                    cachedSimpleFollows.RemoveAll(n => n.FollowID == followID);
+                    CacheRepository.AddOrReplace(cacheKey, cachedSimpleFollows, CachingExpirationTypes.UntilChanged);
                 }
 
                 #endregion
@@ -140,7 +152,7 @@ namespace DalroNia.MicroBlog
                             if (simpleFollows.Count(n => n.FollowID == followID) > 0)
                             {
                                 MicroBlogSimpleFollow simpleFollow = simpleFollows.Find(n => n.FollowID == followID);
-                                simpleFollow.CategoryIDs.RemoveAll(n => newC.Contains(n));
+                                simpleFollow.CategoryIDs.RemoveAll(n => n > 0 && !newC.Contains(n));
                                 CacheRepository.AddOrReplace(GetCacheKey_AllSimpleFollows(follow.UserID), simpleFollows, CachingExpirationTypes.Short);
                             }
                         }
