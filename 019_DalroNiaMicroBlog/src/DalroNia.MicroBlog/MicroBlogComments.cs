@@ -254,8 +254,8 @@ namespace DalroNia.MicroBlog
                                     threadID, Applications.GetApplication(ApplicationIDs.Instance().MicroBlog()
                                     ).AuditingStatusForPublicDisplay
                                     , MicroBlogConfiguration.Instance().PrimaryMaxRecords
-                                    , 1
-                                    , pageSize * cacheablePageCount);
+                                    , pageIndex
+                                    , pageSize);
 
                 commentIDs = cachedIDs.GetAll();
             }
@@ -311,8 +311,8 @@ namespace DalroNia.MicroBlog
                                     userID, Applications.GetApplication(ApplicationIDs.Instance().MicroBlog()
                                     ).AuditingStatusForPublicDisplay
                                     , MicroBlogConfiguration.Instance().PrimaryMaxRecords
-                                    , 1
-                                    , pageSize * cacheablePageCount);
+                                    , pageIndex
+                                    , pageSize);
 
                 commentIDs = cachedIDs.GetAll();
             }
@@ -364,8 +364,8 @@ namespace DalroNia.MicroBlog
             {
                 cachedIDs = MicroBlogDataProvider.Instance().GetSendCommentIDsOfUser(userID
                                     , MicroBlogConfiguration.Instance().PrimaryMaxRecords
-                                    , 1
-                                    , pageSize * cacheablePageCount);
+                                    , pageIndex
+                                    , pageSize);
 
                 commentIDs = cachedIDs.GetAll();
             }
