@@ -505,7 +505,7 @@ namespace DalroNia.MicroBlog
 
             if (pageIndex <= cacheablePageCount)
             {
-                string key = GetCacheKey_MyThreadIDs(ownerUserID, type);
+                string key = GetCacheKey_MyThreadIDs(ownerUserID, type) + ":Public";
                 ids = CacheRepository.Get(key, isRealTime) as BlockPagingID;
                 if (ids == null)
                 {
@@ -704,7 +704,7 @@ namespace DalroNia.MicroBlog
         public static IList<MicroBlogThread> GetTopThreadsSortBy(
             MicroBlogThreadSortBy sortBy, int? topNumber, int? dateScopes)
         {
-            string key = string.Format("MicroBlogThreadIDsSortBy::S-{0}", (int)sortBy);
+            string key = string.Format("MicroBlogThreadIDsSortBy::S-{0}:D-{1}", (int)sortBy, dateScopes);
 
             BlockPagingID ids = CacheRepository.Get(key, false) as BlockPagingID;
             if (ids == null)
@@ -1017,7 +1017,7 @@ namespace DalroNia.MicroBlog
                         // 去除已查询的记录
                         int index = screencacheList.FindIndex(n => n.ItemID == itemID);
                         if (index + 1 < screencacheList.Count)
-                            screencacheList.RemoveRange(0, screencacheList.Count - index);
+                            screencacheList.RemoveRange(0, index);
                     }
 
                     CacheRepository.AddOrReplace(screenCacheKey, screencacheList, CachingExpirationTypes.Immediate);
