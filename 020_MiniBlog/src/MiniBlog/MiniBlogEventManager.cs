@@ -29,7 +29,7 @@ namespace DalroNia.MiniBlog
                 {
                     if (_self == null)
                     {
-                        _self = new MiniBlogEventManager();
+                        var self = new MiniBlogEventManager();
 
                         var elem = MiniBlogConfiguration.Instance().ApplicationElement.Element("eventExtensionModules");
                         if (elem != null)
@@ -41,12 +41,12 @@ namespace DalroNia.MiniBlog
                                     switch(el.Name.LocalName)
                                     {
                                     case "clear":
-                                        _self.modules.Clear();
+                                        self.modules.Clear();
                                         break;
                                     case "remove":
                                         {
                                             var name = el.Attribute("name").Value;
-                                            if (_self.modules.ContainsKey(name)) _self.modules.Remove(name);
+                                            if (self.modules.ContainsKey(name)) self.modules.Remove(name);
                                         }
                                         break;
                                     case "add":
@@ -60,8 +60,8 @@ namespace DalroNia.MiniBlog
                                                 var module = Activator.CreateInstance(moduleType) as IMiniBlogModule;
                                                 if (module == null) throw new Exception(type + " does not implement IMiniBlogModule or is not configured correctly");
 
-                                                module.Init(_self, new System.Xml.XmlDocument().ReadNode(el.CreateReader()));
-                                                _self.modules[name] = module;
+                                                module.Init(self, new System.Xml.XmlDocument().ReadNode(el.CreateReader()));
+                                                self.modules[name] = module;
                                             }
                                             else
                                             {
@@ -73,6 +73,7 @@ namespace DalroNia.MiniBlog
                                 }
                             }
                         }
+                        _self = self;
                     }
                 }
             }
