@@ -244,6 +244,7 @@ namespace DalroNia.MiniBlog
 
             CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", comment.OwnerUserID));
             CacheManager.RemoveItemsByStartsWith(string.Format("MiniBlogComments::OwnerUserID:{0}", -1));
+            CacheManager.Remove(string.Format("MiniBlogComment:{0}", comment.CommentID));
             ClearThreadCache(comment.OwnerUserID, comment.ThreadID);
         }
 
@@ -255,7 +256,7 @@ namespace DalroNia.MiniBlog
         public static void UpdateCommentAuditingStatuses(List<int> commentIDs, AuditingStatuses auditingStatus)
         {
             MiniBlogDataProvider.Instance().UpdateCommentAuditingStatuses(commentIDs, auditingStatus);
-            CacheManager.RemoveItemsByStartsWith("MiniBlogComments::");
+            CacheManager.RemoveItemsByStartsWith("MiniBlogComment");
         }
 
 
