@@ -375,8 +375,8 @@ namespace DalroNia.MiniBlog
                             whereClause.AppendFormat(" and F.userID = {0} ", ownerUserID);
                             break;
                         case MiniBlogScopes.MyFollowed:
-                            fromClaue.AppendFormat(" inner join {0}.pribenix_MiniblogsFavorites MF with (nolock) on T.OwnerUserID = MF.ItemID ", this.databaseOwner);
-                            whereClause.AppendFormat(" and MF.UserID = {0} ", ownerUserID);
+                            fromClaue.AppendFormat(" left join {0}.pribenix_MiniblogsFavorites MF with (nolock) on T.OwnerUserID = MF.ItemID and MF.UserID = {1} ", this.databaseOwner, ownerUserID);
+                            whereClause.AppendFormat(" and (MF.UserID = {0} or T.OwnerUserID = {0}) ", ownerUserID);
                             break;
                         case MiniBlogScopes.ReferMe:
                             fromClaue.AppendFormat(" inner join {0}.pribenix_MiniblogThreadsReferUsers R with (nolock) on T.ThreadID = R.ThreadID ", this.databaseOwner);
@@ -405,10 +405,6 @@ namespace DalroNia.MiniBlog
                         }
                         
                     }
-
-                    if (scopes == MiniBlogScopes.MyFollowed)
-                        whereClause.AppendFormat(" UNION Select ThreadID From {0}.pribenix_MiniBlogThreads Where OwnerUserID = {1}",
-                            this.databaseOwner, ownerUserID);
 
                     if (whereClause.Length > 0) whereClause.Remove(0, 5);
 
