@@ -81,6 +81,8 @@ namespace DalroNia.Web.Install
                     }
                     catch
                     {
+                        this.Errors.Text = "在文件：" + Server.MapPath("~/Install/SqlScripts/01_Install DalroNia Schema.sql") + " 中产生异常。";
+                        return;
                     }
                     try
                     {
