@@ -24,6 +24,8 @@ namespace DalroNia.Web.Install
             Version runtime = Environment.Version;
             int major = (int)required.FrameworkVersion;
             int minor = (int)Math.Round((required.FrameworkVersion - major) * 10);
+            if (major == 3) { major = 2; minor = 0; }
+            else if (major == 4) minor = 0;
             if (runtime.Major != major)
                 return runtime.Major > major;
             return runtime.Minor >= minor;
