@@ -117,6 +117,9 @@ namespace DalroNia.Web.Install
                 catch(Exception exp) 
                 {
                     Response.Write( exp.Message); 
+                    reader.Close();
+                    sqlCon.Close();
+                    throw;
                 }
             }
             reader.Close();
