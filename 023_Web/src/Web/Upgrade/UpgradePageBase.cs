@@ -59,7 +59,8 @@ namespace DalroNia.Web.upgrade
                         sc.ExecuteNonQuery();
                     }
                     catch {
-                        continue;
+                        sqlCon.Close();
+                        throw;
                     }
                     
                 }
