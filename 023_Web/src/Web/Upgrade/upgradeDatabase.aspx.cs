@@ -28,6 +28,7 @@ namespace DalroNia.Web.upgrade
             catch
             {
                 ExecuteResult.Text += "在文件：" + Server.MapPath("~/Upgrade/SqlScripts/01_v3.1_to_v3.2_upgrade.sql") + " 中产生异常。<br/>";
+                return;
             
             }
 
