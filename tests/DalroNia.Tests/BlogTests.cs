@@ -135,6 +135,8 @@ namespace DalroNia.Tests
             Assert.Equal(new[] { "apple post" }, byTag.Descendants("item").Select(i => (string)i.Element("title")));
             var comments = System.Xml.Linq.XDocument.Parse(reader.Get("services/Blog/CommentRss.ashx?UserDomainName=rssuser&ThreadID=" + threadID));
             Assert.Equal(new[] { "great car" }, comments.Descendants("item").Select(i => (string)i.Element("description")));
+            reader.Get("services/Blog/Rss.ashx?UserDomainName=nosuchuser");
+            Assert.Equal(System.Net.HttpStatusCode.OK, reader.Status);
 
             using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
             {
@@ -205,6 +207,15 @@ namespace DalroNia.Tests
             Assert.Contains("data-thread-id=\"" + threadID + "\"", english);
             Assert.Contains("data-thread-id=\"" + threadID + "\"", chinese);
             Assert.Contains("data-thread-id=\"" + threadID + "\"", web.Get("Blog/Search?Keyword=walking"));
+
+            // A post turned back into a draft leaves the search results
+            Call(api, "metaWeblog.editPost", S(threadID), S("channeluser"), S("secret9"), PostStruct("频道日志 zebra", "长城 walking on the wall", "风景"), "<boolean>0</boolean>");
+            for (int i = 0; i < 30 && english.Contains("data-thread-id=\"" + threadID + "\""); i++)
+            {
+                System.Threading.Thread.Sleep(1000);
+                english = web.Get("Blog/Search?Keyword=zebra");
+            }
+            Assert.DoesNotContain("data-thread-id=\"" + threadID + "\"", english);
         }
 
         [Fact]

@@ -258,6 +258,7 @@ namespace DalroNia.Tests
             Assert.Contains("上海", chinese.Records[0].Subject);
             var english = manager.Search(new ForumPostFullTextQuery { Keyword = "thames" });
             Assert.Equal(new[] { london[1] }, english.Records.Select(t => t.ThreadID));
+            Assert.NotNull(manager.Search(new ForumPostFullTextQuery { Keyword = "?" }));
         }
 
         [Fact]

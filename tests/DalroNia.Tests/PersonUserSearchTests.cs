@@ -22,7 +22,7 @@ namespace DalroNia.Tests
         {
             if (System.IO.Directory.Exists(SearchConfiguration.Instance().PersonUserIndexDirectory))
                 System.IO.Directory.Delete(SearchConfiguration.Instance().PersonUserIndexDirectory, true);
-            PersonUser alice = Member(901, "alice", "张三", 1990), bob = Member(902, "bob", "李四", 1960), carol = Member(903, "carol", "王五", 2000);
+            PersonUser alice = Member(901, "alice", "张三", 1990), bob = Member(902, "Bob", "李四", 1960), carol = Member(903, "carol", "王五", 2000);
             Assert.True(PersonUserIndexServer.Insert(new[] { alice, bob, carol }));
             using (var connection = new SqlConnection(InstalledSite.ConnectionString))
             {
@@ -32,6 +32,7 @@ namespace DalroNia.Tests
 
             Assert.Equal(new[] { 901 }, Find(alice, new PersonUserFullTextQuery { NameKeyword = "张三" }));
             Assert.Equal(new[] { 901 }, Find(alice, new PersonUserFullTextQuery { NameKeyword = "ali" }));
+            Assert.Equal(new[] { 902 }, Find(alice, new PersonUserFullTextQuery { NameKeyword = "Bob" }));
             int age = DateTime.Now.Year - 1990;
             Assert.Equal(new[] { 901 }, Find(alice, new PersonUserFullTextQuery { MinAge = age - 5, MaxAge = age + 5 }));
             Assert.Equal(new[] { 902 }, Find(alice, new PersonUserFullTextQuery { SearchRange = 1 }));
