@@ -1,5 +1,5 @@
 // Stand-in for Microsoft SQL Server, written for this project: a small TDS 7.4 server on
-// 127.0.0.1 that forwards every request to MariaDB (see shared/design/sqlserver-standin.md).
+// 127.0.0.1 that forwards every request to MariaDB.
 // Entry point, connection handling and request execution; TDS encoding lives in Tds.cs.
 using System.Collections.Concurrent;
 using System.Data;

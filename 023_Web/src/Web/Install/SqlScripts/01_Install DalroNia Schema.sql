@@ -229,7 +229,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 8: full-text search index queue, friends =====
+-- ===== full-text search index queue, friends =====
 -- Items waiting for the index tasks: SearchTypeCode is a search type settings CODE or a FullTextSearchTypes value
 CREATE TABLE pribenix_ItemsForIndex (
     ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -287,7 +287,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 6: common services (notices, activities, points, areas) and the message center =====
+-- ===== common services (notices, activities, points, areas) and the message center =====
 
 -- Notices: notice items (NoticeItemKeys) and the notices sent to users (NoticeProcessorFactory)
 CREATE TABLE pribenix_NoticeItems (
@@ -435,7 +435,7 @@ BEGIN
 END
 GO
 
--- The friends of a user (table pribenix_Friends (UserID, FriendUserID) comes with the friends' issue; no friends until it exists)
+-- The friends of a user (table pribenix_Friends (UserID, FriendUserID))
 CREATE PROCEDURE pribenix_Activity_GetFriendUserIDs(IN p_UserID INT)
 BEGIN
     IF EXISTS (SELECT 1 FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = 'pribenix_Friends') THEN
@@ -698,7 +698,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 7: ApplicationSupport and Club =====
+-- ===== ApplicationSupport and Club =====
 
 -- Site categories: one tree per application. Action: 1 create, 2 update, 4 delete (DataProviderAction).
 CREATE TABLE pribenix_SiteCategories (
@@ -1000,7 +1000,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 10: Gallery =====
+-- ===== Gallery =====
 -- 相册(Gallery, ApplicationID 112): 用户相册、照片、评论、标签、相簿、EXIF、评分、圈子推荐
 
 CREATE TABLE pribenix_PhotoSections (
@@ -1642,7 +1642,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 9: Bookmark =====
+-- ===== Bookmark =====
 -- 网摘 (Bookmark, ApplicationID 114): shared bookmarks by URL, each user's copies, comments, votes,
 -- user tags and categories, club recommendations. Action numbers: BookmarkAction/DataAction/
 -- DataProviderAction CREATE=1, UPDATE=2, DELETE=4.
@@ -2221,7 +2221,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 10: Gallery (the applications, user application settings and recommended items it reads) =====
+-- ===== Gallery (the applications, user application settings and recommended items it reads) =====
 -- 站点的应用: 停用的应用(IsEnabled = 0); 没有记录的应用是启用的
 CREATE TABLE pribenix_Applications (
     ApplicationID INT NOT NULL PRIMARY KEY,
@@ -2275,7 +2275,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 7: guestbooks (user and club) =====
+-- ===== guestbooks (user and club) =====
 
 CREATE TABLE pribenix_UserGuestbooks (
     GuestbookID INT NOT NULL PRIMARY KEY,
@@ -2390,7 +2390,7 @@ BEGIN
 END
 GO
 
--- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by tsql_to_maria (issue 10).
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by tsql_to_maria.
 CREATE PROCEDURE pribenix_UserGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
     IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
 BEGIN
@@ -2524,7 +2524,7 @@ BEGIN
 END
 GO
 
--- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by tsql_to_maria (issue 10).
+-- Paging: p_SqlPopulate is the T-SQL the provider builds (select Top n P.PostID ...), rewritten by tsql_to_maria.
 CREATE PROCEDURE pribenix_ClubGuestbookPosts_Get(IN p_SqlPopulate LONGTEXT, IN p_PageIndex INT, IN p_PageSize INT,
     IN p_sqlCount LONGTEXT, IN p_returnRecordCount TINYINT(1))
 BEGIN
@@ -2545,7 +2545,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 11: Blog =====
+-- ===== Blog =====
 -- 博客(Blog, ApplicationID 111): 用户博客、日志、评论、日志标签、评分、足迹、日志类型
 
 -- 通用分页: 取第 p_PageIndex(从0开始)页的 p_SelectFields 列, 至多 p_MaxRecords 条; 总数在 p_TotalRecords
@@ -2945,8 +2945,8 @@ BEGIN
 END
 GO
 
--- ===== Issue 13: Forum =====
--- 论坛分区表 pribenix_ForumSectionGroups 及 pribenix_ForumSectionGroup_Get 在 Issue 7 一节中
+-- ===== Forum =====
+-- 论坛分区表 pribenix_ForumSectionGroups 及 pribenix_ForumSectionGroup_Get 在应用支撑服务与群组一节中
 CREATE TABLE pribenix_ForumSections (
     SectionID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     ParentID INT NOT NULL DEFAULT 0,
@@ -3736,7 +3736,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 13: News =====
+-- ===== News =====
 -- 新闻（没有写入新闻、栏目的界面：由数据库中录入）
 CREATE TABLE pribenix_NewsSections (
     SectionID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -3915,7 +3915,7 @@ BEGIN
     UPDATE pribenix_NewsAttachments SET ThreadID = p_AssociateID WHERE AttachmentID = p_AttachmentID;
 END
 GO
--- ===== Issue 11: MiniBlog =====
+-- ===== MiniBlog =====
 -- 迷你博客(MiniBlog, ApplicationID 120): 迷你博客、评论; 用户的迷你博客统计由两表算出
 CREATE TABLE pribenix_MiniBlogSections (
     OwnerUserID INT NOT NULL PRIMARY KEY,
@@ -4073,7 +4073,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 12: Event and File =====
+-- ===== Event and File =====
 -- 审核状态的显示条件（AuditingStatusesForDisplay）：NULL/0/3 全部，10/20/30/40 等于该状态，1 未通过或待审核，
 -- 2 已回收，11 待审核及需再审核，19 通过或待审核，29 通过或需再审核
 CREATE FUNCTION pribenix_AuditingStatusMatches(p_Status INT, p_Display INT) RETURNS TINYINT(1) DETERMINISTIC
@@ -4648,7 +4648,7 @@ BEGIN
 END
 GO
 
--- ===== Issue 11: Blog channel =====
+-- ===== Blog channel =====
 
 -- 站点推荐的类别（由数据库输入）
 CREATE TABLE pribenix_RecommendationTypes (

@@ -16,7 +16,7 @@ INSERT INTO pribenix_PresentAreas (PresentAreaID, ThemeLocation, DefaultTheme, D
     (12, '~/Themes/Manages/', 'default', 'default', 0)
 GO
 
--- ===== Issue 6: common services (notices, activities, points, areas) =====
+-- ===== common services (notices, activities, points, areas) =====
 
 -- Site settings: the administrator's address, the sender of mass email (the wizard does not ask for it), and points on; other settings keep their defaults
 INSERT IGNORE INTO pribenix_SiteSettings (SettingsID, SettingsXML) VALUES
@@ -60,7 +60,7 @@ INSERT INTO pribenix_Areas (AreaID, ParentID, Name, DisplayOrder) VALUES
     (320100, 320000, '南京市', 1), (320500, 320000, '苏州市', 2), (320200, 320000, '无锡市', 3)
 GO
 
--- ===== Issue 9: Bookmark =====
+-- ===== Bookmark =====
 -- Bookmark (ApplicationID 114): its notice, activity and point items
 INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
     (114001, 'NewBookmarkComment', 114, '网摘新评论')
@@ -81,12 +81,12 @@ INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportP
     ('RecommendedBookmark', '网摘被推荐', 5, 2, 2, 0)
 GO
 
--- ===== Issue 13: Forum =====
+-- ===== Forum =====
 -- Forum (ApplicationID 113): the notice a reply sends to the author of the post it answers
 INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
     (113001, 'NewForumPost', 113, '论坛贴子被回复')
 GO
--- ===== Issue 11: Blog =====
+-- ===== Blog =====
 -- NoticeItemKeys: NewBlogComment; UserPointItemKeys: RateBlogThread (ApplicationID Blog 111)
 INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
     (1111, 'NewBlogComment', 111, '日志的新评论')
@@ -96,7 +96,7 @@ INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportP
     ('RateBlogThread', '为日志评分', 1, 0, 0, 0)
 GO
 
--- ===== Issue 11: MiniBlog =====
+-- ===== MiniBlog =====
 -- NoticeItemKeys: NewMiniBlogComment; ActivityItemKeys: NewMiniBlogThread, NewMiniBlogComment (ApplicationID MiniBlog 120)
 INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
     (1201, 'NewMiniBlogComment', 120, '迷你博客的新评论')
@@ -114,7 +114,7 @@ INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportP
     ('CreateMiniBlogComment', '评论迷你博客', 1, 0, 0, 0),
     ('DeleteMiniBlogComment', '删除迷你博客评论', -1, 0, 0, 0)
 GO
--- ===== Issue 10: Gallery =====
+-- ===== Gallery =====
 -- Gallery (ApplicationID 112): its notice and point items
 INSERT INTO pribenix_NoticeItems (ItemID, ItemKey, ApplicationID, ItemName) VALUES
     (112001, 'NewPhotoComment', 112, '照片新评论')
@@ -125,7 +125,7 @@ INSERT INTO pribenix_UserPointItemRoles (ItemKey, ItemName, BasicPoints, ReportP
     ('RecommendedGalleryThread', '图片被推荐', 5, 5, 1, 0)
 GO
 
--- ===== Issue 12: Event and File =====
+-- ===== Event and File =====
 -- 活动的角色(匿名用户、活动成员、活动经理、活动发起人)及其权限: 成员可上传照片、发表留言、邀请好友
 INSERT INTO pribenix_Roles (ApplicationID, RoleName, FriendlyRoleName, Description, IsBuiltIn) VALUES
     (1, 'Anonymous', '匿名用户', '未登录的访问者', 1),
