@@ -74,11 +74,11 @@ namespace DalroNia.Club
         /// <param name="entity">essential pilot.</param>
         public void SetEssential(ClubApplicationCommend entity)
         {
-            ClubApplicationCommendSpaceailEventArgs eventArgs = new ClubApplicationCommendSpaceailEventArgs();
+            ClubApplicationCommendSpecialEventArgs eventArgs = new ClubApplicationCommendSpecialEventArgs();
             eventArgs.ApplicationID = ApplicationID;
             eventArgs.IsDealEssential = true;
             eventArgs.IsDealSticky = false;
-            ClubEvents.SetClubApplicationCommendSpaceail(entity, eventArgs);
+            ClubEvents.SetClubApplicationCommendSpecial(entity, eventArgs);
 
             DataProvider.OperateApplicationThreadToClub(entity, DataProviderAction.Update);
             CacheManager.Remove(ClubCommendCacheKey(entity.CommendID));
@@ -92,11 +92,11 @@ namespace DalroNia.Club
         /// <param name="entity">top commend.</param> 
         public void SetTop(ClubApplicationCommend entity)
         {
-            ClubApplicationCommendSpaceailEventArgs eventArgs = new ClubApplicationCommendSpaceailEventArgs();
+            ClubApplicationCommendSpecialEventArgs eventArgs = new ClubApplicationCommendSpecialEventArgs();
             eventArgs.ApplicationID = ApplicationID;
             eventArgs.IsDealEssential = false;
             eventArgs.IsDealSticky = true;
-            ClubEvents.SetClubApplicationCommendSpaceail(entity, eventArgs);
+            ClubEvents.SetClubApplicationCommendSpecial(entity, eventArgs);
 
             DataProvider.OperateApplicationThreadToClub(entity, DataProviderAction.Update);
             CacheManager.Remove(ClubCommendCacheKey(entity.CommendID));

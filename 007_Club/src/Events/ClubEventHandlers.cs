@@ -15,5 +15,5 @@ namespace DalroNia.Club
     /// <summary>
     /// 推荐到群组的内容设置精华或置顶的事件
     /// </summary>
-    public delegate void ClubApplicationCommendSpaceailEventHandler(ClubApplicationCommend commend, ClubApplicationCommendSpaceailEventArgs e);
+    public delegate void ClubApplicationCommendSpecialEventHandler(ClubApplicationCommend commend, ClubApplicationCommendSpecialEventArgs e);
 }

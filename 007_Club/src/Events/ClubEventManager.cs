@@ -24,7 +24,7 @@ namespace DalroNia.Club
         private static readonly object EventKey_AfterClubChange = new object();
         private static readonly object EventKey_BeforeApplicationCommend = new object();
         private static readonly object EventKey_AfterApplicationCommend = new object();
-        private static readonly object EventKey_SetClubApplicationCommendSpaceail = new object();
+        private static readonly object EventKey_SetClubApplicationCommendSpecial = new object();
 
         private ClubEventManager()
         {
@@ -111,10 +111,10 @@ namespace DalroNia.Club
         /// <summary>
         /// 推荐到群组的内容设置精华或置顶
         /// </summary>
-        public event ClubApplicationCommendSpaceailEventHandler SetClubApplicationCommendSpaceail
+        public event ClubApplicationCommendSpecialEventHandler SetClubApplicationCommendSpecial
         {
-            add { Events.AddHandler(EventKey_SetClubApplicationCommendSpaceail, value); }
-            remove { Events.RemoveHandler(EventKey_SetClubApplicationCommendSpaceail, value); }
+            add { Events.AddHandler(EventKey_SetClubApplicationCommendSpecial, value); }
+            remove { Events.RemoveHandler(EventKey_SetClubApplicationCommendSpecial, value); }
         }
 
         #endregion
@@ -142,9 +142,9 @@ namespace DalroNia.Club
             if (handler != null) handler(commend, e);
         }
 
-        internal void ExecuteSetClubApplicationCommendSpaceail(ClubApplicationCommend commend, ClubApplicationCommendSpaceailEventArgs e)
+        internal void ExecuteSetClubApplicationCommendSpecial(ClubApplicationCommend commend, ClubApplicationCommendSpecialEventArgs e)
         {
-            ClubApplicationCommendSpaceailEventHandler handler = Events[EventKey_SetClubApplicationCommendSpaceail] as ClubApplicationCommendSpaceailEventHandler;
+            ClubApplicationCommendSpecialEventHandler handler = Events[EventKey_SetClubApplicationCommendSpecial] as ClubApplicationCommendSpecialEventHandler;
             if (handler != null) handler(commend, e);
         }
 

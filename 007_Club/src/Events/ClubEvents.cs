@@ -26,9 +26,9 @@ namespace DalroNia.Club
         /// <summary>
         /// 推荐到群组的内容设置精华或置顶
         /// </summary>
-        public static void SetClubApplicationCommendSpaceail(ClubApplicationCommend commend, ClubApplicationCommendSpaceailEventArgs e)
+        public static void SetClubApplicationCommendSpecial(ClubApplicationCommend commend, ClubApplicationCommendSpecialEventArgs e)
         {
-            ClubEventManager.Instance().ExecuteSetClubApplicationCommendSpaceail(commend, e);
+            ClubEventManager.Instance().ExecuteSetClubApplicationCommendSpecial(commend, e);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace DalroNia.Club
     /// <summary>
     /// 推荐到群组的内容设置精华或置顶时的事件参数
     /// </summary>
-    public class ClubApplicationCommendSpaceailEventArgs : EventArgs
+    public class ClubApplicationCommendSpecialEventArgs : EventArgs
     {
         /// <summary>
         /// 内容所属应用
