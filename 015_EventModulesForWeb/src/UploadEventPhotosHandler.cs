@@ -62,7 +62,7 @@ namespace DalroNia.Event.Handlers
             bool isUploadFailed = true;
             //文件名为空且文件大小小于设置的大小
             if (string.IsNullOrEmpty(fileName)
-                || fileSize > (((AttachmentManager)EventAttachmentManager.Instance()).Settings.MaxAttachmentSize * 1024))
+                || fileSize > (EventAttachmentManager.Instance().Settings.MaxAttachmentSize * 1024))
             {
                 context.Return404();
                 return;
@@ -78,7 +78,7 @@ namespace DalroNia.Event.Handlers
             if (isUploadFailed)
             {
                 string extName = fileName.LastIndexOf(".") < 0 ? string.Empty : fileName.Substring(fileName.LastIndexOf(".") + 1);
-                string allowExtnames = ((AttachmentManager)EventAttachmentManager.Instance()).Settings.Extensions;
+                string allowExtnames = EventAttachmentManager.Instance().Settings.Extensions;
                 if (extName.Length == 0 || !allowExtnames.ToLower().Split(new char[] { ',', ';', '|', ' ' }, StringSplitOptions.RemoveEmptyEntries).Any(e => e.Trim().TrimStart('.') == extName.ToLower()))
                 {
                     isUploadFailed = false;
@@ -89,7 +89,7 @@ namespace DalroNia.Event.Handlers
 
             if (isUploadFailed)
             {
-                EventPhoto attachment = new EventPhoto(((AttachmentManager)EventAttachmentManager.Instance()).StorageProviderName, null);
+                EventPhoto attachment = new EventPhoto(EventAttachmentManager.Instance().StorageProviderName, null);
                 attachment.UserID = currentUser.UserID;
                 attachment.Author = currentUser.DisplayName;
                 attachment.ContentSize = fileSize;
@@ -103,7 +103,7 @@ namespace DalroNia.Event.Handlers
                     EventPhotos.CreateEventPhoto(attachment, file.InputStream);
                 }
                 else
-                    ((AttachmentManager)EventAttachmentManager.Instance()).CreateTemporaryAttachment(attachment, file.InputStream);
+                    EventAttachmentManager.Instance().CreateTemporaryAttachment(attachment, file.InputStream);
 
 
             }

@@ -65,7 +65,7 @@ namespace TunyNet.VCards
                 foreach (TextProperty phone in card.Phones.Where(p => p != null))
                 {
                     Tel type = phone.Parameters.PhoneType ?? Tel.Voice;
-                    PCl propertyClass = phone.Parameters.PropertyClass ?? (PCl)0;
+                    PCl propertyClass = phone.Parameters.PropertyClass ?? 0;
                     communications.AddPhoneNumber(new PhoneNumber
                     {
                         Number = phone.Value,
@@ -93,7 +93,7 @@ namespace TunyNet.VCards
             {
                 foreach (AddressProperty address in card.Addresses.Where(p => p != null))
                 {
-                    PCl propertyClass = address.Parameters.PropertyClass ?? (PCl)0;
+                    PCl propertyClass = address.Parameters.PropertyClass ?? 0;
                     contact.AddAddress(new Address
                     {
                         Home = (propertyClass & PCl.Home) == PCl.Home,

@@ -31,17 +31,17 @@ namespace DalroNia.Club
         {
             ClubApplicationCommend clubApplicationCommend = new ClubApplicationCommend();
             clubApplicationCommend.AuditingStatus = (AuditingStatuses)Convert.ToInt32(reader["AuditingStatus"]);
-            clubApplicationCommend.Author = (string)Convert.ToString(reader["Author"]);
-            clubApplicationCommend.AuthorUserID = (int)Convert.ToInt32(reader["AuthorUserID"]);
+            clubApplicationCommend.Author = Convert.ToString(reader["Author"]);
+            clubApplicationCommend.AuthorUserID = Convert.ToInt32(reader["AuthorUserID"]);
             clubApplicationCommend.ClubApplicationCommendStatus = (ClubApplicationCommendStatuses)Convert.ToInt32(reader["ClubApplicationCommendStatus"]);
             clubApplicationCommend.ClubID = Convert.ToInt32(reader["ClubID"]);
-            clubApplicationCommend.CommendedDate = (DateTime)Convert.ToDateTime(reader["CommendedDate"]);
-            clubApplicationCommend.Commender = (string)Convert.ToString(reader["Commender"]);
-            clubApplicationCommend.CommenderUserID = (int)Convert.ToInt32(reader["CommenderUserID"]);
-            clubApplicationCommend.CommendID = (int)Convert.ToInt32(reader["CommendID"]);
-            clubApplicationCommend.IsEssential = (bool)Convert.ToBoolean(reader["IsEssential"]);
-            clubApplicationCommend.SpecialOrder = (bool)Convert.ToBoolean(reader["SpecialOrder"]);
-            clubApplicationCommend.Subject = (string)Convert.ToString(reader["Subject"]);
+            clubApplicationCommend.CommendedDate = Convert.ToDateTime(reader["CommendedDate"]);
+            clubApplicationCommend.Commender = Convert.ToString(reader["Commender"]);
+            clubApplicationCommend.CommenderUserID = Convert.ToInt32(reader["CommenderUserID"]);
+            clubApplicationCommend.CommendID = Convert.ToInt32(reader["CommendID"]);
+            clubApplicationCommend.IsEssential = Convert.ToBoolean(reader["IsEssential"]);
+            clubApplicationCommend.SpecialOrder = Convert.ToBoolean(reader["SpecialOrder"]);
+            clubApplicationCommend.Subject = Convert.ToString(reader["Subject"]);
             clubApplicationCommend.ThreadID = Convert.ToInt32(reader["ThreadID"]);
 
             // Assign Serializer Extended Attriubtes

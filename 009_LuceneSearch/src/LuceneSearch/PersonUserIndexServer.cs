@@ -427,7 +427,7 @@ namespace DalroNia.LuceneSearch
             //用户更新时间
             if (query.UpdateDateScope.HasValue)
             {
-                Term utcTermFrom = new Term(PersonUserIndexFields.IndexedDate, DateTools.DateToString(DateTime.Now.AddDays((double)(-(int)query.UpdateDateScope.Value)), DateResolution.DAY));
+                Term utcTermFrom = new Term(PersonUserIndexFields.IndexedDate, DateTools.DateToString(DateTime.Now.AddDays(-query.UpdateDateScope.Value), DateResolution.DAY));
                 Term utcTermTo = new Term(PersonUserIndexFields.IndexedDate, DateTools.DateToString(DateTime.Now, DateResolution.DAY));
                 Query rangeQuery = new TermRangeQuery(PersonUserIndexFields.IndexedDate, utcTermFrom.Bytes, utcTermTo.Bytes, true, true);
                 finalQuery.Add(rangeQuery, Occur.MUST);

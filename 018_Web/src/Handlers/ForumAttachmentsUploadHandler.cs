@@ -18,7 +18,7 @@ namespace DalroNia.Forum.Handlers
         }
         public void ProcessRequest(HttpContext context)
         {
-            int userID = int.Parse(EncryptManager.DecryptTokenForInviteFriend((string)context.Request.Form["currentUserID"]));
+            int userID = int.Parse(EncryptManager.DecryptTokenForInviteFriend(context.Request.Form["currentUserID"]));
             int postID = Convert.ToInt32(context.Request["associateID"]);
             int ownerID = Convert.ToInt32(context.Request["ownerID"]);
             bool isHidden = false;

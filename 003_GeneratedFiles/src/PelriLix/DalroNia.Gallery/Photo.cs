@@ -209,7 +209,7 @@ namespace DalroNia.Gallery
             get
             {
                 if (TotalRatings == 0) return 0;
-                return (double)RatingSum / (double)TotalRatings;
+                return RatingSum / (double)TotalRatings;
             }
         }
 

@@ -50,7 +50,7 @@ namespace DalroNia.Blog.Controllers
                 base.GetResourceString("Title_Blog", this.BlogApplicationID), Globals.SiteName));
             BreadCrumb.AddBreadCrumbItem(base.GetResourceString("Title_BlogTop", this.BlogApplicationID), string.Empty);
 
-            PagingDataSet<BlogSection> result = BlogSections.GetPagingSectionsSortBy((BlogSectionSortBy)(sortBy ?? BlogSectionSortBy.ThreadCount), 20, pageIndex ?? 1);
+            PagingDataSet<BlogSection> result = BlogSections.GetPagingSectionsSortBy(sortBy ?? BlogSectionSortBy.ThreadCount, 20, pageIndex ?? 1);
 
             base.ViewData["sortBy"] = sortBy;
 
@@ -321,7 +321,7 @@ namespace DalroNia.Blog.Controllers
             BreadCrumb.AddBreadCrumbItem(base.GetResourceString("Title_BlogTop", this.BlogApplicationID), string.Empty);
 
             base.ViewData["sortBy"] = sortBlogsBy;
-            PagingDataSet<BlogSection> result = BlogSections.GetPagingSectionsSortBy((BlogSectionSortBy)(sortBlogsBy ?? BlogSectionSortBy.ThreadCount), 20, pageIndex ?? 1);
+            PagingDataSet<BlogSection> result = BlogSections.GetPagingSectionsSortBy(sortBlogsBy ?? BlogSectionSortBy.ThreadCount, 20, pageIndex ?? 1);
             return this.View("Pages/Blogs/BlogRanks.aspx", "Masters/Blog.master", result);
         }
         #endregion

@@ -79,7 +79,7 @@ namespace DalroNia.Common
                             jpegCodec = codec;
                     }
                     EncoderParameters parameters = new EncoderParameters(1);
-                    parameters.Param[0] = new EncoderParameter(Encoder.Quality, (long)(imageSettings.Quality > 0 ? imageSettings.Quality : 90));
+                    parameters.Param[0] = new EncoderParameter(Encoder.Quality, imageSettings.Quality > 0 ? imageSettings.Quality : 90);
                     target.Save(result, jpegCodec, parameters);
                     result.Position = 0;
                     fileNameExtension = ".jpg";

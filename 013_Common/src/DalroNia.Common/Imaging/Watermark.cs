@@ -93,7 +93,7 @@ namespace DalroNia.Common
             ImageCodecInfo jpeg = Array.Find(ImageCodecInfo.GetImageEncoders(), c => c.FormatID == ImageFormat.Jpeg.Guid);
             using (EncoderParameters parameters = new EncoderParameters(1))
             {
-                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Math.Max(1, Math.Min(100, quality)));
+                parameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, Math.Max(1, Math.Min(100, quality)));
                 image.Save(stream, jpeg, parameters);
             }
             stream.Position = 0;

@@ -17,7 +17,7 @@ namespace DalroNia.Bookmark
         /// </summary>
         public static void CreateUserBookmark(UserBookmark userBookmark, int siteCategoryID, string comment)
         {
-            if ((int)userBookmark.AuditingStatus == 0)
+            if (userBookmark.AuditingStatus == 0)
                 userBookmark.AuditingStatus = AuditingStatuses.Approved;
 
             BookmarkEventManager.Instance().ExecuteBeforUserBookmarkChangeEvents(userBookmark, ObjectState.Create);

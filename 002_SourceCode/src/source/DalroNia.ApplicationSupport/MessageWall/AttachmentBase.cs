@@ -117,7 +117,7 @@ namespace DalroNia.Application
 
         public string Friendlylength
         {
-            get { return Formatter.FormatFriendlyFileSize((double)ContentSize); }
+            get { return Formatter.FormatFriendlyFileSize(ContentSize); }
         }
 
         public bool IsImage

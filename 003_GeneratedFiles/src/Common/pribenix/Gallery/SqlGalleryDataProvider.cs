@@ -116,7 +116,7 @@ namespace DalroNia.Gallery
                 PhotoSection photoSection = null;
 
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.CloseConnection))
                 {
                     if (idr.Read())
                         photoSection = PopulatePhotoSectionFromIDataReader(idr);
@@ -210,7 +210,7 @@ namespace DalroNia.Gallery
 
                 PagingDataSet<PhotoSection> photoSections = new PagingDataSet<PhotoSection>();
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.CloseConnection))
                 {
                     while (idr.Read())
                         photoSections.Records.Add(PopulatePhotoSectionFromIDataReader(idr));
@@ -422,7 +422,7 @@ namespace DalroNia.Gallery
                 Photo photo = null;
 
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.CloseConnection))
                 {
                     if (idr.Read())
                     {
@@ -511,7 +511,7 @@ namespace DalroNia.Gallery
                 {
                     if (query.IncludeSiteCategoryDescendant)
                     {
-                        List<SiteCategory> siteCategories = SiteCategories.Instance(ApplicationIDs.Instance().Gallery()).GetAllChilds((int)query.SiteCategoryID);
+                        List<SiteCategory> siteCategories = SiteCategories.Instance(ApplicationIDs.Instance().Gallery()).GetAllChilds(query.SiteCategoryID);
                         if (siteCategories != null && siteCategories.Count > 0)
                         {
                             StringBuilder IDs = new StringBuilder();
@@ -539,7 +539,7 @@ namespace DalroNia.Gallery
                 int totalRecords = 0;
 
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.CloseConnection))
                 {
                     if (idr.Read())
                         totalRecords = Convert.ToInt32(idr[0]);
@@ -634,7 +634,7 @@ namespace DalroNia.Gallery
                 {
                     if (query.IncludeSiteCategoryDescendant)
                     {
-                        List<SiteCategory> siteCategories = SiteCategories.Instance(ApplicationIDs.Instance().Gallery()).GetAllChilds((int)query.SiteCategoryID);
+                        List<SiteCategory> siteCategories = SiteCategories.Instance(ApplicationIDs.Instance().Gallery()).GetAllChilds(query.SiteCategoryID);
                         StringBuilder IDs = new StringBuilder();
                         IDs.Append(query.SiteCategoryID);
                         if (siteCategories != null && siteCategories.Count > 0)
@@ -699,7 +699,7 @@ namespace DalroNia.Gallery
 
                 PagingDataSet<Photo> photos = new PagingDataSet<Photo>();
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.CloseConnection))
                 {
                     while (idr.Read())
                     {
@@ -782,7 +782,7 @@ namespace DalroNia.Gallery
 
                 List<int> list = new List<int>();
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.CloseConnection))
                 {
                     while (idr.Read())
                     {
@@ -968,7 +968,7 @@ namespace DalroNia.Gallery
                 PhotoComment comment = null;
 
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.SingleRow | CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.SingleRow | CommandBehavior.CloseConnection))
                 {
                     if (idr.Read())
                         comment = PopulatePhotoCommentFromIDataReader(idr);
@@ -1082,7 +1082,7 @@ namespace DalroNia.Gallery
 
                 PagingDataSet<PhotoComment> comments = new PagingDataSet<PhotoComment>();
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.CloseConnection))
                 {
                     while (idr.Read())
                         comments.Records.Add(PopulatePhotoCommentFromIDataReader(idr));
@@ -1211,7 +1211,7 @@ namespace DalroNia.Gallery
 
                 List<DalroNia.Application.Rating> ratings = new List<DalroNia.Application.Rating>();
                 myConnection.Open();
-                using (SqlDataReader idr = (SqlDataReader)myCommand.ExecuteReader(CommandBehavior.CloseConnection))
+                using (SqlDataReader idr = myCommand.ExecuteReader(CommandBehavior.CloseConnection))
                 {
                     while (idr.Read())
                         ratings.Add(PopulateRatingFromIDataReader(idr));
