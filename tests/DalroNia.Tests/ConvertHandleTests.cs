@@ -13,7 +13,7 @@ namespace DalroNia.Tests
     {
         private const string OldDatabase = "pribenix_old_test";
         private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAADCAIAAAA2iEnWAAAAC0lEQVR4nGNgwAIAABUAAapll8QAAAAASUVORK5CYII=");
-        private readonly string uploads = Path.Combine(InstalledSite.Root(), "023_Web", "src", "Web", "Uploads");
+        private readonly string uploads = Path.Combine(InstalledSite.Root(), "Web", "Uploads");
 
         public ConvertHandleTests(InstalledSite site)
         {
@@ -79,7 +79,7 @@ namespace DalroNia.Tests
             OldFile("Avatar/original/61.jpg");
             OldFile("Club/original_customizedphoto_71.jpg");
 
-            string webConfigPath = Path.Combine(InstalledSite.Root(), "023_Web", "src", "Web", "web.config");
+            string webConfigPath = Path.Combine(InstalledSite.Root(), "Web", "web.config");
             var webConfig = new XmlDocument();
             webConfig.Load(webConfigPath);
             XmlNode strings = webConfig.SelectSingleNode("configuration/connectionStrings");

@@ -33,7 +33,7 @@ namespace DalroNia.Tests
                 string dir = AppDomain.CurrentDomain.BaseDirectory;
                 while (!File.Exists(Path.Combine(dir, "DalroNia.csproj")))
                     dir = Path.GetDirectoryName(dir);
-                return Path.Combine(dir, "023_Web", "src", "Web");
+                return Path.Combine(dir, "Web");
             }
         }
     }

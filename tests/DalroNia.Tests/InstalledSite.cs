@@ -36,7 +36,7 @@ namespace DalroNia.Tests
 
         public InstalledSite()
         {
-            webConfigPath = Path.Combine(Root(), "023_Web", "src", "Web", "web.config");
+            webConfigPath = Path.Combine(Root(), "Web", "web.config");
             webConfig = File.ReadAllText(webConfigPath);
 
             using (var master = new SqlConnection(MasterConnectionString(Password)))
@@ -45,7 +45,7 @@ namespace DalroNia.Tests
                 new SqlCommand("drop database if exists [" + DatabaseName + "]", master).ExecuteNonQuery();
             }
             // The indexes of an earlier test database would answer with items the new one lacks.
-            foreach (string index in Directory.GetDirectories(Path.Combine(Root(), "023_Web", "src", "Web", "IndexFiles")))
+            foreach (string index in Directory.GetDirectories(Path.Combine(Root(), "Web", "IndexFiles")))
                 Directory.Delete(index, true);
 
             var browser = new WebClient(BaseUrl);
@@ -78,10 +78,10 @@ namespace DalroNia.Tests
             return string.Format("server={0};uid={1};pwd={2}", Server, Owner, password);
         }
 
-        /// <summary>The web root (023_Web/src/Web).</summary>
+        /// <summary>The web root (Web).</summary>
         public static string WebRoot
         {
-            get { return Path.Combine(Root(), "023_Web", "src", "Web"); }
+            get { return Path.Combine(Root(), "Web"); }
         }
 
         public string InstalledWebConfig
