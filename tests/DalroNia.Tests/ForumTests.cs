@@ -110,7 +110,7 @@ namespace DalroNia.Tests
         #endregion
 
         [Fact]
-        public void Job1_UploadAttachment_ToPost_AndTemporary_RefusedExtensionNotStored()
+        public void UploadAttachment_ToPost_AndTemporary_RefusedExtensionNotStored()
         {
             int userID;
             WebClient browser = NewUser("forumup", out userID);
@@ -127,7 +127,7 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void Job2_AttachmentHandler_ChecksPrice_Records_Answers304_And404()
+        public void AttachmentHandler_ChecksPrice_Records_Answers304_And404()
         {
             int ownerID, buyerID;
             WebClient owner = NewUser("forumowner", out ownerID);
@@ -163,7 +163,7 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void Job3_SectionLogoHandler_ServesTheLogo()
+        public void SectionLogoHandler_ServesTheLogo()
         {
             int userID;
             WebClient browser = NewUser("forumlogo", out userID);
@@ -192,7 +192,7 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void Job4_Modules_TemporaryAttachmentsJoinPost_ActivitiesRecorded_UserDeletion_ClubForum()
+        public void Modules_TemporaryAttachmentsJoinPost_ActivitiesRecorded_UserDeletion_ClubForum()
         {
             int userID, otherID;
             WebClient browser = NewUser("forummod", out userID);
@@ -240,7 +240,7 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void Job5_ForumSearch_IndexBuiltFromThreads_FoundByChineseAndEnglishKeywords()
+        public void ForumSearch_IndexBuiltFromThreads_FoundByChineseAndEnglishKeywords()
         {
             int userID;
             NewUser("forumfind", out userID);

@@ -22,7 +22,7 @@ namespace DalroNia.Tests
         }
 
         [Fact]
-        public void Job6_ModuleQueuesThread_SearchFindsIt_TagsAndAttachmentsThroughTheirProcedures()
+        public void ModuleQueuesThread_SearchFindsIt_TagsAndAttachmentsThroughTheirProcedures()
         {
             // the module registered on the news event manager queues the changed thread for the index
             NewsEventManager.Instance().ExecuteAfterNewsThreadChangeEvents(new NewsThread { ThreadID = 9101 }, ObjectState.Create);
