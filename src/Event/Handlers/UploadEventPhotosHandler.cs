@@ -59,7 +59,7 @@ namespace DalroNia.Event.Handlers
             //取得文件大小
             int fileSize = file.ContentLength;
             //检查文件是否上传成功，否则返回
-            bool isUploadFailed = true;
+            bool isValidUpload = true;
             //文件名为空且文件大小小于设置的大小
             if (string.IsNullOrEmpty(fileName)
                 || fileSize > (EventAttachmentManager.Instance().Settings.MaxAttachmentSize * 1024))
@@ -75,19 +75,19 @@ namespace DalroNia.Event.Handlers
                 context.Response.End();
             }
 
-            if (isUploadFailed)
+            if (isValidUpload)
             {
                 string extName = fileName.LastIndexOf(".") < 0 ? string.Empty : fileName.Substring(fileName.LastIndexOf(".") + 1);
                 string allowExtnames = EventAttachmentManager.Instance().Settings.Extensions;
                 if (extName.Length == 0 || !allowExtnames.ToLower().Split(new char[] { ',', ';', '|', ' ' }, StringSplitOptions.RemoveEmptyEntries).Any(e => e.Trim().TrimStart('.') == extName.ToLower()))
                 {
-                    isUploadFailed = false;
+                    isValidUpload = false;
                 }
             }
             //上传文件
 
 
-            if (isUploadFailed)
+            if (isValidUpload)
             {
                 EventPhoto attachment = new EventPhoto(EventAttachmentManager.Instance().StorageProviderName, null);
                 attachment.UserID = currentUser.UserID;
