@@ -42,9 +42,7 @@ namespace DalroNia.Club
             DataProvider.OperateApplicationThreadToClub(entity, action);
             ClubEvents.AfterApplicationCommend(entity,eventArgs);
             //remove the commend from cache
-            CacheManager.Remove(ClubCommendCacheKey(entity.CommendID));
-            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, entity.ClubID));
-            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, 0));
+            RemoveFromCache(entity);
         }
 
         /// <summary>
@@ -81,9 +79,7 @@ namespace DalroNia.Club
             ClubEvents.SetClubApplicationCommendSpecial(entity, eventArgs);
 
             DataProvider.OperateApplicationThreadToClub(entity, DataProviderAction.Update);
-            CacheManager.Remove(ClubCommendCacheKey(entity.CommendID));
-            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, entity.ClubID));
-            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, 0));
+            RemoveFromCache(entity);
         }
 
         /// <summary>
@@ -99,9 +95,7 @@ namespace DalroNia.Club
             ClubEvents.SetClubApplicationCommendSpecial(entity, eventArgs);
 
             DataProvider.OperateApplicationThreadToClub(entity, DataProviderAction.Update);
-            CacheManager.Remove(ClubCommendCacheKey(entity.CommendID));
-            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, entity.ClubID));
-            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, 0));
+            RemoveFromCache(entity);
         }
 
         /// <summary>
@@ -163,6 +157,16 @@ namespace DalroNia.Club
                 }
             }
             return list;
+        }
+
+        /// <summary>
+        /// remove the commend and the commend lists of its club from cache
+        /// </summary>
+        private void RemoveFromCache(ClubApplicationCommend entity)
+        {
+            CacheManager.Remove(ClubCommendCacheKey(entity.CommendID));
+            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, entity.ClubID));
+            CacheManager.RemoveItemsByStartsWith(string.Format("{0}::ClubID:{1}", this.CacheKeyPrefix, 0));
         }
 
         /// <summary>

@@ -549,9 +549,6 @@ namespace DalroNia.Forum
                     section.CumulatePostCount -= child.PostCount;
                     section.CumulateChildCount -= child.ChildCount;
                 }
-            }
-            foreach (ForumSection section in sections)
-            {
                 section.Childs.Clear();
                 section.ActivedChilds.Clear();
             }

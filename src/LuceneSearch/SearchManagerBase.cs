@@ -244,7 +244,6 @@ namespace DalroNia.LuceneSearch
         /// 加锁对象，避免相应的冲突
         /// </summary>
         private object insertLockObject = new object();
-        private readonly object delLockObject = new object();
         private readonly object updateLockObject = new object();
 
         /// <summary>

@@ -565,10 +565,10 @@ namespace DalroNia.Gallery.Controllers
                         s.AppendFormat(",new SlideshowElement('{0}',{1},'{2}','{3}','{4}','{5}','{6}')",
                             WebUtils.FullPath(SiteUrls.Instance().PictureUrl(item.ThreadID, GalleryImageType.FullView)),
                             i,
-                            EncodeJsString(HtmlUtils.StripAllTags(item.Subject, false)),
-                            EncodeJsString(HtmlUtils.StripAllTags(item.Body, false)),
+                            HttpUtility.JavaScriptStringEncode(HtmlUtils.StripAllTags(item.Subject, false)),
+                            HttpUtility.JavaScriptStringEncode(HtmlUtils.StripAllTags(item.Body, false)),
                             Url.Action("ShowPhoto", "Photo", new { userDomainName = userDomainName, threadID = item.ThreadID }),
-                            EncodeJsString(HtmlUtils.StripAllTags(item.Subject, false)),
+                            HttpUtility.JavaScriptStringEncode(HtmlUtils.StripAllTags(item.Subject, false)),
                             WebUtils.FullPath(SiteUrls.Instance().PictureUrl(item.ThreadID, GalleryImageType.TinyView))
                             );
                     }
@@ -577,10 +577,10 @@ namespace DalroNia.Gallery.Controllers
                         s.AppendFormat("new SlideshowElement('{0}',{1},'{2}','{3}','{4}','{5}','{6}')",
                            WebUtils.FullPath(SiteUrls.Instance().PictureUrl(item.ThreadID, GalleryImageType.FullView)),
                            i,
-                           EncodeJsString(HtmlUtils.StripAllTags(item.Subject, false)),
-                           EncodeJsString(HtmlUtils.StripAllTags(item.Body, false)),
+                           HttpUtility.JavaScriptStringEncode(HtmlUtils.StripAllTags(item.Subject, false)),
+                           HttpUtility.JavaScriptStringEncode(HtmlUtils.StripAllTags(item.Body, false)),
                            Url.Action("ShowPhoto", "Photo", new { userDomainName = userDomainName, threadID = item.ThreadID }),
-                           EncodeJsString(HtmlUtils.StripAllTags(item.Subject, false)),
+                           HttpUtility.JavaScriptStringEncode(HtmlUtils.StripAllTags(item.Subject, false)),
                             WebUtils.FullPath(SiteUrls.Instance().PictureUrl(item.ThreadID, GalleryImageType.TinyView))
                            );
                     }
@@ -2148,13 +2148,6 @@ namespace DalroNia.Gallery.Controllers
 
             return s.ToString();
         }        
-
-        private static string EncodeJsString(string value)
-        {
-            if (string.IsNullOrEmpty(value)) return string.Empty;
-            return value.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"")
-                .Replace("\r", "\\r").Replace("\n", "\\n").Replace("<", "\\x3C").Replace(">", "\\x3E");
-        }
 
         private PhotoSection GetPhotoSection(string userDomainName)
         {
