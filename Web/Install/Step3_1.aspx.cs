@@ -112,7 +112,7 @@ namespace DalroNia.Web.Install
 
                 //  转到创建管理员界面
                 connectionStringText.Text = writableConnection;
-                Response.Redirect(string.Format("~/Install/Step3_2_1.aspx?connectionString={0}", Server.UrlEncode(connectionStringText.Text)));
+                Response.Redirect("~/Install/Step3_2_1.aspx");
             }
            
         }

@@ -20,7 +20,7 @@ namespace DalroNia.Web.Install
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            connectionString = Request.QueryString.GetString("connectionString", string.Empty);
+            connectionString = DalroNia.Configuration.PRIBENIXConfig.Instance().GetConnectionString("writableConnection");
             InstallNow.Click += new EventHandler(InstallNow_Click);
         }
 

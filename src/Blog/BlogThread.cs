@@ -105,7 +105,7 @@ namespace DalroNia.Blog
         public bool IsPublic
         {
             get { return PrivacyStatus == PrivacyStatuses.Public; }
-            set { if (value) PrivacyStatus = PrivacyStatuses.Public; }
+            set { PrivacyStatus = value ? PrivacyStatuses.Public : PrivacyStatuses.Draft; }
         }
 
         private User owner = null;

@@ -512,16 +512,16 @@ namespace DalroNia.Gallery
                     if (query.IncludeSiteCategoryDescendant)
                     {
                         List<SiteCategory> siteCategories = SiteCategories.Instance(ApplicationIDs.Instance().Gallery()).GetAllChilds(query.SiteCategoryID);
+                        StringBuilder IDs = new StringBuilder();
+                        IDs.Append(query.SiteCategoryID);
                         if (siteCategories != null && siteCategories.Count > 0)
                         {
-                            StringBuilder IDs = new StringBuilder();
-                            IDs.Append(query.SiteCategoryID);
                             foreach (SiteCategory siteCategory in siteCategories)
                             {
                                 IDs.AppendFormat(",{0}", siteCategory.CategoryID);
                             }
-                            sbWhereClause.AppendFormat(" and T.SiteCategoryID in ({0}) ", IDs.ToString());
                         }
+                        sbWhereClause.AppendFormat(" and T.SiteCategoryID in ({0}) ", IDs.ToString());
                     }
                     else
                         sbWhereClause.AppendFormat(" and  T.SiteCategoryID={0} ", query.SiteCategoryID);
@@ -1332,15 +1332,14 @@ namespace DalroNia.Gallery
                 if (query.IncludeSiteCategoryDescendant)
                 {
                     List<SiteCategory> siteCategories = SiteCategories.Instance(ApplicationIDs.Instance().Gallery()).GetAllChilds(query.SiteCategoryID);
+                    StringBuilder IDs = new StringBuilder();
+                    IDs.Append(query.SiteCategoryID);
                     if (siteCategories != null && siteCategories.Count > 0)
                     {
-                        StringBuilder IDs = new StringBuilder();
-                        IDs.Append(query.SiteCategoryID);
                         foreach (SiteCategory siteCategory in siteCategories)
                             IDs.AppendFormat(",{0}", siteCategory.CategoryID);
-
-                        sbWhereClause.AppendFormat(" and T.SiteCategoryID in ({0}) ", IDs.ToString());
                     }
+                    sbWhereClause.AppendFormat(" and T.SiteCategoryID in ({0}) ", IDs.ToString());
                 }
                 else
                     sbWhereClause.AppendFormat(" and  T.SiteCategoryID={0} ", query.SiteCategoryID);

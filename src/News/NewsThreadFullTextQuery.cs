@@ -38,9 +38,9 @@ namespace DalroNia.News
 				&& string.IsNullOrEmpty(this.Author)
 				&& (TagNames == null || TagNames.Length <=0)
 				)
-				return true;
-			else
 				return false;
+			else
+				return true;
 		}
 
 

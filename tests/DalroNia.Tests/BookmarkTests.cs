@@ -145,6 +145,8 @@ namespace DalroNia.Tests
             var client = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new System.Uri(InstalledSite.BaseUrl) };
             var response = client.GetAsync("services/Bookmark/BookmarkRedirect.ashx?BookmarkID=" + id + "&Url=" + System.Uri.EscapeDataString("http://example.com/f1")).Result;
             Assert.Equal("http://example.com/f1", response.Headers.Location.ToString());
+            response = client.GetAsync("services/Bookmark/BookmarkRedirect.ashx?BookmarkID=" + id + "&Url=" + System.Uri.EscapeDataString("http://example.org/f2")).Result;
+            Assert.DoesNotContain("example.org", response.Headers.Location.ToString());
             response = client.GetAsync("services/Bookmark/BookmarkRedirect.ashx?BookmarkID=" + id).Result;
             Assert.DoesNotContain("example.com", response.Headers.Location.ToString());
             for (int i = 0; i < 30 && (int)Scalar("select HitTimes from pribenix_Bookmarks where BookmarkID = " + id) == 0; i++)

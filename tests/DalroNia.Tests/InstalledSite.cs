@@ -61,7 +61,7 @@ namespace DalroNia.Tests
                 { "DBServerIP", Server }, { "DBName", DatabaseName }, { "createNewDataBase", "on" },
                 { "DBOwner", Owner }, { "DBOwenerPassWord", Password }
             });
-            Pages.Add(browser.Url.AbsolutePath);
+            Pages.Add(browser.Url.PathAndQuery);
             browser.PostBack("InstallNow", new Dictionary<string, string> { { "SiteAdminName", AdminName } });
             Pages.Add(browser.Url.AbsolutePath);
             HomeHtml = browser.PostBack("ViewSite");

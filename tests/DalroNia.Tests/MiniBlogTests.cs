@@ -49,6 +49,7 @@ namespace DalroNia.Tests
             string comments = friend.Post("u/mbowner/MiniBlog/CreateMiniBlogComment?threadID=" + threadID, new Dictionary<string, string> { { "miniBlogCommentBody", "nice 不错" } });
             int commentID = int.Parse(Regex.Match(comments, "id=\"comment-(\\d+)\"").Groups[1].Value);
             Assert.Equal("1", owner.Get("u/mbowner/MiniBlog/miniBlogThreadCommentCount?threadID=" + threadID));
+            Assert.Equal(1, Scalar("select count(*) from pribenix_UserPointRecords where UserID = " + friendID + " and Description like '评论迷你博客%'"));
             Assert.Equal(1, Scalar("select count(*) from pribenix_PrivateMessages where ReceiverUserID = " + ownerID + " and MessageType = " + NotificationType));
             Assert.DoesNotContain("nice 不错", friend.Get("u/mbowner/MiniBlog/DeleteMiniBlogComment?threadID=" + threadID + "&commentID=" + commentID));
 

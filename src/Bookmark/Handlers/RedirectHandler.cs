@@ -23,6 +23,10 @@ namespace DalroNia.Bookmark.Handlers
                 }
                 catch { }
 
+                Bookmark bookmark = bookmarkID > 0 ? Bookmarks.GetBookmark(bookmarkID, false) : null;
+                if (bookmark == null || bookmark.BookmarkUrl != url)
+                    context.Response.Redirect(SiteUrls.Instance().Home(), true);
+
                 if (bookmarkID > 0)
                 {
                     CounterFactory.GetCounter(typeof(BookmarkCounter)).AddWebView(bookmarkID);

@@ -42,6 +42,19 @@ namespace DalroNia.Club.Modules
 
                     emailTemplate.ProcessTokens(emailTextTokens);
 
+                    if (settings.IsAllowedNoticeUsePrivateMessage(noticeKeyItem))
+                    {
+                        PrivateMessage message = new PrivateMessage();
+                        message.MessageType = PrivateMessageType.System;
+                        message.IsLocked = true;
+                        message.SenderUserID = -101;
+                        message.Receiver = receiver.DisplayName;
+                        message.ReceiverUserID = receiver.UserID;
+                        message.Subject = emailTemplate.Subject;
+                        message.Body = emailTemplate.HtmlBody;
+                        PrivateMessages.SendMessage(message);
+                    }
+
                     if (settings.IsAllowedNoticeUseEmail(noticeKeyItem))
                         Emails.EnqueuEmail(EmailTemplates.ConvertEmailTemplateToMailMessage(emailTemplate));
                 }

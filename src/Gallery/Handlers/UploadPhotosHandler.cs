@@ -57,7 +57,8 @@ namespace DalroNia.Gallery.Handlers
 
                   post.OwnerUserID = Convert.ToInt32(context.Request["associateID"]);
                  List<int> tagIDs = new List<int>();
-                  isOK = post.OwnerUserID > 0 && Users.GetUser(post.OwnerUserID) != null;
+                  User currentUser = Globals.GetCurrentUser();
+                  isOK = post.OwnerUserID > 0 && currentUser != null && (currentUser.UserID == post.OwnerUserID || currentUser.IsContentAdministrator) && Users.GetUser(post.OwnerUserID) != null;
                   if (isOK)
                   {
                       post.Author = Users.GetUser(post.OwnerUserID).DisplayName;

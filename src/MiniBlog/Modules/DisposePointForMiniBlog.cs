@@ -72,7 +72,7 @@ namespace DalroNia.MiniBlog.Modules
                     userPointRecordDescription = "删除迷你博客评论：" + StringUtils.Trim(thread.Body, 14);
                 }
 
-                PopulateUserPointRecords(records, role, comment.OwnerUserID, userPointRecordDescription);
+                PopulateUserPointRecords(records, role, comment.UserID, userPointRecordDescription);
 
                 if (role != null)
                 {

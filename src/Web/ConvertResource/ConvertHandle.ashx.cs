@@ -518,12 +518,14 @@ namespace DalroNia.Web.ConvertResource
                         int iWidth = 0;
                         int iHeight = 0;
 
-                        FileStream file = new FileStream(targetPath, FileMode.Open);
-                        ImageInfo imgInfo = new ImageInfo(file);
-                        if (imgInfo.Check())
+                        using (FileStream file = new FileStream(targetPath, FileMode.Open))
                         {
-                            iWidth = imgInfo.Width;
-                            iHeight = imgInfo.Height;
+                            ImageInfo imgInfo = new ImageInfo(file);
+                            if (imgInfo.Check())
+                            {
+                                iWidth = imgInfo.Width;
+                                iHeight = imgInfo.Height;
+                            }
                         }
 
                         string resourceSql = string.Format("INSERT INTO pribenix_EventPhotos (EventID,FriendlyFileName,[FileName],ContentType,UserHostAddress,Height,Width) VALUES({0},@FileName,@FileName,'image/jpeg','127.0.0.1',{1},{2});", eventID, iHeight, iWidth);
@@ -673,12 +675,14 @@ namespace DalroNia.Web.ConvertResource
                             int iWidth = 0;
                             int iHeight = 0;
 
-                            FileStream file = new FileStream(targetPath, FileMode.Open);
-                            ImageInfo imgInfo = new ImageInfo(file);
-                            if (imgInfo.Check())
+                            using (FileStream file = new FileStream(targetPath, FileMode.Open))
                             {
-                                iWidth = imgInfo.Width;
-                                iHeight = imgInfo.Height;
+                                ImageInfo imgInfo = new ImageInfo(file);
+                                if (imgInfo.Check())
+                                {
+                                    iWidth = imgInfo.Width;
+                                    iHeight = imgInfo.Height;
+                                }
                             }
 
                             //更新 pribenix_EventPhotos 添加高和宽
